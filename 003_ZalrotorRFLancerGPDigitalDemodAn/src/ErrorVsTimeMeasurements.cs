@@ -1,0 +1,60 @@
+#region Using directives
+using System.Runtime.CompilerServices;
+using Zalrotor.RF.DSPLWrapper;
+using Zalrotor.RF.RSA;
+using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.RSA.GeneralPurpose;
+using Zalrotor.RF.RSA.GeneralPurpose.DigitalDemod;
+using Zalrotor.RF.RSA.GeneralPurpose.Shared;
+using Zalrotor.RF.RSA.GeneralPurpose.DigitalDemod.Shared;
+#endregion
+
+namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
+{
+    /// <summary>
+    /// Implements Phase Error Vs Time measurement results
+    /// </summary>
+    internal class PhaseErrorVsTimeMeasurement : ErrorVsTimeMeasBase
+    {
+        #region Public Methods
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="system">IRSASystem</param>
+        public PhaseErrorVsTimeMeasurement(IRSASystem system)
+            : base(system, new PhaseErrorInformation())
+        {
+        }
+        #endregion
+    }
+    /// <summary>
+    /// Magnitude Error Vs Time measurement results
+    /// </summary>
+    internal class MagnitudeErrorVsTimeMeasurement : ErrorVsTimeMeasBase
+    {
+        #region Public Methods
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="system">IRSASystem</param>
+        public MagnitudeErrorVsTimeMeasurement(IRSASystem system)
+            : base(system, new MagnitudeErrorInformation())
+        {
+        }
+        #endregion
+    }
+    /// <summary>
+    /// Implements EVM Vs Time
+    /// </summary>
+    internal class EVMVsTimeMeasurement : ErrorVsTimeMeasBase
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="system">IRSASystem</param>
+        public EVMVsTimeMeasurement(IRSASystem system)
+            : base(system, new EVMVsTimeInformation())
+        {
+        }
+    }
+}

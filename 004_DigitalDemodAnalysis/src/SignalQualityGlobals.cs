@@ -1,0 +1,7 @@
+using Zalrotor.RF.RSA.PiSharpWrapperdll;
+using Zalrotor.RF.RSA.PiNativeWrapperdll;
+
+public class SignalQualityGlobals{   
+    // This is the string used for the Result object ID
+    public static string MeasurementId = "signalquality";
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// A global-namespace interface with one entry point for a worker thread.
+/// </summary>
+public interface IThreadRunnable
+{
+    void Run();
+}

@@ -1,0 +1,37 @@
+using Zalrotor.RF.RSA.PiNativeWrapperdll;
+using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.RSA.Shared.Utilities;
+using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.Lancer.Scpi;
+using Zalrotor.RF.Lancer.GPRFAnalysis.OBW;
+#if USE_PLUGINS_SHARED
+using Zalrotor.RF.RSA.Shared.ResultsFormatter;
+using PluginResultsFormatter = Zalrotor.RF.RSA.Shared.ResultsFormatter.PluginResultsFormatter;
+#else
+using Zalrotor.RF.DataToFile;
+#endif
+
+
+/// <summary>
+/// Summary description for OBWGlobals.
+/// </summary>
+public class OBWGlobals
+
+{
+
+    public static string AnalysisID = "GPRF";
+    public static string MeasurementId = null;
+    public static string MarkerType = null;
+
+    static public EnumMappings MapSelectedBWResult;
+    static OBWGlobals()
+    {
+        #region Selected BW Result
+        MapSelectedBWResult = new EnumMappings();
+        MapSelectedBWResult.Add("OBWidth", "OBW");
+        MapSelectedBWResult.Add("XDBbandwidth", "xdBBW");
+        MapSelectedBWResult.FinishedAdds();
+        #endregion
+
+    }
+}

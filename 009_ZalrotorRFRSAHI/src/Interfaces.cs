@@ -1,0 +1,27 @@
+using System.Windows.Forms;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.RSA.HI
+{
+  /// <summary>
+  /// Values are explicit, so reordering the members leaves their numbers unchanged.
+  /// </summary>
+  public enum RenderingPlaneType
+  {
+    Graticule = 0,
+    Background = 1,
+    Data = 2,
+    Overlay = 3,
+    Readout = 4,
+  }
+  /// <summary>
+  /// Interface defining able to provide a reference plot.
+  /// </summary>
+  public interface IProvideReferencePlot
+  {
+    /// <summary>
+    /// Gets the reference plot.
+    /// </summary>
+    Plot ReferencePlot { get;}
+  }
+}

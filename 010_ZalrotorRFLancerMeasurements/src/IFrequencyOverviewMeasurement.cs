@@ -1,0 +1,15 @@
+using System;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.Measurements
+{
+    /// <summary>
+    /// Disposable, so the owner must dispose the measurement.
+    /// </summary>
+    public interface IFrequencyOverviewMeasurement : IMeasurement, IDisposable
+    {
+	IFrequencyOverviewParameters Parameters { get; }
+	IFrequencyOverviewResults Results { get; }
+
+    }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Diagnostics;
+using Zalrotor.RF.Lancer.PluginsShared;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.Measurements
+{
+    /// <summary>
+    /// Magnitude-versus-time trace settings whose defaults depend on the trace slot.
+    /// </summary>
+    public class MagnitudeVsTimeTraceParametersCells : ProcessedTraceCells, ISignalVsTimeTraceParameters
+    {
+        private EnumCell<TraceProcessing> m_multiTraceProcessing;
+        private EnumCell<TraceDetection> m_detection;
+
+        /************************************
+         * constructor(s)
+         */
+        public MagnitudeVsTimeTraceParametersCells(Zalrotor.RF.RSA.Server.InstrumentStateDatabase db,
+                    string name,
+            string description,
+            Zalrotor.RF.RSA.Shared.TraceSelection trace,
+                    string saveExtension,
+                    string recallExtension,
+            bool defaultActive,
+            bool defaultEnabled)
+                : base(db, name, description, trace, saveExtension, recallExtension, defaultActive, defaultEnabled)
+        {
+        }
+
+        public override void CreateChildren()
+        {
+            base.CreateChildren();
+
+            // Trace1 shows raw data, Trace2 max hold and any other slot min hold, so a new setup
+            // differs per trace.
+            TraceProcessing mtpDefault;
+            if (Trace == TraceSelection.Trace1)
+            {
+                mtpDefault = TraceProcessing.Off;
+            }
+            else if (Trace == TraceSelection.Trace2)
+            {
+                mtpDefault = TraceProcessing.MaxHold;
+            }
+            else
+            {
+                mtpDefault = TraceProcessing.MinHold;
+            }
+
+            m_multiTraceProcessing = new EnumCell<TraceProcessing>(ISDB, "multiTrace", mtpDefault, mtpDefault);
+            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.MinHold, TraceProcessing.MaxHold, TraceProcessing.RunningAvg, TraceProcessing.Off };
+            m_multiTraceProcessing.SetDisplayAttributes("Function");
+            AddChild(m_multiTraceProcessing);
+
+            // Trace2 pairs min detection with its max-hold default; the other slots use positive
+            // detection.
+            TraceDetection detectionDefault;
+            if (Trace == TraceSelection.Trace1)
+            {
+                detectionDefault = TraceDetection.Pos;
+            }
+            else if (Trace == TraceSelection.Trace2)
+            {
+                detectionDefault = TraceDetection.Min;
+            }
+            else
+            {
+                detectionDefault = TraceDetection.Pos;
+            }
+
+            m_detection = new EnumCell<TraceDetection>(ISDB, "detection", detectionDefault, detectionDefault);
+            m_detection.Range = new TraceDetection[] { TraceDetection.Min, TraceDetection.Sample, TraceDetection.Pos };
+            m_detection.SetDisplayAttributes("Detection");
+            AddChild(m_detection);
+        }
+
+        public override void CreateDependencies()
+        {
+            base.CreateDependencies();
+
+            // The settings description shows the processing function, so it has to be reevaluated
+            // whenever that cell changes.
+            SettingsDescriptionCell.MakeDependentOn(m_multiTraceProcessing);
+        }
+
+        protected override string GetDerivedSettingsDescription()
+        {
+            string ret = base.GetDerivedSettingsDescription();
+
+            // The function name is shown only when the trace has its own data and that processing
+            // has finished; otherwise the base text stays.
+            if ((TraceContent.Value != TraceDataSource.SameAsTrace1) && TraceProcessingCompleted(m_multiTraceProcessing.Value))
+            {
+                ret = AttributedEnum.ToString(m_multiTraceProcessing.Value);
+            }
+
+            return ret;
+        }
+
+        public IEnumParameter<TraceProcessing> MultiTraceProcessing
+        {
+            get
+            {
+                return m_multiTraceProcessing;
+            }
+        }
+
+        public IEnumParameter<TraceDetection> Detection
+        {
+            get
+            {
+                return m_detection;
+            }
+        }
+    }
+}

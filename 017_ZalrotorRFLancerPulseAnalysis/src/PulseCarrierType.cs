@@ -1,0 +1,14 @@
+namespace Zalrotor.RF.Lancer.PulseAnalysis
+{
+    /// <summary>
+    /// Implicit numbering from zero; inserting a member renumbers all following ones.
+    /// </summary>
+    public enum PulseCarrierType
+    {
+        CW,
+        CW_UNKNOWN_PHASE,
+        CW_F_HOP,
+        LINEAR_FM,
+        OTHER,
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+
+namespace Zalrotor.RF.Lancer.PluginsShared
+{
+    /// <summary>
+    /// Enumeration of ways of controlling acquisition length.
+    /// </summary>
+    public enum AcquisitionControl
+    {
+        /// <summary>
+        /// Calculated. At times will require that a Span measurement be done first
+        /// to calculate length.  This is faster than taking a span reading but it
+        /// means the span measurement has an effect on the accuracy of spectrum trace and marker data.
+        /// </summary>
+        Auto = 0,
+        /// <summary>
+        /// Specified in seconds.
+        /// </summary>
+        TimeLength = 1,
+        /// <summary>
+        /// Specified in samples.
+        /// </summary>
+        Samples = 2,
+        /// <summary>
+        /// Specified in frequency range.
+        /// </summary>
+        FrequencyRange = 3,
+    }
+
+    /// <summary>
+    /// Enumeration of ways of limiting the maximum span.
+    /// </summary>
+    public enum MaxSpanType
+    {
+        /// <summary>
+        /// Maximum span for full frequency analysis.
+        /// </summary>
+        MaxRealtimeSpan = 0,
+
+        /// <summary>
+        /// Maximum span for swept frequency analysis.
+        /// </summary>
+        MaxSweptSpan = 1
+    }
+}

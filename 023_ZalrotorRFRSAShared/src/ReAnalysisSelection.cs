@@ -1,0 +1,9 @@
+using System;
+
+namespace Zalrotor.RF.RSA.Shared {
+    [Serializable]
+    public enum ReanalysisSelection {
+        LatestFastFrame,
+        LatestRecord
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Zalrotor.RF.RSA.Shared {
+    [Serializable]
+    public enum SetVal {
+        NotSet,
+        OK,
+        NoChange,
+        Quantized,
+        QuantizedNoChange,
+        NoChangeDisabled
+    }
+}
