@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using Xunit;
+using Zalrotor.Data;
+
+namespace Stinger.Tests.Data
+{
+    public class DataFileTests
+    {
+        static readonly string[] RequiredElements = { "Source", "SerialNumber", "FirmwareVersion", "OptionKey",
+            "Frequency", "AcquisitionBandwidth", "MaxBoardSpan", "MaxBoardSamplingFrequency", "MaxSpan",
+            "HighResolutionMode", "PreAcquisitionLength", "PostAcquisitionLength", "RFAttenuation", "DitherOn",
+            "Preamp", "ReferenceLevel", "TriggerOutputOffset", "Status" };
+
+        [Fact]
+        public void SamplesWrittenToAnIQFileAreReadBackWithTheirHeader()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + RSA6100DataFile.FileExtension);
+            int[] samples = { 1, -2, 3, -4, 100000, -100000 };
+            try
+            {
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    Assert.True(file.OpenWrite(path, DataFile.SaveFormat.Internal));
+                    DataSetsHeader header = file.GetDataSetsHeader(0);
+                    header.Version = "1.0";
+                    header.SamplingFrequency = 25e6;
+                    header.NumberSamples = samples.Length / 2;
+                    header.SampleType = DataSamplesType.IQ;
+                    header.NumberFormat = DataNumberFormat.Int32;
+                    header.Scaling = 1e-3;
+                    foreach (string name in RequiredElements)
+                        header.AddProductSpecificElement(name, name == "Frequency" ? "1e9" : "0", Units.None);
+                    Assert.Equal(samples.Length, file.WriteSamples(samples, 0, samples.Length));
+                }
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    Assert.True(file.OpenRead(path));
+                    DataSetsHeader header = file.GetDataSetsHeader(0);
+                    Assert.Equal(25e6, header.SamplingFrequency);
+                    Assert.Equal(DataSamplesType.IQ, header.SampleType);
+                    Assert.Equal(1e-3, header.Scaling);
+                    string frequency;
+                    Units units;
+                    Assert.True(header.GetProductSpecificElement("Frequency", out frequency, out units));
+                    Assert.Equal("1e9", frequency);
+                    int[] read = new int[samples.Length];
+                    Assert.Equal(samples.Length, file.ReadSamples(read, 0, read.Length));
+                    Assert.Equal(samples, read);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
