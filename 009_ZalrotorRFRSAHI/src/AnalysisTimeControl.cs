@@ -15,7 +15,7 @@ namespace Zalrotor.RF.RSA.HI
 		private NumericParameterAutoCheckBox checkBoxAutoOffset;
 		private ParameterLabel labelActualLength;
 		private System.Windows.Forms.Label label2;
-		private TimingReferenceControl referenceControl;
+		private Zalrotor.RF.Lancer.PluginsShared.TimingReferenceControl referenceControl;
 		protected System.Windows.Forms.Label labelUnits;
 		private UnstackedTEC tecAnalysisLength;
 		private UnstackedTEC tecAnalysisStart;
@@ -82,7 +82,7 @@ namespace Zalrotor.RF.RSA.HI
 			this.checkBoxAutoOffset = new Zalrotor.RF.RSA.HI.NumericParameterAutoCheckBox();
 			this.labelActualLength = new Zalrotor.RF.RSA.HI.ParameterLabel();
 			this.label2 = new System.Windows.Forms.Label();
-			this.referenceControl = new Zalrotor.RF.RSA.HI.TimingReferenceControl();
+			this.referenceControl = new Zalrotor.RF.Lancer.PluginsShared.TimingReferenceControl();
 			this.labelUnits = new System.Windows.Forms.Label();
 			this.tecAnalysisLength = new Zalrotor.RF.RSA.HI.UnstackedTEC();
 			this.tecAnalysisStart = new Zalrotor.RF.RSA.HI.UnstackedTEC();

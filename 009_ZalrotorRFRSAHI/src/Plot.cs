@@ -70,7 +70,7 @@ namespace Zalrotor.RF.RSA.HI
             if (system != null)
             {
                 systemHelper.Add(system, "PresetReceived", new EventHandler(System_PresetReceived), true);
-                Lancer.ILancerSystem lancer = system as Lancer.ILancerSystem;
+                Zalrotor.RF.Lancer.ILancerSystem lancer = system as Zalrotor.RF.Lancer.ILancerSystem;
                 systemHelper.Add(lancer.GlobalHIParameters.ColorScheme, "ValueChanged", new EventHandler(ColorScheme_ValueChanged), true);
                 // Initialize is called after both subscriptions are added.
                 systemHelper.Initialize();
@@ -588,8 +588,8 @@ namespace Zalrotor.RF.RSA.HI
 
         protected virtual Color GetBackground()
         {
-            Lancer.ILancerSystem system = RSASystem.System as Lancer.ILancerSystem;
-            Lancer.ColorSchemeSelection background = system.GlobalHIParameters.ColorScheme.Value;
+            Zalrotor.RF.Lancer.ILancerSystem system = RSASystem.System as Zalrotor.RF.Lancer.ILancerSystem;
+            Zalrotor.RF.Lancer.ColorSchemeSelection background = system.GlobalHIParameters.ColorScheme.Value;
             PlotPalette palette = PlotPaletteManager.GetPalette(background);
             return palette.Background;
         }

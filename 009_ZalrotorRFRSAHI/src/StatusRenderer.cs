@@ -139,7 +139,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				// Populate status message
 				this.message = condition.Message;
-				ErrorInformation errInfo = condition.ErrorInformation;
+				PIErrorInformation errInfo = condition.ErrorInformation;
 
 				// Messages marked as sensitive pass through the redactor. A security level change
 				// reruns this method so the text follows the new level.

@@ -43,5 +43,39 @@ namespace Zalrotor.RF.RSA.Options
                 return m_optionKey;
             }
         }
+
+        /// <summary>
+        /// Sets the serial number and nomenclature that a key is checked against.
+        /// </summary>
+        /// <returns>true when both are given</returns>
+        public bool SetProductInformation(string serialNumber, string productNomenclature)
+        {
+            m_serialNumber = serialNumber;
+            m_productNomenclature = productNomenclature;
+            return !string.IsNullOrEmpty(serialNumber) && !string.IsNullOrEmpty(productNomenclature);
+        }
+
+        /// <summary>
+        /// Takes the key string to be checked by GetOptionMask.
+        /// </summary>
+        /// <returns>true when a key string is given</returns>
+        public bool SetKey(string key)
+        {
+            m_optionKey = key;
+            return !string.IsNullOrEmpty(key);
+        }
+
+        /// <summary>
+        /// Decodes the options that the key enables into the mask. This build holds no key
+        /// decoder, so no key string is accepted: every key is refused as BadKeystring and the
+        /// mask is left as it was (no options enabled).
+        /// </summary>
+        public OptionKeyStatus GetOptionMask(OptionMaskWrapper mask)
+        {
+            return OptionKeyStatus.BadKeystring;
+        }
+
+        private string m_serialNumber;
+        private string m_productNomenclature;
     }
 }

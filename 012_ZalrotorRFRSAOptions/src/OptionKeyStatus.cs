@@ -12,6 +12,7 @@ namespace Zalrotor.RF.RSA.Options
         BadKeystring = 3,
         BadUniqueId = 2,
         BadCRC = 1,
-        OK = 0
+        OK = 0,
+        Success = OK
     }
 }

@@ -67,267 +67,264 @@ internal unsafe partial class Module1
     #region VC_MethodData
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void EnumListAppend(EnumListSrun* p0, sbyte* p1);
+    public static void EnumListAppend(EnumListSrun* p0, sbyte* p1) => ScpiCore.EnumListAppend(p0, p1);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern EnumListSrun* ConstructEnumList(EnumListSrun* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8, sbyte* p9, sbyte* p10, sbyte* p11, sbyte* p12, sbyte* p13, sbyte* p14, sbyte* p15, sbyte* p16, sbyte* p17, sbyte* p18, sbyte* p19, sbyte* p20, sbyte* p21, sbyte* p22, sbyte* p23, sbyte* p24, sbyte* p25, sbyte* p26, sbyte* p27, sbyte* p28, sbyte* p29, sbyte* p30, sbyte* p31, sbyte* p32, sbyte* p33, sbyte* p34, sbyte* p35, sbyte* p36, sbyte* p37, sbyte* p38, sbyte* p39, sbyte* p40, sbyte* p41, sbyte* p42, sbyte* p43, sbyte* p44, sbyte* p45, sbyte* p46, sbyte* p47, sbyte* p48);
+    public static EnumListSrun* ConstructEnumList(EnumListSrun* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8, sbyte* p9, sbyte* p10, sbyte* p11, sbyte* p12, sbyte* p13, sbyte* p14, sbyte* p15, sbyte* p16, sbyte* p17, sbyte* p18, sbyte* p19, sbyte* p20, sbyte* p21, sbyte* p22, sbyte* p23, sbyte* p24, sbyte* p25, sbyte* p26, sbyte* p27, sbyte* p28, sbyte* p29, sbyte* p30, sbyte* p31, sbyte* p32, sbyte* p33, sbyte* p34, sbyte* p35, sbyte* p36, sbyte* p37, sbyte* p38, sbyte* p39, sbyte* p40, sbyte* p41, sbyte* p42, sbyte* p43, sbyte* p44, sbyte* p45, sbyte* p46, sbyte* p47, sbyte* p48) => ScpiCore.ConstructEnumList(p0, p1, p2, p3, p4, p5, p6, p7, p8, p9, p10, p11, p12, p13, p14, p15, p16, p17, p18, p19, p20, p21, p22, p23, p24, p25, p26, p27, p28, p29, p30, p31, p32, p33, p34, p35, p36, p37, p38, p39, p40, p41, p42, p43, p44, p45, p46, p47, p48);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void delete(void* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* @new(uint p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "WaitForSingleObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "WaitForSingleObject", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern uint WaitForSingleObject(void* p0, uint p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "_AILsetOperationComplete@4", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void AILsetOperationComplete(int p0);
+    public static void AILsetOperationComplete(int p0) => ScpiCore.AILsetOperationComplete(p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "_AILsetOperationPending@4", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void AILsetOperationPending(int p0);
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??3@YAXPBX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    public static void AILsetOperationPending(int p0) => ScpiCore.AILsetOperationPending(p0);
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??3@YAXPBX@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void DeleteConst(void* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "_AILReportError@8", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void AILReportError(int p0, sbyte* p1);
+    public static void AILReportError(int p0, sbyte* p1) => ScpiCore.AILReportError(p0, p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "strcat", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "strcat", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern sbyte* strcat(sbyte* p0, sbyte* p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "strcpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "strcpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern sbyte* strcpy(sbyte* p0, sbyte* p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "strlen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "strlen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern uint strlen(sbyte* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* AllocateBlock(uint p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??0CArchive@@QAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??0CArchive@@QAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern ATL.bt* ConstructArchive(ATL.bt* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "DeleteCriticalSection", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "DeleteCriticalSection", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "SysStringByteLen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "SysStringByteLen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern uint SysStringByteLen(char* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "AfxThrowOleException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "AfxThrowOleException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void AfxThrowOleException(int p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "AfxThrowMemoryException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "AfxThrowMemoryException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void AfxThrowMemoryException();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "SysAllocStringByteLen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "SysAllocStringByteLen", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "VariantCopy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "VariantCopy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??0exception@std@@AAE@ABV01@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??0exception@std@@AAE@ABV01@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern std.lk* CopyException(std.lk* p0, std.lk* p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void DestroyException(std.lk* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "?what@exception@std@@UBEPBDXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "?what@exception@std@@UBEPBDXZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern sbyte* ExceptionWhat(std.lk* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??0logic_error@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??0logic_error@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern std.NativeHandleBlock* CopyLogicError(std.NativeHandleBlock* p0, std.NativeHandleBlock* p1);
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern BoolSrun HasParseTreeError(PTErrorSrun* p0);
+    public static BoolSrun HasParseTreeError(PTErrorSrun* p0) => ScpiCore.HasParseTreeError(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void ParseCommandTree(ParseTreeSrun* p0, sbyte* p1, int* p2, CRRSrun p3, int p4, PTErrorSrun* p5);
+    public static void ParseCommandTree(ParseTreeSrun* p0, sbyte* p1, int* p2, CRRSrun p3, int p4, PTErrorSrun* p5) => ScpiCore.ParseCommandTree(p0, p1, p2, p3, p4, p5);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern SuffixDTO* ConstructSuffixDTO(SuffixDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6);
+    public static SuffixDTO* ConstructSuffixDTO(SuffixDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6) => ScpiCore.ConstructSuffixDTO(p0, p1, p2, p3, p4, p5, p6);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern EnumDTO* ConstructEnumDTO(EnumDTO* p0, EnumListSrun* p1, sbyte* p2);
+    public static EnumDTO* ConstructEnumDTO(EnumDTO* p0, EnumListSrun* p1, sbyte* p2) => ScpiCore.ConstructEnumDTO(p0, p1, p2);
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void SetStringBufValue(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+    public static void SetStringBufValue(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => ScpiCore.SetStringBufValue(p0, p1, p2, p3, p4);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern StringBufDTO* ConstructStringBufDTO(StringBufDTO* p0, int p1, BoolSrun p2);
+    public static StringBufDTO* ConstructStringBufDTO(StringBufDTO* p0, int p1, BoolSrun p2) => ScpiCore.ConstructStringBufDTO(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern sbyte* GetEEInfoText1(EEInfoSrun* p0);
+    public static sbyte* GetEEInfoText1(EEInfoSrun* p0) => ScpiCore.GetEEInfoText1(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern sbyte* GetEEInfoText2(EEInfoSrun* p0);
+    public static sbyte* GetEEInfoText2(EEInfoSrun* p0) => ScpiCore.GetEEInfoText2(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern sbyte* GetEEInfoText3(EEInfoSrun* p0);
+    public static sbyte* GetEEInfoText3(EEInfoSrun* p0) => ScpiCore.GetEEInfoText3(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern NumericDTO* ConstructNumericDTO(NumericDTO* p0, double p1, NumericOutputTypesSrun p2);
+    public static NumericDTO* ConstructNumericDTO(NumericDTO* p0, double p1, NumericOutputTypesSrun p2) => ScpiCore.ConstructNumericDTO(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern ErrorCodeSrun GetEEInfoErrorCode(EEInfoSrun* p0);
+    public static ErrorCodeSrun GetEEInfoErrorCode(EEInfoSrun* p0) => ScpiCore.GetEEInfoErrorCode(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void ReportStatus(StatusHandlerSrun* p0, EEInfoSrun* p1, DriverSrun* p2);
+    public static void ReportStatus(StatusHandlerSrun* p0, EEInfoSrun* p1, DriverSrun* p2) => ScpiCore.ReportStatus(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern int GetStatusValue(StatusHandlerSrun* p0);
+    public static int GetStatusValue(StatusHandlerSrun* p0) => ScpiCore.GetStatusValue(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void DestroyEEInfo(EEInfoSrun* p0);
+    public static void DestroyEEInfo(EEInfoSrun* p0) => ScpiCore.DestroyEEInfo(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern EEInfoSrun* ConstructEEInfo(EEInfoSrun* p0);
+    public static EEInfoSrun* ConstructEEInfo(EEInfoSrun* p0) => ScpiCore.ConstructEEInfo(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void DestroyParseStatus(ParseStatusSrun* p0);
+    public static void DestroyParseStatus(ParseStatusSrun* p0) => ScpiCore.DestroyParseStatus(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern ParseStatusSrun* ConstructParseStatus(ParseStatusSrun* p0);
+    public static ParseStatusSrun* ConstructParseStatus(ParseStatusSrun* p0) => ScpiCore.ConstructParseStatus(p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "strncpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "strncpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern sbyte* strncpy(sbyte* p0, sbyte* p1, uint p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern sbyte* GetEnumText(EnumDTO* p0, sbyte* p1, int p2);
+    public static sbyte* GetEnumText(EnumDTO* p0, sbyte* p1, int p2) => ScpiCore.GetEnumText(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern DTO* GetDtoAt(DTOListSrun* p0, int p1);
+    public static DTO* GetDtoAt(DTOListSrun* p0, int p1) => ScpiCore.GetDtoAt(p0, p1);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern BlockDTO* ConstructBlockDTO(BlockDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+    public static BlockDTO* ConstructBlockDTO(BlockDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => ScpiCore.ConstructBlockDTO(p0, p1, p2, p3, p4);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void SetEnumValue(EnumDTO* p0, sbyte* p1, ParseStatusSrun* p2);
+    public static void SetEnumValue(EnumDTO* p0, sbyte* p1, ParseStatusSrun* p2) => ScpiCore.SetEnumValue(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern EnumDTO* ConstructEnumDTO(EnumDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8);
+    public static EnumDTO* ConstructEnumDTO(EnumDTO* p0, sbyte* p1, sbyte* p2, sbyte* p3, sbyte* p4, sbyte* p5, sbyte* p6, sbyte* p7, sbyte* p8) => ScpiCore.ConstructEnumDTO(p0, p1, p2, p3, p4, p5, p6, p7, p8);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern BoolDTO* ConstructBoolDTO(BoolDTO* p0, BoolSrun p1);
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "memcpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    public static BoolDTO* ConstructBoolDTO(BoolDTO* p0, BoolSrun p1) => ScpiCore.ConstructBoolDTO(p0, p1);
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "memcpy", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* memcpy(void* p0, void* p1, uint p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern NrfArrayDTO* ConstructNrfArrayDTO(NrfArrayDTO* p0, int p1, NumericOutputTypesSrun p2);
+    public static NrfArrayDTO* ConstructNrfArrayDTO(NrfArrayDTO* p0, int p1, NumericOutputTypesSrun p2) => ScpiCore.ConstructNrfArrayDTO(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern NrfDTO* ConstructNrfDTO(NrfDTO* p0, double p1, NumericOutputTypesSrun p2);
+    public static NrfDTO* ConstructNrfDTO(NrfDTO* p0, double p1, NumericOutputTypesSrun p2) => ScpiCore.ConstructNrfDTO(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern StringBufDTO* ConstructStringBufDTO(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+    public static StringBufDTO* ConstructStringBufDTO(StringBufDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => ScpiCore.ConstructStringBufDTO(p0, p1, p2, p3, p4);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern ArbAsciiDTO* ConstructArbAsciiDTO(ArbAsciiDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4);
+    public static ArbAsciiDTO* ConstructArbAsciiDTO(ArbAsciiDTO* p0, sbyte* p1, int p2, BoolSrun p3, BoolSrun p4) => ScpiCore.ConstructArbAsciiDTO(p0, p1, p2, p3, p4);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void AddDto(DTOListSrun* p0, DTO* p1, ParseStatusSrun* p2);
+    public static void AddDto(DTOListSrun* p0, DTO* p1, ParseStatusSrun* p2) => ScpiCore.AddDto(p0, p1, p2);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern NrfDTO* ConstructNrfDTO(NrfDTO* p0);
+    public static NrfDTO* ConstructNrfDTO(NrfDTO* p0) => ScpiCore.ConstructNrfDTO(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void ReportErrorText(int p0, sbyte* p1, sbyte* p2, sbyte* p3);
+    public static void ReportErrorText(int p0, sbyte* p1, sbyte* p2, sbyte* p3) => ScpiCore.ReportErrorText(p0, p1, p2, p3);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void CompleteOperation(ParseStatusSrun* p0);
+    public static void CompleteOperation(ParseStatusSrun* p0) => ScpiCore.CompleteOperation(p0);
 
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged | System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
-    public static extern void SetParseStatusError(ParseStatusSrun* p0, ErrorCodeSrun p1, sbyte* p2, sbyte* p3);
+    public static void SetParseStatusError(ParseStatusSrun* p0, ErrorCodeSrun p1, sbyte* p2, sbyte* p3) => ScpiCore.SetParseStatusError(p0, p1, p2, p3);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??0exception@std@@QAE@ABQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??0exception@std@@QAE@ABQBD@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern std.exception* ConstructStdException(std.exception* p0, std.exception* p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "memset", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "memset", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* memset(void* p0, int p1, uint p2);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??1exception@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void DestroyStdException(std.exception* p0);
@@ -335,7 +332,7 @@ internal unsafe partial class Module1
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* _getFiberPtrId();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "__amsg_exit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__amsg_exit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void _amsg_exit(int p0);
@@ -343,82 +340,82 @@ internal unsafe partial class Module1
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void __security_init_cookie();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "Sleep", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.StdCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void Sleep(uint p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void ThrowLoadException(string p0, System.Exception p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void ThrowLoadException(string p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void ThrowPendingException();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "_CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "_CxxThrowException", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void ThrowNestedException(System.Exception p0, System.Exception p1);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void RegisterModuleUninitializer(System.EventHandler p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "_cexit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "_cexit", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void _cexit();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "__FrameUnwindFilter", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__FrameUnwindFilter", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "EncodePointer", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "EncodePointer", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* _encode_pointer(void* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "DecodePointer", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "DecodePointer", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* _decode_pointer(void* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "<Missing>", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "<Missing>", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void* _encoded_null();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "terminate", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "terminate", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void terminate();
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "??1facet@locale@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "??1facet@locale@std@@UAE@XZ", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.ThisCall)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern std.locale.facet* DestroyFacet(std.locale.facet* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "__CppXcptFilter", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__CppXcptFilter", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void LockRuntime(int p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "__FF_MSGBANNER", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__FF_MSGBANNER", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void UnlockRuntime(int p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute("", EntryPoint = "abort", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "abort", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void abort();
@@ -465,8 +462,7 @@ internal unsafe partial class Module1
     {
         if (a->f_0 != null)
         {
-            // The pointer is cast to int, which assumes 32-bit pointers.
-            System.IntPtr intPtr = new System.IntPtr((int)a->f_0);
+            System.IntPtr intPtr = new System.IntPtr(a->f_0);
             System.Runtime.InteropServices.Marshal.FreeHGlobal(intPtr);
         }
     }
@@ -534,7 +530,7 @@ internal unsafe partial class Module1
     {
         if (a->f_1 != null)
         {
-            System.IntPtr intPtr = new System.IntPtr((int)a->f_1);
+            System.IntPtr intPtr = new System.IntPtr(a->f_1);
             return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(intPtr);
         }
         else

@@ -52,19 +52,19 @@ namespace Zalrotor.RF.RSA.HI
         {
             this.tabControlAnalysis = new System.Windows.Forms.TabControl();
             this.tabPageFrequency = new System.Windows.Forms.TabPage();
-            this.necFrequency = new Zalrotor.RF.RSA.Shared.NumericEntryControl();
+            this.necFrequency = new Zalrotor.RF.RSA.HI.NumericEntryControl();
             this.label1 = new System.Windows.Forms.Label();
             this.tabPageAnalysisTime = new System.Windows.Forms.TabPage();
-            this.analysisTimeControl1 = new Zalrotor.RF.RSA.Shared.AnalysisTimeControl();
+            this.analysisTimeControl1 = new Zalrotor.RF.RSA.HI.AnalysisTimeControl();
             this.tabPageSpectrumTime = new System.Windows.Forms.TabPage();
             this.groupBoxSpectrumTime = new System.Windows.Forms.GroupBox();
             this.label7 = new System.Windows.Forms.Label();
             this.label9 = new System.Windows.Forms.Label();
             this.labelActualLength = new System.Windows.Forms.Label();
-            this.plSpectrumLengthActual = new Zalrotor.RF.RSA.Shared.ParameterLabel();
-            this.necSpectrumLength = new Zalrotor.RF.RSA.Shared.NumericEntryControl();
-            this.necSpectrumStart = new Zalrotor.RF.RSA.Shared.NumericEntryControl();
-            this.acbSpectrumLength = new Zalrotor.RF.RSA.Shared.NumericParameterAutoCheckBox();
+            this.plSpectrumLengthActual = new Zalrotor.RF.RSA.HI.ParameterLabel();
+            this.necSpectrumLength = new Zalrotor.RF.RSA.HI.NumericEntryControl();
+            this.necSpectrumStart = new Zalrotor.RF.RSA.HI.NumericEntryControl();
+            this.acbSpectrumLength = new Zalrotor.RF.RSA.HI.NumericParameterAutoCheckBox();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.radioButtonUseAnalysisTime = new System.Windows.Forms.RadioButton();
             this.radioButtonIndependent = new System.Windows.Forms.RadioButton();
@@ -516,7 +516,7 @@ namespace Zalrotor.RF.RSA.HI
 		private System.Windows.Forms.RadioButton radioButtonDegrees;
 		private NumericEntryControl necSpectrumStart;
         private ParameterLabel plSpectrumLengthActual;
-        private Shared.NumericParameterAutoCheckBox acbSpectrumLength;
+        private NumericParameterAutoCheckBox acbSpectrumLength;
 		private NumericEntryControl necSpectrumLength;
         private System.Windows.Forms.Label labelActualLength;
 		private System.Windows.Forms.GroupBox groupBoxSpectrumTime;

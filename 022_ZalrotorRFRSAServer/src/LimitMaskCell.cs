@@ -734,8 +734,8 @@ namespace Zalrotor.RF.RSA.Server
             {
                 return (null);
             }
-            double max = (unitsConverter == null) ? domain.MaximumValue : unitsConverter.Convert(RSAMath.SafeConvert(domain.MaximumValue), domain.Units, toUnits);
-            double min = (unitsConverter == null) ? domain.MinimumValue : unitsConverter.Convert(RSAMath.SafeConvert(domain.MinimumValue), domain.Units, toUnits);
+            double max = (unitsConverter == null) ? domain.MaximumValue : (double)unitsConverter.Convert(RSAMath.SafeConvert(domain.MaximumValue), domain.Units, toUnits);
+            double min = (unitsConverter == null) ? domain.MinimumValue : (double)unitsConverter.Convert(RSAMath.SafeConvert(domain.MinimumValue), domain.Units, toUnits);
 
             return new ArrayResultDomain(domain.Axis, domain.Domain, toUnits, min, max, domain.UnitsPrefix, domain.RoundingMode, domain.NumberDigits, domain.MaskReference);
         }
@@ -858,9 +858,9 @@ namespace Zalrotor.RF.RSA.Server
                 for (int i = 0; i < points.Length; i++)
                 {
                     double x = (xUnitsConverter == null) ?
-                        segPoints[i].Val1 : xUnitsConverter.Convert(RSAMath.SafeConvert(segPoints[i].Val1), segXUnits, targetXUnits);
+                        segPoints[i].Val1 : (double)xUnitsConverter.Convert(RSAMath.SafeConvert(segPoints[i].Val1), segXUnits, targetXUnits);
                     double y = (yUnitsConverter == null) ?
-                        segPoints[i].Val2 : yUnitsConverter.Convert(RSAMath.SafeConvert(segPoints[i].Val2), segYUnits, targetYUnits);
+                        segPoints[i].Val2 : (double)yUnitsConverter.Convert(RSAMath.SafeConvert(segPoints[i].Val2), segYUnits, targetYUnits);
                     points[i] = new Triplet(x, y, 0);
                 }
             }

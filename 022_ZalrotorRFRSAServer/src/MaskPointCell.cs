@@ -7,7 +7,7 @@ namespace Zalrotor.RF.RSA.Server
   /// Mask point cell holding a frequency child x, a power child y and an unsaved selection flag;
   /// points order by x through CompareTo.
   /// </summary>
-  public class MaskPointCell : CompositeCell, IMaskPoint
+  public class MaskPointCell : CompositeCell, IMaskPoint, IReadOnlyMaskPoint
   {
     NumericCell x;
     PowerCell y;
@@ -150,10 +150,10 @@ namespace Zalrotor.RF.RSA.Server
       this.selected.Value = selected;
       }
 
-    public void SetUnits(Lancer.AnalysisPowerUnits units)
+    public void SetUnits(global::Zalrotor.RF.Lancer.AnalysisPowerUnits units)
       {
       // Log units step by adding a fixed amount; linear units step by multiplying.
-      if (Lancer.PowerUnitsFormatHelper.LogScale(units))
+      if (global::Zalrotor.RF.Lancer.PowerUnitsFormatHelper.LogScale(units))
         {
         SetLogIncrementPolicies();
         }
@@ -167,7 +167,7 @@ namespace Zalrotor.RF.RSA.Server
       RoundMode rmode = RoundMode.DEFAULT;
       int prec = 0;
 
-      Lancer.PowerUnitsFormatHelper.GetFormatParameters(units, out unitsType, out unitsPrefix, out rmode, out prec);
+      global::Zalrotor.RF.Lancer.PowerUnitsFormatHelper.GetFormatParameters(units, out unitsType, out unitsPrefix, out rmode, out prec);
 
       // Only the display format changes here; the stored value and range stay as they are.
       this.y.SetNumericDisplayAttributes(unitsType, unitsPrefix, rmode, prec);

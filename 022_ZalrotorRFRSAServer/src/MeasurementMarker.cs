@@ -1884,7 +1884,7 @@ namespace Zalrotor.RF.RSA.Server
         /// <summary>
         /// this class represents a collection of measurement marker x domains
         /// </summary>
-        public class MeasurementMarkerXDomainCollection : RemotableObject, IMeasurementMarkerXDomainCollection
+        public class MeasurementMarkerXDomainCollection : RemotableObject, IMeasurementMarkerXDomainCollection, IEnumerator
         {
             /// <summary>
             /// the internal list

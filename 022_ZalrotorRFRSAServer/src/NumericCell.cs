@@ -1315,7 +1315,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (reason == DumpReason.DumpContents)
                 o.WriteLine("Value = {0} Default = {1}", m_value, m_defaultValue);
-            Dump(o, reason, level);
+            base.Dump(o, reason, level);
         }
 
         /// <summary>

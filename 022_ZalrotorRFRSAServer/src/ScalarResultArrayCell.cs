@@ -430,7 +430,7 @@ namespace Zalrotor.RF.RSA.Server
         protected double ConvertIn(double x, UnitsType units)
         {
             if (m_unitsConverter != null && units != m_internalUnits)
-                return (double)m_unitsConverter.Convert(x.SafeConvert(), units, m_internalUnits);
+                return (double)m_unitsConverter.Convert(RSAMath.SafeConvert(x), units, m_internalUnits);
             return x;
         }
 
@@ -444,7 +444,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 try
                 {
-                    return (double)m_unitsConverter.Convert(x.SafeConvert(), m_internalUnits, units);
+                    return (double)m_unitsConverter.Convert(RSAMath.SafeConvert(x), m_internalUnits, units);
                 }
                 catch
                 {
@@ -551,7 +551,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 if (m_unitsConverter != null && !double.IsNaN(val))
                 {
-                    decimal temp = m_unitsConverter.Convert(val.SafeConvert(), fromUnits, toUnits);
+                    decimal temp = m_unitsConverter.Convert(RSAMath.SafeConvert(val), fromUnits, toUnits);
                     // The converter signals failure by returning decimal.MaxValue, which is mapped
                     // to InvalidValue here.
                     if (temp == decimal.MaxValue)    // To be used if the Convert fails.

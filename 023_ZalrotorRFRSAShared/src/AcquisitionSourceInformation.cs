@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.RSA.Common.Remoting;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -54,9 +54,9 @@ namespace Zalrotor.RF.RSA.Shared
                         Type appType = null;
                         foreach (Type t in a.GetTypes())
                         {
-                            // The first type that is assignable wins; this could include an
-                            // interface or abstract type, which CreateInstance cannot make.
-                            if (iApp.IsAssignableFrom(t))
+                            // The first concrete type with a parameterless constructor wins; the
+                            // interface and ApplicationInformation itself are skipped.
+                            if (iApp.IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null)
                             {
                                 appType = t;
                                 break;

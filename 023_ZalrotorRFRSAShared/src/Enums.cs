@@ -39,6 +39,15 @@ namespace Zalrotor.RF.RSA.Shared
       InsideMask,
       [ValueDescription("is outside mask")]
       OutsideMask,
+      // Other names that callers use for the values above.
+      [ValueDescription("is inside mask")]
+      WaveformIsInside = InsideMask,
+      [ValueDescription("is inside mask")]
+      LessThan = InsideMask,
+      [ValueDescription("is outside mask")]
+      WaveformIsOutside = OutsideMask,
+      [ValueDescription("is outside mask")]
+      GreaterThan = OutsideMask,
    }
 
    /// <summary>
@@ -74,6 +83,22 @@ namespace Zalrotor.RF.RSA.Shared
       /// </summary>
       None = 16,
       All = 15,
+      // Values that no member above stands for.
+      DisableMarker = 32,
+      AllowsReferenceEntry = 64,
+      X = 128,
+      Y = 256,
+      Delta = 512,
+      // Other names that callers use for the values above.
+      AllowsPeakSearch = MinimumMaximum,
+      Peak = MinimumMaximum,
+      MaximumAndMinimum = MinimumMaximum,
+      Maximum = MinimumMaximum,
+      Minimum = MinimumMaximum,
+      AllowsCenterEntry = MarkerToCenter,
+      Center = MarkerToCenter,
+      NextPeak = NextRightLeft,
+      DeltaMarkers = Delta,
    }
 
    /// <summary>
@@ -84,6 +109,8 @@ namespace Zalrotor.RF.RSA.Shared
    {
       Value,
       Default,
+      // Other names that callers use for the values above.
+      DefaultValue = Default,
    }
 
    /// <summary>
@@ -95,6 +122,12 @@ namespace Zalrotor.RF.RSA.Shared
       HI,
       PI,
       System,
+      Native,
+      Default = HI,
+      Local = HI,
+      PIClient = PI,
+      Remote = PI,
+      OpenVxic = Native,
    }
 
    /// <summary>
@@ -106,6 +139,13 @@ namespace Zalrotor.RF.RSA.Shared
       Internal,
       Legacy,
       Export,
+      // Values that no member above stands for.
+      SDBMatlab,
+      Wav,
+      Tiq,
+      bitfields,
+      // Other names that callers use for the values above.
+      Native = Internal,
    }
 
    /// <summary>
@@ -119,6 +159,14 @@ namespace Zalrotor.RF.RSA.Shared
       /// </summary>
       NewRecord = 1,
       RecordSetComplete = 2,
+      // Values that no member above stands for.
+      LiveAcquisition = 4,
+      Init = 8,
+      Completed = 16,
+      // Other names that callers use for the values above.
+      RecordReady = NewRecord,
+      RecordSetReady = RecordSetComplete,
+      RecordSetEnd = RecordSetComplete,
    }
 
    /// <summary>
@@ -148,6 +196,11 @@ namespace Zalrotor.RF.RSA.Shared
       PreparingToRun,
       HasCompleted,
       POSTSucceeded,
+      // Values that no member above stands for.
+      ALLOW,
+      INHIBIT,
+      // Other names that callers use for the values above.
+      Complete = HasCompleted,
    }
 
    /// <summary>
@@ -159,6 +212,11 @@ namespace Zalrotor.RF.RSA.Shared
       x,
       y,
       z,
+      // Other names that callers use for the values above.
+      X = x,
+      Xaxis = x,
+      Y = y,
+      Yaxis = y,
    }
 
    /// <summary>
@@ -183,6 +241,8 @@ namespace Zalrotor.RF.RSA.Shared
       /// Not a file format; it tells the exporter to choose CSV or TXT from the file name.
       /// </summary>
       DetermineFromFileExtension,
+      // Other names that callers use for the values above.
+      ASCII = TXT,
    }
 
    /// <summary>
@@ -192,6 +252,8 @@ namespace Zalrotor.RF.RSA.Shared
    {
       Results,
       Setup,
+      // Values that no member above stands for.
+      Trace,
    }
 
    /// <summary>
@@ -202,5 +264,9 @@ namespace Zalrotor.RF.RSA.Shared
    {
       Value,
       DeltaValue,
+      // Other names that callers use for the values above.
+      Normal = Value,
+      Current = Value,
+      Delta = DeltaValue,
    }
 }

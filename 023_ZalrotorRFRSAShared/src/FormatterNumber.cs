@@ -1,5 +1,4 @@
 using System;
-using InterfaceDefs;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,6 +1,5 @@
 using System;
 using Zalrotor.RF.Lancer;
-using SA.MarkerInterface;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,33 +1,6 @@
 namespace Zalrotor.RF.RSA.Shared
 {
 	/// <summary>
-	/// Represents an enumeration of errors found in parameters.
-	/// </summary>
-	public enum Error
-	{
-		/// <summary>
-		/// No error
-		/// </summary>
-		NoError,
-
-		/// <summary>
-		/// Current (original) parameters are illegal
-		/// </summary>
-		CurrentParameters,
-
-		/// <summary>
-		/// Proposed (new) parameters are illegal
-		/// </summary>
-		ProposedParameters,
-
-		/// <summary>
-		/// Both, current (original) and proposed (new) parameters are 
-		/// illegal
-		/// </summary>
-		BothParameters
-	}
-
-	/// <summary>
 	/// An interface for an enumeration with a value.
 	/// </summary>
 	public interface IEnumParameterBase : IParameter, IDisposed2, IDefaultable

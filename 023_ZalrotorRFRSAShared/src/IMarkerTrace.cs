@@ -1,5 +1,4 @@
 using System;
-using SA.MarkerInterface;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -1,27 +1,7 @@
 using System;
-using SA.MarkerInterface;
 
 namespace Zalrotor.RF.RSA.Shared
 {
-	/// <summary>
-	/// Used to get a list of supported domains from the markers interface object.
-	/// This structure does not have get/set methods because Pack.cs will attempt 
-	/// to store/retrieve to/from NVRAM and will most likely crash the system.  
-	/// </summary>
-	public struct AvailableMarkerCapabilities
-	{
-		/// <summary>
-		/// Holds whether or not the set of available domains is being used.  If this
-		/// is set to false, then the SupportedDomains array will ignored and the
-		/// legacy domains defined within Lancer.dll (ie PowerUnits) will be used.
-		/// </summary>
-		public bool IsDomainsEnabled;
-		/// <summary>
-		/// Holds the array of available domains that the measurement supports.
-		/// </summary>
-		public Domain[] SupportedDomains;
-	}
-
 	/// <summary>
 	/// Interface describing a collection of markers across within one analysis.
 	/// </summary>

@@ -8,6 +8,8 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum ImageFileFormat {
         Png,
         Jpg,
-        Bmp
+        Bmp,
+        // Other names that callers use for the values above.
+        BMP = Bmp,
     }
 }

@@ -16,6 +16,9 @@ namespace Zalrotor.RF.RSA.Shared {
         Magenta,
         Gray,
         Temperature,
-        Spectral
+        Spectral,
+        // Other names that callers use for the values above.
+        Color = Temperature,
+        WidebandIQ = Spectral,
     }
 }

@@ -6,7 +6,7 @@ namespace Zalrotor.RF.RSA.Shared
 	/// <summary>
 	/// InternalTableEditorCell.
 	/// </summary>
-	public class InternalTableEditorCell: IInternalTableEditor, IReadOnlyInternalTableEditor, IPointCollectionCell
+	public class InternalTableEditorCell: IInternalTableEditor, IReadOnlyInternalTableEditor
 	{
         #region Private Fields
              

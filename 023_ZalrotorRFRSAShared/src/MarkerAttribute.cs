@@ -9,6 +9,25 @@ namespace Zalrotor.RF.RSA.Shared {
         MarkerX,
         MarkerDeltaX,
         MarkerY,
-        MarkerDeltaY
+        MarkerDeltaY,
+        // Values that no member above stands for.
+        MarkerXValue,
+        ActualValue,
+        DomainValue,
+        Position,
+        DeltaPosition,
+        Translated,
+        Anchored,
+        Delta,
+        // Other names that callers use for the values above.
+        XValue = MarkerX,
+        X = MarkerX,
+        YValue = MarkerY,
+        Y = MarkerY,
+        DeltaXValue = MarkerDeltaX,
+        XDelta = MarkerDeltaX,
+        DeltaX = MarkerDeltaX,
+        DeltaYValue = MarkerDeltaY,
+        YDelta = MarkerDeltaY,
     }
 }

@@ -7,6 +7,8 @@ namespace Zalrotor.RF.RSA.Shared {
         /// Absolute markers show their own reading; delta markers show the difference.
         /// </summary>
         Absolute,
-        Delta
+        Delta,
+        // Other names that callers use for the values above.
+        Normal = Absolute,
     }
 }

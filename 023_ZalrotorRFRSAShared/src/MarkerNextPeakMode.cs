@@ -9,6 +9,18 @@ namespace Zalrotor.RF.RSA.Shared {
         Right,
         Left,
         Larger,
-        Smaller
+        Smaller,
+        // Other names that callers use for the values above.
+        NextRight = Right,
+        PeakHigherRight = Right,
+        NextLeft = Left,
+        PeakHigherLeft = Left,
+        LeftInclusive = Left,
+        Higher = Larger,
+        Up = Larger,
+        Max = Larger,
+        Lower = Smaller,
+        Down = Smaller,
+        Trough = Smaller,
     }
 }

@@ -8,6 +8,8 @@ namespace Zalrotor.RF.RSA.Shared {
         Minimum,
         Maximum,
         IncrementSize,
-        IncrementProportion
+        IncrementProportion,
+        // Other names that callers use for the values above.
+        DefaultValue = Default,
     }
 }

@@ -6,6 +6,20 @@ namespace Zalrotor.RF.RSA.Shared {
         End,
         Mid,
         Beginning,
-        Undefined
+        Undefined,
+        // Values that no member above stands for.
+        Log,
+        Linear,
+        Decimal,
+        Integer,
+        // Other names that callers use for the values above.
+        BeginningConstraint = Beginning,
+        Start = Beginning,
+        Low = Beginning,
+        EndConstraint = End,
+        MiddleConstraint = Mid,
+        Center = Mid,
+        Middle = Mid,
+        None = Undefined,
     }
 }

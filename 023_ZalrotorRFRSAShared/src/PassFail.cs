@@ -8,6 +8,10 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum PassFail {
         Pass,
         Fail,
-        Invalid
+        Invalid,
+        // Other names that callers use for the values above.
+        Passed = Pass,
+        Failed = Fail,
+        UNKNOWN = Invalid,
     }
 }

@@ -6,6 +6,17 @@ namespace Zalrotor.RF.RSA.Shared {
         [ValueDescription("fail")]
         Fail,
         [ValueDescription("pass")]
-        Pass
+        Pass,
+        // Values that no member above stands for.
+        HasChanged,
+        // Other names that callers use for the values above.
+        [ValueDescription("fail")]
+        TheseFail = Fail,
+        [ValueDescription("fail")]
+        IsFail = Fail,
+        [ValueDescription("pass")]
+        TheseAreNotFail = Pass,
+        [ValueDescription("pass")]
+        EqualTo = Pass,
     }
 }

@@ -4,6 +4,16 @@ namespace Zalrotor.RF.RSA.Shared {
     [Serializable]
     public enum ReanalysisSelection {
         LatestFastFrame,
-        LatestRecord
+        LatestRecord,
+        // Values that no member above stands for.
+        All,
+        ComputeSelectedDataSource,
+        SingleMeasurement,
+        AnalysisParameters,
+        SystemParameters,
+        AnalyseHalf,
+        Current,
+        // Other names that callers use for the values above.
+        AnalyseAll = All,
     }
 }

@@ -5,6 +5,14 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum ReanalysisState {
         Disabled,
         Enabled,
-        Active
+        Active,
+        // Values that no member above stands for.
+        Actual,
+        Synthetic,
+        // Other names that callers use for the values above.
+        InProgress = Active,
+        Playback = Active,
+        Analysis = Active,
+        Cancel = Disabled,
     }
 }

@@ -5,6 +5,12 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum ReferencePosition {
         MeasurementFrequency,
         AnalysisWindow,
-        Value
+        Value,
+        // Values that no member above stands for.
+        Left,
+        Right,
+        // Other names that callers use for the values above.
+        Center = MeasurementFrequency,
+        HighRef = Value,
     }
 }

@@ -6,6 +6,15 @@ namespace Zalrotor.RF.RSA.Shared {
         AnalysisId,
         AnalysisType,
         CloneAnalysis,
-        None
+        None,
+        // Values that no member above stands for.
+        FullUnpersist,
+        Default,
+        Create,
+        // Other names that callers use for the values above.
+        Clone = CloneAnalysis,
+        RestoreByClone = CloneAnalysis,
+        NoRestore = None,
+        RestoreWithDefaultState = Default,
     }
 }

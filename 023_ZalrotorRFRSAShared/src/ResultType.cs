@@ -6,6 +6,9 @@ namespace Zalrotor.RF.RSA.Shared {
         Scalar,
         Waveform,
         PassFail,
-        Undefined
+        Undefined,
+        // Other names that callers use for the values above.
+        Trace = Waveform,
+        PowerLevel = Scalar,
     }
 }

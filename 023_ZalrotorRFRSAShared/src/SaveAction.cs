@@ -9,6 +9,16 @@ namespace Zalrotor.RF.RSA.Shared {
         SaveTrace,
         ExportResults,
         ExportScreenDump,
-        ExportSetup
+        ExportSetup,
+        // Values that no member above stands for.
+        Plugin,
+        FullSpan,
+        // Other names that callers use for the values above.
+        Trace = SaveTrace,
+        Traces = SaveTrace,
+        Result = ExportResults,
+        Screen = ExportScreenDump,
+        Picture = ExportScreenDump,
+        Save = SaveSetup,
     }
 }

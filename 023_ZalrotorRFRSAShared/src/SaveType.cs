@@ -4,6 +4,11 @@ namespace Zalrotor.RF.RSA.Shared {
     [Serializable]
     public enum SaveType {
         AnalysisId,
-        None
+        None,
+        // Values that no member above stands for.
+        Initial,
+        FullPersist,
+        SaveToBeDeleted,
+        SaveWithoutBackupCellIfNecesary,
     }
 }

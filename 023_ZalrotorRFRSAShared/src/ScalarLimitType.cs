@@ -5,6 +5,8 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum ScalarLimitType {
         Lower,
         Upper,
-        LowerAndUpper
+        LowerAndUpper,
+        // Values that no member above stands for.
+        EqualTo,
     }
 }

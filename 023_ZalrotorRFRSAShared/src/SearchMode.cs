@@ -11,6 +11,28 @@ namespace Zalrotor.RF.RSA.Shared {
         NextLarger,
         NextSmaller,
         Default,
-        None
+        None,
+        // Values that no member above stands for.
+        Center,
+        CenterDelta,
+        Reference,
+        ReferenceDelta,
+        // Other names that callers use for the values above.
+        Peak = Maximum,
+        PeakSearch = Maximum,
+        NextPeak = LocalPeak,
+        Direct = None,
+        NextPeakUp = NextLarger,
+        Higher = NextLarger,
+        PeakHigher = NextLarger,
+        NextPeakDown = NextSmaller,
+        Lower = NextSmaller,
+        PeakLower = NextSmaller,
+        NextPeakLeft = NextLeft,
+        Left = NextLeft,
+        PeakLeft = NextLeft,
+        NextPeakRight = NextRight,
+        Right = NextRight,
+        PeakRight = NextRight,
     }
 }

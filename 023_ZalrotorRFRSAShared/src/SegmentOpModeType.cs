@@ -6,5 +6,6 @@ namespace Zalrotor.RF.RSA.Shared {
         AddingSegment,
         DeletingSegment,
         EditingSegemnt,
+        UnSelectedSegmentSate,
     }
 }

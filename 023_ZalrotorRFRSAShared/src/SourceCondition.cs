@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.RSA.Shared.Properties;
 
 namespace Zalrotor.RF.RSA.Shared
 {
@@ -332,6 +331,11 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// None
         /// </summary>
-        None
+        None,
+        // Other names that callers use for the values above.
+        SourceSpecific = SourcePlugin,
+        DataProcessing = AcquisitionData,
+        Service = None,
+        MeasUnit = Measurement,
     }
 }

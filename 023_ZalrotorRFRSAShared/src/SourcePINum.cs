@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.RSA.Shared.Properties;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -17,6 +17,26 @@ namespace Zalrotor.RF.RSA.Shared
 			public OnWhileDelegate onWhile;
 			public OnExitDelegate onExit;
 			public NextStateDelegate nextState;
+			public AnState state;
+
+			/// <summary>
+			/// The entry of the given state (a member of the machine's own state enum).
+			/// </summary>
+			public StateTbl
+				(
+				System.Enum tableState,
+				OnEnterDelegate enterDelegate,
+				OnWhileDelegate whileDelegate,
+				OnExitDelegate exitDelegate,
+				NextStateDelegate nextStateDelegate
+				)
+			{
+				state = (AnState)System.Convert.ToInt32(tableState);
+				onEnter = enterDelegate;
+				onWhile = whileDelegate;
+				onExit  = exitDelegate;
+				nextState = nextStateDelegate;
+			}
 
 			// routines to copy list into indivdual state tables
 			public void Init

@@ -14,6 +14,8 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Attribute value indicates Default Value
         /// </summary>
-        Default
+        Default,
+        // Values that no member above stands for.
+        LONG_NAME,
     }
 }

@@ -1,4 +1,3 @@
-using InterfaceDefs;
 
 namespace Zalrotor.RF.RSA.Shared
 {

@@ -597,7 +597,9 @@ namespace Zalrotor.RF.RSA.Shared
             }
             else
             {
-                if (units.ToLower() == ((UnitsType)unitsExpected).ToString().ToLower())
+                // Any name of the expected unit counts (UnitsType has several names per value).
+                if (Array.Exists(Enum.GetNames(typeof(UnitsType)), name => string.Compare(name, units, true) == 0
+                    && (UnitsType)Enum.Parse(typeof(UnitsType), name) == unitsExpected))
                 {
                     unitsFromString = unitsExpected;
                     return;

@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.RSA.Shared.Properties;
 
 namespace Zalrotor.RF.RSA.Shared
 {
@@ -22,7 +21,17 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Data from a file
         /// </summary>
-        File
+        File,
+        // Values that no member above stands for.
+        Saved,
+        New,
+        // Other names that callers use for the values above.
+        Current = CurrentAcquisition,
+        Default = CurrentAcquisition,
+        Live = CurrentAcquisition,
+        LoadedTrace = File,
+        FromFile = File,
+        ExternalFile = File,
     }
 
     /// <summary>
@@ -80,7 +89,14 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Default: trace one
         /// </summary>
-        Default = Trace1
+        Default = Trace1,
+        // Other names that callers use for the values above.
+        Max = Trace1,
+        Min = Trace2,
+        Avg = Trace3,
+        Math = Trace4,
+        Spectrogram = Trace5,
+        NotApplicable = None,
     }
     
     /// <summary>

@@ -168,7 +168,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			// The trigger level is held in dBm and converted to the current vertical units, e.g.
 			// dBm to dBmV when the display changes.
-			this.powerTriggerLevel = AmplitudeConverter.convert(RSAMath.SafeConvert(ts.PowerLevelSetting.Value),
+			this.powerTriggerLevel = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(ts.PowerLevelSetting.Value),
 					UnitsType.DBM, this.verticalDisplayUnits);
 		}
 

@@ -271,7 +271,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // When the file fails to open, or opening throws, the TraceFileOpenFailed
                     // error is fired and not thrown on. The caller still sets the source to File
                     // afterwards.
-                    new Error(null, InstrumentErrorCode.TraceFileOpenFailed).Fire();
+                    new Error((Exception)null, InstrumentErrorCode.TraceFileOpenFailed).Fire();
                 }
             }
             catch (Exception ex)

@@ -178,10 +178,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // This hands the match actions to the match action thread, which calls
                 // action.Completed once they are done.
-                m_doMatchActionsDelegate.BlindInvoke(
+                m_doMatchActionsDelegate.BlindInvoke( new object[] {
                     results,
                     matches,
-                    action );
+                    action } );
             }
             else
             {
@@ -482,9 +482,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void CloseMatchActionThread()
         {
-            m_matchActionThreadExitDelegate.BlindInvoke(
+            m_matchActionThreadExitDelegate.BlindInvoke( new object[] {
                 this,
-                EventArgs.Empty );
+                EventArgs.Empty } );
 
             // Join returns false if the thread has not ended within 20 seconds, and disposal
             // continues anyway.

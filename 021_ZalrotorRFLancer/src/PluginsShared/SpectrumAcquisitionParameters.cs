@@ -36,6 +36,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// Maximum span for full frequency analysis.
         /// </summary>
         MaxRealtimeSpan = 0,
+        RealTime = MaxRealtimeSpan,
 
         /// <summary>
         /// Maximum span for swept frequency analysis.

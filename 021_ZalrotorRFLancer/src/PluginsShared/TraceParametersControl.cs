@@ -7,7 +7,6 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Parameter;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {
@@ -386,7 +385,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			OpenFileDialog dlg = new OpenFileDialog();
 			dlg.InitialDirectory = FileNames.GeneratedSaveFilenameFolder;
 
-			string fileType = FileExtensions.GetSaveTraceFilter(RSASystem.System);
+			string fileType = FileExtensions.GetSaveTraceFilter(RSASystem.System, Identifier.Empty);
 			// Keeps only the text after the first '|'. If there is no '|', IndexOf gives -1 and
 			// the whole string is used.
 			dlg.Filter = fileType.Substring(fileType.IndexOf('|') + 1);	// knock off redundant portion of filter
@@ -413,13 +412,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			}
 			dlg.InitialDirectory = FileNames.GeneratedSaveFilenameFolder;
 
-			string fileType = FileExtensions.GetSaveTraceFilter(RSASystem.System);
+			string fileType = FileExtensions.GetSaveTraceFilter(RSASystem.System, Identifier.Empty);
 			dlg.Filter = fileType.Substring(fileType.IndexOf('|') + 1);	// knock off redundant portion of filter
 
 			DialogResult result = dlg.ShowDialog();
 			if (result == DialogResult.OK)
 			{
-                RSASystem.System.Save(dlg.FileName, SaveSubset.AnalysisData);
+                RSASystem.System.Save(dlg.FileName, SaveSubset.AnalysisData, RSASystem.System.Analyses.ActiveAnalysis);
 			}
 		}
 

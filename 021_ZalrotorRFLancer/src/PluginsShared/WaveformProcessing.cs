@@ -1,6 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.Server;
 
 namespace Zalrotor.RF.Lancer.PluginsShared
 {

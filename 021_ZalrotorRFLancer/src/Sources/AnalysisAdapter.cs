@@ -98,6 +98,8 @@ namespace Zalrotor.RF.Lancer.Sources
         /// on the data via the Analysis Dispatcher when necessary.
         /// </summary>
         FileWithInMemoryOperation,
+        PhysicalCache = FileWithInMemoryOperation,
+        DataCacheDynamic = FileWithInMemoryOperation,
         /// <summary>
         /// Cache data to disk and do not retain a pointer to in memory cache to reuse memory when processing (such as
         /// auto span) if the file cache is reliable.

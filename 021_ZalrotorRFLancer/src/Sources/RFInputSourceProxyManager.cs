@@ -1252,6 +1252,23 @@ namespace Zalrotor.RF.Lancer.Sources
                 return GetData(StartIndex, Count, array);
             }
 
+            /// <summary>Gets the data in double precision, through the manager like GetData.</summary>
+            public bool GetDoubleData(int StartIndex, int Count, IQDoubleArray array)
+            {
+                if (m_dataSettings == null || !m_validSettings)
+                {
+                    GetDataSettings();
+                }
+                return m_proxyManager.GetDataDouble(m_proxy.RFProxy, RecordNumber, ref StartIndex, ref Count, array, m_dataSettings);
+            }
+
+            /// <summary>Gets the data in double precision into a new array.</summary>
+            public bool GetDoubleData2(int StartIndex, int Count, out IQDoubleArray array)
+            {
+                array = new IQDoubleArray();
+                return GetDoubleData(StartIndex, Count, array);
+            }
+
             /// <summary>Releases the unmanaged resources used by the Zalrotor.RF.Lancer.Sources.RFInputSourceProxyManager.IQData and optionally releases the managed resources.</summary>
             public void Dispose()
             { }

@@ -18,14 +18,14 @@ namespace Zalrotor.RF.RSA.RTL
         protected ControlStateMachine()
         {
             // Rows are looked up by casting the state to an index, so each row must sit at the
-            // position equal to its ControlAnState value: None is 0 and fills no row, so Init (1)
-            // needs a leading row for index 0 or every lookup lands one row early. Keep this order
+            // position equal to its ControlAnState value, None (0) first. Keep this order
             // in step with the enum values when adding a state.
             m_stateTbl = new StateTbl[] 
             {            
                 //state                         onEntry                     handler                     onExit                      nextstate
-			    new StateTbl(ControlAnState.Init,        _OnEnterInitState,         _OnWhileInitState,         null,                       NextInitState),
-		        new StateTbl(ControlAnState.Exit,        null,                       _OnWhileExitState,         null,                       NextExitState),
+			    new StateTbl(ControlAnState.None,        null,                       OnWhileNoneState,          OnExitNoneState,            NextNoneState),
+			    new StateTbl(ControlAnState.Init,        OnEnterInitState,          OnWhileInitState,          null,                       NextInitState),
+		        new StateTbl(ControlAnState.Exit,        null,                       OnWhileExitState,          null,                       NextExitState),
 		        new StateTbl(ControlAnState.Dispatch,    OnEnterDispatchState,   OnWhileDispatchState,   OnExitDispatchState,    NextDispatchState),
 		        new StateTbl(ControlAnState.Setup,       OnEnterSetupState,      OnWhileSetupState,      OnExitSetupState,       NextSetupState),
 		        new StateTbl(ControlAnState.Run,         OnEnterRunState,        OnWhileRunState,        OnExitRunState,         NextRunState),
@@ -153,6 +153,14 @@ namespace Zalrotor.RF.RSA.RTL
         public override string PrevStateName
         {
             get { return m_prevState.ToString(); }
+        }
+
+        /// <summary>
+        /// Text version of any state for diagnostics.
+        /// </summary>
+        public override string StateName(Shared.StateMachineBase.AnState state)
+        {
+            return ((ControlAnState) state).ToString();
         }
 
         /// <summary>

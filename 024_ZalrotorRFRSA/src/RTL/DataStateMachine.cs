@@ -1,8 +1,6 @@
 using System;
 using System.Threading;
 using Zalrotor;
-using Zalrotor.RF.Measurement.CommandProcessors;
-using Zalrotor.RF.Measurement.Measurements;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.RTL
@@ -42,6 +40,28 @@ namespace Zalrotor.RF.RSA.RTL
         private StopNotifyDelegate m_stopDelegate;
         private BoolNotifyDelegate m_singleShotDelegate;
         private BoolNotifyDelegate m_systemRunStopDelegate;
+
+		/// -----------------------------------------------------------------------------
+		/// <summary>
+		/// Builds the state table. Rows sit at the index of their DataAnState value.
+		/// </summary>
+		/// <param name="parent">The control machine told when this machine stops; may be null.</param>
+		protected DataStateMachine(ControlStateMachine parent)
+		{
+			m_parentMachine = parent;
+			m_stateTbl = new StateTbl[]
+			{
+				//state                             onEntry                         handler                         onExit                          nextstate
+				new StateTbl(DataAnState.None,           null,                           OnWhileNoneState,               OnExitNoneState,                NextNoneState),
+				new StateTbl(DataAnState.Init,           OnEnterInitState,               OnWhileInitState,               OnExitInitState,                NextInitState),
+				new StateTbl(DataAnState.Exit,           OnEnterExitState,               OnWhileExitState,               OnExitExitState,                NextExitState),
+				new StateTbl(DataAnState.Stopped,        OnEnterStoppedState,            OnWhileStoppedState,            OnExitStoppedState,             NextStoppedState),
+				new StateTbl(DataAnState.Run,            OnEnterRunState,                OnWhileRunState,                OnExitRunState,                 NextRunState),
+				new StateTbl(DataAnState.RunWaitData,    OnEnterRunWaitDataState,        OnWhileRunWaitDataState,        OnExitRunWaitDataState,         NextRunWaitDataState),
+				new StateTbl(DataAnState.RunProcessData, OnEnterRunProcessDataState,     OnWhileRunProcessDataState,     OnExitRunProcessDataState,      NextRunProcessDataState),
+				new StateTbl(DataAnState.Sync,           OnEnterSyncState,               OnWhileSyncState,               OnExitSyncState,                NextSyncState),
+			};
+		}
 
 		/// -----------------------------------------------------------------------------
 		/// <summary>
@@ -216,6 +236,11 @@ namespace Zalrotor.RF.RSA.RTL
 			{
 				return m_prevState.ToString();
 			}
+		}
+
+		public override string StateName(AnState state)
+		{
+			return ((DataAnState)state).ToString();
 		}
 
 		/// <summary>

@@ -1,12 +1,49 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+using Microsoft.Win32;
 using Xunit;
 using Zalrotor.Data;
 
 namespace Stinger.Tests.Data
 {
-    public class DataFileTests
+    public class DataFileTests : IDisposable
     {
+        // DataFile validates headers against the schemas in the folder named by this registry value.
+        const string SchemaKey = @"Software\Zalrotor\RSA";
+        const string SchemaValue = "DataFileSchemaLocation";
+        readonly object previousSchemaLocation;
+
+        public DataFileTests()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SchemaKey))
+            {
+                previousSchemaLocation = key.GetValue(SchemaValue);
+                key.SetValue(SchemaValue, SchemaFolder());
+            }
+        }
+
+        public void Dispose()
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SchemaKey))
+            {
+                if (previousSchemaLocation == null)
+                    key.DeleteValue(SchemaValue, false);
+                else
+                    key.SetValue(SchemaValue, previousSchemaLocation);
+            }
+        }
+
+        // The schemas ship in the output's schemas folder, copied from 002_ZalrotorData/src/schemas.
+        static string SchemaFolder([CallerFilePath] string thisFile = "")
+        {
+            string output = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schemas");
+            if (Directory.Exists(output))
+                return output;
+            string root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(thisFile), "..", "..", ".."));
+            return Path.Combine(root, "002_ZalrotorData", "src", "schemas");
+        }
+
         static readonly string[] RequiredElements = { "Source", "SerialNumber", "FirmwareVersion", "OptionKey",
             "Frequency", "AcquisitionBandwidth", "MaxBoardSpan", "MaxBoardSamplingFrequency", "MaxSpan",
             "HighResolutionMode", "PreAcquisitionLength", "PostAcquisitionLength", "RFAttenuation", "DitherOn",

@@ -147,7 +147,7 @@ namespace Zalrotor.RF.Lancer.PI
 
 			try
 			{
-			    CABase.CA.SetClient(this);
+			    CABase.Instance.SetClient(this);
 				AppDomain.CurrentDomain.AppendPrivatePath( RSASystem.RSADirectoryRelative + PluginManager.DefaultPluginPathRelRSA );
 				AppDomain.CurrentDomain.AppendPrivatePath( RSASystem.RSADirectoryRelative + "Subsystems" );
                 clientStarted.Set();
@@ -369,7 +369,7 @@ namespace Zalrotor.RF.Lancer.PI
 			if ( e == null || e.ErrorInformation == null )
 				return;
 
-            CABase.CA.AddErrorToEventQueue( e.ErrorInformation, null );
+            CABase.Instance.AddErrorToEventQueue( e.ErrorInformation, null );
 		}
 
 		private void SetupClientContext()
@@ -461,8 +461,8 @@ namespace Zalrotor.RF.Lancer.PI
 
 					ErrorSystemDelegate xx = new ErrorSystemDelegate(ClientServiceError);
 					RSASystem.System.Error.Register(xx, null);
-                    CABase.CA.SetSystem( RSASystem.System );
-                    CABase.CA.SubscribeToEvents( true );
+                    CABase.Instance.SetSystem( RSASystem.System );
+                    CABase.Instance.SubscribeToEvents( true );
 				
 					m_serverShutdownThread = new Thread( new ThreadStart( ServerShutdownThread ) );
 					m_serverShutdownThread.Start();
@@ -492,10 +492,10 @@ namespace Zalrotor.RF.Lancer.PI
 				{
 					RSASystem.System.ISDB.UnregisterForNotifies();
 					RSASystem.System.Error.Unregister();
-                    CABase.CA.UnsubscribeFromEvents( true );
+                    CABase.Instance.UnsubscribeFromEvents( true );
 				}
 
-                CABase.CA.SetSystem( null );
+                CABase.Instance.SetSystem( null );
 			    RSASystem.System = null;
 
 				TeardownChannel();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using HIUtilities;
 using System.Globalization;
 
 namespace Beltara.Scope.WaveformIO
@@ -36,12 +35,11 @@ namespace Beltara.Scope.WaveformIO
         }
 
         /// <summary>
-        /// This is true for every layout except the one headed "total rows", and that includes
-        /// Unknown. It is the reverse of the test that ReadWfmDB's format seems to need.
+        /// True only for the layout headed "total rows", the one ReadWfmDB reads.
         /// </summary>
         public static bool IsValidWfmDBFile(string filename)
         {
-            return (Type(filename) != CSVReader.BeltaraCSVType.PSPLDPO);
+            return (Type(filename) == CSVReader.BeltaraCSVType.PSPLDPO);
         }
         #endregion
 

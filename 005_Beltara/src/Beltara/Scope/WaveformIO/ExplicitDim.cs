@@ -8,26 +8,16 @@ namespace Beltara.Scope.WaveformIO
     /// Sequential; the 42-byte units block sits between size and min.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct ExplicitDim
+    internal unsafe struct ExplicitDim
     {
-        
-        /// <summary>
-        /// ASCII string - see Note on 64-bit strings.
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential, Size = 42)]
-        [UnsafeValueType()]
-        public struct UnitsString
-        {
-            /// <summary>
-            /// Only the first char is declared; Size = 42 reserves the rest of the fixed string.
-            /// </summary>
-            public char FixedElementField;
-        }
         
         public double dimScale;
         public double offset;
         public uint size;
-        public ExplicitDim.UnitsString units;
+        /// <summary>
+        /// ASCII string - see Note on 64-bit strings; 42 bytes reserve the units chars.
+        /// </summary>
+        public fixed char units[21];
 
         // Conditional fields
         public double min;

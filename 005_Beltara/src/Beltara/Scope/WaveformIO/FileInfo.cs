@@ -4,40 +4,16 @@ using System.Runtime.CompilerServices;
 namespace Beltara.Scope.WaveformIO
 {
     /// <summary>
-    /// ASCII version string
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 18)]
-    [UnsafeValueType()]
-    struct FileInfoVersion
-    {
-        /// <summary>
-        /// Size = 18 reserves the version bytes; only the first char is declared.
-        /// </summary>
-        public char FixedElementField;
-    }
-
-    /// <summary>
-    /// ASCII string
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 66)]
-    [UnsafeValueType()]
-
-    struct FileInfoLabel
-    {
-        /// <summary>
-        /// Size = 66 reserves the label bytes.
-        /// </summary>
-        public char FixedElementField;
-    }
-    
-    /// <summary>
     /// Sequential layout must match the file order field by field.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct FileInfo
+    internal unsafe struct FileInfo
     {
         public ushort byteOrder;
-        public FileInfoVersion version;
+        /// <summary>
+        /// ASCII version string; 18 bytes reserve the version chars and a terminator.
+        /// </summary>
+        public fixed char version[9];
         /// <summary>
         /// Declared as char, so it is two bytes in managed code; keep that in mind when mapping to
         /// a one-byte field.
@@ -50,7 +26,10 @@ namespace Beltara.Scope.WaveformIO
         public float horzZoomPosition;
         public double vertZoomScaleFactor;
         public float vertZoomPosition;
-        public FileInfoLabel label;
+        /// <summary>
+        /// ASCII string; 66 bytes reserve the label chars and a terminator.
+        /// </summary>
+        public fixed char label[33];
         public int numOfFrames;
     }
 }

@@ -7,26 +7,15 @@ namespace Beltara.Scope.WaveformIO
     /// Same layout as ExplicitDim up to refPt, then spacing and userView.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct ImplicitDim
+    internal unsafe struct ImplicitDim
     {
-        /// <summary>
-        /// ASCII string - see Note on 64-bit strings.
-        /// </summary>
-        [StructLayout(LayoutKind.Sequential, Size = 42)]
-        [UnsafeValueType()]
- 
-        public struct UnitsString
-        {
-            /// <summary>
-            /// Size = 42 holds the fixed units string.
-            /// </summary>
-            public char FixedElementField;
-        }
-
         public double dimScale;
         public double offset;
         public uint size;
-        public ImplicitDim.UnitsString units;
+        /// <summary>
+        /// ASCII string - see Note on 64-bit strings; 42 bytes reserve the units chars.
+        /// </summary>
+        public fixed char units[21];
 
         // Conditional fields
         public double min;

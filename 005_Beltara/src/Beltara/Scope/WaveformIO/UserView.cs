@@ -4,27 +4,17 @@ using System.Runtime.CompilerServices;
 namespace Beltara.Scope.WaveformIO
 {
     /// <summary>
-    /// ASCII string
-    /// </summary>
-    [StructLayout(LayoutKind.Sequential, Size = 42)]
-    [UnsafeValueType()]
-    struct UserViewUnits
-    {
-        /// <summary>
-        /// Size = 42 reserves the units bytes.
-        /// </summary>
-        public char FixedElementField;
-    }
-
-    /// <summary>
     /// Sequential; it is embedded inside each dimension struct, so changing its size moves every
     /// later field.
     /// </summary>
     [StructLayout(LayoutKind.Sequential)]
-    internal struct UserView
+    internal unsafe struct UserView
     {
         public double userScale;
-        public UserViewUnits userUnits;
+        /// <summary>
+        /// ASCII string; 42 bytes reserve the units chars.
+        /// </summary>
+        public fixed char userUnits[21];
         public double userOffset;
         public double pointDensity;
         public double dHRef;

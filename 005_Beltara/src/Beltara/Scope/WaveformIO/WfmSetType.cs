@@ -8,6 +8,7 @@ namespace Beltara.Scope.WaveformIO
         WFMSET_SINGLE,
         WFMSET_FASTFRAME,
         WFMSET_MIXED,
-        WFMSET_INVALID
+        WFMSET_INVALID,
+        REFERENCE_SET = WFMSET_SINGLE
     }
 }

@@ -680,13 +680,15 @@ namespace Beltara.Scope.WaveformIO
         }
 
         /// <summary>
-        /// Wraps the array without copying; count and window both equal its length.
+        /// Wraps the array without copying; count and window both equal its length, and the
+        /// window already holds the data.
         /// </summary>
         public NormalizedVector(double[] values)
         {
             m_data = values;
             m_count = values.Length;
             m_chunk = values.Length;
+            m_position = 0;
         }
 
         public IReadWaveformData ReadVector
@@ -741,9 +743,8 @@ namespace Beltara.Scope.WaveformIO
             {
                 long absoluteIndex = index;
                 // Out-of-window reads pull a chunk from ReadVector, so ReadVector must be set
-                // before data is read unless the array constructor filled the whole buffer. With
-                // the array constructor, m_position starts at -1, so the first read still calls
-                // the reader.
+                // before data is read unless the array constructor or the setter filled the whole
+                // buffer.
                 index = Reposition((int)index, GetRepositionHint(index));
                 m_lastGet = absoluteIndex;
                 return m_data[index];
@@ -751,7 +752,12 @@ namespace Beltara.Scope.WaveformIO
 
             set
             {
-                throw new InvalidOperationException("not supported - class uses ReadVector object instead");
+                // Without a ReadVector object the buffer holds the whole vector, as the text
+                // readers fill it; with one, the data comes from the reader only.
+                if (readData != null)
+                    throw new InvalidOperationException("not supported - class uses ReadVector object instead");
+                m_data[index] = value;
+                m_position = 0;
             }
         }
 

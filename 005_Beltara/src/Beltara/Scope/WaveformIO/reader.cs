@@ -39,9 +39,15 @@ namespace Beltara.Scope.WaveformIO
         /// <returns>the file type identifier</returns>
         public static FileType Identify(string filename)
         {
-            // Only vector files are recognised here; FileType.WfmDb is never returned, so the
-            // database branches that depend on it are not reached through Identify.
             if (WfmReader.IsValidVectorFile(filename))
+            {
+                return FileType.Vector;
+            }
+            else if (WfmReader.IsValidWfmDBFile(filename) || CSVReader.IsValidWfmDBFile(filename))
+            {
+                return FileType.WfmDb;
+            }
+            else if (ISFReader.IsValidFile(filename) || CSVReader.IsValidFile(filename))
             {
                 return FileType.Vector;
             }
@@ -105,8 +111,6 @@ namespace Beltara.Scope.WaveformIO
         public static void Read(ref IWaveformDB w, string filename)
         {
             FileType ft = Identify(filename);
-            // Because Identify never yields WfmDb, this method always throws the "not compatible"
-            // ArgumentException.
             if (ft == FileType.WfmDb)
             {
 

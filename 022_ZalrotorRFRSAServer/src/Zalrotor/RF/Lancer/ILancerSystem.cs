@@ -8,7 +8,7 @@ namespace Zalrotor.RF.Lancer
     /// system.  This parameter must provide service for all subsystems, and it must be accessible
     /// without an object reference.  Thus, for now it will be defined as a global variable.
     /// </summary>
-    public interface ILancerSystem : IRSASystemInternal
+    public interface ILancerSystem : IRSASystem, IRSASystemInternal
     {
         /// <summary>
         /// Gets or sets the state database

@@ -25,6 +25,10 @@ namespace Zalrotor.RF.Lancer
 		[ValueDescriptionAttribute("dBuV/m")]
 		dBuVPerMeter,
 		[ValueDescriptionAttribute("dBuA/m")]
-		dBuAPerMeter
+		dBuAPerMeter,
+		// Other names that callers use for the values above.
+		Dbm = dBm,
+		[ValueDescription("dBuV/m")]
+		dBuVPerM = dBuVPerMeter,
     }
 }

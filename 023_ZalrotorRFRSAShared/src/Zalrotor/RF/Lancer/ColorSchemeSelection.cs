@@ -16,6 +16,14 @@ namespace Zalrotor.RF.Lancer
 		Dark,
 		[ValueDescriptionAttribute("Blizzard")]
 		Light,
-		Classic		
+		Classic,
+		// Other names that callers use for the values above.
+		Zalrotor = Classic,
+		DefaultScheme = Classic,
+		[ValueDescription("Thunderstorm")]
+		Secondary = Dark,
+		[ValueDescription("Thunderstorm")]
+		ColorScheme = Dark,
+		BlackWhite = Light,		
 	}
 }

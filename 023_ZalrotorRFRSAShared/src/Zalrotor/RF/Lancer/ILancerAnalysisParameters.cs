@@ -114,16 +114,6 @@ namespace Zalrotor.RF.Lancer
         INumericParameter GPIBPrimaryAddress { get; }
     }
     #endregion
-    #region ILancerSystem
-    /// <summary>
-    /// Adds settable global HI and PI parameter groups to IRSASystem.
-    /// </summary>
-    public interface ILancerSystem : IRSASystem
-    {
-        IGlobalHIParameters GlobalHIParameters { get; set; }
-        IGlobalPIParameters GlobalPIParameters { get; set; }
-    }
-    #endregion
     #region ITimeWindowResult
     /// <summary>
     /// Pairs a time window with an event for listeners of its changes.
@@ -144,7 +134,19 @@ namespace Zalrotor.RF.Lancer
         /// Common is 0 and therefore the default.
         /// </summary>
         Common,
-        Independent
+        Independent,
+        // Values that no member above stands for.
+        Measurement,
+        Display,
+        // Other names that callers use for the values above.
+        UseAnalysisTime = Common,
+        SameAsAnalysis = Common,
+        Analysis = Common,
+        Auto = Common,
+        Custom = Independent,
+        FixedTime = Independent,
+        Fixed = Independent,
+        Off = Independent,
     }
     #endregion
     #region TimingReference
@@ -158,7 +160,24 @@ namespace Zalrotor.RF.Lancer
         AcquisitionStart,
         [ValueDescriptionAttribute("Trigger")]
         TriggerPoint,
-        EXT2RisingEdge
+        EXT2RisingEdge,
+        // Values that no member above stands for.
+        Auto,
+        TriggerPosition,
+        StartOfRecord,
+        // Other names that callers use for the values above.
+        [ValueDescription("Acquisition Start")]
+        Start = AcquisitionStart,
+        [ValueDescription("Acquisition Start")]
+        Beginning = AcquisitionStart,
+        [ValueDescription("Acquisition Start")]
+        Acquisition = AcquisitionStart,
+        [ValueDescription("Acquisition Start")]
+        StartOfAcquisition = AcquisitionStart,
+        [ValueDescription("Trigger")]
+        Trigger = TriggerPoint,
+        [ValueDescription("Trigger")]
+        TriggerTime = TriggerPoint,
     }
     #endregion
     #endregion

@@ -83,6 +83,36 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 		#endregion
 		public static DataSourceInfo s_dataInfoType = new DataSourceInfo("RFInputSource.RF", "RF", null, false,1);
 		private static string s_IQDataSaveRestoreVersion = "0";
+
+		#region Constructor
+		/// <summary>
+		/// Builds the state table, whose rows sit at the index of their State value, and the
+		/// converter and buffers a record passes through.
+		/// </summary>
+		public DataSource()
+		{
+			m_stateTbl = new StateTbl[]
+			{
+				//state                         onEntry                                 handler                                 onExit                                  nextstate
+				new StateTbl(State.None,                 null,                                   OnWhileNoneState,                       OnExitNoneState,                        NextNoneState),
+				new StateTbl(State.Init,                 OnEnterInitState,                       OnWhileInitState,                       OnExitInitState,                        NextInitState),
+				new StateTbl(State.Exit,                 OnEnterExitState,                       OnWhileExitState,                       OnExitExitState,                        NextExitState),
+				new StateTbl(State.Stopped,              OnEnterStoppedState,                    OnWhileStoppedState,                    OnExitStoppedState,                     NextStoppedState),
+				new StateTbl(State.WaitForAcquisition,   OnEnterWaitForAcquisitionState,         OnWhileWaitForAcquisitionState,         OnExitWaitForAcquisitionState,          NextWaitForAcquisitionState),
+				new StateTbl(State.GetData,              OnEnterGetDataState,                    OnWhileGetDataState,                    OnExitGetDataState,                     NextGetDataState),
+				new StateTbl(State.WaitForAcknowledge,   OnEnterWaitForAcknowledgeState,         OnWhileWaitForAcknowledgeState,         OnExitWaitForAcknowledgeState,          NextWaitForAcknowledgeState),
+				new StateTbl(State.WaitForDigitizerStop, OnEnterWaitForDigitizerStopState,       OnWhileWaitForDigitizerStopState,       OnExitWaitForDigitizerStopState,        NextWaitForDigitizerStopState),
+			};
+			m_dif = new DigitalIQDownconverterDSP();
+			m_iqBuffer = new IQArray();
+			m_realArray = new FloatArray();
+			m_dataCacheLock = new Object();
+			m_settingsChanged = new AutoResetEvent(false);
+			m_statusConditionList = new List<IStatusCondition>();
+			m_localStatusConditionArray = m_statusConditionList.ToArray();
+			m_dataConditions = new List<IStatusCondition>();
+		}
+		#endregion
 		
 		#region Public Interface
 		/// <summary>
@@ -366,9 +396,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			if (Stopped != null)
 				Stopped(this, System.EventArgs.Empty);
 
-			MeasOnEnterState(State.Stopped);
+			MeasOnEnterState((AnState)State.Stopped);
 			
-			return State.Stopped;
+			return (AnState)State.Stopped;
 		}
 
 		private AnState OnWhileStoppedState()
@@ -383,22 +413,22 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			m_stop = false;
 			m_abort = false;
 
-			MeasOnExitState(State.Stopped);
+			MeasOnExitState((AnState)State.Stopped);
 		}
 
 		private AnState NextStoppedState()
 		{
 			if (ExitRcvFlag)
 			{
-				return State.Exit;
+				return (AnState)State.Exit;
 			}
 			else if (m_running)
 			{
-				return State.WaitForAcquisition;
+				return (AnState)State.WaitForAcquisition;
 			}
 			else
 			{
-				return State.Stopped;
+				return (AnState)State.Stopped;
 			}
 		}
 
@@ -416,9 +446,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 			m_data.Run = true;
 
-			MeasOnEnterState(State.WaitForAcquisition);
+			MeasOnEnterState((AnState)State.WaitForAcquisition);
 			
-			return State.WaitForAcquisition;
+			return (AnState)State.WaitForAcquisition;
 		}
 
 		private AnState OnWhileWaitForAcquisitionState()
@@ -433,22 +463,22 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 		private void OnExitWaitForAcquisitionState()
 		{
-			MeasOnExitState(State.WaitForAcquisition);
+			MeasOnExitState((AnState)State.WaitForAcquisition);
 		}
 
 		private AnState NextWaitForAcquisitionState()
 		{
 			if (ExitRcvFlag || m_stop)
 			{
-				return State.WaitForDigitizerStop;
+				return (AnState)State.WaitForDigitizerStop;
 			}
 			else if (m_dataIsAvailable)
 			{
-				return State.GetData;
+				return (AnState)State.GetData;
 			}
 			else
 			{
-				return State.WaitForAcquisition;
+				return (AnState)State.WaitForAcquisition;
 			}
 
 		}
@@ -457,8 +487,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 		{
 			m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.Transferring;
 
-			MeasOnEnterState(State.GetData);
-			return State.GetData;
+			MeasOnEnterState((AnState)State.GetData);
+			return (AnState)State.GetData;
 		}
 
 		private AnState OnWhileGetDataState()
@@ -479,20 +509,20 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 	
 		private void OnExitGetDataState()
 		{
-			MeasOnExitState(State.GetData);
+			MeasOnExitState((AnState)State.GetData);
 		}
 
 		private AnState NextGetDataState()
 		{
-			return State.WaitForAcknowledge;
+			return (AnState)State.WaitForAcknowledge;
 		}
 
 		private AnState OnEnterWaitForAcknowledgeState(AnState state)
 		{
 			m_parent.Settings.AcquisitionSettings.AcqState.Value = AcquisitionState.WaitingForAnalysis;
 
-			MeasOnEnterState(State.WaitForAcknowledge);
-			return State.WaitForAcknowledge;
+			MeasOnEnterState((AnState)State.WaitForAcknowledge);
+			return (AnState)State.WaitForAcknowledge;
 		}
 
 		private AnState OnWhileWaitForAcknowledgeState()
@@ -507,7 +537,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 		private void OnExitWaitForAcknowledgeState()
 		{
-			MeasOnExitState(State.WaitForAcknowledge);
+			MeasOnExitState((AnState)State.WaitForAcknowledge);
 		}
 
 		private AnState NextWaitForAcknowledgeState()
@@ -516,31 +546,31 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			// so that the digitizer halts before the source reports Stopped.
 			if (ExitRcvFlag || m_stop || !m_running)
 			{
-				return State.WaitForDigitizerStop;
+				return (AnState)State.WaitForDigitizerStop;
 			}
 			else if (m_finishedWithData)
 			{
-				return State.WaitForAcquisition;
+				return (AnState)State.WaitForAcquisition;
 			}
 			else
 			{
-				return State.WaitForAcknowledge;
+				return (AnState)State.WaitForAcknowledge;
 			}
 		}
 
 		private AnState OnEnterWaitForDigitizerStopState(AnState state)
 		{
-			MeasOnEnterState(State.WaitForDigitizerStop);
+			MeasOnEnterState((AnState)State.WaitForDigitizerStop);
 
 			// If the digitizer is already idle, the state is skipped and the machine goes straight
 			// to Stopped.
 			if (m_parent.AcqControl.Running)
 			{
-				return State.WaitForDigitizerStop;
+				return (AnState)State.WaitForDigitizerStop;
 			}
 			else
 			{
-				return State.Stopped;
+				return (AnState)State.Stopped;
 			}
 		}
 
@@ -551,7 +581,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 		private void OnExitWaitForDigitizerStopState()
 		{
-			MeasOnExitState(State.WaitForDigitizerStop);
+			MeasOnExitState((AnState)State.WaitForDigitizerStop);
 		}
 
 		private AnState NextWaitForDigitizerStopState()
@@ -560,11 +590,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			// for that notification unless an exit is received.
 			if (ExitRcvFlag || !m_digitizerRunning)
 			{
-				return State.Stopped;
+				return (AnState)State.Stopped;
 			}
 			else
 			{
-				return State.WaitForDigitizerStop;
+				return (AnState)State.WaitForDigitizerStop;
 			}
 		}
 		#endregion
@@ -938,7 +968,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 		protected override AnState NextInitState()
 		{
-			return State.WaitForDigitizerStop;
+			return (AnState)State.WaitForDigitizerStop;
 		}
 
 		public override AnState CurState
@@ -984,6 +1014,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			{
 				return m_prevState.ToString();
 			}
+		}
+
+		public override string StateName(AnState state)
+		{
+			return ((State)state).ToString();
 		}
 
 		public override bool IsWaitState(AnState state)
@@ -1068,10 +1103,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			// The digitizer is stopped at start-up. The machine begins in WaitForDigitizerStop and
 			// reaches Stopped once the digitizer reports it is idle.
 			m_parent.AcqControl.Run = false;
-			return State.WaitForDigitizerStop;
+			return (AnState)State.WaitForDigitizerStop;
 		}
 
-		protected override AnState StartedState { get { return State.WaitForDigitizerStop; } }
+		protected override AnState StartedState { get { return (AnState)State.WaitForDigitizerStop; } }
 
 		private bool ValidateParameters(double cf, double srcSampleRate, double destSampleRate, double span, out bool invalidStartFreq, out bool invalidStopFreq)
 		{

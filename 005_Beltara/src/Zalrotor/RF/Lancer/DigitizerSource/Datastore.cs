@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Beltara.ManagedLib;
 
 using Beltara.Scope;
-using DataFile;
+using Beltara.Scope.WaveformIO;
 using Zalrotor.RF.RSA.Shared;
 using System.Runtime.CompilerServices;
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Windows.Forms;
 using Zalrotor.Data;
-using Zalrotor.Data.BaseInterfaces;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Options;
 using SaveFormat = Zalrotor.Data.DataFile.SaveFormat;

@@ -1,5 +1,35 @@
+using System;
+
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
+    /// <summary>
+    /// A failure reported by the native DSP library, with its DSPL error code.
+    /// </summary>
+    public class DSPLException : ApplicationException
+    {
+        public DSPLErrorCode ErrorCode;
+
+        public DSPLException(DSPLErrorCode errorCode, string message)
+            : base(message)
+        {
+            ErrorCode = errorCode;
+        }
+
+        /// <summary>
+        /// The exception a wrapper throws for one raised in the native library: its errors become
+        /// a DSPLException, and everything is passed through DSPLWrapperException.NewException.
+        /// </summary>
+        internal static Exception Wrap(Exception e)
+        {
+            DspLibrary.Error native = e as DspLibrary.Error;
+            if (native != null)
+            {
+                e = new DSPLException((DSPLErrorCode)native.Code, native.Message);
+            }
+            return DSPLWrapperException.NewException(e);
+        }
+    }
+
     /// <summary>
     /// Codes 0 to 2 are outcomes of a run; the 80xx values are failures. Members are not in numeric
     /// order, so match on value, not position.
@@ -33,7 +63,14 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         ErrorXdBBWLeftRightSearch       = 8049,
         ErrorXdBBWRightLeftSearch       = 8050,
         ErrorSpuriousCarrierDetection   = 8040,
-        
+        Error                           = -1,
+        ErrNone = DSPLSuccess,
+        OK = DSPLSuccess,
+        kOk = DSPLSuccess,
+        EarlyTermination = DSPLEarlyTermination,
+        XDB_LEVEL = ErrorXdBBWLeftRightSearch,
+        XDB_TOOMANY_CROSSINGS = ErrorXdBBWRightLeftSearch,
+        kInvalidCarrierFromSmartToneCarrierFrequency = ErrorSpuriousCarrierDetection,
     }
 
     /// <summary>
@@ -47,6 +84,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         ErrorInputDataTooShort          = 8007,
         ErrorInputDataTooLong           = 8008,
         ErrorBurstNotDetected           = 8009,
-        ErrorBurstIncomplete            = 8010
+        ErrorBurstIncomplete            = 8010,
+        NO_ERROR = DSPLSuccess,
+        BURST_NOT_DETECTED = ErrorBurstNotDetected,
+        BURST_NOT_DETECTED_INCOMPLETE_BURST = ErrorBurstIncomplete
     }
 }

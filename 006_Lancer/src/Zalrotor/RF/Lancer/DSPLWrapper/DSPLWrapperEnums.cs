@@ -19,7 +19,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 	{
 		PowerUnitIndB,
 		PowerUnitIndBm,
-		PowerUnitInLinear
+		PowerUnitInLinear,
+		Watts = PowerUnitInLinear
 	}
 	
 	public enum DetectorType
@@ -32,7 +33,20 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		Sample = 5,
 		CISPRQPk = 6,
 		CISPRAvg = 7,
-		CISPRPk = 8
+		CISPRPk = 8,
+		NoDetector = 9,
+		CISPR_Average = Average,
+		CISPR_Peak = Max,
+		CISPR_NegativePeak = Min,
+		CISPR_Max_Peak = CISPRPk,
+		CISPR_VAverage = CISPRAvg,
+		CISPR_QP = CISPRQPk,
+		MaxHold = Max,
+		MinHold = Min,
+		VideoAverage = Average,
+		SampleDetector = Sample,
+		PeakDetector = Max,
+		MinMax = MaxMin
 	}
 
     /// <summary>
@@ -58,7 +72,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 	public enum SpanSelectMode
 	{
         SPAN,
-        TDBW
+        TDBW,
+        EntireSpan = SPAN,
+        Swept = TDBW
     }
 	
 	public enum WindowType
@@ -78,7 +94,11 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		Tukey = 12,
 		Chebyshev = 13,
 		UserDefined = 14,
-		None = 15
+		None = 15,
+		FlatTop = Flattop,
+		Hanning = Hann,
+		MIL6dB = Mil6dB,
+		Rectangular = Rectangle
     }
 
 	/// <summary>
@@ -106,13 +126,18 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		BPSK = 5,
 		DQPSK = 3,
 		D8PSK = 2,
-	    QPSK = 0
+	    QPSK = 0,
+		MSK = MSK_HP,
+		PiOverFourDQPSK = PIOverFourDQPSK,
+		QPSK_4 = QPSK
 	}
 
 	public enum GPBurstMode
 	{
 		On = 0,
-		Off = 1
+		Off = 1,
+		Normal = On,
+		IGNORE = Off
 	}
 
 	/// <summary>
@@ -127,13 +152,21 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		Rectangular = 4,
 		IS95TXEQ_MEA = 7,
 		IS95TX_MEA = 6,
-		IS95Ref = 8
+		IS95Ref = 8,
+		Optimum = 9,
+		NONE = None,
+		RootCosFIR = RootRaisedCosine,
+		RootCosIIR = RootRaisedCosine
 	}
 	
 	public enum GPFrequencyErrorType
 	{
 		Auto = 0,
-		Manual = 1
+		Manual = 1,
+		Error = 2,
+		Estimated = Auto,
+		DataAided = Auto,
+		Normal = Auto
 	}
 	
 	public enum GPEVMNormalization

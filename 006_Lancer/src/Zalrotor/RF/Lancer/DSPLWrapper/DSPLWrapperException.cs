@@ -1,5 +1,4 @@
 using System;
-using DSPL;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using Zalrotor.RF.RSA.Shared;
-using DSP = Zalrotor.RF.RSA.Shared.DSP;
 
 #pragma warning disable 693
 

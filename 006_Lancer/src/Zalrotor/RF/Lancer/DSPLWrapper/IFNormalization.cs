@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using DSP = Zalrotor.RF.RSA.Shared.DSP;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper

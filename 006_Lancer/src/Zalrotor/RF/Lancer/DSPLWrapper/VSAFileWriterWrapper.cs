@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Microsoft.VisualC;
 
 namespace Zalrotor.RF.Lancer.DSPLWrapper { 
 	public partial class VSAFileWriterWrapper : IDisposable {

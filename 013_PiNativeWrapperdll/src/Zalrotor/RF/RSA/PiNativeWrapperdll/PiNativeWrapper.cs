@@ -31,6 +31,12 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
 			Module1.GpibShutdown();
 		}
 
+		/// <summary>Loads all the IPI submodules of the default plug-in folder.</summary>
+		public static void LoadGrammars()
+		{
+			LoadGrammarsHelper(PluginManager.DefaultPluginPath);
+		}
+
 		/// <summary>Loads all the IPI submodules.</summary>
 		/// <param name="path">Containing the IPI submodules.</param>
 		private static void LoadGrammarsHelper(String path)

@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
+using Zalrotor.RF.RSA.Utilities;
 
 namespace Zalrotor.RF.RSA.PiNativeWrapperdll
 {
@@ -25,7 +26,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
         {
             if (m_waiter != null)
             {
-                Native.gpibOpcOperationComplete(OpcCommandType.OpcResponse);
+                Module1.gpibOpcOperationComplete(OpcCommandType.OpcResponse);
                 m_tracer("ResultsCompleteOverlappedCommand.AbortWait");
                 DisposeWaiter();
             }
@@ -39,7 +40,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
                 DisposeWaiter();
             }
             // Sent even when no waiter is held, unlike AbortWait.
-            Native.gpibOpcOperationComplete(OpcCommandType.OpcResponse);
+            Module1.gpibOpcOperationComplete(OpcCommandType.OpcResponse);
         }
 
         void DisposeWaiter()

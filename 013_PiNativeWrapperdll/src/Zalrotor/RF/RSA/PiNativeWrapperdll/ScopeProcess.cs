@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
 		/// <summary>
 		/// Waits for the main application's shutdown event.
 		/// </summary>
-		public static void WaitForExit()
+		public static unsafe void WaitForExit()
 		{
 			// uint.MaxValue is the infinite timeout, so this blocks until the event is signalled.
 			uint timeForever = uint.MaxValue;

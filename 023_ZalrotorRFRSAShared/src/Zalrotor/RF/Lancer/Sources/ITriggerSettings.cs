@@ -30,6 +30,13 @@ namespace Zalrotor.RF.Lancer.Sources
         Line,
         [ValueDescription("BeltaraLink")]
         BeltaraLink,
+        // Values that no member above stands for.
+        None,
+        // Other names that callers use for the values above.
+        [ValueDescription("Trig In (front)")]
+        TriggerPort = ExternalIn1,
+        [ValueDescription("Trig In (front)")]
+        External = ExternalIn1,
     }
 
     /// <summary>
@@ -42,6 +49,11 @@ namespace Zalrotor.RF.Lancer.Sources
         Power,
         [ValueDescription("Frequency Mask")]
         FrequencyMask,
+        // Values that no member above stands for.
+        Internal,
+        // Other names that callers use for the values above.
+        [ValueDescription("Power")]
+        IQPowerLevel = Power,
     }
 
     /// <summary>

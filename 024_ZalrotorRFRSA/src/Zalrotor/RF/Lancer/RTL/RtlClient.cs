@@ -18,6 +18,7 @@ namespace Zalrotor.RF.Lancer.RTL
         private bool m_disposed;
         private AnalysisChainSettings m_chainSettings;
         private IsdbNotifyHelper m_isdbNotifyHelper = new IsdbNotifyHelper();
+        private ApplicationContext m_loopContext = new ApplicationContext();
 
         public RtlClient()
         {
@@ -110,7 +111,7 @@ namespace Zalrotor.RF.Lancer.RTL
                 {
                     try
                     {
-                        Application.Run();
+                        Application.Run(m_loopContext);
                         stopMessageLoop = true;
                     }
                     catch (Exception exc)
@@ -133,7 +134,11 @@ namespace Zalrotor.RF.Lancer.RTL
         private void TimeToShutdown()
         {
             // ExitThread ends only this thread's message loop, which lets ClientThread fall
-            // through to cleanup.
+            // through to cleanup. Mono posts the quit to the loop's main form, and without one
+            // to the first thread that made a window, so the loop gets a form of this thread.
+            Form quitTarget = new Form();
+            IntPtr handle = quitTarget.Handle;
+            m_loopContext.MainForm = quitTarget;
             Application.ExitThread();
         }
 

@@ -5,7 +5,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
     public enum RangeType
     {
         Reference,
-        Spurious
+        Spurious,
+        UserSpecified = Spurious
     }
 
     /// <summary>
@@ -23,6 +24,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 		CISPRAvg = 7,
 		[ValueDescription("CISPR +Pk")]
 		CISPRPeak = 8,
+        RMS = 4,
+        Positive = PlusPeak,
     }
 
     public enum Filter
@@ -31,6 +34,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         RBW,
         [ValueDescription("-6dB RBW (MIL)")]
         MIL6dB,
-		CISPR
+		CISPR,
+        Gaussian = RBW
     }
 }

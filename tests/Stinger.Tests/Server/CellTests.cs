@@ -1,0 +1,164 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Stinger.Tests.Server
+{
+    public class CellTests
+    {
+        internal static InstrumentStateDatabase NewDatabase()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase("test");
+            db.Initialize();
+            return db;
+        }
+
+        /// <summary>
+        /// Pumps the calling thread's messages (client notifications arrive through them) until
+        /// the condition holds or five seconds pass.
+        /// </summary>
+        internal static bool PumpUntil(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(5);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void AValueSetInATransactionReachesItsDependentsAndItsClients()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            ClientContext.Initialize();
+            db.RegisterForNotifies();
+
+            NumericCell span = new NumericCell(db, "span", 10m, 10m);
+            span.InitRange(0m, 100m);
+            span.InitFixedIncrementPolicy(IncrementPolicySet.CurrentIncrementPolicy, 5m);
+            span.QuantizeValueToIncrementStep = NumericCell.QuantizeIncrementType.Always;
+            NumericCell rbw = new NumericCell(db, "rbw", 0.1m, 0.1m);
+            rbw.UpdateFunction = delegate(Cell cell) { rbw.Value = span.Value / 100; };
+            rbw.MakeDependentOn(span);
+            db.RootCollection.AddChild(span);
+            db.RootCollection.AddChild(rbw);
+
+            int notified = 0;
+            span.ValueChanged += delegate(object sender, EventArgs e) { notified++; };
+
+            using (db.BeginTransaction())
+            {
+                span.Value = 47;
+                // Snapped to the 5 grid, and the dependent follows within the transaction.
+                Assert.Equal(45, span.Value);
+                Assert.Equal(0.45, rbw.Value, 9);
+                // The client hears of it only when the transaction ends.
+                Assert.Equal(0, notified);
+            }
+            Assert.True(PumpUntil(() => notified == 1));
+
+            span.Value = 250;
+            Assert.Equal(100, span.Value);
+            Assert.Equal(1, rbw.Value, 9);
+            span.Increment(IncrementPolicySet.CurrentIncrementPolicy, -1);
+            Assert.Equal(95, span.Value);
+            Assert.True(PumpUntil(() => notified == 3));
+        }
+
+        [Fact]
+        public void AReadOnlyCellRefusesASetAndTellsNoOne()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            NumericCell span = new NumericCell(db, "span", 10m, 10m);
+            int updates = 0;
+            NumericCell rbw = new NumericCell(db, "rbw", 1m, 1m);
+            rbw.UpdateFunction = delegate(Cell cell) { updates++; };
+            rbw.MakeDependentOn(span);
+            span.ReadOnly = true;
+
+            span.Value = 20;
+
+            Assert.Equal(10, span.Value);
+            Assert.Equal(0, updates);
+        }
+
+        [Fact]
+        public void ASetupSavedToXmlIsRestoredAndPresetRestoresTheDefaults()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            CompositeCell meas = new CompositeCell(db, "meas");
+            NumericCell span = new NumericCell(db, "span", 10m, 20m);
+            BooleanCell on = new BooleanCell(db, "on", false, true);
+            StringCell title = new StringCell(db, "title", "first", "none");
+            db.RootCollection.AddChild(meas);
+            meas.AddChild(span);
+            meas.AddChild(on);
+            meas.AddChild(title);
+
+            span.Value = 33;
+            on.Value = true;
+            title.Value = "saved";
+            StringWriter text = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(text))
+            {
+                new CellArchive().SaveCells(writer, db.RootCollection, SaveSubset.SavedSetup);
+            }
+
+            span.Value = 1;
+            on.Value = false;
+            title.Value = "changed";
+            using (db.BeginTransaction())
+            {
+                XmlTextReader reader = new XmlTextReader(new StringReader(text.ToString()));
+                Assert.True(new CellArchive().RestoreCell(reader, db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup));
+            }
+            Assert.Equal(33, span.Value);
+            Assert.True(on.Value);
+            Assert.Equal("saved", title.Value);
+
+            using (db.BeginTransaction())
+            {
+                new CellArchive().RestoreCell(null, db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup);
+            }
+            Assert.Equal(20, span.Value);
+            Assert.True(on.Value);
+            Assert.Equal("none", title.Value);
+        }
+
+        [Fact]
+        public void ACellOutsideTheSubsetIsNeitherSavedNorRestored()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            NumericCell kept = new NumericCell(db, "kept", 1m, 1m);
+            NumericCell other = new NumericCell(db, "other", 1m, 1m);
+            other.SaveSubsetMembership = SaveSubset.ApplicationSetup;
+            db.RootCollection.AddChild(kept);
+            db.RootCollection.AddChild(other);
+            kept.Value = 5;
+            other.Value = 5;
+
+            StringWriter text = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(text))
+            {
+                new CellArchive().SaveCells(writer, db.RootCollection, SaveSubset.SavedSetup);
+            }
+            Assert.DoesNotContain("other", text.ToString());
+
+            kept.Value = 7;
+            other.Value = 7;
+            using (db.BeginTransaction())
+            {
+                new CellArchive().RestoreCell(new XmlTextReader(new StringReader(text.ToString())), db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup);
+            }
+            Assert.Equal(5, kept.Value);
+            Assert.Equal(7, other.Value);
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System;
+using System.Threading;
+using Xunit;
+using Zalrotor.RF.RSA.RTL;
+
+namespace Stinger.Tests.Start
+{
+    /// <summary>
+    /// The RTL's control machine and one data machine, each on its own thread, as an analysis
+    /// chain joins them; requests reach them the way the analysis' notifications do.
+    /// </summary>
+    public class RtlStateMachineTests
+    {
+        class Control : ControlStateMachine
+        {
+            public bool Start()
+            {
+                InitializationIsComplete();
+                return Initialize();
+            }
+
+            // The chain's sources stop at once.
+            protected override ControlAnState MeasWaitSourcesStopped()
+            {
+                return ControlAnState.Dispatch;
+            }
+
+            public void Post(ThreadStart request)
+            {
+                BlindInvoke(request, null);
+            }
+        }
+
+        class Data : DataStateMachine
+        {
+            public Data(ControlStateMachine parent)
+                : base(parent)
+            {
+            }
+
+            public bool Start()
+            {
+                InitializationIsComplete();
+                return Initialize();
+            }
+        }
+
+        static bool WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 200; i++)
+            {
+                if (condition())
+                    return true;
+                Thread.Sleep(25);
+            }
+            return false;
+        }
+
+        static Control StartChain(out Data data)
+        {
+            Control control = new Control();
+            data = new Data(control);
+            Assert.True(control.Start());
+            Assert.True(data.Start());
+            data.RunnableFlag = true;
+            control.AddDataMachine(data);
+            control.ReadyForSetupFlag = true;
+            return control;
+        }
+
+        [Fact]
+        public void RunAndStopRequestsTakeTheMachinesThroughTheirStates()
+        {
+            Data data;
+            Control control = StartChain(out data);
+            try
+            {
+                Assert.Equal("Dispatch", control.CurStateName);
+                Assert.Equal("Stopped", data.CurStateName);
+
+                control.Post(delegate
+                {
+                    control.OnRunStopNotify(true);
+                    control.OnEndNotify(1);
+                    control.ScheduleRerunStateMachine();
+                });
+                Assert.True(WaitFor(() => control.CurStateName == "Run" && data.CurStateName == "RunWaitData"),
+                    control.CurStateName + " / " + data.CurStateName);
+                Assert.True(data.RunningFlag);
+
+                control.Post(delegate
+                {
+                    control.OnRunStopNotify(false);
+                    control.OnAbortNotify(true);
+                    control.ScheduleRerunStateMachine();
+                });
+                Assert.True(WaitFor(() => control.CurStateName == "Dispatch" && data.CurStateName == "Stopped"),
+                    control.CurStateName + " / " + data.CurStateName);
+                Assert.False(data.RunningFlag);
+            }
+            finally
+            {
+                control.Dispose();
+            }
+            Assert.Equal("Exit", control.CurStateName);
+        }
+
+        [Fact]
+        public void AStopAwaitingTheMeasurementLeavesTheDataMachineWaitingForData()
+        {
+            Data data;
+            Control control = StartChain(out data);
+            try
+            {
+                control.Post(delegate
+                {
+                    control.OnRunStopNotify(true);
+                    control.OnEndNotify(1);
+                    control.ScheduleRerunStateMachine();
+                });
+                Assert.True(WaitFor(() => control.CurStateName == "Run" && data.CurStateName == "RunWaitData"));
+
+                // Stop without abort: the data machines are asked to stop when the measurement
+                // completes, which needs data first.
+                control.Post(delegate
+                {
+                    control.OnRunStopNotify(false);
+                    control.ScheduleRerunStateMachine();
+                });
+                Assert.True(WaitFor(() => control.CurStateName == "WaitDataMachines"));
+                Thread.Sleep(200);
+                Assert.Equal("WaitDataMachines", control.CurStateName);
+                Assert.Equal("RunWaitData", data.CurStateName);
+
+                // An abort upgrades the stop that was sent.
+                control.Post(delegate
+                {
+                    control.OnAbortNotify(true);
+                    control.ScheduleRerunStateMachine();
+                });
+                Assert.True(WaitFor(() => control.CurStateName == "Dispatch" && data.CurStateName == "Stopped"),
+                    control.CurStateName + " / " + data.CurStateName);
+            }
+            finally
+            {
+                control.Dispose();
+            }
+        }
+    }
+}
