@@ -351,7 +351,7 @@ namespace Zalrotor.Data
 
 		#region Enum
 		public enum OpenMode {Read, Write, Closed};
-		public enum SaveFormat {Internal, CSV};
+		public enum SaveFormat {Internal, CSV, TIQ = Internal};
 		#endregion	// Enum
 
 		#region Virtuals

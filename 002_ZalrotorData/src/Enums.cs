@@ -31,12 +31,17 @@ namespace Zalrotor.Data
 		Watts,
 		Volts,
 		dB,
+		// Other names that callers use for the values above.
+		TEXT = None,
+		Hertz = Hz,
 	}	// enum Units
 
 	public enum DataNumberEndian
 	{
 		Invalid,
 		Big,
-		Little
+		Little,
+		// Other names that callers use for the values above.
+		LittleEndian = Little,
 	}
 }	// namespace Zalrotor.Data

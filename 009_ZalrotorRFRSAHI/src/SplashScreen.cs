@@ -47,7 +47,9 @@ namespace Zalrotor.RF.RSA.HI
         {
             // With no interactive session no form is created, so s_splashForm stays null and
             // SetDemoMessage does nothing.
-            if (Environment.UserInteractive)  // Always true for RSA except for remote connected no-gui case
+            // Mono answers UserInteractive false on every desktop; there a display (DISPLAY) is
+            // what makes the session interactive.
+            if (Environment.UserInteractive || !String.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))  // Always true for RSA except for remote connected no-gui case
             {
                 s_splashForm = new SplashForm(s_splashControl);
                 // ShowDialog runs the message loop on this thread and blocks until the form

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.DataProcessing;
 
 
 namespace Zalrotor.RF.Lancer.Measurements

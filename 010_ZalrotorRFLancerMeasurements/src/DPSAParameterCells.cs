@@ -1,8 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Beltara.RSA.Plugins.General;
-using Zalrotor.RF.Lancer.Common;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 

@@ -1,11 +1,8 @@
 using System.IO;
-using Zalrotor.RF.RSA.DSPLWrapper;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.CommonControls.WindowsForms;
 using Zalrotor.RF.RSA.Server;
 using MarkerX = Zalrotor.RF.RSA.Shared.MarkerX;
 using Zalrotor.RF.Lancer.PluginsShared;
-using MiscUtilities;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

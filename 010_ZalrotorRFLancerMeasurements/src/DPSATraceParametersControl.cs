@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements

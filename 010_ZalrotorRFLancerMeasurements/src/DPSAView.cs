@@ -5,7 +5,6 @@ namespace Zalrotor.RF.Lancer.Measurements
   using System.Windows.Forms;
   using System.ComponentModel;
 
-  using DSPLWrapper;
 
   using Zalrotor.RF.Lancer.PluginsShared;
   using Zalrotor.RF.RSA.Shared;

@@ -1,7 +1,5 @@
 using System;
 
-using Zalrotor.Shared;
-using Zalrotor.Shared.Properties;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.PluginsShared;

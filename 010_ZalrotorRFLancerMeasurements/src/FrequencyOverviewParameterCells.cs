@@ -4,7 +4,6 @@ namespace Zalrotor.RF.Lancer.Measurements
 	using Zalrotor.RF.Lancer.PluginsShared;
 	using RSA = Zalrotor.RF.RSA.Server;
 	using RSAS = Zalrotor.RF.RSA.Shared;
-    using Zalrotor.RF.RSA.Marker.Toggle;
 
     /// <summary>
     /// Parameter tree for the overview: the control enum, trace cells, graph, generic trace

@@ -5,7 +5,6 @@ namespace Zalrotor.RF.Lancer.Measurements
 	using RSA = Zalrotor.RF.RSA.Server;
 	using RSAS = Zalrotor.RF.RSA.Shared;
 
-    using Zalrotor.RF.RSA.Marker.Indicators;
 
     /// <summary>
     /// Holds the spectrogram result and the three time ranges the overview shades. Listeners

@@ -1,7 +1,6 @@
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using HI = Zalrotor.RF.RSA.Shared.Hardware.Calibrated;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -5,9 +5,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 	using System.ComponentModel;
 	using System.Windows.Forms;
     using Zalrotor.RF.RSA.Shared;
-    using Zalrotor.RF.RSA.Infrastructure.Components;
     using Zalrotor.RF.RSA.HI;
-    using Zalrotor.RF.RSA.Marker.Indicators;
     using Lancer.PluginsShared;
 
     /// <summary>

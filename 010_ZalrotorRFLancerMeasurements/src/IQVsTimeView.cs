@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements

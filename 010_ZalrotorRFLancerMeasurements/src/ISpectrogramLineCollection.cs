@@ -1,5 +1,4 @@
 using System;
-using HI = Zalrotor.RF.RSA.Shared.Hardware.Calibrated;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.Lancer.PluginsShared;

@@ -1,6 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.Analysis;
 using Zalrotor.RF.Lancer.Sources;
 
 namespace Zalrotor.RF.Lancer.Measurements

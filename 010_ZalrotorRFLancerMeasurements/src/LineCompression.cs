@@ -1,7 +1,6 @@
 using System;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.Shared.Spectrogram;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

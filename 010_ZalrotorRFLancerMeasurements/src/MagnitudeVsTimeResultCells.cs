@@ -4,7 +4,6 @@ using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.RSA.DSPLWrapper;
 
 
 namespace Zalrotor.RF.Lancer.Measurements

@@ -2,7 +2,6 @@ namespace Zalrotor.RF.Lancer.Measurements
 {
     using System.Drawing;
     using Zalrotor.RF.RSA.Shared;
-    using TimePlot = Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 
     /// <summary>
     /// This class implements magnitude vs. time

@@ -7,7 +7,6 @@ namespace Zalrotor.RF.Lancer.Measurements
     using Zalrotor.RF.Lancer.PluginsShared;
     using Zalrotor.RF.RSA.HI;
     using Zalrotor.RF.RSA.Shared;
-    using TimePlot = Zalrotor.RF.Lancer.PluginsShared.TimePlot;
 
     /// <summary>
     /// This class has base implementations for magnitude vs. time

@@ -65,10 +65,10 @@ namespace Zalrotor.RF.Lancer.Measurements
                 AddViewInfo(typeof(SpectrogramView), info);
             }
 
-            // Demodulation (DPSA) needs both the analog demod hardware option and the demod
-            // software option; without both it is not registered.
-            if (system.Options.EnabledOptions.HardwareOptionEnabled(HardwareOptions.AnalogDemod) &&
-                system.Options.EnabledOptions.SoftwareOptionEnabled(SoftwareOptions.DemodOption))
+            // DPX spectrum (DPSA) needs both the continuous-time board and the DPX software
+            // option; without both it is not registered.
+            if (system.Options.EnabledOptions.HardwareOptionEnabled((int)LancerHardwareOptions.CTBoard) &&
+                system.Options.EnabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.DPX))
             {
                 AddMeasInfo(typeof(DPSAMeasurement), DPSAMeasurement.Information);
                 foreach (IMeasurementViewInformation info in DPSAView.Information)

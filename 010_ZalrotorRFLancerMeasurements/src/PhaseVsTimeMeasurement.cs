@@ -1,8 +1,5 @@
 using System;
-using Zalrotor.RF.RSA.SMDBHelper;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.DSPLWrapper;
-using Zalrotor.RF.RSA.Shared.SMDB;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -11,6 +11,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         [ValueDescription("Modulo +/-PI (wrapped)")]
         ModuloPi,
+        Wrapped = ModuloPi,
         [ValueDescription("Continuous (unwrapped)")]
         Continuous
     }

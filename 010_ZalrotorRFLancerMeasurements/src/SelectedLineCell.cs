@@ -1,4 +1,3 @@
-using HI.RSA.Data;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 

@@ -1,7 +1,4 @@
-using Zalrotor.RF.RSA.Shared.SMDB;
-using Zalrotor.RF.RSA.SMDBHelper;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.DSPLWrapper;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

@@ -6,7 +6,6 @@ namespace Zalrotor.RF.Lancer.Measurements
   using Zalrotor.RF.RSA.Server;
   using Zalrotor.RF.Lancer.PluginsShared;
 
-  using DSPLWrapper;
 
   //-------------------------------------------------------------------------
   /// <summary>

@@ -5,8 +5,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Measurements;
-using Zalrotor.RF.RSA.Plugins;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
 

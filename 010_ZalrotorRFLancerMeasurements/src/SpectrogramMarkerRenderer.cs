@@ -4,12 +4,6 @@ using Zalrotor.RF.RSA.HI;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {
-    // To map a point from world to client coordinates we need to map from a marker's point to a displayed spectrogram line
-    public interface IMapSpectrogramLine
-    {
-        int MapSpectrogramLineToDisplayLine(int lineNumber);
-    }
-
     public class SpectrogramMarkerRenderer : MarkerRenderer
     {
         private IMapSpectrogramLine mapping;

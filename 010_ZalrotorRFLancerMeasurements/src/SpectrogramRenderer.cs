@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using RSA = Zalrotor.RF.RSA.Shared;
 using PluginsShared= Zalrotor.RF.Lancer.PluginsShared;
 using Lancer = Zalrotor.RF.Lancer;
-using Analysis = Zalrotor.RF.Lancer.Analysis;
 using System.Drawing;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.Sources;
@@ -15,7 +14,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
     /// <summary>
     /// Renders the spectrogram
     /// </summary>
-    public class SpectrogramRenderer : OGramRendererBase, Zalrotor.RF.RSA.HI.IMapSpectrogramLine
+    public class SpectrogramRenderer : OGramRendererBase, IMapSpectrogramLine
     {
         private ISpectrogramResult result;
         private ISpectrogramParameters parameters;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.ExtensionMethods;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.Measurements {

@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.HI.Animation;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

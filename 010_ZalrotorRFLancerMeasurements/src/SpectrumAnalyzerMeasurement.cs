@@ -5,10 +5,8 @@ using System.Resources;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.Server;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Common;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 

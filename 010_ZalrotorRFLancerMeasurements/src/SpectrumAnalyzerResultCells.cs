@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using HI.RSA.Data;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Controls;
-using Zalrotor.RF.RSA.Shared.Preferences;
 
 using Zalrotor.RF.Lancer.PluginsShared;
 

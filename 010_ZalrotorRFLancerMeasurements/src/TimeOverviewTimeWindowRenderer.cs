@@ -1,11 +1,8 @@
 #region + Using Directives
 using System;
 using System.Drawing;
-using Zalrotor.RF.CommonControls.WindowsForms.CustomControls;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.RSA.DSPLWrapper;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.CommonControls.WindowsForms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 #endregion

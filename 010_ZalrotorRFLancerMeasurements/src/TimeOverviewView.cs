@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Reporting;
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
 

@@ -1,7 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
-using Zalrotor.RF.RSA.Shared.Measurements;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;

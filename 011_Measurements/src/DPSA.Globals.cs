@@ -1,8 +1,6 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.Shared.Markers;
 using Zalrotor.RF.Lancer.Measurements;
 
 /// <summary> DPSA Globals file. </summary>

@@ -1,6 +1,4 @@
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
-using Zalrotor.RF.RSA.Shared.Markers;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 
 /// <summary> Overview globals. </summary>

@@ -1,6 +1,4 @@
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
-using Zalrotor.RF.RSA.Shared.Measurements;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;

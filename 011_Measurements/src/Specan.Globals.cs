@@ -1,7 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
-using Zalrotor.RF.RSA.Shared.Markers;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.Lancer.Measurements;
 

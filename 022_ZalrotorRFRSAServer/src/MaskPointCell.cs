@@ -153,7 +153,7 @@ namespace Zalrotor.RF.RSA.Server
     public void SetUnits(global::Zalrotor.RF.Lancer.AnalysisPowerUnits units)
       {
       // Log units step by adding a fixed amount; linear units step by multiplying.
-      if (global::Zalrotor.RF.Lancer.PowerUnitsFormatHelper.LogScale(units))
+      if (PowerUnitsFormatHelper.LogScale(units))
         {
         SetLogIncrementPolicies();
         }
@@ -167,7 +167,7 @@ namespace Zalrotor.RF.RSA.Server
       RoundMode rmode = RoundMode.DEFAULT;
       int prec = 0;
 
-      global::Zalrotor.RF.Lancer.PowerUnitsFormatHelper.GetFormatParameters(units, out unitsType, out unitsPrefix, out rmode, out prec);
+      PowerUnitsFormatHelper.GetFormatParameters(units, out unitsType, out unitsPrefix, out rmode, out prec);
 
       // Only the display format changes here; the stored value and range stay as they are.
       this.y.SetNumericDisplayAttributes(unitsType, unitsPrefix, rmode, prec);

@@ -61,6 +61,9 @@ namespace Zalrotor.RF.RSA.Shared
       LowerAndUpper,
       Mask,
       All,
+      // Other names that callers use for the values above.
+      TraceSpecific = Mask,
+      PowerVsFrequency = Mask,
    }
 
    /// <summary>

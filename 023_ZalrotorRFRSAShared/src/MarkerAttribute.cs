@@ -29,5 +29,7 @@ namespace Zalrotor.RF.RSA.Shared {
         DeltaX = MarkerDeltaX,
         DeltaYValue = MarkerDeltaY,
         YDelta = MarkerDeltaY,
+        // Other names that callers use for the values above.
+        Current = MarkerX,
     }
 }

@@ -21,5 +21,15 @@ namespace Zalrotor.RF.RSA.Shared {
         Center = Mid,
         Middle = Mid,
         None = Undefined,
+        // Values that no member above stands for.
+        AlwaysDigitWide,
+        AlwaysDigitWidePlus,
+        PercentRange,
+        Relative,
+        Aligned,
+        // Other names that callers use for the values above.
+        Bottom = Beginning,
+        Top = End,
+        OFFSET_FROM_REF = Mid,
     }
 }

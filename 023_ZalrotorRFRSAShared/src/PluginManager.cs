@@ -59,7 +59,7 @@ namespace Zalrotor.RF.RSA.Shared
         }
         
         private static string s_basePath = null;
-        private static string s_defaultPathRelRSA = "Plugins\\";
+        private static string s_defaultPathRelRSA = "Plugins" + Path.DirectorySeparatorChar;
         
         static PluginManager()
         {

@@ -24,7 +24,7 @@ namespace Zalrotor.RF.RSA.Shared
 		{
 			get 
 			{
-				return @"RSA\"; 
+				return "RSA" + global::System.IO.Path.DirectorySeparatorChar; 
 			}
 		}
 

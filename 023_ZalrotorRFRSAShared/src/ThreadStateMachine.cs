@@ -23,6 +23,7 @@ namespace Zalrotor.RF.RSA.Shared
 		private Thread m_thread;
 		private ClientContext m_context;
 		private ManualResetEvent m_started = new ManualResetEvent(false);
+		private ApplicationContext m_loopContext = new ApplicationContext();
 		private bool m_init;
 		private bool m_disposed;
 
@@ -166,7 +167,7 @@ namespace Zalrotor.RF.RSA.Shared
 				if (m_init)
 				{
 					RunOnThread();
-					Application.Run();
+					Application.Run(m_loopContext);
 				}
 			}
 			finally
@@ -195,6 +196,11 @@ namespace Zalrotor.RF.RSA.Shared
 			}
 			finally
 			{
+				// Mono posts the quit to the loop's main form, and without one to the first
+				// thread that made a window, so the loop gets a form of this thread.
+				Form quitTarget = new Form();
+				IntPtr handle = quitTarget.Handle;
+				m_loopContext.MainForm = quitTarget;
 				Application.ExitThread();
 			}
 		}

@@ -32,6 +32,13 @@ namespace Zalrotor.RF.RSA.Shared
         LoadedTrace = File,
         FromFile = File,
         ExternalFile = File,
+        // Values that no member above stands for.
+        SameAsTrace1,
+        Math,
+        TraceSourceNone,
+        // Other names that callers use for the values above.
+        SavedForDisplayOnly = Saved,
+        Save = Saved,
     }
 
     /// <summary>
@@ -97,6 +104,11 @@ namespace Zalrotor.RF.RSA.Shared
         Math = Trace4,
         Spectrogram = Trace5,
         NotApplicable = None,
+        // Other names that callers use for the values above.
+        REF = Trace1,
+        Magnitude = Trace1,
+        Length = Trace1,
+        MD1 = Trace5,
     }
     
     /// <summary>

@@ -137,7 +137,7 @@ public unsafe partial class DspLibrary
             return 0;
         }
 
-        /// <summary>Forgets the samples held from earlier blocks.</summary>
+        /// <summary>Forgets the samples held from earlier blocks and a pending abort.</summary>
         public static void Flush(DigitalIQDownconverter* p)
         {
             Engine(p).Flush();
@@ -302,10 +302,12 @@ internal class Downconverter
         }
     }
 
+    /// <summary>Forgets the held samples and any abort: the next block starts a new record.</summary>
     public void Flush()
     {
         m_held.Clear();
         m_inputIndex = 0;
+        Aborted = false;
     }
 
     public Complex[] Apply(double[] x)

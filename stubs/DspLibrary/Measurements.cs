@@ -142,20 +142,6 @@ public unsafe partial class DspLibrary
         }
     }
 
-    public struct CCDF
-    {
-        internal int m_handle;
-
-        public static void Destroy(CCDF* p)
-        {
-            if (p != null)
-            {
-                Handles.Remove(p->m_handle);
-                free(p);
-            }
-        }
-    }
-
     public struct GPDemodInterface
     {
         internal int m_handle;

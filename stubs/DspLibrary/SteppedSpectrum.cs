@@ -148,7 +148,7 @@ internal class SteppedSpectrumEngine
             throw new DspLibrary.Error(DspLibrary.ErrorInputParameters, "Invalid spectrum parameters");
         }
         bool changed = center != m_center || span != m_span || rbw != m_rbw || window != m_window || tracePoints != m_tracePoints
-            || acqSpan != m_acqSpan || fs != m_fs || vbwEnabled != m_vbwEnabled || vbw != m_vbw || samplesPerTune != m_samplesPerTune;
+            || acqSpan != m_acqSpan || fs != m_fs || vbwEnabled != m_vbwEnabled || vbw != m_vbw;
         m_center = center;
         m_span = span;
         m_rbw = rbw;

@@ -121,7 +121,9 @@ namespace Stinger.Tests.DSP
 
                 IQArray narrow = source.Apply(wide, null, 0, wide.Count);
                 Assert.Equal(outCount, narrow.Count);
-                Assert.Equal(wide.Count, source.GetRequiredOrigDataLen(outCount) + (wide.Count - source.GetRequiredOrigDataLen(outCount)) % 8);
+                // the record holds exactly enough input for those outputs and not for one more
+                Assert.InRange(source.GetRequiredOrigDataLen(outCount), 0, wide.Count);
+                Assert.True(source.GetRequiredOrigDataLen(outCount + 1) > wide.Count);
 
                 // the +2 MHz tone is now 500 kHz below the new center, alone and at full size
                 Assert.Equal(-0.5e6, Frequency(narrow, 0, narrow.Count, outRate), 0);

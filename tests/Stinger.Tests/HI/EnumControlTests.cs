@@ -11,6 +11,7 @@ namespace Stinger.Tests.HI
         public void ListShowsTheRangeAndTheChoiceSetsTheParameter()
         {
             InstrumentStateDatabase db = new InstrumentStateDatabase("enumControl");
+            db.Initialize();
             EnumCell<MarkerMode> cell = new EnumCell<MarkerMode>(db, "mode", MarkerMode.Absolute, MarkerMode.Absolute);
             using (MarkerModeControl control = new MarkerModeControl())
             {

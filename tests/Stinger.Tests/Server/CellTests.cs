@@ -20,11 +20,16 @@ namespace Stinger.Tests.Server
 
         /// <summary>
         /// Pumps the calling thread's messages (client notifications arrive through them) until
-        /// the condition holds or five seconds pass.
+        /// the condition holds or the time (five seconds unless given) passes.
         /// </summary>
         internal static bool PumpUntil(Func<bool> condition)
         {
-            DateTime end = DateTime.Now.AddSeconds(5);
+            return PumpUntil(condition, 5000);
+        }
+
+        internal static bool PumpUntil(Func<bool> condition, int milliseconds)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
             while (!condition() && DateTime.Now < end)
             {
                 Application.DoEvents();

@@ -9,6 +9,11 @@ namespace Zalrotor.RF.Lancer
 		/// Seconds is 0, so an unset field reads as Seconds.
 		/// </summary>
 		Seconds,
-		Symbols
+		Symbols,
+		// Values that no member above stands for.
+		Samples,
+		// Other names that callers use for the values above.
+		Symbol = Symbols,
+		Sample = Samples,
 	}
 }

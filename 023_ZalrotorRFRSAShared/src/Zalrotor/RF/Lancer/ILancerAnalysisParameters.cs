@@ -178,6 +178,16 @@ namespace Zalrotor.RF.Lancer
         Trigger = TriggerPoint,
         [ValueDescription("Trigger")]
         TriggerTime = TriggerPoint,
+        // Values that no member above stands for.
+        MostRecent,
+        PeriodicTimer,
+        TriggerFrameStart,
+        TriggerToPre,
+        PreToTrigger,
+        TriggerToPost,
+        // Other names that callers use for the values above.
+        [ValueDescription("Trigger")]
+        Center = TriggerPoint,
     }
     #endregion
     #endregion

@@ -58,6 +58,90 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             }
         }
 
+        /// <summary>
+        /// Sets up the CCDF for the acquisition (center, sampling rate, span) and the measurement
+        /// bandwidth, creating the native object and its buffers on first use, and starts a new
+        /// accumulation. filterChargeTime receives the samples the bandwidth filter needs to settle.
+        /// </summary>
+        public unsafe DSPLCcdfSetupReturn Init(double centerFreq, double sampleRate, double span, double measBW, ref int filterChargeTime)
+        {
+            if (m_pDemod == null)
+            {
+                m_pDemod = DspLibrary.CCDF.Create();
+                m_CCDFResults = (DspLibrary.CCDFResults*) DspLibrary.malloc((uint) sizeof(DspLibrary.CCDFResults));
+                m_CCDFParameters = (DspLibrary.CCDFParameters*) DspLibrary.malloc((uint) sizeof(DspLibrary.CCDFParameters));
+                m_xDataGaussRef = DspLibrary.VecReal32_New(0);
+                m_yDataGaussRef = DspLibrary.VecReal32_New(0);
+                m_vectorOne = DspLibrary.VecReal32_New(0);
+                m_vectorTwo = DspLibrary.VecReal32_New(0);
+                m_cplxVector = DspLibrary.VecCplx32_New(0);
+            }
+
+            // A bandwidth wider than the span or than the sampling rate gives is out of range.
+            if (measBW > span * 1.000001 || measBW > sampleRate || sampleRate <= 0.0)
+            {
+                return DSPLCcdfSetupReturn.OutOfRange;
+            }
+
+            m_centerFreq = centerFreq;
+            m_sampleRate = sampleRate;
+            m_span = span;
+            m_measBW = measBW;
+            m_CCDFParameters->CenterFrequency = centerFreq;
+            m_CCDFParameters->SampleRate = sampleRate;
+            m_CCDFParameters->Span = span;
+            m_CCDFParameters->MeasurementBandwidth = measBW;
+            try
+            {
+                filterChargeTime = DspLibrary.CCDF.Setup(m_pDemod, m_CCDFParameters);
+            }
+            catch (Exception e)
+            {
+                throw DSPLException.Wrap(e);
+            }
+            return DSPLCcdfSetupReturn.Success;
+        }
+
+        /// <summary>
+        /// Adds the IQ samples to the accumulated CCDF; the results then hold everything accumulated
+        /// since Init or Reset.
+        /// </summary>
+        public unsafe void Apply(IQArray iq)
+        {
+            if (m_pDemod == null)
+            {
+                throw new InvalidOperationException("CCDF not initialized");
+            }
+            Helper.CopyIQ32(iq, m_cplxVector);
+            try
+            {
+                DspLibrary.CCDF.Apply(m_pDemod, m_cplxVector, m_CCDFResults, m_vectorOne, m_vectorTwo);
+            }
+            catch (Exception e)
+            {
+                throw DSPLException.Wrap(e);
+            }
+        }
+
+        /// <summary>Computes the Gaussian reference curve that GetGaussRefResults copies out.</summary>
+        public unsafe void GetGaussianReference()
+        {
+            if (m_pDemod == null)
+            {
+                throw new InvalidOperationException("CCDF not initialized");
+            }
+            DspLibrary.CCDF.GaussianReference(m_pDemod, m_xDataGaussRef, m_yDataGaussRef);
+        }
+
+        /// <summary>Starts a new accumulation.</summary>
+        public unsafe void Reset()
+        {
+            if (m_pDemod != null)
+            {
+                DspLibrary.CCDF.Reset(m_pDemod);
+            }
+        }
+
         private unsafe void CleanUpCpp()
         {
             if (!m_disposed)

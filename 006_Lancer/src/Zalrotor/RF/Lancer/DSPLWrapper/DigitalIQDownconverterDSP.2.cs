@@ -77,7 +77,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             return (DSPLErrorCode) status;
         }
 
-        /// <summary>Forgets the digitizer samples held from earlier blocks.</summary>
+        /// <summary>Forgets the digitizer samples held from earlier blocks, and a pending abort.</summary>
         public unsafe void Flush()
         {
             DspLibrary.DigitalIQDownconverter.Flush(m_pDSP);

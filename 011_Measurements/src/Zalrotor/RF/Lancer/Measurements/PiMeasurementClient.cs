@@ -1,7 +1,6 @@
-using Zalrotor.RF.RSA.PluginsShared;
+using System.Runtime.CompilerServices;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Markers;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {
@@ -12,6 +11,21 @@ namespace Zalrotor.RF.Lancer.Measurements
     {
         public PiMeasurementClient()
         {
+        }
+
+        /// <summary>
+        /// Adds the measurements' grammar: the keyword maps of the Globals classes, whose static
+        /// constructors seal them into their native enum lists.
+        /// </summary>
+        public void AddPIGrammar()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(GeneralGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SpecanGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SpectrogramGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(DPSAGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(AmpVsTimeGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SignalVsTimeGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(OverviewGlobals).TypeHandle);
         }
     }
 }

@@ -17,6 +17,13 @@ namespace Zalrotor.RF.Lancer.Sources
         /// </summary>
         SingleAcquisitionMultipleAcquisitionRef,
         MultipleAcquisitionNonReference,
+        // Values that no member above stands for.
+        Fast,
+        SetupNewCache,
+        UseExisting,
+        Preselect,
+        Narrowband,
+        Tweak,
     }
 
     /// <summary>
@@ -36,6 +43,20 @@ namespace Zalrotor.RF.Lancer.Sources
         HighestSFDR,
         ACPR,
         CalNorm,
+        // Values that no member above stands for.
+        Spectrum,
+        Demodulation,
+        Pulse,
+        Transient,
+        Audio,
+        // Other names that callers use for the values above.
+        Standard = Default,
+        Highest_SFDR = HighestSFDR,
+        Highest_SFDR_and_NF = HighestSFDR,
+        MinimizeDistortion = HighestSFDR,
+        Highest_NF = LowestNoise,
+        MinimizeNoise = LowestNoise,
+        Fastest = MinimizeSweep,
     }
 
     /// <summary>

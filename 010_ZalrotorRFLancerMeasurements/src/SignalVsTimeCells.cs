@@ -1,0 +1,36 @@
+using System;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.Measurements {
+    /// <summary>
+    /// Pairs the parameter cells of the frequency versus time measurement with the result cells built
+    /// from them.
+    /// </summary>
+    public class SignalVsTimeCells : IDisposable {
+        private FrequencyVsTimeParameterCells m_paramCells;
+        private SignalVsTimeResultCells m_resultCells;
+
+        private IRSASystem m_system;
+
+        public SignalVsTimeCells(IRSASystem sys, IAnalysis analysis, String name, ISignalVsTimeMeasurementInformation measurement) {
+            m_system = sys;
+            m_paramCells = new FrequencyVsTimeParameterCells(sys.ISDB as InstrumentStateDatabase, name, analysis, measurement);
+            m_resultCells = new SignalVsTimeResultCells(
+                sys.ISDB as InstrumentStateDatabase, name, analysis, m_paramCells, measurement);
+            // The result cells are given the parameter cells at construction; this sets the link
+            // back, so each side can reach the other.
+            m_paramCells.ResultCells = m_resultCells;
+        }
+
+        public FrequencyVsTimeParameterCells ParameterCells { get { return m_paramCells; } }
+
+        public SignalVsTimeResultCells ResultCells { get { return m_resultCells; } }
+
+        public void Dispose() {
+            // Dispose anything involved in event handling
+            if (m_paramCells != null) m_paramCells.Dispose();
+            if (m_resultCells != null) m_resultCells.Dispose();
+        }
+    }
+}

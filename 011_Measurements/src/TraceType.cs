@@ -1,0 +1,6 @@
+/// <summary> The I or the Q trace of the IQ versus time measurement. </summary>
+public enum TraceType
+{
+    ITrace,
+    QTrace
+}

@@ -1,0 +1,114 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Xunit;
+using Zalrotor.RF.RSA.PiNativeWrapperdll;
+
+namespace Stinger.Tests.Remote
+{
+    /// <summary>SCPI handlers called through Module1's Func_gpibBasicCmds_ wrappers, with the command
+    /// core's structures as the parser hands them over.</summary>
+    public unsafe class ScpiHandlerTests
+    {
+        private static readonly Type Module1 = typeof(CABase).Assembly.GetType("Module1");
+
+        private delegate void SetWrapper(CPSrun* cp, DTOListSrun* list, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status);
+        private delegate void QueryWrapper(CPSrun* cp, DTOListSrun* inlist, DTOListSrun* outlist, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status);
+
+        /// <summary>A command context whose structures the test owns.</summary>
+        private sealed class Command : IDisposable
+        {
+            public CPSrun* Cp;
+            public DTOListSrun* Input;
+            public DTOListSrun* Output;
+            public HeaderSrun* Header;
+            public DriverSrun* Driver;
+            public ParseStatusSrun* Status;
+            private StatusHandlerSrun* handler;
+
+            public Command()
+            {
+                Cp = Alloc<CPSrun>();
+                handler = Alloc<StatusHandlerSrun>();
+                Cp->f_1044 = handler;
+                Input = Alloc<DTOListSrun>();
+                Output = Alloc<DTOListSrun>();
+                Header = Alloc<HeaderSrun>();
+                Driver = Alloc<DriverSrun>();
+                Status = Alloc<ParseStatusSrun>();
+                ScpiCore.ConstructParseStatus(Status);
+            }
+
+            private static T* Alloc<T>() where T : unmanaged
+            {
+                T* p = (T*)Marshal.AllocHGlobal(sizeof(T));
+                *p = default(T);
+                return p;
+            }
+
+            /// <summary>Runs a set wrapper (cp, list, driver, header, status).</summary>
+            public void Set(int n)
+            {
+                ((SetWrapper)Delegate.CreateDelegate(typeof(SetWrapper), Wrapper(n)))(Cp, Input, Driver, Header, Status);
+            }
+
+            /// <summary>Runs a query wrapper (cp, inlist, outlist, driver, header, status).</summary>
+            public void Query(int n)
+            {
+                ((QueryWrapper)Delegate.CreateDelegate(typeof(QueryWrapper), Wrapper(n)))(Cp, Input, Output, Driver, Header, Status);
+            }
+
+            private static MethodInfo Wrapper(int n)
+            {
+                return Module1.GetMethod("Func_gpibBasicCmds_" + n, BindingFlags.Static | BindingFlags.NonPublic);
+            }
+
+            public void Dispose()
+            {
+                Marshal.FreeHGlobal((IntPtr)Cp);
+                Marshal.FreeHGlobal((IntPtr)handler);
+                Marshal.FreeHGlobal((IntPtr)Input);
+                Marshal.FreeHGlobal((IntPtr)Output);
+                Marshal.FreeHGlobal((IntPtr)Header);
+                Marshal.FreeHGlobal((IntPtr)Driver);
+                Marshal.FreeHGlobal((IntPtr)Status);
+            }
+        }
+
+        [Fact]
+        public void HandlerErrorReachesHandleExceptionAndTheErrorQueue()
+        {
+            using (Command set = new Command())
+            using (Command query = new Command())
+            {
+                // The reference level command without its parameter: the handler throws, the
+                // wrapper hands the exception to HandleException.
+                set.Set(82);
+                Assert.Equal((int)ErrorCodeSrun.ExecutionError, set.Status->f_2060);
+
+                // SYSTem:ERRor? reads it back off the queue: code, text.
+                query.Query(92);
+                Assert.Equal(2, query.Output->f_8196);
+                NrfDTO* code = (NrfDTO*)ScpiCore.GetDtoAt(query.Output, 0);
+                StringBufDTO* text = (StringBufDTO*)ScpiCore.GetDtoAt(query.Output, 1);
+                Assert.Equal((int)ErrorCodeSrun.ExecutionError, (int)code->f_24);
+                Assert.NotEqual(0, new string(text->f_36).Length);
+                Assert.Equal(1, query.Status->f_2048);
+            }
+        }
+
+        [Fact]
+        public void SetWithoutServerIsAnExecutionError()
+        {
+            using (Command set = new Command())
+            {
+                NrfDTO* value = (NrfDTO*)Marshal.AllocHGlobal(sizeof(NrfDTO));
+                ScpiCore.ConstructNrfDTO(value, -20.0, NumericOutputTypesSrun.NR3);
+                ScpiCore.AddDto(set.Input, (DTO*)value, set.Status);
+                set.Set(82);
+                Assert.Equal((int)ErrorCodeSrun.ExecutionError, set.Status->f_2060);
+                Assert.Equal("Server not running", new string(set.Status->f_0));
+            }
+        }
+    }
+}
