@@ -5,7 +5,6 @@ using System.Xml;
 using System.Collections.Generic;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.HardwareInterface;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis
 {

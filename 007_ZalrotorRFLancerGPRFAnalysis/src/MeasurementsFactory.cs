@@ -33,8 +33,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis
       // again.
       IEnabledOptions enabledOptions = system.Options.EnabledOptions;
 
-      bool gsm3gppOptionEnabled = enabledOptions.SoftwareOptionEnabled(SoftwareOption.Gsm);
-      bool pnOptionEnabled = enabledOptions.SoftwareOptionEnabled(SoftwareOption.PhaseNoise);
+      bool gsm3gppOptionEnabled = enabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.MCPR);
+      bool pnOptionEnabled = enabledOptions.SoftwareOptionEnabled((int)LancerSoftwareOptions.PhaseNoise);
 
       AddMeasInfo(typeof(ACPRMeasurement),
                  ACPRMeasurement.Information);

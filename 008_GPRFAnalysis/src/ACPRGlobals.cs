@@ -1,15 +1,10 @@
 using System;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Utilities;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Scpi;
 #if USE_PLUGINS_SHARED
-using Zalrotor.RF.RSA.Shared.ResultsFormatter;
 #else
-using Zalrotor.RF.DataToFile;
 #endif
-using Zalrotor.RF.Lancer.GPRFAnalysis.ACPRAnalysis;
 
 /// <summary>
 /// Summary description for ACPRGlobals.

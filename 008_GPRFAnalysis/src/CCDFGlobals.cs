@@ -2,15 +2,9 @@ using System;
 using System.Data;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Utilities;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Scpi;
 #if USE_PLUGINS_SHARED
-using PluginResultsFormatter = Zalrotor.RF.RSA.Shared.ResultsFormatter.PluginResultsFormatter;
-using BeltaraOutputFormatter = Zalrotor.RF.RSA.Shared.ResultsFormatter.BeltaraOutputFormatter;
-using Zalrotor.RF.RSA.Shared.ResultsFormatter;
 #else
-using Zalrotor.RF.DataToFile;
 #endif
 using Zalrotor.RF.Lancer.GPRFAnalysis.CCDF;
 

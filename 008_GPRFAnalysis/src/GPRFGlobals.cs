@@ -1,11 +1,8 @@
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Utilities;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Scpi;
 #if USE_PLUGINS_SHARED
 #else
-using BeltaraLogging = Zalrotor.RF.Lancer.Scpi.BeltaraLogging;
 #endif
 
 public class GPRFGlobals

@@ -1,14 +1,9 @@
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Utilities;
 using Zalrotor.RF.Lancer.Sources;
-using Zalrotor.RF.Lancer.Scpi;
 using Zalrotor.RF.Lancer.GPRFAnalysis.OBW;
 #if USE_PLUGINS_SHARED
-using Zalrotor.RF.RSA.Shared.ResultsFormatter;
-using PluginResultsFormatter = Zalrotor.RF.RSA.Shared.ResultsFormatter.PluginResultsFormatter;
 #else
-using Zalrotor.RF.DataToFile;
 #endif
 
 

@@ -27,18 +27,18 @@ namespace Zalrotor.RF.RSA.HI
       // bare unit.
       if (unitsType == UnitsType.Hz)
       {
-        // Suffixes are built from the enum name, for example "Hz", "kHz", "MHz" and "GHz".
-        return new LargeValuePrefixUnits(unitsType.ToString());
+        // Suffixes are built from the units display name, for example "Hz", "kHz", "MHz" and "GHz".
+        return new LargeValuePrefixUnits(AttributedEnum.ToString(unitsType));
       }
       else if (unitsType == UnitsType.dBm ||
         unitsType == UnitsType.Sec ||
         unitsType == UnitsType.dB)
       { 
-        return new SmallValuePrefixUnits(unitsType.ToString());
+        return new SmallValuePrefixUnits(AttributedEnum.ToString(unitsType));
       }
       
       // default to 'NoPrefixUnits'  for everything else
-      return new NoPrefixUnits(unitsType.ToString());
+      return new NoPrefixUnits(AttributedEnum.ToString(unitsType));
     }
 
   } // End of class UnitsCollection.

@@ -161,7 +161,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 
                 // Outside zoom-in mode this collection produces no lines, so Count and MaxCount
                 // become 0.
-                if (ZoomFactorMode == ZoomFactorMode.ZoomIn)
+                if (ZoomFactorMode == ZoomMode.In)
                 {
                     int offsetStep;
                     int length;
@@ -197,7 +197,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 m_availableRecordSets.RemoveAt(0);
             }
 
-            if (ZoomFactorMode == ZoomFactorMode.ZoomIn)
+            if (ZoomFactorMode == ZoomMode.In)
             {
                 int length;
                 int offsetStep;
@@ -263,7 +263,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return linesStatus;
             }
 
-            if (ZoomFactorMode == ZoomFactorMode.ZoomIn)
+            if (ZoomFactorMode == ZoomMode.In)
             {
                 IRecord record = null;
                 int errorCode;
@@ -443,7 +443,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             long totalAvailableLines = this.Count;
             int lineOffset = zoomIndex;
 
-            if (ZoomFactorMode == ZoomFactorMode.ZoomIn)
+            if (ZoomFactorMode == ZoomMode.In)
             {
                 IRecord record = m_recordSet.GetRecord(recordIndex);
 
@@ -533,7 +533,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             offsetStep = analysisLength;
             length = analysisLength;
 
-            if (ZoomFactorMode == ZoomFactorMode.ZoomIn)
+            if (ZoomFactorMode == ZoomMode.In)
             {
                 // ZoomFactor is one-based here, while GetZoomMultiple takes a zero-based index.
                 int zoomMultipleDefault = GetZoomMultiple(ZoomFactor - 1);

@@ -4,7 +4,6 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Shared;
-using DataSourceResult = Zalrotor.RF.RSA.Shared.DataSourceResult;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

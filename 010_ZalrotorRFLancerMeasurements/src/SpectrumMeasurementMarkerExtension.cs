@@ -139,15 +139,14 @@ namespace Zalrotor.RF.Lancer.Measurements
             #region IExtendedMarkerResult Members
 
             /// <summary>
-            /// The explicit interface members forward to the base class, adapting its out
-            /// parameters to the interface's ref parameters.
+            /// The explicit interface members forward to the base class.
             /// </summary>
-            void RSA.Shared.IExtendedMarkerResult.GetValue(ref bool valid, ref double val)
+            void RSA.Shared.IExtendedMarkerResult.GetValue(out bool valid, out double val)
             {
                 base.GetValue(out valid, out val);
             }
 
-            void RSA.Shared.IExtendedMarkerResult.GetDeltaValue(ref bool valid, ref double val)
+            void RSA.Shared.IExtendedMarkerResult.GetDeltaValue(out bool valid, out double val)
             {
                 base.GetDeltaValue(out valid, out val);
             }

@@ -1,6 +1,5 @@
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.Lancer.PulseResults;
 
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis

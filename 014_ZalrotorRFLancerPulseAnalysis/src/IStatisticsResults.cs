@@ -1,5 +1,4 @@
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.PulseResults;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.I3D.InterApp.RTSA;
 using Zalrotor.RF.Lancer;   // for results plugin access
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis

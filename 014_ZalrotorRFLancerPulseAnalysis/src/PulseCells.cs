@@ -1,8 +1,6 @@
 using System.Windows.Forms;
-using Zalrotor.RF.RSA.Shared.Stb;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.Calc;
 
 using PulseWrapperDLL = Zalrotor.RF.Lancer.PulseAnalysis;
 using DSPLWrapperDLL = Zalrotor.RF.Lancer.DsplWrapper;

@@ -3,7 +3,6 @@ using System.Threading;
 
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.Pulse;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;

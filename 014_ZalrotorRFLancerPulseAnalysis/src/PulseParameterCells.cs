@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Server.Utilities;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;

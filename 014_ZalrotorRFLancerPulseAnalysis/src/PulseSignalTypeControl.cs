@@ -4,8 +4,6 @@ using System.Drawing.Design;
 using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Configuration;
-using Zalrotor.RF.RSA.Shared.Plugins;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.Plugins;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

@@ -3,7 +3,6 @@ using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsShared.Wrappers;
 using System.ComponentModel;
 
 

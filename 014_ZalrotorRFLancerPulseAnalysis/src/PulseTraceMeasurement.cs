@@ -2,7 +2,6 @@ using System;
 using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.Sources;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.Lancer;

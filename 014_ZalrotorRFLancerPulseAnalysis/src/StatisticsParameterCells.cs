@@ -1,6 +1,5 @@
 using System;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.CellConstraints;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.PluginsShared;

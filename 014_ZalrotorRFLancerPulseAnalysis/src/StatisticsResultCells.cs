@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.Lancer.PulseResults;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis{
     ///<summary>Results for Statistics pulse analysis.</summary>

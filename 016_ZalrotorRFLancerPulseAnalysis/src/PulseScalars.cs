@@ -71,7 +71,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         FreqDeviation,						//Waveform for frequency deviation
         PhaseDeviation,						//Waveform for phase deviation
         FreqError,							//Waveform for frequency error
-        PhaseError							//Waveform for phase error
+        PhaseError,							//Waveform for phase error
+        Envelope,
+        Phase = PhaseDeviation,
     };
 
     public enum PulseIntensityMode
@@ -82,7 +84,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         LINEAR,
         SQUARE,
-        LOG
+        LOG,
+        Voltage = LINEAR,
+        Power = SQUARE,
     };
 
 }

@@ -33,6 +33,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         Avg,
         Min,
         Max,
+        Minimum = Min,
+        Maximum = Max,
+        Average = Avg,
     }
 
 }  // namespace zalrotor.rf.lancer.pulseanalysis

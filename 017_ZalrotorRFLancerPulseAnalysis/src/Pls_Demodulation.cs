@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.Lancer.PulseAnalysis.Internal;
 using Zalrotor.RF.RSA.Shared;
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
@@ -173,6 +172,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             MaxPulsesReached = 1,
             Continue = 2,
             Error = 3,
+            CompleteNoMoreFragments = MaxPulsesReached,
+            NormalNextFragment = Continue,
+            NextFragmentReachedDataLimit = InsufficientData,
+            NextFragmentReachedMemoryLimit = Error,
         }
     }
 }

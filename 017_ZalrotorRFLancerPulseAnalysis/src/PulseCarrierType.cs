@@ -10,5 +10,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         CW_F_HOP,
         LINEAR_FM,
         OTHER,
+        CwConstantPhase = CW,
+        CwChangingPhase = CW_UNKNOWN_PHASE,
+        LinearChirp = LINEAR_FM,
+        Other = OTHER,
     }
 }

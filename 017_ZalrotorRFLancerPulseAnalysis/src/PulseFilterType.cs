@@ -7,5 +7,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
     {
         PULSE_FILTER_NONE,
         PULSE_GAUSSIAN,
+        NoFilter = PULSE_FILTER_NONE,
+        Gaussian = PULSE_GAUSSIAN,
     }
 }

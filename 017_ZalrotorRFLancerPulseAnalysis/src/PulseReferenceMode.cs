@@ -7,5 +7,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
     {
         INDIVIDUAL,
         AVERAGE,
+        Independent = INDIVIDUAL,
+        PulseAverageAmplitude = AVERAGE,
     }
 }

@@ -108,10 +108,10 @@ namespace Zalrotor.RF.RSA.Server
             switch(mode)
             {
                 case MarkerNextPeakMode.NextRight:
-                    comparer = new DescendingXComparer();
+                    comparer = new AscendingXComparer();
                     break;
                 case MarkerNextPeakMode.NextLeft:
-                    comparer = new AscendingXComparer();
+                    comparer = new DescendingXComparer();
                     break;
                 case MarkerNextPeakMode.Higher:
                     comparer = new AscendingYComparer(this.FindNegativePeaks);
@@ -158,12 +158,12 @@ namespace Zalrotor.RF.RSA.Server
                 //need to compare current position to closest peak point
                 //current position points to the highest point we know about
                 int peakIndex = -1;
-                // Peaks are sorted away from the search direction, so the first one past position
-                // is the one closest to it.
+                // Peaks are sorted in the search direction, so the first one past position is the
+                // one closest to it.
                 for (int j = 0; j < peaks.Length; j++)
                 {
-                    if (mode == MarkerNextPeakMode.NextLeft && position < peaks[j].X ||
-                        mode == MarkerNextPeakMode.NextRight && position > peaks[j].X)
+                    if (mode == MarkerNextPeakMode.NextLeft && position > peaks[j].X ||
+                        mode == MarkerNextPeakMode.NextRight && position < peaks[j].X)
                     {
                         peakIndex = j;
                         break;

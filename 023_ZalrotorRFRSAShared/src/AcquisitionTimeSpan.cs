@@ -71,5 +71,18 @@ namespace Zalrotor.RF.RSA.Shared
 		{
 			get { return m_valid; }
 		}
+
+		/// <summary>
+		/// Two spans are the same when all their values are.
+		/// </summary>
+		public static bool operator ==(AcquisitionTimeSpan a, AcquisitionTimeSpan b)
+		{
+			return a.Equals(b);
+		}
+
+		public static bool operator !=(AcquisitionTimeSpan a, AcquisitionTimeSpan b)
+		{
+			return !a.Equals(b);
+		}
 	}
 }

@@ -126,7 +126,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         public string AppFilesDirectory
         {
-            get { return Path.Combine(@"C:\", m_appDir); }
+            get { return Path.Combine(Path.GetPathRoot(AppDomain.CurrentDomain.BaseDirectory), m_appDir); }
         }
 
         /// <summary>

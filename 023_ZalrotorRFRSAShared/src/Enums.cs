@@ -144,11 +144,11 @@ namespace Zalrotor.RF.RSA.Shared
       Export,
       // Values that no member above stands for.
       SDBMatlab,
-      Wav,
-      Tiq,
-      bitfields,
       // Other names that callers use for the values above.
       Native = Internal,
+      Wav = Internal,
+      Tiq = Legacy,
+      bitfields = Export,
    }
 
    /// <summary>

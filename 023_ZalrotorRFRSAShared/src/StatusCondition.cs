@@ -17,6 +17,12 @@ namespace Zalrotor.RF.RSA.Shared
 		public int Group;
 
 		/// <summary>
+		/// Conditions of a search node whose result has errors, or is no longer available.
+		/// </summary>
+		public static readonly StatusConditionInformation ChildContainsErrors = new StatusConditionInformation((int)LancerPIErrors.SearchResultNotEnabled);
+		public static readonly StatusConditionInformation ChildResultDisposed = new StatusConditionInformation((int)LancerPIErrors.SearchResultNotValid);
+
+		/// <summary>
 		/// Constructor for a status condition where the error corresponds to a PI error.
 		/// The message will be retrieved from the PI xml file, priority determined
 		/// from the error group, the flag will be false (meaning raise the condition)

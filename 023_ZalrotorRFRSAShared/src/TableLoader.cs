@@ -18,7 +18,10 @@ namespace Zalrotor.RF.RSA.Shared
         // valid file formats
         public enum Format
         {
-            CSV
+            CSV,
+            // Other names that callers use for the value above.
+            Ascii = CSV,
+            Limit = CSV
         }
 
         // CSV characters and strings

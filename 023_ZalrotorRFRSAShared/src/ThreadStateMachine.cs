@@ -61,7 +61,7 @@ namespace Zalrotor.RF.RSA.Shared
 		/// Starts the thread and waits until the machine has started.
 		/// </summary>
 		/// <returns>True when the thread initialized</returns>
-		protected bool Initialize()
+		public bool Initialize()
 		{
 			m_thread = new Thread(new ThreadStart(ThreadProc));
 			m_thread.Name = Name;

@@ -94,54 +94,6 @@ public unsafe partial class DspLibrary
         }
     }
 
-    /// <summary>Adjacent channel leakage ratio measurement: its averaging and guard band.</summary>
-    public struct ACLR
-    {
-        internal int m_handle;
-
-        public static void Destroy(ACLR* p)
-        {
-            if (p != null)
-            {
-                Handles.Remove(p->m_handle);
-                free(p);
-            }
-        }
-
-        /// <summary>How many spectra are averaged.</summary>
-        public static void SetAverageCount(ACLR* p, int n)
-        {
-            Handles.Get<AclrEngine>(p->m_handle).AverageCount = Math.Max(1, n);
-        }
-
-        /// <summary>Starts the average afresh.</summary>
-        public static void ResetAveraging(ACLR* p)
-        {
-            Handles.Get<AclrEngine>(p->m_handle).Averaged = 0;
-        }
-
-        /// <summary>RBWs kept clear of a channel edge: the RBW window's main lobe half width over its 3 dB width.</summary>
-        public static float GetRBWGuardFactor(ACLR* p)
-        {
-            AclrEngine e = Handles.Get<AclrEngine>(p->m_handle);
-            return (float)(e.MainLobeHalfWidthBins / DspMath.Bandwidth3dBBins(e.Window));
-        }
-    }
-
-    public struct Spurious
-    {
-        internal int m_handle;
-
-        public static void Destroy(Spurious* p)
-        {
-            if (p != null)
-            {
-                Handles.Remove(p->m_handle);
-                free(p);
-            }
-        }
-    }
-
     public struct GPDemodInterface
     {
         internal int m_handle;
@@ -227,12 +179,4 @@ public unsafe partial class DspLibrary
             }
         }
     }
-}
-
-internal class AclrEngine
-{
-    public int AverageCount = 1;
-    public int Averaged;
-    public DspLibrary.WindowType Window = DspLibrary.WindowType.BLACKMANHARRIS;
-    public double MainLobeHalfWidthBins = 4.0;
 }

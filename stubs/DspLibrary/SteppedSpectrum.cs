@@ -230,7 +230,7 @@ internal class SteppedSpectrumEngine
     }
 
     /// <summary>Moving average of the bins (in power) over the ratio of RBW to VBW.</summary>
-    private static double[] VideoFilter(double[] p, int width)
+    internal static double[] VideoFilter(double[] p, int width)
     {
         double[] r = new double[p.Length];
         int h = width / 2;
@@ -364,6 +364,29 @@ internal class SteppedSpectrumEngine
             }
         }
         return result;
+    }
+
+    /// <summary>
+    /// Power (watts) of the bins of the last view from low to high (absolute frequencies), over the
+    /// window's noise bandwidth, and the highest bin among them.
+    /// </summary>
+    public void BandPower(double low, double high, out double power, out double peak)
+    {
+        Segment seg = SegmentAt(m_viewStep);
+        int n = m_bins.Length;
+        double enbw = m_noiseBandwidth / m_binWidth;
+        power = 0;
+        peak = 0;
+        for (int k = 0; k < n; k++)
+        {
+            double f = seg.Center + (k - n / 2) * m_binWidth;
+            if (f >= low && f <= high)
+            {
+                power += m_bins[k];
+                peak = Math.Max(peak, m_bins[k]);
+            }
+        }
+        power /= enbw;
     }
 
     private Segment SegmentAt(int step)

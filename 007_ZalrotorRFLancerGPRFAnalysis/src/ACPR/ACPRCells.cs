@@ -2,11 +2,6 @@ using System;
 
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Measurements;
-using Zalrotor.RF.RSA.Measurements.HI;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Common;
-using Zalrotor.RF.Lancer.PluginsServer;
-using Zalrotor.RF.Lancer.DSP;
 
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR

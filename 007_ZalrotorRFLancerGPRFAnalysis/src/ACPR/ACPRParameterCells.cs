@@ -4,7 +4,6 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
     using Zalrotor.RF.Lancer.PluginsShared;
     using Zalrotor.RF.RSA.Server;
     using Zalrotor.RF.RSA.Shared;
-    using Zalrotor.RF.RSA.Shared.Plugins;
 
     /// <summary>
     /// ACPR Measurement parameter cells.

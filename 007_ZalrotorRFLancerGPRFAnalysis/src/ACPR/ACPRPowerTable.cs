@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Measurements.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR

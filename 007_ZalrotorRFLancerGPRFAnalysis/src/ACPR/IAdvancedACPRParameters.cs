@@ -1,5 +1,4 @@
 using System;
-using Zalrotor.RF.Lancer.Utilities;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR

@@ -4,8 +4,6 @@ using System.Drawing;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Common;
-using Zalrotor.RF.Lancer.DSP;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 

@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Measurements;
-using Zalrotor.RF.RSA.Measurements.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Common;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Utilities;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.Sources;
 

@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
 
-using Zalrotor.RF.Lancer.GPRFAnalysis.Shared;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.Shared.ChildForms;
-using Zalrotor.RF.RSA.Shared.Utilities;
-using Zalrotor.RF.RSA.IO;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 {

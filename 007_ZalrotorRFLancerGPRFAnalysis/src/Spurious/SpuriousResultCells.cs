@@ -3,8 +3,6 @@ using System;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.PluginsShared;
-using Zalrotor.RF.Lancer.PluginsServer;
-using Zalrotor.RF.Lancer.GPRFAnalysis.Common;
 
 namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 {

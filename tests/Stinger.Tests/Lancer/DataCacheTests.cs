@@ -41,7 +41,7 @@ namespace Stinger.Tests.Lancer
             }
         }
 
-        [Fact(Skip = "Mono 6.8 applies MONO_IOMAP to FileStream but not to Directory: the cache folder and file differ (see tools/requests/lancer.md); passes without MONO_IOMAP")]
+        [Fact]
         public void RecordSetsAreReadBackAndTheOldestMakesRoomWhenTheCacheWrapsRound()
         {
             List<int> removed = new List<int>();

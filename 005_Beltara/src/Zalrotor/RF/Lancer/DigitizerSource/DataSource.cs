@@ -1986,8 +1986,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			dataSetsHeader.Version = s_IQDataSaveRestoreVersion;
 			dataSetsHeader.SamplingFrequency = settings.SamplingFrequency;
 			dataSetsHeader.NumberSamples = (int)settings.AcquisitionSamples;
-			dataSetsHeader.SampleType = DataSamplesType.Int16;
-			dataSetsHeader.NumberFormat = DataNumberFormat.RI_TYPE;
+			dataSetsHeader.SampleType = DataSamplesType.IQ;
+			dataSetsHeader.NumberFormat = DataNumberFormat.Int32;
 			dataSetsHeader.Endian = DataNumberEndian.LittleEndian;
 			dataSetsHeader.Scaling = record.ScalingFactor;
 			dataSetsHeader.Timestamp = record.Timestamp.Time;

@@ -36,27 +36,33 @@ public class CCDFResultsBlk
     /// <summary>
     /// Average power
     /// </summary>
+    [CCDFPwrReadout("Average power", MetricPrefix.None, RoundMode.Decimal, 2, UnitsType.dBm)]
     public System.Single avePwr;
     /// <summary>
     /// Probability in Percentage
     /// </summary>
+    [CCDFPwrReadout("Average power probability", MetricPrefix.None, RoundMode.Decimal, 2, UnitsType.Percent)]
     public System.Single avePwrProb;
     /// <summary>
     /// P2AR
     /// </summary>
+    [CCDFPwrReadout("Peak-to-average ratio", MetricPrefix.None, RoundMode.Decimal, 2, UnitsType.dB)]
     public System.Single peak2AveRatio;
 
     /// <summary>
     /// X data in traceData
     /// </summary>
+    [CCDFdBSpecifyTracePoint("CCDF dB", MetricPrefix.None, RoundMode.Decimal, 2, UnitsType.dB)]
     public Zalrotor.RF.RSA.Shared.FloatArray xData;
     /// <summary>
     /// Y data in traceData
     /// </summary>
+    [CCDFdBSpecifyTracePoint("CCDF percent", MetricPrefix.None, RoundMode.Decimal, 4, UnitsType.Percent)]
     public Zalrotor.RF.RSA.Shared.FloatArray yData;
     /// <summary>
     /// The tabular results being displayed on the RSA.
     /// </summary>
+    [CCDFSixFactoryPoint("6 Factory-slected point", MetricPrefix.None, RoundMode.Decimal, 2, UnitsType.dB)]
     public Zalrotor.RF.RSA.Shared.FloatArray tabularResults;
 
     /// <summary>

@@ -1,7 +1,7 @@
+using System.Runtime.CompilerServices;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 #if USE_PLUGINS_SHARED
 #else
-using BeltaraProPIComWrapper = Zalrotor.RF.RSA.PiNativeWrapperdll.BeltaraProPIComWrapper;
 #endif
 
 
@@ -10,5 +10,18 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis
 {
     public class PI : IPI
     {
+        /// <summary>
+        /// Adds the GPRF grammar: the keyword maps of the Globals classes, whose static
+        /// constructors seal them into their native enum lists.
+        /// </summary>
+        public void AddPIGrammar()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(GPRFGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(ACPRGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(CCDFGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(OBWGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SpuriousGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(PhaseNoiseGlobals).TypeHandle);
+        }
     }
 }

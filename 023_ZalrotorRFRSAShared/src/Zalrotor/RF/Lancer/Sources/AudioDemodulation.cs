@@ -24,6 +24,7 @@ namespace Zalrotor.RF.Lancer.Sources
         /// reason needs its own Disabled* entry.
         /// </summary>
         Disabled,
+        NotInUse = Disabled,
         DisabledConfigError,
         DisabledIFOutOfAcqBW,
         DisabledPowerTriggerInUse,

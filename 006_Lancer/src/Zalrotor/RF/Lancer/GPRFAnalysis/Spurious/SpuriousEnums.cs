@@ -26,6 +26,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 		CISPRPeak = 8,
         RMS = 4,
         Positive = PlusPeak,
+        Peak = CISPRPeak,
+        RMS100 = CISPRAvg,
     }
 
     public enum Filter
@@ -35,6 +37,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         [ValueDescription("-6dB RBW (MIL)")]
         MIL6dB,
 		CISPR,
-        Gaussian = RBW
+        Gaussian = RBW,
+        GaussianIF = RBW,
+        FFT = MIL6dB
     }
 }
