@@ -499,7 +499,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 case PulseResultType.RepRate: return s.RepetitionRate;
                 case PulseResultType.DutyPct: return s.DutyCyclePct;
                 case PulseResultType.DutyRatio: return s.DutyCycle;
-                case PulseResultType.Ripple: return powerUnits.IsPower() ? s.TopRippleW : s.TopRippleV;
+                case PulseResultType.Ripple: return UnitsTypeHelper.IsPower(powerUnits) ? s.TopRippleW : s.TopRippleV;
                 case PulseResultType.Droop: return s.Droop;
                 case PulseResultType.PpPhase: return s.PulseToPulseCarrierPhase;
                 case PulseResultType.PpFreq: return s.PulseToPulseCarrierFreq;

@@ -59,8 +59,8 @@ namespace Zalrotor.RF.RSA.Server
       if (m_statusConditions != null)
       {
         // Remove all conditions as the state is no longer valid
-        m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildContainsErrors);
-        m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildResultDisposed);
+        m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildContainsErrors.Identifier);
+        m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildResultDisposed.Identifier);
       }
 
       Unsubscribe();
@@ -480,12 +480,12 @@ namespace Zalrotor.RF.RSA.Server
         if (resultContainsErrors)
           m_statusConditions.AddStatusCondition(StatusConditionInformation.ChildContainsErrors);
         else
-          m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildContainsErrors);
+          m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildContainsErrors.Identifier);
 
         if (resultDisposed)
           m_statusConditions.AddStatusCondition(StatusConditionInformation.ChildResultDisposed);
         else
-          m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildResultDisposed);
+          m_statusConditions.RemoveStatusCondition(StatusConditionInformation.ChildResultDisposed.Identifier);
       }
     }
 

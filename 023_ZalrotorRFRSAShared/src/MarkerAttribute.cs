@@ -19,6 +19,7 @@ namespace Zalrotor.RF.RSA.Shared {
         Translated,
         Anchored,
         Delta,
+        Value,
         // Other names that callers use for the values above.
         XValue = MarkerX,
         X = MarkerX,

@@ -17,11 +17,11 @@ namespace Zalrotor.RF.RSA.Shared {
         CenterDelta,
         Reference,
         ReferenceDelta,
+        Direct,
         // Other names that callers use for the values above.
         Peak = Maximum,
         PeakSearch = Maximum,
         NextPeak = LocalPeak,
-        Direct = None,
         NextPeakUp = NextLarger,
         Higher = NextLarger,
         PeakHigher = NextLarger,

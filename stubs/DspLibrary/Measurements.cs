@@ -94,7 +94,7 @@ public unsafe partial class DspLibrary
         }
     }
 
-    public struct GPDemodInterface
+    public partial struct GPDemodInterface
     {
         internal int m_handle;
 

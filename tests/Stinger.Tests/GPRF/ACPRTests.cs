@@ -68,7 +68,7 @@ namespace Stinger.Tests.GPRF
                 FloatArray power = Measure(dsp, segments, samples, f, a, p, out trace);
 
                 // main channel: the band's power; adjacent channels: more than 60 dB below it (dBc)
-                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.01)), Signals.dBm(power[0]), 0);
+                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.01)), Signals.dBm(power[0]), 0.3);
                 Assert.True(10 * Math.Log10(power[1] / power[0]) < -60);
                 Assert.True(10 * Math.Log10(power[2] / power[0]) < -60);
                 // the trace shows the band at the centre point and nothing 5 MHz off
@@ -93,7 +93,7 @@ namespace Stinger.Tests.GPRF
                 FloatArray trace;
                 FloatArray power = Measure(dsp, segments, samples, f, a, p, out trace);
 
-                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.02)), Signals.dBm(power[0]), 0);
+                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.02)), Signals.dBm(power[0]), 0.3);
                 Assert.Equal(0f, power[1]);
                 Assert.True(10 * Math.Log10(power[2] / power[0]) < -60);
                 Assert.True(10 * Math.Log10(power[3] / power[0]) < -60);

@@ -60,13 +60,13 @@ namespace Stinger.Tests.GPRF
                 dsp.GetGaussRefResults(gauss);
 
                 // average power of 0.01 V rms per component into 50 ohm: 2e-4/100 W = -27 dBm
-                Assert.Equal(-27.0, results.avePwr, 1);
-                Assert.Equal(100 / Math.E, results.avePwrProb, 0);
+                Assert.Equal(-27.0, results.avePwr, 0.1);
+                Assert.Equal(100 / Math.E, results.avePwrProb, 0.5);
                 foreach (double percent in new[] { 10.0, 1.0, 0.1 })
                 {
-                    Assert.Equal(At(gauss.xData, gauss.yData, percent), At(results.xData, results.yData, percent), 1);
+                    Assert.Equal(At(gauss.xData, gauss.yData, percent), At(results.xData, results.yData, percent), 0.15);
                 }
-                Assert.Equal(10 * Math.Log10(Math.Log(100)), results.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.CCDFSixFactoryPointAt1Percent), 1);
+                Assert.Equal(10 * Math.Log10(Math.Log(100)), results.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.CCDFSixFactoryPointAt1Percent), 0.15);
             }
         }
 
@@ -84,8 +84,8 @@ namespace Stinger.Tests.GPRF
                 dsp.Apply(new IQArray(iq));
                 CCDFResultsBlk results = new CCDFResultsBlk();
                 dsp.GetCCDFResults(results);
-                Assert.Equal(3.01, results.peak2AveRatio, 1);
-                Assert.Equal(DspPower(0.1 / Math.Sqrt(2)), results.avePwr, 1);
+                Assert.Equal(3.01, results.peak2AveRatio, 0.05);
+                Assert.Equal(DspPower(0.1 / Math.Sqrt(2)), results.avePwr, 0.1);
 
                 // Reset starts a new accumulation: a constant envelope then has no peak above average
                 dsp.Reset();
@@ -96,7 +96,7 @@ namespace Stinger.Tests.GPRF
                 }
                 dsp.Apply(new IQArray(iq));
                 dsp.GetCCDFResults(results);
-                Assert.Equal(0.0, results.peak2AveRatio, 1);
+                Assert.Equal(0.0, results.peak2AveRatio, 0.01);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Stinger.Tests.GPRF
 
                 // a flat band from +0.2 to +2.2 MHz off the centre, two windows
                 double[] f, a, p;
-                Signals.Band(cf + 0.2e6, cf + 2.2e6, 20e3, 0.01, new Random(1), out f, out a, out p);
+                Signals.Band(cf + 0.2e6, cf + 2.2e6, 10e3, 0.01, new Random(1), out f, out a, out p);
                 IQArray iq = Signals.Tones(cf, fs, 2 * window, f, a, p);
                 for (int w = 0; w < 2; w++)
                 {
@@ -40,7 +40,7 @@ namespace Stinger.Tests.GPRF
                 Assert.Equal(2e6, bw, 50e3);
                 Assert.Equal(cf + 0.2e6, left, 50e3);
                 Assert.Equal(cf + 2.2e6, right, 50e3);
-                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.01)), power, 0);
+                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.01)), power, 0.3);
 
                 float error;
                 dsp.GetFrequencyErrorResult(out error);

@@ -54,7 +54,7 @@ namespace Stinger.Tests.GPRF
                 Assert.Equal(1.02e9, plans[1].TraceStartFrequency[0] + peak * step, 30e3);
                 Assert.InRange(trace[peak], -51.0, -49.0);
 
-                Assert.Equal(-10.0, Signals.dBm(dsp.GetCarrierPower(0)), 0);
+                Assert.Equal(-10.0, Signals.dBm(dsp.GetCarrierPower(0)), 0.5);
             }
         }
 

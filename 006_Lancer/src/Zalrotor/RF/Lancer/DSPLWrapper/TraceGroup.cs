@@ -1,0 +1,13 @@
+namespace Zalrotor.RF.Lancer.DSPLWrapper
+{
+    /// <summary>The acquisitions (segments) of one band of a phase noise plan.</summary>
+    public class TraceGroup
+    {
+        public TraceSegment[] Segments;
+
+        public TraceGroup(TraceSegment[] segments)
+        {
+            Segments = segments;
+        }
+    }
+}
