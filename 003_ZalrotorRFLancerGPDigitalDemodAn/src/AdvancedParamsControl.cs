@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 
 using Zalrotor.RF.Lancer.DSPLWrapper;
 

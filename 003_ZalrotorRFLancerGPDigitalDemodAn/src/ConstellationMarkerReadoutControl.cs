@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Zalrotor.RF.Mixer;
 using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;

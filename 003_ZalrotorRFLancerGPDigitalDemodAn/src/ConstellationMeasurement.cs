@@ -3,7 +3,6 @@ using System.Drawing;
 
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.PluginsShared;
 
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.DSPLWrapper;

@@ -1,7 +1,6 @@
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Shared = Zalrotor.RF.RSA.Shared;
-using EE = Zalrotor.RF.RSAServer.ExceptionExtensions;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {

@@ -176,7 +176,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                         Results.FrequencyError.SetValue(freqErr, timing);
                         Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
-                        Results.TriggerPosition.SetValue(m_demodMeasurement.TriggerPosition, timing, UnitsType.Seconds);
+                        Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timing, UnitsType.Seconds);
 
                         // Trace time span uses the actual vector length, which may differ from the
                         // scalar span.

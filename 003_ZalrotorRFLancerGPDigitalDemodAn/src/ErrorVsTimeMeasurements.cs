@@ -1,12 +1,7 @@
 #region Using directives
 using System.Runtime.CompilerServices;
-using Zalrotor.RF.DSPLWrapper;
 using Zalrotor.RF.RSA;
 using Zalrotor.RF.RSA.Shared;
-using Zalrotor.RF.RSA.GeneralPurpose;
-using Zalrotor.RF.RSA.GeneralPurpose.DigitalDemod;
-using Zalrotor.RF.RSA.GeneralPurpose.Shared;
-using Zalrotor.RF.RSA.GeneralPurpose.DigitalDemod.Shared;
 #endregion
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
-using Zalrotor.RF.RSA.MarkerUpdates.View;
 using Zalrotor.RF.Lancer.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {

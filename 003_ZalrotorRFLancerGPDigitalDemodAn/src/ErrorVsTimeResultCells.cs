@@ -2,8 +2,6 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
-using EE = Zalrotor.RF.RSAServer.ExceptionExtensions;
-using SRP = Zalrotor.RF.RSAServer.SystemResourcesProvider;
 using Server = Zalrotor.RF.RSA.Server;
 using Shared = Zalrotor.RF.RSA.Shared;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.PluginsShared;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {

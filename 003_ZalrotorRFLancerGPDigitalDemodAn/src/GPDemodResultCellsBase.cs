@@ -1,7 +1,6 @@
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Shared = Zalrotor.RF.RSA.Shared;
-using SRP = Zalrotor.RF.RSAServer.SystemResourcesProvider;
 using Server = Zalrotor.RF.RSA.Server;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis

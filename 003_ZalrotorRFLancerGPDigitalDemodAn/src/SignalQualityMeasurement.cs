@@ -6,7 +6,6 @@ using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
-using Zalrotor.RF.RSA.UCShared.View;
 
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 	//============================================================================

@@ -1,6 +1,4 @@
-using RSA;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
-using Zalrotor.RF.RSA.PiSharpWrapperdll;
 
 public class ConstellationGlobals
 {

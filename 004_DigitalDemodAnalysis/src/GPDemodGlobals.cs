@@ -1,5 +1,3 @@
-using RSA;
-using Zalrotor.RF.RSA.PiSharpWrapperdll;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 
 public class GPDemodGlobals

@@ -1,4 +1,3 @@
-using Zalrotor.RF.RSA.PiSharpWrapperdll;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 
 public class SignalQualityGlobals{   

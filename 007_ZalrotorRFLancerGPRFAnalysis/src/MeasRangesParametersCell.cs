@@ -511,7 +511,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis
 			}
 			// This runs on every Update, so listeners see AnyRangeFrequencyChanged even when
 			// nothing moved.
-			Changed(reason);
+			Changed((ChangeReason)reason);
 		}
 
 		private Dictionary<string, PropertyValue[]> GetRangesProperties(bool pretty)

@@ -13,6 +13,18 @@ namespace Zalrotor.RF.RSA.HI
     Data = 2,
     Overlay = 3,
     Readout = 4,
+    // Other names that callers use for the planes above.
+    rpGraphBackground = Background,
+    PlotBackground = Background,
+    Static = Background,
+    Graph = Graticule,
+    SelectedPlane = Graticule,
+    Bitmap = Data,
+    Consumer = Overlay,
+    SubplotDecorations = Overlay,
+    PlaneFront = Overlay,
+    TopOnly = Readout,
+    TransparentForeground = Readout,
   }
   /// <summary>
   /// Interface defining able to provide a reference plot.

@@ -448,7 +448,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (x.Valid)
             {
                 if (x.Info.DomainID == MarkerX.Amplitude.DomainID)
-                    convXVal = AmplitudeConverter.convert((decimal)x.XValue, amplitudeUnits, toUnits);
+                    convXVal = (double)AmplitudeConverter.convert((decimal)x.XValue, amplitudeUnits, toUnits);
             }
 
             return convXVal;
@@ -461,7 +461,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (x.Valid)
             {
                 if (x.Info.DomainID == MarkerX.Amplitude.DomainID)
-                    convXVal = AmplitudeConverter.convert((decimal)x.XValue, fromUnits, amplitudeUnits);
+                    convXVal = (double)AmplitudeConverter.convert((decimal)x.XValue, fromUnits, amplitudeUnits);
             }
 
             return convXVal;

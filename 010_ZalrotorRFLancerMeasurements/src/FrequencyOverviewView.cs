@@ -58,9 +58,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.Parameters = m.Parameters;
 			this.Results = m.Results;
 
-            ILancerSystem system = RSASystem as ILancerSystem;
+            ILancerSystem lancerSystem = RSASystem as ILancerSystem;
 			
-			IGlobalHIParameters gParams = system.GlobalHIParameters;
+			IGlobalHIParameters gParams = lancerSystem.GlobalHIParameters;
 
 			// Ties the plot to the results-consumed parameter for this measurement.
 			this.plot.ResultsToSynchronize = this.GetResultsConsumedParameter(measurement);

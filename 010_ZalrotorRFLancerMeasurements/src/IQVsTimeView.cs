@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.RSA.Shared;
+using TraceInformation = Zalrotor.RF.Lancer.PluginsShared.TimePlot.TraceInformation;
 
 namespace Zalrotor.RF.Lancer.Measurements
 {

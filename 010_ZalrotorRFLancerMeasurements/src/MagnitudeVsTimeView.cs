@@ -2,6 +2,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 {
     using System.Drawing;
     using Zalrotor.RF.RSA.Shared;
+    using Zalrotor.RF.Lancer.PluginsShared;
 
     /// <summary>
     /// This class implements magnitude vs. time

@@ -17,5 +17,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         SpectrumLength = 2,
         [ValueDescription("Spectrum Offset")]
         SpectrumOffset = 3,
+        RBW = 4,
     }
 }

@@ -41,8 +41,8 @@ namespace  Zalrotor.RF.Lancer.Measurements
             if (strips == null || parameters == null)
                     return;
 
-            int newVscale = RSA.RSAMath.RoundInt(parameters.VerticalZoomWindow.Scale.ValueDecimal);
-            int newVoffset = RSA.RSAMath.RoundInt(parameters.VerticalZoomWindow.Offset.ValueDecimal);
+            int newVscale = RSA.Shared.RSAMath.RoundInt(parameters.VerticalZoomWindow.Scale.ValueDecimal);
+            int newVoffset = RSA.Shared.RSAMath.RoundInt(parameters.VerticalZoomWindow.Offset.ValueDecimal);
 
             // With zoom and offset unchanged since the last redraw, the cached strips are drawn as
             // they are.
@@ -71,7 +71,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
         {
             // Pivot strip index counted from the top, on the same 2-pixel base as the drawing
             // rows: with StripCount 100 and pivot 10, p = 2 + 100 - 10 - 1 = 91.
-            int p = 2 + StripCount - RSA.RSAMath.RoundInt(parameters.VerticalZoomWindow.PivotPosition) - 1;
+            int p = 2 + StripCount - RSA.Shared.RSAMath.RoundInt(parameters.VerticalZoomWindow.PivotPosition) - 1;
                    
             if (curScale > vscale)
             {
@@ -246,7 +246,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
         {
             // The offset is rounded to whole lines because strips are indexed by whole line
             // numbers.
-            voffset = RSA.RSAMath.RoundInt(parameters.VerticalOffset.ValueDecimal);
+            voffset = RSA.Shared.RSAMath.RoundInt(parameters.VerticalOffset.ValueDecimal);
             Erase();
         }
 
@@ -254,7 +254,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
         {
             // The scale is only stored here; the zoom itself is applied in Draw when it differs
             // from the window scale.
-            vscale = RSA.RSAMath.RoundInt(parameters.VerticalScale.ValueDecimal);            
+            vscale = RSA.Shared.RSAMath.RoundInt(parameters.VerticalScale.ValueDecimal);            
         }
 
         private void ColorMapping_ValueChanged(object sender, EventArgs e)
@@ -264,7 +264,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
             if (parameters == null || hiparameters == null)
                 return;
 
-            ColorScheme.Scheme c = hiparameters.IntensityColorGradient.Value;
+            RSA.Shared.IntensityColor c = hiparameters.IntensityColorGradient.Value;
             converter.ColorScheme = c;
             converter.ValueMin = (float)parameters.ColorMappingMinY.Value;
             converter.ValueMax = (float)parameters.ColorMappingMaxY.Value;
@@ -280,7 +280,7 @@ namespace  Zalrotor.RF.Lancer.Measurements
 
         private void result_NewLines(object sender, EventArgs e)
         {
-            RSA.ClientNotifyArgs arg = e as RSA.ClientNotifyArgs;
+            RSA.Shared.ClientNotifyArgs arg = e as RSA.Shared.ClientNotifyArgs;
             // The cast assumes the NewLines notification always carries a NewLinesEventArg; any
             // other argument throws.
             NewLinesEventArg arg2 = arg.Argument as NewLinesEventArg;

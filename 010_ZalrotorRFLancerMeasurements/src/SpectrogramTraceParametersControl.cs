@@ -4,6 +4,7 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.Lancer.PluginsShared;
 
 
 namespace Zalrotor.RF.Lancer.Measurements

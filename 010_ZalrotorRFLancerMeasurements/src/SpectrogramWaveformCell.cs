@@ -808,6 +808,10 @@ namespace Zalrotor.RF.Lancer.Measurements
                 return currentRange;
             }
         }
+        LineRange ISpectrogramResultInternal.ValidRange
+        {
+            get { return RangeOfLines; }
+        }
         /// <summary>
         /// Gets valid time range.
         /// </summary>

@@ -9,6 +9,8 @@ using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.Lancer.DSPLWrapper;
+using Trace = Zalrotor.RF.RSA.Shared.Trace;
+using CISPRPieceDetectorType = Zalrotor.RF.Lancer.DSPLWrapper.DetectorType;
 
 
 // PRQA S 0303 EOF #0303 -> PRQA S 0311 NamespaceContainsOtherStuff
@@ -442,7 +444,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                         // This advances the sequencer. finished means all datasets for one result
                         // are accumulated. doneProcessingCISPRPieces ends the outer loop.
-                        m_cisprSequencer.NextData(iqSource, out int acqStartAfter, out int acqLenAfter,
+                        m_cisprSequencer.NextData(iqSource, out bool beginNewTuningSet, out bool beginFirstTuningSet,
                             out finished, out doneProcessingCISPRPieces);
 
                         if (m_cisprSequencer.GetProgressMessage(out string progressMsg))

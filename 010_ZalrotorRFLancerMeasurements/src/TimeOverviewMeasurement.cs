@@ -201,16 +201,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 case TimingReference.TriggerToPre:
                     startTime = 0;
-                    horiCenterTime = iq.TriggerPosition;
+                    horiCenterTime = (double)iq.TriggerPosition;
                     break;
                 case TimingReference.PreToTrigger:
                 case TimingReference.TriggerToPost:
-                    startTime = (-iq.TriggerPosition);
+                    startTime = (double)(-iq.TriggerPosition);
                     horiCenterTime = 0;
                     break;
             }
 
-            double triggerPositionSubsampleRemainder = base.GetTriggerPositionSubsampleRemainder(iq);
+            double triggerPositionSubsampleRemainder = (double)base.GetTriggerPositionSubsampleRemainder(iq);
 
             double xStop = startTime + (fullLength - 1) * sampleInterval;
             // The whole X axis is moved by the trigger's sub-sample remainder, so time zero lines

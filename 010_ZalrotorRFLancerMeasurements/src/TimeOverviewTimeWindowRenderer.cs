@@ -31,7 +31,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             OverviewControl overviewControl = this.parameters.ControlParameter.Value;
             double startFreq = 0, endFreq = 0;
-            using (ISDBTransaction trans = RSASystem.System.ISDB.BeginTransaction())
+            using (ITransaction trans = RSASystem.System.ISDB.BeginTransaction())
             {
                 // With the overview driven by RBW or analysis offset, or with spectrum mode off,
                 // the band follows the analysis window; otherwise it follows the spectrum window.

@@ -3,7 +3,6 @@ using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
 using PulseWrapperDLL = Zalrotor.RF.Lancer.PulseAnalysis;
-using DSPLWrapperDLL = Zalrotor.RF.Lancer.DsplWrapper;
 
 namespace Zalrotor.RF.Lancer.PulseAnalysis
 {

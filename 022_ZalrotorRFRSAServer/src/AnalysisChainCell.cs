@@ -8,7 +8,7 @@ using Zalrotor.RF.RSA.Shared;
 
 namespace Zalrotor.RF.RSA.Server
 {
-    public class AnalysisChainCell : Cell, IAnalysisChainParameter
+    public class AnalysisChainCell : Cell, IAnalysisChainParameter, IAnalysisChainInternal
     {
         public AnalysisChainCell(InstrumentStateDatabase db, Identifier identifier, string analysisType, string initParam, AcquisitionSourceInformation sourceToConnect, NotifyPriority priority)
             : base(db, identifier.ToString())

@@ -415,6 +415,17 @@ namespace Zalrotor.RF.RSA.Server
             get { return m_notifyParent; }
             set { m_notifyParent = value; }
         }
+
+        /// <summary>
+        /// The topmost ancestor of this cell; null when it has no parent.
+        /// </summary>
+        public Cell FindRootAncestor()
+        {
+            Cell root = m_parent;
+            while (root != null && root.Parent != null)
+                root = root.Parent;
+            return root;
+        }
         #endregion
 
         #region Dependencies
@@ -542,6 +553,14 @@ namespace Zalrotor.RF.RSA.Server
         {
             get { return m_touchable; }
             set { m_touchable = value; }
+        }
+
+        /// <summary>
+        /// True while the database restores (or defaults) a setup into its cells.
+        /// </summary>
+        protected bool RestoringSetup
+        {
+            get { return ISDB.RestoreInProgress != SaveSubset.None; }
         }
 
         /// <summary>

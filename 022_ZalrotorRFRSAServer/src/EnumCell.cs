@@ -9,6 +9,9 @@ namespace Zalrotor.RF.RSA.Server {
   /// kept inside an allowed range that starts as every declared member.
   /// </summary>
   public class EnumCell<T> : Cell, IEnumParameter<T> {
+    public EnumCell(InstrumentStateDatabase db, string name, T value)
+        : this(db, name, value, value) {
+    }
     public EnumCell(InstrumentStateDatabase db, string name, T initialValue, T defaultValue)
         : base(db, name) {
       Initialize(initialValue, defaultValue, NotifyPriority.StatePriority);

@@ -358,7 +358,21 @@ namespace Zalrotor.RF.RSA.Server
             /// <summary>
             /// link the auto state
             /// </summary>
-            Auto = 0x40
+            Auto = 0x40,
+            ValueAndRange = Value | Range,
+            FromASetting = Value,
+            Both = Range,
+            Max = Maximum,
+            Min = Minimum,
+            LinkedCell = Range,
+            LinkedParameter = DisplayAttributes,
+            IncrementalInfo = IncrementSize,
+            UnitsInfo = DisplayAttributes,
+            Units = DisplayAttributes,
+            LimitsInfo = Range,
+            ValueAndIsLocked = Value | Auto,
+            // The default value; no link follows it.
+            DefaultValue = 0x80,
         };
 
         /// <summary>

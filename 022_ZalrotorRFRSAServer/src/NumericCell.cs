@@ -224,6 +224,16 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
+        /// Constructor, initial and default value 0, the range at its widest setting.
+        /// </summary>
+        /// <param name="db">The Database to add this cell to.</param>
+        /// <param name="name">The name of the cell to add</param>
+        public NumericCell(InstrumentStateDatabase db, String name)
+            : this(db, name, 0m, 0m)
+        {
+        }
+
+        /// <summary>
         /// Constructor, initializes the range to its widest setting, and default increment
         /// policy to fixed, with increment size of 1.0.
         /// </summary>
@@ -2819,7 +2829,10 @@ namespace Zalrotor.RF.RSA.Server
             /// <summary>
             /// never quantizes value in NumericCellEx to increment size
             /// </summary>
-            Never
+            Never,
+            NextLowerIncrement = Always,
+            Increment = Always,
+            Auto = Always,
         }
         #endregion
         #endregion

@@ -40,6 +40,8 @@ namespace Zalrotor.RF.RSA.Server
 
 		private int m_myTid;
 
+		private ApplicationContext m_loopContext = new ApplicationContext();
+
 		#endregion
 
 		#region Public members
@@ -72,7 +74,7 @@ namespace Zalrotor.RF.RSA.Server
 			// Application.Run can return without shutdown being requested, so the message loop is
 			// re-entered until ShuttingDown is set.
 			while(!sys.ShuttingDown)
-				Application.Run();
+				Application.Run(sys.m_loopContext);
 
 			Application.ThreadException -= new System.Threading.ThreadExceptionEventHandler(Application_ThreadException);
 
@@ -107,7 +109,7 @@ namespace Zalrotor.RF.RSA.Server
 					ShutdownSystem(this);
 					// ExitThread ends the message loop; Run then calls ShutdownSystem again, which
 					// returns early because ShutdownComplete is set.
-					Application.ExitThread();
+					ExitLoop();
 				}
 				else
 					m_shutdownDelegate.BlindInvoke(null);
@@ -170,8 +172,18 @@ namespace Zalrotor.RF.RSA.Server
 			if (!ShuttingDown)
 			{
 				ShuttingDown = true;
-				Application.ExitThread();
+				ExitLoop();
 			}
+		}
+
+		private void ExitLoop()
+		{
+			// Mono posts the quit to the loop's main form, and without one to the first
+			// thread that made a window, so the loop gets a form of this thread.
+			Form quitTarget = new Form();
+			IntPtr handle = quitTarget.Handle;
+			m_loopContext.MainForm = quitTarget;
+			Application.ExitThread();
 		}
 
 		private delegate void ShutdownHandler();

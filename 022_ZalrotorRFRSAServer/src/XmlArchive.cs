@@ -124,9 +124,6 @@ namespace Zalrotor.RF.RSA.Server
         {
             m_reader.MoveToContent();
             int depth = m_reader.Depth;
-            // At an end tag the current element is already over.
-            if (m_reader.NodeType == XmlNodeType.EndElement)
-                depth++;
             while (!m_reader.EOF && m_reader.NodeType != XmlNodeType.None)
             {
                 if (m_reader.NodeType == XmlNodeType.Element)

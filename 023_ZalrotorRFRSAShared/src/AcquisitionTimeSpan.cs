@@ -10,22 +10,23 @@ namespace Zalrotor.RF.RSA.Shared
 	[Serializable]
 	public struct AcquisitionTimeSpan
 	{
-		private TimeStamp m_timeReference;
-		private double m_start;
-		private double m_length;
-		private int m_recordId;
-		private int m_recordSetId;
+		// Fields, not properties: measurements fill a span in place and pass Start by ref.
+		public TimeStamp TimeReference;
+		public double Start;
+		public double Length;
+		public int RecordId;
+		public int RecordSetId;
 		private bool m_valid;
 
 		private static AcquisitionTimeSpan s_invalid = new AcquisitionTimeSpan();
 
 		public AcquisitionTimeSpan(TimeStamp timeReference, double start, double length, int recordId, int recordSetId)
 		{
-			m_timeReference = timeReference;
-			m_start = start;
-			m_length = length;
-			m_recordId = recordId;
-			m_recordSetId = recordSetId;
+			TimeReference = timeReference;
+			Start = start;
+			Length = length;
+			RecordId = recordId;
+			RecordSetId = recordSetId;
 			m_valid = true;
 		}
 
@@ -37,39 +38,17 @@ namespace Zalrotor.RF.RSA.Shared
 			get { return s_invalid; }
 		}
 
-		public TimeStamp TimeReference
-		{
-			get { return m_timeReference; }
-		}
-
-		public double Start
-		{
-			get { return m_start; }
-		}
-
-		public double Length
-		{
-			get { return m_length; }
-		}
-
 		public double End
 		{
-			get { return m_start + m_length; }
+			get { return Start + Length; }
 		}
 
-		public int RecordId
-		{
-			get { return m_recordId; }
-		}
-
-		public int RecordSetId
-		{
-			get { return m_recordSetId; }
-		}
-
+		/// <summary>
+		/// A span filled in field by field is valid once it differs from the invalid span.
+		/// </summary>
 		public bool Valid
 		{
-			get { return m_valid; }
+			get { return m_valid || !Equals(s_invalid); }
 		}
 
 		/// <summary>

@@ -427,9 +427,9 @@ namespace Zalrotor.RF.RSA.Shared
         public TransactionException(string msg) : base(msg) { }
     }
 
-    public class UnitsTypeHelper
+    public static class UnitsTypeHelper
     {
-        public static bool IsLogaramithic(UnitsType units)
+        public static bool IsLogaramithic(this UnitsType units)
         {
             bool res = false;
             Type t = typeof(UnitsType);

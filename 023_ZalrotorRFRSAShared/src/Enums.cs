@@ -102,6 +102,11 @@ namespace Zalrotor.RF.RSA.Shared
       Center = MarkerToCenter,
       NextPeak = NextRightLeft,
       DeltaMarkers = Delta,
+      YPeak = MinimumMaximum,
+      XPeak = NextRightLeft,
+      SearchOnTrace1 = All,
+      SearchOnTrace2 = All,
+      SearchOnTrace3 = All,
    }
 
    /// <summary>

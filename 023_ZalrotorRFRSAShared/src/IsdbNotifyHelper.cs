@@ -88,9 +88,9 @@ namespace Zalrotor.RF.RSA.Shared
 			return Add(target, DefaultEventName, handler, true);
 		}
 
-		public IDisposable Add(object target, EventHandler handler, bool initialize)
+		public IDisposable Add(object target, EventHandler handler, bool doFirst)
 		{
-			return Add(target, DefaultEventName, handler, initialize);
+			return Add(target, DefaultEventName, handler, doFirst);
 		}
 
 		public IDisposable Add(object target, string eventName, EventHandler handler)

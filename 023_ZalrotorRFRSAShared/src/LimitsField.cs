@@ -296,6 +296,12 @@ namespace Zalrotor.RF.RSA.Shared
         [ValueDescription("dBc/Hz")]
         [LogUnits]
         DecibelsPerHertz = dBcPerHz,
+        [ValueDescription("dBc/Hz")]
+        [LogUnits]
+        PplusHz = dBcPerHz,
+        [ValueDescription("dBm/Hz")]
+        [LogUnits]
+        MplusHz = dBmPerHz,
         [ValueDescription("Percent")]
         PERCENT = Percent,
         [ValueDescription("°")]

@@ -8,8 +8,6 @@ namespace Zalrotor.RF.RSA.Shared {
         Beginning,
         Undefined,
         // Values that no member above stands for.
-        Log,
-        Linear,
         Decimal,
         Integer,
         // Other names that callers use for the values above.
@@ -22,14 +20,18 @@ namespace Zalrotor.RF.RSA.Shared {
         Middle = Mid,
         None = Undefined,
         // Values that no member above stands for.
-        AlwaysDigitWide,
+        AlwaysDigitWide = Integer + 1,
         AlwaysDigitWidePlus,
         PercentRange,
         Relative,
         Aligned,
+        Value,
         // Other names that callers use for the values above.
         Bottom = Beginning,
         Top = End,
         OFFSET_FROM_REF = Mid,
+        // Log scales hold the top of graph (the reference level), linear ones the bottom.
+        Log = End,
+        Linear = Beginning,
     }
 }

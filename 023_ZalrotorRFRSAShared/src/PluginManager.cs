@@ -83,6 +83,9 @@ namespace Zalrotor.RF.RSA.Shared
             AppDomainSetup loaderSetup = new AppDomainSetup();
             loaderSetup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
             loaderSetup.PrivateBinPath = AppDomain.CurrentDomain.RelativeSearchPath;
+            // A shadow-copying host (a test runner) has its core types from the shadow copies; the
+            // plug-in domain must see the same ones, or no plug-in type matches the criteria.
+            loaderSetup.ShadowCopyFiles = AppDomain.CurrentDomain.SetupInformation.ShadowCopyFiles;
 
             // Create domain to host the plugins
             domain1 = AppDomain.CreateDomain(

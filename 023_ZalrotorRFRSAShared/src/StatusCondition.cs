@@ -94,6 +94,11 @@ namespace Zalrotor.RF.RSA.Shared
 		private static IPIErrorCollection s_piErrors;
 
 		/// <summary>
+		/// Identifier of the condition raised for a setup from the user interface that cannot be applied.
+		/// </summary>
+		public const int UIError = (int)LancerPIErrors.SetupFailure;
+
+		/// <summary>
 		/// Creates and initializes a new instance of the StatusCondition class
 		/// </summary>
 		public StatusCondition()

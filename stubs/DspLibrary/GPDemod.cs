@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Numerics;
+using MathNet.Numerics.IntegralTransforms;
 
 public unsafe partial class DspLibrary
 {
@@ -330,17 +331,30 @@ internal unsafe class GPDemodEngine
         }
         else
         {
-            // M-th power law: the symbols raised to M lose their modulation; their rotation per
-            // symbol is M times the frequency error's
-            Complex sum = Complex.Zero;
-            Complex previous = Complex.Zero;
+            // M-th power law: the symbols raised to M lose their modulation and leave a line at M
+            // times the frequency error; its peak in a zero-padded FFT gives the error
+            int size = 1024;
+            while (size < 8 * n)
+            {
+                size *= 2;
+            }
+            Complex[] u = new Complex[size];
             for (int k = 0; k < n; k++)
             {
-                Complex u = s[k].Magnitude > 0 ? Complex.Pow(s[k] / s[k].Magnitude, c.Power) : Complex.Zero;
-                sum += u * Complex.Conjugate(previous);
-                previous = u;
+                double magnitude = s[k].Magnitude;
+                u[k] = magnitude == 0 ? Complex.Zero : c.NegatePower && c.Points.Length > 4 ? Complex.Pow(s[k], c.Power) : Complex.Pow(s[k] / magnitude, c.Power);
             }
-            f.Frequency = Math.Atan2(sum.Imaginary, sum.Real) / (2 * Math.PI * c.Power * symbolTime);
+            Fourier.Forward(u, FourierOptions.Matlab);
+            int peak = 0;
+            for (int i = 1; i < size; i++)
+            {
+                if (u[i].Magnitude > u[peak].Magnitude)
+                {
+                    peak = i;
+                }
+            }
+            double cycles = (peak < size / 2 ? peak : peak - size) / (double)size;
+            f.Frequency = cycles / (c.Power * symbolTime);
         }
 
         for (int pass = 0; pass < 3; pass++)

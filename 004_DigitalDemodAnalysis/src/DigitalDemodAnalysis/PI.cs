@@ -1,26 +1,23 @@
-using Zalrotor.RF.RSA.PiSharpWrapperdll;
-
-using NativeErrorCodes=RSA.ErrorCodes;
-using ManagedErrorCodes = Zalrotor.RF.RSA.ErrorCodes;
-using Zalrotor.RF.RSA.RSAShared;
-//Some interface names are the same between the wrapper and core libraries.  Rename the core interface namespaces
-using CoreDataMap = RSA.DataMap;
-using CoreTraceDataMap = RSA.TraceDataMap;
-
-using CoreInformationFetcher = RSA.InformationFetcher;
-using CoreBooleanMap = RSA.BooleanMap;
-using CoreDoubleMap = RSA.DoubleMap;
-using CoreStringMap = RSA.StringMap;
-using CoreCompositeMap = RSA.CompositeMap;
+using System.Runtime.CompilerServices;
 
 
 namespace DigitalDemodAnalysis
 {
     /// <summary>
-    /// Empty class whose only role is to carry the IPI interface from the native wrapper into this
-    /// namespace under the name PI.
+    /// Carries the IPI interface from the native wrapper into this namespace under the name PI.
     /// </summary>
     public class PI : Zalrotor.RF.RSA.PiNativeWrapperdll.IPI
     {
+        /// <summary>
+        /// Adds the digital demod grammar: the keyword maps of the Globals classes, whose static
+        /// constructors seal them into their native enum lists.
+        /// </summary>
+        public void AddPIGrammar()
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(GPDemodGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(ConstellationGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(ErrorVsTimeGlobals).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(SignalQualityGlobals).TypeHandle);
+        }
     }
 }

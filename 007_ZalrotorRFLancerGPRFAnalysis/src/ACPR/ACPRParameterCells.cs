@@ -308,18 +308,18 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 0,
                 IncrPolicy.Proportional);
             this.freqScaleCells.ScaleCell.SetIncrementPolicy(
-                1,
+                IncrementPolicySet.Fine,
                 IncrPolicy.Proportional);
             this.freqScaleCells.ScaleCell.SetIncrementProportion(0, 0.1);
-            this.freqScaleCells.ScaleCell.SetIncrementProportion(1, 0.01);
+            this.freqScaleCells.ScaleCell.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
             this.AddChild(this.freqScaleCells);
 
 			this.rbw = new NumericCell(this.ISDB, "rbw", (Decimal)30000, (Decimal)30000);
 			this.rbw.InitializeAuto(true, true);
 			this.rbw.InitRange((Decimal)1, (Decimal)5e6);
 			this.rbw.InitIncrementPolicy(0, IncrPolicy.Spin);
-			this.rbw.InitIncrementPolicy(1, IncrPolicy.Proportional);
-			this.rbw.SetIncrementProportion(1, 0.01);
+			this.rbw.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
+			this.rbw.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
 			this.rbw.SetDisplayAttributes(new DisplayAttributes(
 				"Res BW",
 				UnitsType.Absolute,
@@ -348,7 +348,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             0));
 
             this.vbw.InitIncrementPolicy(0, IncrPolicy.Sequence);
-            this.vbw.InitProportionalIncrementPolicy(1, new decimal(0.01));
+            this.vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, new decimal(0.01));
             this.vbw.UpdateFunction = this.UpdateVideoBandwidth;
             this.AddChild(this.vbw);
             // VBW follows RBW so its range is rebuilt whenever RBW changes.
@@ -383,9 +383,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
 			this.rrcRollOffCell = new NumericCell(this.ISDB, "rrc", .22M, .22M, 4);
 			this.rrcRollOffCell.InitRange(.001M, 1);
-			this.rrcRollOffCell.InitIncrementPolicy(1, IncrPolicy.Proportional);
+			this.rrcRollOffCell.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
 			this.rrcRollOffCell.InitIncrementPolicy(0, IncrPolicy.Proportional);
-			this.rrcRollOffCell.InitIncrementSize(1, .01M);
+			this.rrcRollOffCell.InitIncrementSize(IncrementPolicySet.Fine, .01M);
 			this.rrcRollOffCell.InitIncrementSize(0, .01M);
 			this.rrcRollOffCell.SetDisplayAttributes("Filter Parameter");
 			this.rrcRollOffCell.SaveSubsetMembership |= SaveSubset.Tab;
@@ -394,8 +394,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 			this.chipRate = new NumericCell(this.ISDB, "chiprate", 3840000, 3840000);
             this.chipRate.SetIncrementPolicy(0, IncrPolicy.Proportional);
             this.chipRate.SetIncrementProportion(0, 0.1);
-            this.chipRate.SetIncrementPolicy(1, IncrPolicy.Proportional);
-            this.chipRate.SetIncrementProportion(1, 0.01);
+            this.chipRate.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
+            this.chipRate.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
             this.chipRate.SetDisplayAttributes(new DisplayAttributes(
                 "Chip Rate",
                 UnitsType.Absolute,
@@ -409,8 +409,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 			this.averages.InitRange(1, 10000);
 			this.averages.SetIncrementPolicy(0, IncrPolicy.Linear);
 			this.averages.SetIncrementSize(0, 10);
-			this.averages.SetIncrementPolicy(1, IncrPolicy.Linear);
-			this.averages.SetIncrementSize(1, 1);
+			this.averages.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Linear);
+			this.averages.SetIncrementSize(IncrementPolicySet.Fine, 1);
 			this.AddChild(this.averages);
 			
 			this.averageMode = new EnumCell<ACPRAverageMode>(

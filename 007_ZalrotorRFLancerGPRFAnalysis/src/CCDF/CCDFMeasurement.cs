@@ -113,7 +113,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
       // The resource name has to match the embedded icon's manifest name exactly, or the icon will
       // not load.
       Icon image = GetIcon(typeof(CCDFView), "Zalrotor.RF.Lancer.GPRFAnalysis.Measurements.CCDF.HI.ccdf.ico");
-      s_info = new MeasurementViewInformation(s_measurementId, TabSpace.PluginAnalysisMeasurement,
+      s_info = new MeasurementViewInformation(s_measurementId, 0,
         "CCDF", image, false);
     }
     #endregion

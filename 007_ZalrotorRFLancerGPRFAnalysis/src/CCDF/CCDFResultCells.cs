@@ -321,7 +321,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                             {
                                 // Trace Y values are held in dB, and the readout is shown as a
                                 // power ratio, so the stored value is converted.
-                                mag = CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
                             }
                         }
                     }
@@ -337,7 +337,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                             m_trace2.Waveform.GetXRange(out min, out max);
                             if ((min <= readoutX) && (readoutX <= max))
                             {
-                                mag = CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
                             }
                         }
                     }
@@ -351,7 +351,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                         m_trace3.Waveform.GetXRange(out min, out max);
                         if ((min <= readoutX) && (readoutX <= max))
                         {
-                            mag = CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                            mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
                         }
                     }
                 }

@@ -300,7 +300,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 			m_traceParams.Savable = false;
 			AddChild(m_traceParams);
 
-			m_traceParamCollection = new TraceParametersCollection(ISDB, m_traceParams);
+			m_traceParamCollection = new TraceParametersCollection(ISDB, new TraceCells[] { m_traceParams });
 			AddChild(m_traceParamCollection);
 
 			m_reset = new TriggerCell(ISDB, "reset");

@@ -7,7 +7,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
     public enum SpursSelection
     {
         All,
-        OverLimitOnly
+        OverLimitOnly,
+        OverLimit = OverLimitOnly,
     }
 
     [Serializable]

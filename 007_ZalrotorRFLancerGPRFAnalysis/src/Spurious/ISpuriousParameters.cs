@@ -8,7 +8,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious {
     public enum FrequencyRangeSelection
     {
         Multi,
-        Single
+        Single,
+        All = Multi,
     }
 
     /// <summary>

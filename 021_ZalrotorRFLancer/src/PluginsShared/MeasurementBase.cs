@@ -1330,6 +1330,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         }
 
         /// <summary>
+        /// For measurements that are not symbol based (samplesPerSymbol 0).
+        /// </summary>
+        protected bool GetAnalysisWindow(IRecord record, double samplingInterval, int numSamplesAvailable, int minAnalysisStart, int minAnalysisLengthSamples,
+            int maxAnalysisLengthSamples, out int acqStart, out int acqLength, out int analysisStart, out int analysisLength, out int reference, out int analysisLengthSymbols,
+            out bool lengthTruncated, out double analysisStartTime)
+        {
+            return GetAnalysisWindow(record, samplingInterval, numSamplesAvailable, minAnalysisStart, minAnalysisLengthSamples,
+            maxAnalysisLengthSamples, out acqStart, out acqLength, out analysisStart, out analysisLength, out reference, out analysisLengthSymbols,
+            out lengthTruncated, out analysisStartTime, 0);
+        }
+
+        /// <summary>
         /// Same as the padded overload, with no extra samples added at either end.
         /// </summary>
         protected virtual bool GetAnalysisWindow(IRecord record, double samplingInterval, int numSamplesAvailable, int minAnalysisStart, int minAnalysisLengthSamples,
@@ -1339,6 +1351,22 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             return GetAnalysisWindow(record, samplingInterval, numSamplesAvailable, minAnalysisStart, minAnalysisLengthSamples,
             maxAnalysisLengthSamples, out acqStart, out acqLength, out analysisStart, out analysisLength, out reference, out analysisLengthSymbols,
             out lengthTruncated, out analysisStartTime, samplesPerSymbol, 0);
+        }
+
+        /// <summary>
+        /// The spectrum measurements' form, needing at least one sample. The window comes from
+        /// the analysis timing (the spectrum's own offset and length when its spectrum mode is
+        /// Custom), whatever timeMode they pass; a single record is never non-contiguous, so
+        /// nonContiguousData tells of a truncated length.
+        /// </summary>
+        protected bool GetAnalysisWindow(IRecord record, double samplingInterval, int numSamplesAvailable, int minAnalysisStart,
+            SpectrumAnalysisTimeMode timeMode, int maxAnalysisLengthSamples, out int acqStart, out int acqLength, out int analysisStart,
+            out int analysisLength, out int reference, out int analysisLengthSymbols, out bool nonContiguousData,
+            out double analysisStartTime, double samplesPerSymbol)
+        {
+            return GetAnalysisWindow(record, samplingInterval, numSamplesAvailable, minAnalysisStart, 1,
+            maxAnalysisLengthSamples, out acqStart, out acqLength, out analysisStart, out analysisLength, out reference, out analysisLengthSymbols,
+            out nonContiguousData, out analysisStartTime, samplesPerSymbol, 0);
         }
 
         /// <summary>
@@ -1689,9 +1717,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             get { return m_measurementStatusConditions; }
         }
 
-        protected void MakeDisposable(IDisposable disposableObject)
+        /// <summary>
+        /// Returns the object, so a field can be set and registered in one statement.
+        /// </summary>
+        protected T MakeDisposable<T>(T disposableObject) where T : IDisposable
         {
             m_disposables.Add(disposableObject);
+            return disposableObject;
         }
 
         protected bool Stopped { get { return m_stopped; } }

@@ -77,9 +77,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             base.Dispose( disposing );
         }
 
+        /// <summary>
+        /// The units that choose the layout; a view whose plot shows other units overrides it.
+        /// Read only while power units are set.
+        /// </summary>
+        protected virtual AnalysisPowerUnits CurrentPowerUnits
+        {
+            get { return m_powerUnits.Value; }
+        }
+
         private void OnPowerUnitsChanged(object sender, EventArgs e)
         {
-            bool logMode = m_logLayoutOnly || m_powerUnits == null || PowerUnitsFormatHelper.LogScale(m_powerUnits.Value);
+            bool logMode = m_logLayoutOnly || m_powerUnits == null || PowerUnitsFormatHelper.LogScale(CurrentPowerUnits);
 
             tecDBPerDiv.Visible = logMode;
             labelLogBOG.Visible = logMode;

@@ -41,6 +41,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// <summary>
         /// Maximum span for swept frequency analysis.
         /// </summary>
-        MaxSweptSpan = 1
+        MaxSweptSpan = 1,
+
+        // The spectrum's max span button: neither of the above.
+        Invisible = 2,
+        // Other names that callers use for the values above.
+        RTSAMin10MHz = MaxRealtimeSpan,
     }
 }

@@ -59,6 +59,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             /// by measurement threads).
             /// </summary>
             NoResult,
+            // Other names that callers use for the values above.
+            NotCalculated = Frozen,
+            MathOperandNotSelectedError = InvalidOperands,
+            TruncatedTrace = CountMismatch,
+            MathOperandOutOfDomainError = XRangeMismatch,
+            UnableToCompute = XRangeMismatch,
+            InvalidTrace = NoResult,
+            DataIncomplete = NoResult,
         };
 
         /// <summary>

@@ -7,6 +7,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         const int vbwLengthSpec = 1;
 
         /// <summary>
+        /// The same with no additional message on the status.
+        /// </summary>
+        public static int GetValidVBWLength (MeasurementBase measurement, int length, int requiredLength, bool vbwEnabled)
+        {
+            return GetValidVBWLength(measurement, length, requiredLength, vbwEnabled, null);
+        }
+
+        /// <summary>
         /// The length can be off by up to vbwLengthSpec either side before a status is raised. One
         /// below the required length is rounded up to it; any other length is capped at it. For
         /// example, with required 10, a length of 9 gives 10 and a length of 12 gives 10 with

@@ -2,6 +2,7 @@ using System;
 using Xunit;
 using Zalrotor.RF.RSA.Shared;
 using Zalrotor.RF.Lancer.DSPLWrapper;
+using Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise;
 
 namespace Stinger.Tests.GPRF
 {

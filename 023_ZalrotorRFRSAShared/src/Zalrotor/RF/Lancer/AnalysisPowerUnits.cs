@@ -26,6 +26,12 @@ namespace Zalrotor.RF.Lancer
 		dBuVPerMeter,
 		[ValueDescriptionAttribute("dBuA/m")]
 		dBuAPerMeter,
+		// The DPX displays' own units (density, FFT hit counts and their dBm scales).
+		Density,
+		FFTCounts,
+		dBm1DIV50,
+		dBm10DIV50,
+		dBmPerMHz,
 		// Other names that callers use for the values above.
 		Dbm = dBm,
 		[ValueDescription("dBuV/m")]

@@ -764,7 +764,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // This needs to come from the firmware.
             //
             m_optionMask.Set(2, true);
-            (RSASystem.System as IRSASystemInternal).EnableHardwareOption(Options.Application.Option021RealTimeSa);
+            (RSASystem.System as IRSASystemInternal).EnableHardwareOption((int)LancerHardwareOptions.ExtendedAcqMemory);
 
             // 
             // Enable Time Domain option for Digitizer

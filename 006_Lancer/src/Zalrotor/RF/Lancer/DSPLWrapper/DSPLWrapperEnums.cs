@@ -174,7 +174,8 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		[ValueDescriptionAttribute("Max Symbol Magnitude")]
 		MaxSymbolMagnitude = 0,
 		[ValueDescriptionAttribute("RMS Symbol Magnitude")]
-		RMSSymbolMagnitude = 1
+		RMSSymbolMagnitude = 1,
+		ReferenceLevel = RMSSymbolMagnitude
 	}
 
 

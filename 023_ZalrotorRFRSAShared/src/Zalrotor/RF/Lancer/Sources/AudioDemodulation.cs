@@ -11,6 +11,9 @@ namespace Zalrotor.RF.Lancer.Sources
     {
         AM,
         FM,
+        // Other names that callers use for the values above.
+        ShortLatencyAm = AM,
+        ShortLatencyFm = FM,
     }
 
     /// <summary>
@@ -32,6 +35,13 @@ namespace Zalrotor.RF.Lancer.Sources
         DisabledTriggerInUse,
         DisabledTunedOutOfRange,
         Enabled,
+        // Enabled, with a warning about the settings.
+        WarningIFBandwidthSetOutsideDemodSpan,
+        WarningAudioRateUnusable,
+        WarningRequestedIFBandwidthOutsideDemodRange,
+        WarningFMDeviationExceedsDemodRange,
+        WarningIFBandwidthGreaterThanSampleRate,
+        WarningCannotUseOptimalIFBandwidthForDemodType,
     }
 
     /// <summary>

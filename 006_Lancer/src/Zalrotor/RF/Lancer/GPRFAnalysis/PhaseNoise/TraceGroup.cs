@@ -1,4 +1,4 @@
-namespace Zalrotor.RF.Lancer.DSPLWrapper
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {
     /// <summary>The acquisitions (segments) of one band of a phase noise plan.</summary>
     public class TraceGroup

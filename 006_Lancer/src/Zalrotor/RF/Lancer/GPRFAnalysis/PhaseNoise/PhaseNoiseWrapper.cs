@@ -1,9 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
+using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.Shared;
 
-namespace Zalrotor.RF.Lancer.DSPLWrapper
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {
     /// <summary>
     /// Wraps the native phase noise measurement: the carrier search, the plan of offset bands, the

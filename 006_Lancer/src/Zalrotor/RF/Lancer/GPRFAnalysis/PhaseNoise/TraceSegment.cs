@@ -1,4 +1,4 @@
-namespace Zalrotor.RF.Lancer.DSPLWrapper
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {
     /// <summary>
     /// One acquisition of a phase noise plan: tuned Offset Hz from the carrier over Span with

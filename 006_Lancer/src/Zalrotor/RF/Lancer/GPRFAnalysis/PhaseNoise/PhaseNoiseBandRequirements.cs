@@ -1,4 +1,4 @@
-namespace Zalrotor.RF.Lancer.DSPLWrapper
+namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 {
     /// <summary>
     /// One offset band of a phase noise measurement as the signal path needs it acquired: offsets

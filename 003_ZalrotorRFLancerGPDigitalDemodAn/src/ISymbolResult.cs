@@ -1,0 +1,9 @@
+namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
+{
+   /// <summary>
+   /// Marks the result cells that hold decoded symbols (constellation, symbol table).
+   /// </summary>
+   public interface ISymbolResult
+   {
+   }
+}
