@@ -245,7 +245,7 @@ namespace Stinger.Tests.Digitizer
                 // Single: one record, then the analysis stops the run.
                 rig.Analysis.Run.Value = true;
                 Assert.True(rig.Source.Run(rig.Analysis.ID, false));
-                Assert.True(rig.ReadyEvent.WaitOne(20000), "no single record");
+                Assert.True(SpinWait.SpinUntil(() => rig.Count > stopped, 20000), "no single record");
                 rig.Analysis.Run.Value = false;
                 Assert.True(rig.Source.Stop(rig.Analysis.ID, false));
                 rig.Data.FinishedWithData(rig.Analysis.ID);
