@@ -44,7 +44,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		/// <summary>
 		/// Extended result class for magnitude in constellation.
 		/// </summary>
-		public class MagnitudeExtendedResult : ExtendedMarkerResultBase
+		public class MagnitudeExtendedResult : ExtendedMarkerResultBase, Shared.IExtendedMarkerResult
 		{
 			public static string name = "Const: Mag";
 
@@ -92,7 +92,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		/// <summary>
 		/// Extended result class for phase in constellation.
 		/// </summary>
-		public class PhaseExtendedResult : ExtendedMarkerResultBase
+		public class PhaseExtendedResult : ExtendedMarkerResultBase, Shared.IExtendedMarkerResult
 		{
 			public static string name = "Const: Phase";
 
@@ -139,7 +139,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		/// <summary>
 		/// Extended result class for symbol number.
 		/// </summary>
-		public class SymbolNumberExtendedResult : ExtendedMarkerResultBase
+		public class SymbolNumberExtendedResult : ExtendedMarkerResultBase, Shared.IExtendedMarkerResult
 		{
 			public static string name = "Sym Num";
 
@@ -172,7 +172,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		/// <summary>
 		/// Extended result class for symbol value.
 		/// </summary>
-		public class SymbolExtendedResult : ExtendedMarkerResultBase
+		public class SymbolExtendedResult : ExtendedMarkerResultBase, Shared.IExtendedMarkerResult
 		{
 			public static string name = "Symbol";
 

@@ -81,7 +81,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ILancerSystem lancerSystem = base.RSASystem as ILancerSystem;
             
             // global hardware interface parameters
-            GlobalHIParameters hiParameters = lancerSystem.GlobalHIParameters as GlobalHIParameters;
+            GlobalHICells hiParameters = lancerSystem.GlobalHIParameters as GlobalHICells;
 
 
             // initialize the status messages filter 

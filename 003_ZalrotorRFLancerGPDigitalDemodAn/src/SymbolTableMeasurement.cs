@@ -24,6 +24,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		private SymbolTableResultCells m_resultCells;
 		private ImplicitXWaveform m_symbolWaveform;
 		private ShortArray m_shortArray = new ShortArray();
+		private IMarkerTrace[] m_markerTraces;
 
 		GPDigitalDemodMeasurement m_demodMeasurement;
 
@@ -85,6 +86,26 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			m_resultCells = new SymbolTableResultCells(isdb, Type.MeasurementIdentifier, Analysis, m_demodMeasurement);
 			collection.AddChild(m_paramCells);
 			collection.AddChild(m_resultCells);
+			m_markerTraces = new IMarkerTrace[] { m_resultCells.Symbols as IMarkerTrace };
+		}
+
+		public override IMarkerTrace[] Traces
+		{
+			get { return m_markerTraces; }
+		}
+
+		public override void CreationComplete()
+		{
+			// Results exist only after CreateCells; each marker of this measurement gets an
+			// extension bound to them.
+			IGPDigitalDemodParameters demodParameters = MeasurementsFactory.GetGPDigitalDemodParameters(Analysis);
+			foreach (IMarkerParameter marker in Analysis.SystemParameters.Markers.Markers)
+			{
+				IMeasurementMarkerParameter measMarker = marker.GetMeasurementMarker(s_measurementId);
+				if (measMarker != null)
+					measMarker.Extension = new SymbolTableMeasurementMarkerExtension(this.Results, demodParameters);
+			}
+			base.CreationComplete();
 		}
 
 		protected override ProcessDataResult ProcessResults(ProcessDataResult result)

@@ -315,7 +315,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis
             RemoveElements();
 
             // Create dependency cell
-            m_dependencyCell = new BooleanCell(ISDB, "dep", false);
+            m_dependencyCell = new BooleanCell(ISDB, "dep", false, false);
             m_dependencyCell.Savable = false;
             m_dependencyCell.Touchable = false;
             m_dependencyCell.Defaultable = false;

@@ -106,7 +106,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             if ((CTSettings != null) && (RFSettings != null))
             {
-                CTSettings.Mode.Value = ContinuousTimeMode.FrequencyDomainPanoramic;
+                CTSettings.Mode.Value = ContinuousTimeMode.FrequencyDPSA;
 
                 bool logMode = true;
                 double BitMapTopOfGraph = 0;
@@ -301,7 +301,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             ICTSourceDataRecord ctRecord = record as ICTSourceDataRecord;
             if (ctRecord == null)
                 return ProcessDataResult.AcquisitionError;
-            if ((ctRecord.DataTypesAvailable & ContinuousTimeDataType.FrequencyDPSA_Data) != 0)
+            if ((ctRecord.DataTypesAvailable & DataAvailable.FrequencyDPSA) != 0)
             {
                 freqDPSAData = ctRecord.FrequencyDPSAData;
                 if (freqDPSAData == null)

@@ -138,9 +138,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
 
 			// The time ranges are fixed line ranges and do not depend on the IQ data read above.
-			this.Results.SetAnalysisTimeRange(new LineRange(50, 150));
-			this.Results.SetSpectrumTimeRange(new LineRange(100, 200));
-			this.Results.SetResultsTimeRange(new LineRange(50, 100));
+			this.m_cells.ResultCells.SetAnalysisTimeRange(new LineRange(50, 150));
+			this.m_cells.ResultCells.SetSpectrumTimeRange(new LineRange(100, 200));
+			this.m_cells.ResultCells.SetResultsTimeRange(new LineRange(50, 100));
             return ProcessDataResult.Success;
         }
 

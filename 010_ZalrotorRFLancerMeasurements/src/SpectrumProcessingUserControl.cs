@@ -867,7 +867,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// Span entry edits MeasurementBandwidth; any other method makes the same entry edit
 			// TimeDomainBW. The label and the bound parameter change together so the text always
 			// names the value being edited.
-			if (m_parameters.BandwidthMethod.Value == MagnitudeVsTimeBandwidthMethod.AssignedSpan)
+			if (m_parameters.BandwidthMethod.Value == BandwidthMethodType.Span)
 			{
 				tecBW.LabelText = "Span:";
 				tecBW.Parameter = m_parameters.MeasurementBandwidth;

@@ -106,90 +106,90 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 //   Pulse Width
                 //   0 Volts Level (reference)
 
-                case PulseResultType.AVGON:       // level lines
+                case PulseResultType.AvgON:       // level lines
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     {
                         // The level comes from the result array, while the times come from the
                         // pulse details.
-                        double avgOn = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AVGON, tracePulseNumber).Value;
+                        double avgOn = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AvgON, tracePulseNumber).Value;
                         DrawAvgONSubLines(g, ct, r, avgOn, detailsValue);
                     }
                     break;
 
-                case PulseResultType.PK2PWR:      // timing line
+                case PulseResultType.PkPower:      // timing line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawPkPowerSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.AVGTX:       // level lines
+                case PulseResultType.AvgTx:       // level lines
                     // Passing true also draws the rising edge of the following pulse, because this
                     // measurement spans up to the next pulse's rise.
                     DrawBestFitLines(g, ct, r, detailsValue, details2, true);
                     {
-                        double avgTx = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AVGTX, tracePulseNumber).Value;
+                        double avgTx = m_results.SinglePulseResultsArray.GetResult(PulseResultType.AvgTx, tracePulseNumber).Value;
                         DrawAvgTxSubLines(g, ct, r, avgTx, detailsValue, details2);
                     }
                     break;
 
-                case PulseResultType.WIDTH:       // width line
+                case PulseResultType.Width:       // width line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawWidthSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.RISE:        // rise line
+                case PulseResultType.Rise:        // rise line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawRiseSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.FALL:        // fall line
+                case PulseResultType.Fall:        // fall line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawFallSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.REPINT:      // rep period width line
-                case PulseResultType.REPFREQ:     // rep period width line
+                case PulseResultType.RepInt:      // rep period width line
+                case PulseResultType.RepRate:     // rep period width line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, true);
                     DrawRepIntSubLines(g, ct, r, detailsValue, details2);
                     break;
 
-                case PulseResultType.DUTYFACTOR:  // rep period line and width line
-                case PulseResultType.DUTYPCT:     // rep period line and width line
+                case PulseResultType.DutyRatio:  // rep period line and width line
+                case PulseResultType.DutyPct:     // rep period line and width line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, true);
                     DrawDutyPctSubLines(g, ct, r, detailsValue, details2);
                     break;
 
-                case PulseResultType.RIPPLE:      // upper and lower levels
+                case PulseResultType.Ripple:      // upper and lower levels
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawRippleSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.DROOP:       // level lines
+                case PulseResultType.Droop:       // level lines
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawDroopSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.PPHASE:      // time line
-                case PulseResultType.PFREQ:       // time line
+                case PulseResultType.PpPhase:      // time line
+                case PulseResultType.PpFreq:       // time line
                     DrawBestFitLines(g, ct, r, detailsValue, details2, false);
                     DrawPpPhaseFreqSubLines(g, ct, r, detailsValue);
                     break;
 
-                case PulseResultType.MAXFD:       // m + / - value
-                case PulseResultType.MAXPD:       // m + / - value
+                case PulseResultType.FreqDev:       // m + / - value
+                case PulseResultType.PhaseDev:       // m + / - value
                     // Frequency and phase results use a different vertical scale than power, so
                     // the power threshold marker would be placed wrongly and is suppressed.
                     drawThresholdArrow = false;
                     DrawDeviationSubLines(g, ct, r, detailsValue, resultType);
                     break;
 
-                case PulseResultType.MAXFE:       // error value
-                case PulseResultType.MAXPE:       // error
+                case PulseResultType.PkFreqErr:       // error value
+                case PulseResultType.PkPhaseErr:       // error
                     drawThresholdArrow = false;
                     DrawPeakErrorSubLines(g, ct, r, detailsValue, resultType);
                     break;
 
-                case PulseResultType.RMSFE:       // error
-                case PulseResultType.RMSPE:       // error
+                case PulseResultType.RMSFreqErr:       // error
+                case PulseResultType.RMSPhaseErr:       // error
                     drawThresholdArrow = false;
                     DrawRMSErrorSubLines(g, ct, r, detailsValue, resultType);
                     break;
@@ -378,13 +378,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // zero axis.
             switch (resultType)
             {
-                case PulseResultType.MAXFD:       // m + / - value
+                case PulseResultType.FreqDev:       // m + / - value
                     if (details.FreqDeviationValid == PulseValueStatus.INVALID) return;
                     upperDeviation = details.PosFreqDeviation;
                     lowerDeviation = details.NegFreqDeviation;
                     break;
 
-                case PulseResultType.MAXPD:       // m + / - value
+                case PulseResultType.PhaseDev:       // m + / - value
                     if (details.PhaseDeviationValid == PulseValueStatus.INVALID) return;
                     upperDeviation = details.PosPhaseDeviation;
                     lowerDeviation = details.NegPhaseDeviation;
@@ -402,7 +402,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 	        double error = 0.0;
             switch (resultType)
             {
-                case PulseResultType.MAXFE:       // error value
+                case PulseResultType.PkFreqErr:       // error value
                     if (details.FreqErrorValid == PulseValueStatus.INVALID)
                         return;
                     // Only the error with the larger magnitude gets an arrow. A tie goes to the
@@ -421,7 +421,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     }
                     break;
 
-                case PulseResultType.MAXPE:       // error
+                case PulseResultType.PkPhaseErr:       // error
                     if (details.PhaseErrorValid == PulseValueStatus.INVALID)
                         return;
                     if (Math.Abs(details.PosPhaseError) > Math.Abs(details.NegPhaseError))
@@ -455,12 +455,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 	        double error = 0.0;
             switch (resultType)
             {
-                case PulseResultType.RMSFE:       // error
+                case PulseResultType.RMSFreqErr:       // error
                     if (details.FreqErrorValid == PulseValueStatus.INVALID) return;
                     error = details.RMSFreqError;
                     break;
 
-                case PulseResultType.RMSPE:       // error
+                case PulseResultType.RMSPhaseErr:       // error
                     if (details.PhaseErrorValid == PulseValueStatus.INVALID) return;
                     error = details.RMSPhaseError;
                     break;
@@ -499,7 +499,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 Point p = ct.MapWorldToClientCoordinates(0, trainResults.OnThreshold.Value);
                 // The marker is pinned near the left edge; only its Y value follows the threshold
                 // level.
-                GraphicsHelper.DrawArrow(g, 5 + GraphicsHelper.DefaultSize, p.Y, GraphicsHelper.ArrowOrientation.PointingRight, brushThreasholdArrow);
+                GraphicsHelper.DrawArrow(g, 5 + GraphicsHelper.DefaultSize, p.Y, GraphicsHelper.ArrowOrientation.Right, brushThreasholdArrow);
             }
         }
 
@@ -585,8 +585,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             Point p2 = ct.MapWorldToClientCoordinates(wx, y2);
 
             SafeDrawLine(g, penSubLinesLine, p2.X, p2.Y, p1.X, p1.Y);
-            GraphicsHelper.DrawArrow(g, p2.X, p2.Y, GraphicsHelper.ArrowOrientation.PointingUp, brushSubLinesArrows);
-            GraphicsHelper.DrawArrow(g, p1.X, p1.Y, GraphicsHelper.ArrowOrientation.PointingDown, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p2.X, p2.Y, GraphicsHelper.ArrowOrientation.Up, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p1.X, p1.Y, GraphicsHelper.ArrowOrientation.Down, brushSubLinesArrows);
         }
 
         private void DrawUpperLevelArrow(Graphics g, CoordinateTransform ct, Rectangle r, double wx, double wy)
@@ -594,7 +594,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             Point p = ct.MapWorldToClientCoordinates(wx, wy); 
             // The 15-pixel stem rises above the point, and the arrow points down onto the value.
             SafeDrawLine(g, penSubLinesLine, p.X, p.Y, p.X, p.Y - 15);
-            GraphicsHelper.DrawArrow(g, p.X, p.Y, GraphicsHelper.ArrowOrientation.PointingDown, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p.X, p.Y, GraphicsHelper.ArrowOrientation.Down, brushSubLinesArrows);
         }
 
         private void DrawLowerLevelArrow(Graphics g, CoordinateTransform ct, Rectangle r, double wx, double wy)
@@ -602,7 +602,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             Point p = ct.MapWorldToClientCoordinates(wx, wy);
             // The 15-pixel stem hangs below the point, and the arrow points up onto the value.
             SafeDrawLine(g, penSubLinesLine, p.X, p.Y, p.X, p.Y + 15);
-            GraphicsHelper.DrawArrow(g, p.X, p.Y, GraphicsHelper.ArrowOrientation.PointingUp, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p.X, p.Y, GraphicsHelper.ArrowOrientation.Up, brushSubLinesArrows);
         }
 
         /// <summary>
@@ -641,8 +641,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             Point p2 = ct.MapWorldToClientCoordinates(x2, details.RefLevelForPulthWidthRise);
 
             SafeDrawLine(g, penSubLinesLine, p1.X, p1.Y, p2.X, p2.Y);
-            GraphicsHelper.DrawArrow(g, p1.X, p1.Y, GraphicsHelper.ArrowOrientation.PointingLeft, brushSubLinesArrows);
-            GraphicsHelper.DrawArrow(g, p2.X, p2.Y, GraphicsHelper.ArrowOrientation.PointingRight, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p1.X, p1.Y, GraphicsHelper.ArrowOrientation.Left, brushSubLinesArrows);
+            GraphicsHelper.DrawArrow(g, p2.X, p2.Y, GraphicsHelper.ArrowOrientation.Right, brushSubLinesArrows);
         }
 
         /// <summary>

@@ -246,7 +246,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(m_trace);
 
             m_traceResultType = new EnumCell<PulseResultType>(ISDB,
-                "traceResultType", PulseResultType.PulseWidth, PulseResultType.PulseWidth);
+                "traceResultType", PulseResultType.Width, PulseResultType.Width);
             m_traceResultType.SetDisplayAttributes("Result Name");
             AddChild(m_traceResultType);
 
@@ -296,15 +296,17 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // the dynamic amplitude units.
             switch (type)
             {
-                case PulseResultType.PulseDelta:
-                case PulseResultType.PulsePeriod:
-                case PulseResultType.PulsePhaseDelta:
+                case PulseResultType.PpPhase:
+                case PulseResultType.RMSPhaseErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.PhaseDev:
                     SetPhaseFreqUnits(UnitsType.Degrees, type);
                     break;
 
-                case PulseResultType.PulseFreqDelta:
-                case PulseResultType.PulseFrequency:
-                case PulseResultType.PulsePhase:
+                case PulseResultType.PpFreq:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.FreqDev:
                     SetPhaseFreqUnits(UnitsType.Hertz, type);
                     break;
 

@@ -35,6 +35,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Manual
         /// </summary>
         Manual,
+
+        // Other names that callers use for the values above.
+        CarrierFrequency = Auto,
     }
 
     ///<summary>
@@ -99,6 +102,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Append only
         /// </summary>
         AppendOnly,
+
+        // Other names that callers use for the values above.
+        AppendNew = ClearAndAppend,
     }
 
     ///<summary>
@@ -116,6 +122,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Maximum pulse
         /// </summary>
         MaxPulse,
+
+        // Other names that callers use for the values above.
+        CurrentPulse = SelectedPulse,
     }
 
     ///<summary>

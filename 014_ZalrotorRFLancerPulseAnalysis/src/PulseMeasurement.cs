@@ -604,7 +604,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     m_acqTimeSpan.RecordId = iqData.ID;
                     // The trigger position is moved so that it is relative to the reference start
                     // rather than to the record start.
-                    m_triggerPositionCurrentRecord = iqData.TriggerPosition - refStart * m_samplingInterval;
+                    m_triggerPositionCurrentRecord = (double)iqData.TriggerPosition - refStart * m_samplingInterval;
 
                     // Start with the full acquisition length as the fragment length; it is only
                     // cut back when the analysis window exceeds what the pulse engine can hold in
@@ -886,7 +886,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         m_pulseParameters.PulseNumber.MaximumDecimal = m_pulseParameters.PulseNumber.MinimumDecimal;
                         if (m_parameters.FrequencyOffsetType.Value == PulseFrequencyOffsetType.Manual)
                         {
-                           m_parameters.ManualFrequencyOffset.InternalSetValue(0);
+                           m_parameters.ManualFrequencyOffset.InternalSetValue(0.0);
                         }
 
                         return;

@@ -129,8 +129,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         switch (resultType)
         {
-            case PulseResultType.CwErrorVsTime:
-            case PulseResultType.ChirpErrorVsTime:
+            case PulseResultType.Droop:
             {
                 minBottom = -100m;
                 maxBottom = 100m;
@@ -144,9 +143,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 break;
             }
 
-            case PulseResultType.FmDeviationVsTime:
-            case PulseResultType.PmDeviationVsTime:
-            case PulseResultType.ChirpBandwidthVsTime:
+            case PulseResultType.DutyPct:
             {
                 minBottom = 0m;
                 maxBottom = 100m;
@@ -160,7 +157,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 break;
             }
 
-            case PulseResultType.AmPmErrorVsFrequency:
+            case PulseResultType.DutyRatio:
             {
                 minBottom = 0m;
                 maxBottom = 1m;
@@ -174,8 +171,8 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 numDigits = -4;
                 break;
             }
-            case PulseResultType.PulseTrainWidthVsTime:
-            case PulseResultType.PulseTrainPeriodVsTime:
+            case PulseResultType.Width:
+            case PulseResultType.RepInt:
             {
                 minBottom = 0m;
                 // These match maxTimeScale and minTimeScale above. Keep both places in step if
@@ -191,9 +188,9 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 break;
             }
 
-            case PulseResultType.CwFrequencyVsTime:
-            case PulseResultType.ChirpFrequencyVsTime:
-            case PulseResultType.FrequencyVsPulseNumber:
+            case PulseResultType.PpFreq:
+            case PulseResultType.RMSFreqErr:
+            case PulseResultType.PkFreqErr:
             {
                 // The bottom can range over ±15 GHz and the span up to 30 GHz, which matches
                 // maxFrequencyScale and minFrequencyScale.
@@ -210,10 +207,10 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 break;
             }
 
-            case PulseResultType.CwPhaseVsTime:
-            case PulseResultType.ChirpPhaseVsTime:
-            case PulseResultType.PhaseChangeVsTime:
-            case PulseResultType.ChirpChangeVsTime:
+            case PulseResultType.PpPhase:
+            case PulseResultType.RMSPhaseErr:
+            case PulseResultType.PkPhaseErr:
+            case PulseResultType.PhaseDev:
             {
                 // These limits are close to decimal.MaxValue divided by ten, which leaves the
                 // phase axes effectively unbounded. Keep them inside decimal range, or arithmetic
@@ -232,7 +229,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 break;
             }
 
-            case PulseResultType.PulseTops:
+            case PulseResultType.FreqDev:
             {
                 minBottom = -15000000000m;
                 maxBottom = 15000000000m;
@@ -245,7 +242,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 offsetMode = OffsetMode.AlwaysDigitWidePlus;
                 break;
             }
-            case PulseResultType.RippleVsTime:
+            case PulseResultType.Ripple:
             {
                 // The ±180 range and 360 span are labelled with radians units here.
                 minBottom = -180m;
@@ -444,17 +441,16 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         ResultType = new EnumCell<PulseResultType>(
             ISDB,
             "resultType",
-            PulseResultType.PowerVsTime,
-            PulseResultType.PowerVsTime);
+            PulseResultType.AvgON,
+            PulseResultType.AvgON);
             ResultType.SetDisplayAttributes("Selected Result");
             ResultType.SaveSubsetMembership |= SaveSubset.Measurement;
             ResultType.Touchable = false;
-            // Omit Dummy from which ever range has not previously been set (i.e., Range or DefaultRange).
+            // Copies whichever range has previously been set (i.e., Range or DefaultRange).
             PulseResultType[] defaultRange = ResultType.Range;
             List<PulseResultType> theList = new List<PulseResultType>();
             foreach (PulseResultType rt in defaultRange)
             {
-                if (rt != PulseResultType.Dummy)
                     theList.Add(rt);
             }
             ResultType.Range = theList.ToArray();

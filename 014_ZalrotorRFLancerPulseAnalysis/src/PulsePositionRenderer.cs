@@ -41,7 +41,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // The arrow only makes sense when the x axis is pulse number, so all other plot types
             // are skipped.
-            if (m_parameters.PlotType.Value != PulseStatisticsType.Trend)
+            if (m_parameters.PlotType.Value != PulseStatisticsPlotType.Trend)
             {
                 return;
             }

@@ -303,11 +303,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 						// Pulse-shape results span only this pulse, with the maximum pulse width.
 						switch (m_pulseMeasurement.ResultType)
 						{
-							case PulseResultType.AverageTransmittedPower:
-							case PulseResultType.RepetitionInterval:
-							case PulseResultType.RepetitionRate:
-							case PulseResultType.DutyFactorPercent:
-							case PulseResultType.DutyFactorRatio:
+							case PulseResultType.AvgTx:
+							case PulseResultType.RepInt:
+							case PulseResultType.RepRate:
+							case PulseResultType.DutyPct:
+							case PulseResultType.DutyRatio:
 								if (singlePulseDetailsValue.RiseFallAndMarginValid != PulseValueStatus.Invalid)
 								{
 									minimumValue = singlePulseDetailsValue.BeforeRise;
@@ -329,46 +329,46 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 								}
 								break;
 
-							case PulseResultType.RiseTime:
+							case PulseResultType.Rise:
 								if (singlePulseDetailsValue.RiseFallAndMarginValid != PulseValueStatus.Invalid)
 								{
-									GetRiseFallValues(PulseResultType.RiseTime, singlePulseDetailsValue.XRiseL, singlePulseDetailsValue.XRiseH, pulseArray, pulseTrainResults,
+									GetRiseFallValues(PulseResultType.Rise, singlePulseDetailsValue.XRiseL, singlePulseDetailsValue.XRiseH, pulseArray, pulseTrainResults,
 										out minimumValue, out maximumValue, out newWidth);
 								}
 								break;
 
-							case PulseResultType.FallTime:
+							case PulseResultType.Fall:
 								if (singlePulseDetailsValue.RiseFallAndMarginValid != PulseValueStatus.Invalid)
 								{
-									GetRiseFallValues(PulseResultType.FallTime, singlePulseDetailsValue.XFallH, singlePulseDetailsValue.XFallL, pulseArray, pulseTrainResults,
+									GetRiseFallValues(PulseResultType.Fall, singlePulseDetailsValue.XFallH, singlePulseDetailsValue.XFallL, pulseArray, pulseTrainResults,
 										out minimumValue, out maximumValue, out newWidth);
 								}
 								break;
 
-							case PulseResultType.FreqDeviation:
+							case PulseResultType.FreqDev:
 								if (singlePulseDetailsValue.FreqDeviationValid != PulseValueStatus.Invalid)
 								{
                                     GetFreqPhaseValues(singlePulseDetailsValue, out minimumValue, out maximumValue, out newWidth, out valTransparent8);
 								}
 								break;
 
-							case PulseResultType.PhaseDeviation:
+							case PulseResultType.PhaseDev:
 								if (singlePulseDetailsValue.PhaseDeviationValid != PulseValueStatus.Invalid)
 								{
                                     GetFreqPhaseValues(singlePulseDetailsValue, out minimumValue, out maximumValue, out newWidth, out valTransparent8);
 								}
 								break;
 
-							case PulseResultType.DeltaFreqErrorFromAvg:
-							case PulseResultType.MaxDeltaFreqErrorFromAvg:
+							case PulseResultType.RMSFreqErr:
+							case PulseResultType.PkFreqErr:
 								if (singlePulseDetailsValue.FreqErrorValid != PulseValueStatus.Invalid)
 								{
                                     GetFreqPhaseValues(singlePulseDetailsValue, out minimumValue, out maximumValue, out newWidth, out valTransparent8);
 								}
 								break;
 
-							case PulseResultType.DeltaPhaseErrorFromAvg:
-							case PulseResultType.MaxDeltaPhaseErrorFromAvg:
+							case PulseResultType.RMSPhaseErr:
+							case PulseResultType.PkPhaseErr:
 								if (singlePulseDetailsValue.PhaseErrorValid != PulseValueStatus.Invalid)
 								{
                                     GetFreqPhaseValues(singlePulseDetailsValue, out minimumValue, out maximumValue, out newWidth, out valTransparent8);
@@ -406,7 +406,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 							}
 							switch (m_pulseMeasurement.ResultType)
 							{
-								case PulseResultType.RiseTime:
+								case PulseResultType.Rise:
 									if (singlePulseDetailsValue.XRiseValid != PulseValueStatus.Invalid)
 									{
 										// For rise and fall times, the third full-scale argument
@@ -415,7 +415,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 									}
 									break;
 
-								case PulseResultType.FallTime:
+								case PulseResultType.Fall:
 									if (singlePulseDetailsValue.XFallValid != PulseValueStatus.Invalid)
 									{
 										valTransparent8 = (singlePulseDetailsValue.XFallH + singlePulseDetailsValue.XFallL) / 2.0;

@@ -121,14 +121,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 switch (m_measurement.Parameters.ResultType.Value)
                 {
-                    case PulseResultType.RippleM:
-                    case PulseResultType.RippleU:
-                    case PulseResultType.StartFreqError:
-                    case PulseResultType.EndFreqError:
-                    case PulseResultType.RMSFreqError:
-                    case PulseResultType.StartPhaseError:
-                    case PulseResultType.EndPhaseError:
-                    case PulseResultType.RMSPhaseError:
+                    case PulseResultType.Droop:
+                    case PulseResultType.Ripple:
+                    case PulseResultType.FreqDev:
+                    case PulseResultType.PkFreqErr:
+                    case PulseResultType.RMSFreqErr:
+                    case PulseResultType.PhaseDev:
+                    case PulseResultType.PkPhaseErr:
+                    case PulseResultType.RMSPhaseErr:
                         return m_verticalAutoScale;
                     default:
                         return PulseTraceVerticalCells.AutoScaleCell;
@@ -241,16 +241,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     switch (m_measurement.Parameters.ResultType.Value)
                     {
-                        case PulseResultType.StartFreqError:
-                        case PulseResultType.EndFreqError:
-                        case PulseResultType.RMSFreqError:
-                        case PulseResultType.StartPhaseError:
-                        case PulseResultType.EndPhaseError:
-                        case PulseResultType.RMSPhaseError:
+                        case PulseResultType.FreqDev:
+                        case PulseResultType.PkFreqErr:
+                        case PulseResultType.RMSFreqErr:
+                        case PulseResultType.PhaseDev:
+                        case PulseResultType.PkPhaseErr:
+                        case PulseResultType.RMSPhaseErr:
                             result = m_nonPowerVerticalCells.Mode;
                             break;
-                        case PulseResultType.RippleU:
-                        case PulseResultType.RippleM:
+                        case PulseResultType.Ripple:
+                        case PulseResultType.Droop:
                             result = m_rippleDroopVerticalCells.OffsetMode;
                             break;
                         default:
@@ -344,7 +344,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             
             LinkCell link = new LinkCell(ISDB, "Link-" + name,
                 lengthRequestedCell, AnalysisParameters.AnalysisTiming.LengthRequested, 
-                LinkCell.TrackWhat.Unit);
+                LinkCell.TrackWhat.Units);
             AddChild(link);
             return horizCells;
         }
@@ -419,7 +419,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 PulseDetails? details = m_resultCells.SinglePulseResultsArray.GetDetails(m_measurement.ZeroBasedPulseNumber);
                 switch (m_resultCells.TraceResultType.Value)
                 {
-                    case PulseResultType.RippleU:
+                    case PulseResultType.Ripple:
                         {
                             if (details != null 
                                 && details.Value.RippleValid != PulseValueStatus.Invalid)
@@ -431,7 +431,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.RippleM:
+                    case PulseResultType.Droop:
                         {
                             if (details != null 
                                 && details.Value.LinesAndIntersectionsValid != PulseValueStatus.Invalid)
@@ -443,7 +443,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.StartFreqError:
+                    case PulseResultType.FreqDev:
                         {
                             if (details != null
                                 && details.Value.FreqDeviationValid != PulseValueStatus.Invalid)
@@ -455,7 +455,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.StartPhaseError:
+                    case PulseResultType.PhaseDev:
                         {
                             if (details != null
                                 && details.Value.PhaseDeviationValid != PulseValueStatus.Invalid)
@@ -467,7 +467,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.EndFreqError:
+                    case PulseResultType.PkFreqErr:
                         {
                             if (details != null
                                 && details.Value.FreqErrorValid != PulseValueStatus.Invalid)
@@ -479,7 +479,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.RMSFreqError:
+                    case PulseResultType.RMSFreqErr:
                         {
                             if (details != null
                                 && details.Value.FreqErrorValid != PulseValueStatus.Invalid)
@@ -492,7 +492,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.EndPhaseError:
+                    case PulseResultType.PkPhaseErr:
                         {
                             if (details != null
                                 && details.Value.PhaseErrorValid != PulseValueStatus.Invalid)
@@ -504,7 +504,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             }
                             break;
                         }
-                    case PulseResultType.RMSPhaseError:
+                    case PulseResultType.RMSPhaseErr:
                         {
                             if (details != null
                                 && details.Value.PhaseErrorValid != PulseValueStatus.Invalid)
@@ -588,15 +588,15 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             switch(resultType)
             {
-                case PulseResultType.EndFreqError:
-                case PulseResultType.EndPhaseError:
-                case PulseResultType.StartFreqError:
-                case PulseResultType.StartPhaseError:
-                case PulseResultType.RMSFreqError:
-                case PulseResultType.RMSPhaseError:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.RMSPhaseErr:
                     return m_nonPowerVerticalCells;
-                case PulseResultType.RippleU:
-                case PulseResultType.RippleM:
+                case PulseResultType.Ripple:
+                case PulseResultType.Droop:
                     return m_rippleDroopVerticalCells;
                 default:
                     return m_powerVerticalCells;
@@ -616,12 +616,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             switch (resultType)
             {
-                case PulseResultType.EndFreqError:
-                case PulseResultType.EndPhaseError:
-                case PulseResultType.StartFreqError:
-                case PulseResultType.StartPhaseError:
-                case PulseResultType.RMSFreqError:
-                case PulseResultType.RMSPhaseError:
+                case PulseResultType.PkFreqErr:
+                case PulseResultType.PkPhaseErr:
+                case PulseResultType.FreqDev:
+                case PulseResultType.PhaseDev:
+                case PulseResultType.RMSFreqErr:
+                case PulseResultType.RMSPhaseErr:
 
                     // For frequency/phase types the measurement supplies ranges, display format
                     // and the offset mode. The other types keep the mode of their own group.
@@ -634,8 +634,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     m_nonPowerVerticalCells.SetRanges(length, minimumLength, offset, offsetMinimum);
                     m_nonPowerVerticalCells.SetNumericDisplayAttributes(units, prefix, roundMode, numberOfDigits);
                     break;
-                case PulseResultType.RippleU:
-                case PulseResultType.RippleM:
+                case PulseResultType.Ripple:
+                case PulseResultType.Droop:
 
                     m_verticalScalingOffsetMode = m_rippleDroopVerticalCells.OffsetMode;
                     break;

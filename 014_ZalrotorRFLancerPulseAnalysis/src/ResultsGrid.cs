@@ -82,7 +82,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             for (int i = 0; i < resultTypes.Length; i++)
             {
                 DataGridViewColumn c = Columns[i];
-                c.Name = ((PulseResultType)resultTypes[i]).ToStringAbbreviated();
+                c.Name = AttributedEnum.ToStringAbbreviated((PulseResultType)resultTypes[i]);
                 c.Width = 84;     
                 c.SortMode = DataGridViewColumnSortMode.NotSortable;
 

@@ -101,9 +101,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     // Only amplitude, pulse width and overshoot are shown by default. All other
                     // types start hidden.
-                    case PulseResultType.Amplitude:
-                    case PulseResultType.PulseWidth:
-                    case PulseResultType.Overshoot:
+                    case PulseResultType.AvgON:
+                    case PulseResultType.Width:
+                    case PulseResultType.Ripple:
                         val = true;
                         break;
 

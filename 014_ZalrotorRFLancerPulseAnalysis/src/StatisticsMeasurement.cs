@@ -285,7 +285,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 return;
             }
-            MeasurementStatusCondition( MeasurementStatusConditions.OutOfMemory, m_pulseMeasurement.OutOfMemory );
+            MeasurementStatusCondition( (int)LancerPIErrors.PulseOutOfMemory, m_pulseMeasurement.OutOfMemory );
 
             //bool skip needs to be checked before any nested transactions or a deadlock can occur, if its called after
             if( m_pulseMeasurement.SkipThisRecord && !reprocess )
@@ -383,7 +383,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
                                         // Fix problem accessing result when there is no Result object,
                                         // but Status says OK.                                       
-                                        IScalarResult time = resultArray.GetResult( PulseResultType.TimeOfResult, index );
+                                        IScalarResult time = resultArray.GetResult( PulseResultType.Time, index );
                                         if( time != null )
                                         {
                                             double d = Math.Abs( m_pulseMeasurement.TriggerPosition - time.Value );
@@ -437,16 +437,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 }
             }
 
-            MeasurementStatusCondition( MeasurementStatusConditions.PhaseInvalidAtPulseNumber, phaseInvalid );
+            MeasurementStatusCondition( (int)LancerPIErrors.PulsePhaseMeasLocErr, phaseInvalid );
 
             // The FFT flags are only updated on OK records, so an incomplete record keeps the
             // previous FFT status.
             if( result == ProcessDataResult.OK )
             {
-                MeasurementStatusCondition( MeasurementStatusConditions.FftTraceFailed, fftInvalid );
-                MeasurementStatusCondition( MeasurementStatusConditions.FftCalculationFailed, fftFailed );
+                MeasurementStatusCondition( (int)LancerPIErrors.PulseNoFFT, fftInvalid );
+                MeasurementStatusCondition( (int)LancerPIErrors.PulseFFTNotEnoughPulses, fftFailed );
             }
-            MeasurementStatusCondition( MeasurementStatusConditions.AveragePowerInvalid, txInvalid );
+            MeasurementStatusCondition( (int)LancerPIErrors.AvgTxNotValidForVoltsUnits, txInvalid );
 
             using( Sys.ISDB.BeginTransaction() )
             {

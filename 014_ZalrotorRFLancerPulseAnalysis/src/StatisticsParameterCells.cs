@@ -125,9 +125,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // offset mode; every other result type is anchored at the bottom of the graph.
                     switch(m_measurement.Parameters.ResultType.Value)
                     {
-                        case PulseResultType.Power:
-                        case PulseResultType.Power_dBm:
-                        case PulseResultType.FftAmpSpectrum:
+                        case PulseResultType.AvgON:
+                        case PulseResultType.PkPower:
+                        case PulseResultType.AvgTx:
                             offsetMode = m_powerVerticalCells.OffsetMode;
                             break;
                         default:
@@ -319,9 +319,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 {
                     switch (m_measurement.Parameters.ResultType.Value)
                     {
-                        case PulseResultType.Power:
-                        case PulseResultType.Power_dBm:
-                        case PulseResultType.FftAmpSpectrum:
+                        case PulseResultType.AvgON:
+                        case PulseResultType.PkPower:
+                        case PulseResultType.AvgTx:
                             return m_powerVerticalCells;
                         default:
                             return m_nonPowerVerticalCells;

@@ -181,7 +181,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis{
             // Default and reset value are both Freq; the cell is not saved, so it always starts
             // from Freq.
             m_traceResultType     = new EnumCell<PulseResultType>(ISDB,
-                "traceResultType",    PulseResultType.Freq, PulseResultType.Freq);
+                "traceResultType",    PulseResultType.PpFreq, PulseResultType.PpFreq);
 
             m_traceResultType     .SetDisplayAttributes("Result");
             m_traceResultType     .Savable = false;

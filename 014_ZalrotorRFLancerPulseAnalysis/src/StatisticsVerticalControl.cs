@@ -150,7 +150,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private void PlotTypeValueChanged(object sender, EventArgs e)
         {
-            if (m_parameters.PlotType.Value == StatisticsTraceType.Delta)
+            if (m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend)
             {
                 ResultTypeValueChanged(sender, e);
             }
@@ -165,16 +165,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // Ignored outside Delta so a result type change cannot override the log layout chosen
             // for other plots.
-            if (m_parameters.PlotType.Value == StatisticsTraceType.Delta)
+            if (m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend)
             {
                 SetControlParameter();
                 // CF, MES and MRP follow the power units; every other result type gets the linear
                 // offset control only.
                 switch (m_parameters.ResultType.Value)
                 {
-                    case PulseResultType.CF:
-                    case PulseResultType.MES:
-                    case PulseResultType.MRP:
+                    case PulseResultType.AvgON:
+                    case PulseResultType.PkPower:
+                    case PulseResultType.AvgTx:
                         // Delegating here puts the unit check in one place, so the visibility for
                         // these three result types is decided only by PowerUnitsChanged.
                         PowerUnitsChanged(sender, e);
@@ -191,13 +191,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // Does nothing for other result types, leaving the linear layout set by
             // ResultTypeValueChanged.
-            if (m_parameters.PlotType.Value == StatisticsTraceType.Delta)
+            if (m_parameters.PlotType.Value == PulseStatisticsPlotType.Trend)
             {
                 switch (m_parameters.ResultType.Value)
                 {
-                    case PulseResultType.CF:
-                    case PulseResultType.MES:
-                    case PulseResultType.MRP:
+                    case PulseResultType.AvgON:
+                    case PulseResultType.PkPower:
+                    case PulseResultType.AvgTx:
                         SetControlVisible(LogMode);
                         break;
                 }

@@ -15,7 +15,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Only OK means the trace and its x start and length can be used; the other values carry
         /// no trace.
         /// </summary>
-        NotEnoughPulses     ///< not enough pulses to do the math
+        NotEnoughPulses,    ///< not enough pulses to do the math
+        // Other names that callers use for the values above.
+        NotValid = InvalidResult,
+        Failed = NotEnoughPulses,
     };
 
 }

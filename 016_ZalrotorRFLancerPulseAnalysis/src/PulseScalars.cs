@@ -62,7 +62,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// <summary>
         /// Only Valid pulses feed statistics; Invalid pulses are also left out of plotting.
         /// </summary>
-        Invalid         // Pulse passed but was determined to be invalid, can't use it for calcs
+        Invalid,        // Pulse passed but was determined to be invalid, can't use it for calcs
+        // Other names that callers use for the values above.
+        INVALID = Invalid,
     };
  
     [Serializable]

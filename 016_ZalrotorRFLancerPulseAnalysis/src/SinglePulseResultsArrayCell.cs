@@ -14,6 +14,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// PulseMargin's 0.2.
         /// </summary>
         private const int pulseMarginFractionDenominator = 5;
+        /// <summary>
+        /// Element of the saved results: the header row, then one per pulse.
+        /// </summary>
+        private const string ResultElementName = "Result";
 
         private RippleScalarResultArrayCell m_rippleCell;
 

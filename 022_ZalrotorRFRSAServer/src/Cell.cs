@@ -314,6 +314,8 @@ namespace Zalrotor.RF.RSA.Server
         /// </summary>
         public const string LongNameAttributeName = "name";
         protected const string ValueElementName = "Value";
+        protected const string ParameterElementName = "Parameter";
+        protected const string ResultElementName = "Result";
         protected const string UnitsElementName = "Units";
         protected const string ArrayItemElementName = "Item";
         private const string s_cellType = "Cell";

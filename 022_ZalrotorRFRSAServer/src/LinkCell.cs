@@ -371,6 +371,11 @@ namespace Zalrotor.RF.RSA.Server
             Units = DisplayAttributes,
             LimitsInfo = Range,
             ValueAndIsLocked = Value | Auto,
+            Link = 0,
+            ValueSet = Value,
+            RangeSet = Range,
+            StateGettable = Auto,
+            ValueAndState = Value | Auto,
             // The default value; no link follows it.
             DefaultValue = 0x80,
         };

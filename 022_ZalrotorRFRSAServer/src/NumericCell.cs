@@ -2833,6 +2833,7 @@ namespace Zalrotor.RF.RSA.Server
             NextLowerIncrement = Always,
             Increment = Always,
             Auto = Always,
+            Down = Always,
         }
         #endregion
         #endregion

@@ -68,16 +68,16 @@ namespace Zalrotor.RF.RSA.Server
                         {
                             string type = m_reader.GetAttribute(s_sourceNameAttribute);
                             IAcquisitionSourceFactory factory = FindFactory(factories, type);
-                            if ((factory != null) && SkipToElementContent())
+                            if (factory == null)
+                            {
+                                m_reader.Skip();
+                            }
+                            else if (SkipToElementContent())
                             {
                                 factory.Restore(type, m_reader, restoreWhat);
                                 restored.Add(type);
                                 SkipToEndElement(s_sourceElement);
                                 m_reader.ReadEndElement();
-                            }
-                            else
-                            {
-                                m_reader.Skip();
                             }
                         }
                         SkipToEndElement(s_rootElement);

@@ -29,6 +29,14 @@ namespace Zalrotor.RF.RSA.Shared
             Initialize(axis, domain, units, min, max, unitsPrefix, roundingMode, 
                 numDigits, maskReference);
 		}
+		/// <summary>
+		/// A domain whose masks are drawn at absolute values.
+		/// </summary>
+		public ArrayResultDomain(DomainAxis axis, string domain, UnitsType units,
+			double min, double max, MetricPrefix unitsPrefix, RoundMode roundingMode, int numDigits)
+			: this(axis, domain, units, min, max, unitsPrefix, roundingMode, numDigits, ReferencePosition.Value)
+		{
+		}
 		public ArrayResultDomain(ArrayResultDomain domain)
 		{
             Initialize(domain.m_axis, domain.m_id, domain.m_units, domain.m_min, domain.m_max,

@@ -71,12 +71,38 @@ namespace Zalrotor.RF.RSA.Shared
 			m_numberRoundingDigits = numberRoundingDigits;
 		}
 
+		public DisplayAttributes(string name, UnitsType baseUnits, MetricPrefix unitsPrefix, RoundMode roundingMode, DisplayMethod displayMethod)
+			: this(name, name, baseUnits, unitsPrefix, roundingMode, displayMethod)
+		{
+		}
+
+		/// <summary>
+		/// Names, units, prefix and rounding mode; the number of rounding digits is the default for
+		/// the units (the only display method there is).
+		/// </summary>
+		public DisplayAttributes(string shortName, string longName, UnitsType baseUnits, MetricPrefix unitsPrefix, RoundMode roundingMode, DisplayMethod displayMethod)
+			: this(shortName, longName, baseUnits, unitsPrefix)
+		{
+			m_roundingMode = roundingMode;
+		}
+
 		/// <summary>
 		/// The attributes of a value in the given units, with their default prefix and rounding.
 		/// </summary>
 		public static DisplayAttributes GetDefault(string name, UnitsType baseUnits)
 		{
 			return new DisplayAttributes(name, baseUnits);
+		}
+
+		/// <summary>
+		/// The attributes of a value in the given units, with their default prefix and rounding
+		/// mode, rounded to the given number of digits.
+		/// </summary>
+		public static DisplayAttributes GetDefault(string name, UnitsType baseUnits, int numberRoundingDigits)
+		{
+			DisplayAttributes attributes = new DisplayAttributes(name, baseUnits);
+			attributes.m_numberRoundingDigits = numberRoundingDigits;
+			return attributes;
 		}
 
 		/// <summary>

@@ -98,6 +98,7 @@ namespace Zalrotor.RF.RSA.Shared
       MaximumAndMinimum = MinimumMaximum,
       Maximum = MinimumMaximum,
       Minimum = MinimumMaximum,
+      Value = MinimumMaximum,
       AllowsCenterEntry = MarkerToCenter,
       Center = MarkerToCenter,
       NextPeak = NextRightLeft,
@@ -107,6 +108,7 @@ namespace Zalrotor.RF.RSA.Shared
       SearchOnTrace1 = All,
       SearchOnTrace2 = All,
       SearchOnTrace3 = All,
+      ConstellationMin_EnvelopeArrows_Max_Min_EnvelopeArrows_Max = MinimumMaximum | NextRightLeft,
    }
 
    /// <summary>

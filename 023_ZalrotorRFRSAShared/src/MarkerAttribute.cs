@@ -20,6 +20,7 @@ namespace Zalrotor.RF.RSA.Shared {
         Anchored,
         Delta,
         Value,
+        None,
         // Other names that callers use for the values above.
         XValue = MarkerX,
         X = MarkerX,

@@ -60,6 +60,7 @@ namespace Zalrotor.RF.RSA.Shared {
         Measurements = SavedSetup,
         Analysis = SavedSetup,
         AnalysisState = SavedSetup,
+        AnalysisConfiguration = SavedSetup,
         Template = SavedSetup,
         Default = SavedSetup,
         Markers = SavedSetup,

@@ -525,7 +525,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
             // Keeps RBW no larger than a quarter of the largest measurement bandwidth. Example: 40
             // MHz maximum gives an RBW maximum of 10 MHz.
-            if (ISDB.CellChangeReasonIncludes(AnalysisParameters.MeasurementBandwidth, ChangeReason.Range))
+            if (ISDB.CellChangeReasonIncludes((Cell)AnalysisParameters.MeasurementBandwidth, ChangeReason.Range))
             {
                 double measurementBW = AnalysisParameters.MeasurementBandwidth.Maximum;
                 rbw.Maximum = measurementBW * MaxRBWToSpanRatio;

@@ -146,11 +146,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR {
                                           0.01);
             AddChild(offset);
 
-            inactive = new BooleanCell(ISDB, "inactive", true);
+            inactive = new BooleanCell(ISDB, "inactive", true, true);
             inactive.SaveSubsetMembership |= SaveSubset.XFR;
             AddChild(inactive);
 
-            main = new BooleanCell(ISDB, "main");
+            main = new BooleanCell(ISDB, "main", false, false);
             AddChild(main);
         }
 
@@ -174,7 +174,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR {
         public ACPRChannelParametersCollectionCell(
                 InstrumentStateDatabase db, string name, string autoNamePrefix,
                 AdvancedACPRParameterCells owner)
-                    : base(db, name, false, NotifyPriority.ACPRCollection) {
+                    : base(db, name, false, NotifyPriority.ACPRCollection, CollectionNotifyPolicy.AllNotify, true) {
             this.autoNamePrefix = autoNamePrefix;
             this.owner = owner;
         }

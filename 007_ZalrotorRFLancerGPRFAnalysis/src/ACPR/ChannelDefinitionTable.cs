@@ -100,7 +100,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
 			// Both lists are read inside one ISDB transaction, so main channels and adjacent pairs
 			// come from the same settings state.
-			using (RSA.System.ISDB.BeginTransaction())
+			using (RSASystem.System.ISDB.BeginTransaction())
 			{
 				ListMainChannels();
 				ListAdjacentPairs();

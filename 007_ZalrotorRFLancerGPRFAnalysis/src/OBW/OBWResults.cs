@@ -132,9 +132,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 resultIndex,
                 dAttr);
 
-            // X values are implicit, starting at 0.0. The real frequency axis is set on the
+            // X values are implicit, starting empty. The real frequency axis is set on the
             // waveform when data arrives.
-            ImplicitXSpectrumWaveform waveform = new ImplicitXSpectrumWaveform(0.0, false);
+            ImplicitXSpectrumWaveform waveform = new ImplicitXSpectrumWaveform(0, false);
             waveform.InitializeDynamicYUnits(new AmplitudeConverter(),
                 UnitsType.Amplitude);
             waveform.XUnitsInternal = UnitsType.Hertz;

@@ -27,7 +27,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             // The carrier controls are bound only for a fixed power reference; otherwise the whole
             // carrier block is hidden.
-            if (this.parameters.PowerReference.Value == (int)SpuriousReference.FixedEnum)
+            if (this.parameters.PowerReference.Value == PowerReferenceSelection.Carrier)
             {
                 this.necCarrierFreq.Parameter = parameters.CarrierFrequency;
                 this.necChannelWidth.Parameter = parameters.CarrierChannelWidth;

@@ -243,7 +243,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         private PowerWaveformCell CreateTraceCell (string name, ITraceParameters trace)
         {
             // Spectrum Graph object setup items
-            IDisplayAttributes dispYAttr =
+            DisplayAttributes dispYAttr =
                 DisplayAttributes.GetDefault (trace.ShortDescription, UnitsType.dBm);
 
             // X axis spans 0 Hz to 100 GHz, shown in giga units.

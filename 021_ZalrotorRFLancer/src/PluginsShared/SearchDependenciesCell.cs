@@ -44,6 +44,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private bool m_searchEnabled;
         private Thread m_matchActionThread;
+        private ApplicationContext m_loopContext = new ApplicationContext();
         private STADelegate m_matchActionThreadExitDelegate;
 
         public SearchDependenciesCell(
@@ -511,7 +512,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     // No form loaded, so we start the message pump rather
                     // than ShowDialog
-                    Application.Run();
+                    Application.Run( m_loopContext );
                 }
                 catch ( Exception ex )
                 {
@@ -572,7 +573,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void OnExit( object sender, EventArgs e )
         {
             // ExitThread ends only this thread's message loop, which lets ThreadProc unsubscribe
-            // and run CloseThread.
+            // and run CloseThread. Mono posts the quit to the loop's main form, and without one
+            // to the first thread that made a window, so the loop gets a form of this thread.
+            Form quitTarget = new Form();
+            IntPtr handle = quitTarget.Handle;
+            m_loopContext.MainForm = quitTarget;
             Application.ExitThread();
         }
 

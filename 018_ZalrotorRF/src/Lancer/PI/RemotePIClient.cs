@@ -46,6 +46,7 @@ namespace Zalrotor.RF.Lancer.PI
 
 		private STADelegator m_statusDelegator;
 		private ClientState m_state;
+		private ApplicationContext m_loopContext;
 
 		public RemotePIClient()
 		{
@@ -100,6 +101,17 @@ namespace Zalrotor.RF.Lancer.PI
 			m_clientExiting = true;
 			m_clientExitEvent.Set();
 
+			ExitClientLoop();
+		}
+
+		private void ExitClientLoop()
+		{
+			// ExitThread ends only the client thread's message loop. Mono posts the quit to the
+			// loop's main form, and without one to the first thread that made a window, so the
+			// loop gets a form of this thread.
+			Form quitTarget = new Form();
+			IntPtr handle = quitTarget.Handle;
+			m_loopContext.MainForm = quitTarget;
 			Application.ExitThread();
 		}
 
@@ -180,7 +192,7 @@ namespace Zalrotor.RF.Lancer.PI
 
 					    if ( connectedToServer == true )
 					    {
-							Application.Run(); // returns after Application.ExitThread is called
+							Application.Run(m_loopContext = new ApplicationContext()); // returns after Application.ExitThread is called
 							DisconnectFromServer();
 							connectedToServer = false;
 						}
@@ -219,7 +231,7 @@ namespace Zalrotor.RF.Lancer.PI
 		private void OnServerShuttingDown( object sender, EventArgs e )
 		{
 			m_serverExiting = true;
-			Application.ExitThread();
+			ExitClientLoop();
 		}
 
 		private void HostExitingThread()

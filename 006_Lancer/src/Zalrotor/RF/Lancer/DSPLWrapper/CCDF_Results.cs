@@ -474,6 +474,25 @@ public class CCDFResultsBlk
         // Null when no matching field was found.
         return resultInPercent;
     }
+
+    /// <summary>
+    /// A scalar result by its short name: "Avg" (average power), "avePwrProb" (probability of
+    /// the average power) or "PkAvg" (peak-to-average ratio).
+    /// </summary>
+    /// <returns>The value, or -999 for a name that is none of these.</returns>
+    public System.Single GetResultValue(string resultName)
+    {
+        switch (resultName)
+        {
+            case "Avg":
+                return avePwr;
+            case "avePwrProb":
+                return avePwrProb;
+            case "PkAvg":
+                return peak2AveRatio;
+        }
+        return -999.0f;
+    }
 }
 #endregion
 

@@ -57,6 +57,8 @@ namespace Zalrotor.RF.Lancer.Sources
         Highest_NF = LowestNoise,
         MinimizeNoise = LowestNoise,
         Fastest = MinimizeSweep,
+        Auto = Default,
+        MaximizeDynamicRange = HighestSFDR,
     }
 
     /// <summary>

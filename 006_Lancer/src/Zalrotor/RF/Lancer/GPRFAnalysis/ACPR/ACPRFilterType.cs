@@ -8,6 +8,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
     {
         None,
         [ValueDescription("Root-raised Cosine")]
-        RootRaisedCosine
+        RootRaisedCosine,
+        Rectangular = None,
+        Rrc = RootRaisedCosine
     }
 }

@@ -115,7 +115,8 @@ namespace Stinger.Tests.HI
                 OnWindowThread(window, delegate
                 {
                     ComboBox unitsList = (ComboBox)Find(analysisPanel, "eecPowerUnits");
-                    unitsList.SelectedIndex = (unitsList.SelectedIndex + 1) % unitsList.Items.Count;
+                    string current = unitsList.Text;
+                    unitsList.SelectedIndex = unitsList.Items.IndexOf(current) == 0 ? unitsList.Items.Count - 1 : 0;
                 });
                 Assert.NotEqual(units, parameters.PowerUnits.Value);
 

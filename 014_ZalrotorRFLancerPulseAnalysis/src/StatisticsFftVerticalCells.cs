@@ -1,0 +1,18 @@
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Zalrotor.RF.Lancer.PulseAnalysis
+{
+    /// <summary>
+    /// Vertical scale of the statistics FFT (the spectrum of a result over the pulse train): its
+    /// magnitudes carry the units of the result, so the scale is linear and bottom anchored, from
+    /// zero.
+    /// </summary>
+    public class StatisticsFftVerticalCells : PulseNonPowerVerticalCells
+    {
+        public StatisticsFftVerticalCells(InstrumentStateDatabase db, string name)
+            : base(db, name, 0m, 1000000000000m, 0.000000000001m, 1000000000000m, UnitsType.Default, 12)
+        {
+        }
+    }
+}
