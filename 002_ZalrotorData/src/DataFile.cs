@@ -439,6 +439,8 @@ namespace Zalrotor.Data
 				}
 				catch (Exception exc)
 				{
+					// A header that failed is built again on the next try (Close), not back-patched empty.
+					m_headerStream = null;
 					throw new InvalidOperationException("Error in writing header", exc);
 				}
 			}

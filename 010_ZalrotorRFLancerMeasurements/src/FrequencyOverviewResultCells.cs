@@ -43,6 +43,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             : base(db, name, analysis)
         {
             m_paramCells = paramCells;
+            Initialize();
+        }
+
+        protected override void Initialize()
+        {
+            // The base constructor calls Initialize before m_paramCells is set; CreateChildren
+            // reads m_paramCells.Traces, so setup waits for this constructor.
+            if (m_paramCells != null)
+            {
+                base.Initialize();
+            }
         }
 
         public ISpectrogramResult SpectrogramResult

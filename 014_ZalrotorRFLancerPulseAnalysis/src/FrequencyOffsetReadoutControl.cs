@@ -77,9 +77,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             if (m_frequencyError == null)
                 return;
 
-            // Only CarrierFrequency is labelled as an error; every other offset type reads as an
-            // offset.
-            if (m_frequencyErrorType.Value == PulseFrequencyOffsetType.CarrierFrequency)
+            // Only the automatic (estimated carrier) offset is labelled as an error; a manual
+            // one reads as an offset.
+            if (m_frequencyErrorType.Value == PulseFrequencyOffsetType.Auto)
                 Text = "Freq Error";
             else
                 Text = "Freq Offset";

@@ -35,9 +35,6 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Manual
         /// </summary>
         Manual,
-
-        // Other names that callers use for the values above.
-        CarrierFrequency = Auto,
     }
 
     ///<summary>
@@ -122,9 +119,6 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// Maximum pulse
         /// </summary>
         MaxPulse,
-
-        // Other names that callers use for the values above.
-        CurrentPulse = SelectedPulse,
     }
 
     ///<summary>

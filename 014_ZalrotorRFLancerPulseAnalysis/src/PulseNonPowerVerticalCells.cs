@@ -100,15 +100,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         }
 
         /// <summary>
-        /// Bottom: the bottom of graph stays put; Mid: the middle (offset) does.
+        /// Mid: the middle (offset) of the graph stays put; any other mode anchors the bottom.
         /// </summary>
         public OffsetMode Mode
         {
             get { return m_cells.Mode; }
             set
             {
-                m_cells.Mode = value;
-                m_yAxisWindow.SetParameters(value == OffsetMode.Mid ? OffsetCell : BottomOfGraphCell, ScaleCell, value);
+                OffsetMode anchor = value == OffsetMode.Mid ? OffsetMode.Mid : OffsetMode.Bottom;
+                m_cells.Mode = anchor;
+                m_yAxisWindow.SetParameters(anchor == OffsetMode.Mid ? OffsetCell : BottomOfGraphCell, ScaleCell, anchor);
             }
         }
 

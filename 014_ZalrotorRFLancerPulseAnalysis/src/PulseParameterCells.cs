@@ -173,6 +173,9 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
             }
             case PulseResultType.Width:
             case PulseResultType.RepInt:
+            case PulseResultType.Rise:
+            case PulseResultType.Fall:
+            case PulseResultType.Time:
             {
                 minBottom = 0m;
                 // These match maxTimeScale and minTimeScale above. Keep both places in step if
@@ -230,6 +233,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
             }
 
             case PulseResultType.FreqDev:
+            case PulseResultType.RepRate:
             {
                 minBottom = -15000000000m;
                 maxBottom = 15000000000m;

@@ -389,7 +389,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 						// readings invalid and leaves the window unset.
 						if (m_waveform.Count > 2 && minimumValue != maximumValue && maximumValue > minimumValue)
 						{
-							if (m_fullScaleType == null || m_fullScaleType.Value == PulsePulseTraceFullScaleType.CurrentPulse)
+							if (m_fullScaleType == null || m_fullScaleType.Value == PulsePulseTraceFullScaleType.SelectedPulse)
 							{
 								horizFullScaleOrigin = minimumValue;
 								length = maximumValue - minimumValue;

@@ -281,6 +281,10 @@ namespace Zalrotor.RF.RSA.Shared
 						decimalDigits = numDigits - expOfTen;
                         if (decimalDigits < 0)
                             decimalDigits = 0;
+                        // A power of ten beyond decimal's range (values near decimal.MaxValue,
+                        // used as open range limits) leaves the value unrounded.
+                        if (expOfTen > 28)
+                            break;
                         decimal ten_input_exp = (decimal)Math.Pow(10.0, expOfTen);
                         val /= ten_input_exp;
                         // The value is rounded as a fraction of one, then scaled back, e.g. 123.4

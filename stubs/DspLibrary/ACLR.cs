@@ -55,8 +55,9 @@ public unsafe partial class DspLibrary
 
         /// <summary>
         /// Plans the segments for the channels (offsets from center, bandwidths, filters 0 none /
-        /// 1 root-raised cosine with chip rate and roll-off, status 1 active / 0 inactive) and the
-        /// trace from start to stop; returns the number of segments and the samples per block.
+        /// 1 root-raised cosine with chip rate and roll-off; the status, 1 carrier / 0 no carrier,
+        /// leaves every channel measured) and the trace from start to stop; returns the number of
+        /// segments and the samples per block.
         /// </summary>
         public static int Initialize(ACLR* p, VecReal32* offsets, VecReal32* bandwidths, VecReal32* rbws, VecReal32* vbws,
             VecInt32* filters, VecReal32* chipRates, VecReal32* rolloffs, VecInt16* statuses, double center, float sampleTime,
@@ -72,8 +73,7 @@ public unsafe partial class DspLibrary
                     Bandwidth = bandwidths->m_data[i],
                     RootRaisedCosine = filters->m_data[i] == 1,
                     ChipRate = chipRates->m_data[i],
-                    Rolloff = rolloffs->m_data[i],
-                    Active = statuses->m_data[i] != 0
+                    Rolloff = rolloffs->m_data[i]
                 };
             }
             return Engine(p).Initialize(channels, n > 0 ? rbws->m_data[0] : 0, n > 0 ? vbws->m_data[0] : 0, 1.0 / sampleTime, maxSpan,
@@ -122,7 +122,7 @@ internal class AclrEngine
     public class Channel
     {
         public double Frequency, Bandwidth, ChipRate, Rolloff;
-        public bool RootRaisedCosine, Active;
+        public bool RootRaisedCosine;
     }
 
     public class Segment
@@ -320,10 +320,6 @@ internal class AclrEngine
             for (int c = 0; c < m_channels.Length; c++)
             {
                 Channel ch = m_channels[c];
-                if (!ch.Active)
-                {
-                    continue;
-                }
                 double sum = 0;
                 for (int k = 0; k < m_samples; k++)
                 {

@@ -91,5 +91,32 @@ namespace Stinger.Tests.Data
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void AHeaderMissingARequiredElementIsRefusedByNameOnWriteAndOnClose()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + RSA6100DataFile.FileExtension);
+            try
+            {
+                RSA6100DataFile file = new RSA6100DataFile();
+                Assert.True(file.OpenWrite(path, DataFile.SaveFormat.Internal));
+                DataSetsHeader header = file.GetDataSetsHeader(0);
+                header.Version = "1.0";
+                header.SamplingFrequency = 25e6;
+                header.SampleType = DataSamplesType.IQ;
+                header.NumberFormat = DataNumberFormat.Int32;
+                foreach (string name in RequiredElements)
+                    if (name != "SerialNumber")
+                        header.AddProductSpecificElement(name, "0", Units.None);
+                InvalidOperationException write = Assert.Throws<InvalidOperationException>(() => file.WriteSamples(new int[2], 0, 2));
+                Assert.Contains("SerialNumber", write.InnerException.Message);
+                InvalidOperationException close = Assert.Throws<InvalidOperationException>(() => file.Close());
+                Assert.Contains("SerialNumber", close.InnerException.Message);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -14,7 +14,6 @@ namespace Stinger.Tests.Demod
     /// </summary>
     public class DemodMeasurementTests
     {
-        static void Log(string s) { System.IO.File.AppendAllText("/tmp/demod_diag.txt", s); }
         const double SymbolRate = 100e3;
         const int SamplesPerSymbol = 4;
         const double SampleRate = SymbolRate * SamplesPerSymbol;
@@ -64,7 +63,7 @@ namespace Stinger.Tests.Demod
         }
 
         /// <summary>The demod settings for the test signal, as the user enters them.</summary>
-        static void Settings(DemodRig rig, GPModulationType modulation, int symbols)
+        static void Settings(DemodRig rig, GPModulationType modulation, int symbols, short[] syncWord)
         {
             GPDemodCells demod = rig.Demod;
             using (rig.Db.BeginTransaction())
@@ -73,6 +72,11 @@ namespace Stinger.Tests.Demod
                 demod.ModType.Value = modulation;
                 demod.MeasurementFilter.Value = GPFilterType.NONE;
                 demod.ReferenceFilter.Value = GPFilterType.NONE;
+                if (syncWord != null)
+                {
+                    demod.SyncWord.SetValue(new RSAArray<short>(syncWord));
+                    demod.SyncWordEntry.Value = true;
+                }
                 rig.Chain.Timing.LengthRequested.Value = symbols / SymbolRate;
             }
         }
@@ -83,21 +87,24 @@ namespace Stinger.Tests.Demod
             short[] symbols = Symbols(300, 4, 1);
             using (DemodRig rig = new DemodRig())
             {
-                IConstellationMeasurement constellation = (IConstellationMeasurement)rig.Add<MeasurementFacade>("constellation");
-                Settings(rig, GPModulationType.QPSK, symbols.Length);
+                IConstellationMeasurement constellation = (IConstellationMeasurement)rig.Add("constellation");
+                Settings(rig, GPModulationType.QPSK, symbols.Length, null);
+                // turned by 30 degrees and running 1 kHz off: the measurement takes both out
                 rig.Process(Modulate(symbols, Qpsk, 0.3, 30, 1000, 0, 2), SampleRate);
 
                 IWaveformResult points = constellation.Results.Constellation;
-                int perSymbol = (int)constellation.Results.PointsPerSymbol.Value;
-                Assert.True(points.Count >= 290 * perSymbol, "points " + points.Count);
-                for (int k = 0; k < points.Count; k += perSymbol)
+                Assert.Equal(4.0, constellation.Results.PointsPerSymbol.Value);
+                Assert.True(points.Count >= 290 * 4, "points " + points.Count);
+                for (int k = 0; k < points.Count; k += 4)
                 {
                     Assert.Equal(Math.Sqrt(0.5), Math.Abs(points[k].yMaximum), 3);
                     Assert.Equal(Math.Sqrt(0.5), Math.Abs(points[k].yMinimum), 3);
                 }
+                Assert.True(constellation.Results.RMS.Value < 0.1);
             }
         }
-            [Fact]
+
+        [Fact]
         public void ErrorVsTimeShowsTheDistortedSymbolInEvmMagnitudeAndPhase()
         {
             short[] symbols = Symbols(300, 16, 3);
@@ -111,19 +118,22 @@ namespace Stinger.Tests.Demod
             }
             using (DemodRig rig = new DemodRig())
             {
-                IErrorVsTimeMeasurement evm = (IErrorVsTimeMeasurement)rig.Add<MeasurementFacade>("evmVsTime");
-                IErrorVsTimeMeasurement mag = (IErrorVsTimeMeasurement)rig.Add<MeasurementFacade>("magnitudeErrorVsTime");
-                IErrorVsTimeMeasurement phase = (IErrorVsTimeMeasurement)rig.Add<MeasurementFacade>("phaseErrorVsTime");
-                Settings(rig, GPModulationType.QAM16, symbols.Length);
+                IErrorVsTimeMeasurement evm = (IErrorVsTimeMeasurement)rig.Add("evmVsTime");
+                IErrorVsTimeMeasurement mag = (IErrorVsTimeMeasurement)rig.Add("magnitudeErrorVsTime");
+                IErrorVsTimeMeasurement phase = (IErrorVsTimeMeasurement)rig.Add("phaseErrorVsTime");
+                Settings(rig, GPModulationType.QAM16, symbols.Length, null);
                 rig.Process(iq, SampleRate);
 
+                // corner magnitude is sqrt(18/10); 10 % of it, in percent of RMS 1
+                Assert.InRange(mag.Results.Peak.Value, 0.95 * 10 * Math.Sqrt(1.8), 1.05 * 10 * Math.Sqrt(1.8));
+                Assert.InRange(phase.Results.Peak.Value, 4.8, 5.2);
                 foreach (IErrorVsTimeMeasurement m in new[] { evm, mag, phase })
                 {
+                    // the time axis is in symbols from the start of the record
                     IErrorVsTimeResults r = m.Results;
-                    Log("\n" + "peak " + r.Peak.Value + " at " + r.PeakLocation.Value + " rms " + r.RMS.Value + " trace " + r.Trace.Count + " units " + r.Trace.XUnits);
-                    double lo, hi;
-                    r.Trace.GetXRange(out lo, out hi);
-                    Log("\n" + " x " + lo + " .. " + hi + " at peak " + r.Trace.GetClosestPoint(r.PeakLocation.Value).yMaximum);
+                    Assert.Equal(100.0, r.PeakLocation.Value, 1);
+                    Assert.Equal(r.Peak.Value, Math.Abs(r.Trace.GetClosestPoint(100).yMaximum), 3);
+                    Assert.True(Math.Abs(r.Trace.GetClosestPoint(50).yMaximum) < 0.5);
                 }
             }
         }
@@ -134,13 +144,19 @@ namespace Stinger.Tests.Demod
             short[] symbols = Symbols(400, 16, 5);
             using (DemodRig rig = new DemodRig())
             {
-                ISignalQualityMeasurement quality = (ISignalQualityMeasurement)rig.Add<MeasurementFacade>("signalquality");
-                Settings(rig, GPModulationType.QAM16, symbols.Length);
+                ISignalQualityResults quality = ((ISignalQualityMeasurement)rig.Add("signalquality")).Results;
+                Settings(rig, GPModulationType.QAM16, symbols.Length, null);
                 rig.Process(Modulate(symbols, Qam16, 0.5, 10, 2500, 0, 6), SampleRate);
-                ISignalQualityResults r = quality.Results;
-                Log("\n" + "clean evm " + r.RMSEVM.Value + " ferr " + r.FrequencyError.Value + " rho " + r.RHO.Value);
+                Assert.Equal(2500, quality.FrequencyError.Value, 0);
+                Assert.True(quality.RMSEVM.Value < 0.1, "clean EVM " + quality.RMSEVM.Value);
+                double cleanRho = quality.RHO.Value;
+                Assert.Equal(1.0, cleanRho, 4);
+
+                // noise 30 dB below the signal: a few percent EVM
                 rig.Process(Modulate(symbols, Qam16, 0.5, 10, 2500, 0.5 * 0.0316, 6), SampleRate);
-                Log("\n" + "noisy evm " + r.RMSEVM.Value + " ferr " + r.FrequencyError.Value + " rho " + r.RHO.Value);
+                Assert.InRange(quality.RMSEVM.Value, 1.5, 4.5);
+                Assert.True(quality.RHO.Value < cleanRho);
+                Assert.InRange(quality.FrequencyError.Value, 2480, 2520);
             }
         }
 
@@ -152,19 +168,35 @@ namespace Stinger.Tests.Demod
             Array.Copy(sync, 0, symbols, 60, sync.Length);
             using (DemodRig rig = new DemodRig())
             {
-                MeasurementFacade table = rig.Add<MeasurementFacade>("symboltable");
-                ISymbolTableResults r = (ISymbolTableResults)table.GetType().GetProperty("Results").GetValue(table, null);
-                Settings(rig, GPModulationType.QPSK, symbols.Length);
-                using (rig.Db.BeginTransaction())
-                {
-                    rig.Demod.SyncWord.SetValue(new RSAArray<short>(sync));
-                    rig.Demod.SyncWordEntry.Value = true;
-                }
+                MeasurementFacade table = rig.Add("symboltable");
+                ISymbolTableResults results = (ISymbolTableResults)table.GetType().GetProperty("Results").GetValue(table, null);
+                Settings(rig, GPModulationType.QPSK, symbols.Length, sync);
                 // a carrier phase of 100 degrees: only the sync word tells which quadrant is which
                 rig.Process(Modulate(symbols, Qpsk, 1.0, 100, -700, 0, 8), SampleRate);
-                Log("\n" + "syms " + r.Symbols.Count + " sync " + r.SyncWordPosition.Value + " len " + r.SyncWordLength.Value + " offset " + rig.Demod.ResultCells.SymbolOffset.Value);
-                for (int k = 0; k < 20; k++) Log(r.Symbols[k].yMaximum + " ");
-                Log("\n");
+
+                int first = (int)Math.Round(rig.Demod.ResultCells.SymbolOffset.Value * SymbolRate);
+                Assert.Equal(60 - first, results.SyncWordPosition.Value);
+                Assert.Equal(sync.Length, results.SyncWordLength.Value);
+                Assert.True(results.Symbols.Count >= 190);
+                for (int k = 0; k < results.Symbols.Count; k++)
+                {
+                    Assert.Equal(symbols[first + k], results.Symbols[k].yMaximum);
+                }
+            }
+        }
+
+        [Fact]
+        public void AMissingSyncWordIsAnAnalysisFailure()
+        {
+            short[] symbols = Symbols(200, 4, 9);
+            using (DemodRig rig = new DemodRig())
+            {
+                rig.Add("signalquality");
+                Settings(rig, GPModulationType.QPSK, symbols.Length, new short[] { 0, 1, 2, 3, 0, 1, 2, 3, 0, 1, 2, 3, 0, 1, 2, 3 });
+                rig.Process(Modulate(symbols, Qpsk, 1.0, 0, 0, 0, 10), SampleRate);
+
+                IStatusCondition[] conditions = rig.Chain.StatusManager.GetFilteredConditionsInterface().CurrentConditions;
+                Assert.Contains(conditions, c => c.Message.Contains("Synch Word not found"));
             }
         }
     }

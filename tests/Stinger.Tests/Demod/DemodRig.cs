@@ -54,9 +54,9 @@ namespace Stinger.Tests.Demod
         }
 
         /// <summary>The measurement as AddMeasurement and the run transition make it ready.</summary>
-        public T Add<T>(string measurementId) where T : MeasurementFacade
+        public MeasurementFacade Add(string measurementId)
         {
-            T measurement = (T)factory.CreateMeasurement(Chain, measurementId);
+            MeasurementFacade measurement = (MeasurementFacade)factory.CreateMeasurement(Chain, measurementId);
             measurement.Initialize(Chain);
             measurement.CreationComplete();
             measurement.DataStreamIndex = 0;
@@ -79,8 +79,7 @@ namespace Stinger.Tests.Demod
             foreach (MeasurementFacade measurement in measurements)
             {
                 bool last;
-                ProcessDataResult r = measurement.ProcessRecord("IQ", 0, record, record, false, out last);
-                System.IO.File.AppendAllText("/tmp/demod_diag.txt", "\nprocess " + r + " activated " + measurement.Activated + " len " + Chain.Timing.LengthActual.Value + " off " + Chain.Timing.Offset.Value);
+                measurement.ProcessRecord("IQ", 0, record, record, false, out last);
             }
         }
 

@@ -130,8 +130,13 @@ namespace Stinger.Tests.Digitizer
             public readonly IDataSource Data;
             public readonly List<SrcDataReadyEventArgs> Ready = new List<SrcDataReadyEventArgs>();
             public readonly AutoResetEvent ReadyEvent = new AutoResetEvent(false);
+            public readonly AcquisitionSourcePlugins Sources;
 
-            public Rig(string waveformFile, Factory factory)
+            /// <summary>
+            /// With plugIns the source comes as the system's plug-in manager finds and creates it
+            /// (the factory initialized, the system's configuration read from it); else bare.
+            /// </summary>
+            public Rig(string waveformFile, bool plugIns)
             {
                 Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", waveformFile);
                 LancerSystem system = NewSystem();
@@ -139,17 +144,19 @@ namespace Stinger.Tests.Digitizer
                 Db.Initialize(system);
                 system.SetISDB(Db);
 
-                if (factory == null)
+                if (!plugIns)
                 {
                     Source = new AcqSource(String.Empty);
                     Source.SetIdentifier(Identifier.NewIdentifier());
+                    Source.Initialize();
                 }
                 else
                 {
-                    factory.Initialize(system);
-                    Source = (AcqSource)factory.CreateSource(AcqSource.infotype.SourceType, Identifier.NewIdentifier(), String.Empty);
+                    Sources = new AcquisitionSourcePlugins(system);
+                    system.SetSources(Sources);
+                    Sources.DoDiscovery(new[] { typeof(Factory) });
+                    Source = (AcqSource)Sources.CreateSource(AcqSource.infotype.SourceType, Identifier.NewIdentifier(), String.Empty);
                 }
-                Source.Initialize();
                 Analysis = new Analysis(Db);
                 Source.RegisterAnalysis(Analysis);
                 // As the system does for a new analysis chain: the source's settings take their defaults.
@@ -198,6 +205,8 @@ namespace Stinger.Tests.Digitizer
             public void Dispose()
             {
                 Source.Dispose();
+                if (Sources != null)
+                    Sources.Dispose();
             }
         }
 
@@ -223,7 +232,7 @@ namespace Stinger.Tests.Digitizer
         [Fact]
         public void TheSourceAcquiresTheTonePlayedBackByTheScopeRunningAndSingle()
         {
-            using (Rig rig = new Rig(WriteTone(), null))
+            using (Rig rig = new Rig(WriteTone(), false))
             {
                 // Run: records follow one another while the analysis takes each.
                 rig.Analysis.Run.Value = true;
@@ -291,7 +300,11 @@ namespace Stinger.Tests.Digitizer
             return Path.Combine(root, "002_ZalrotorData", "src", "schemas");
         }
 
-        [Fact(Skip = "IQRecord.WriteData (005 Sources) returns false for the acquired record, so DataSource.Save reports no acquisition data (see the 005 report)")]
+        /// <summary>
+        /// The formats the source offers: data with setup (.tiq, DataFormat.Internal), export as
+        /// CSV or MAT (DataFormat.Export); recall of .tiq and of scope waveforms (.wfm).
+        /// </summary>
+        [Fact]
         public void AnAcquisitionIsSavedInTheFactorysFormatsAndRecalled()
         {
             object previousSchemaLocation;
@@ -300,10 +313,10 @@ namespace Stinger.Tests.Digitizer
                 previousSchemaLocation = key.GetValue(SchemaValue);
                 key.SetValue(SchemaValue, SchemaFolder());
             }
-            Factory factory = new Factory();
             try
             {
-                using (Rig rig = new Rig(WriteTone(), factory))
+                string wfm = WriteTone();
+                using (Rig rig = new Rig(wfm, true))
                 {
                     // One acquisition, taken and stopped.
                     rig.Analysis.Run.Value = true;
@@ -318,23 +331,26 @@ namespace Stinger.Tests.Digitizer
                     string tiq = Path.Combine(dir, "acq." + RSA6100DataFile.FileExtension);
                     string csv = Path.Combine(dir, "acq.csv");
                     string mat = Path.Combine(dir, "acq.mat");
-                    factory.SaveData(tiq, null, DataFormat.Wav, latest);
-                    factory.SaveData(csv, null, DataFormat.bitfields, latest);
-                    factory.SaveData(mat, null, DataFormat.bitfields, latest);
+                    rig.Sources.SaveData(tiq, null, DataFormat.Internal, latest);
+                    rig.Sources.SaveData(csv, null, DataFormat.Export, latest);
+                    rig.Sources.SaveData(mat, null, DataFormat.Export, latest);
                     Assert.True(new FileInfo(mat).Length > 0);
                     Assert.True(File.ReadAllLines(csv).Length > 100);
 
-                    // Recalled, the file's IQ is the source's latest record.
-                    int before = rig.Data.GetDataSetObject().GetLatestRecordSet().ID;
-                    factory.RestoreData(tiq, null, DataFormat.Wav, latest);
-                    int recalled = rig.Data.GetDataSetObject().GetLatestRecordSet().ID;
-                    Assert.NotEqual(before, recalled);
-                    AssertTone(rig.Frequency(recalled));
+                    // Recalled, the file's IQ is the record the analysis is handed; so is a
+                    // scope waveform, down-converted as an acquisition.
+                    foreach (string file in new[] { tiq, wfm })
+                    {
+                        int before = rig.Count;
+                        rig.Sources.RestoreData(file, null, DataFormat.Internal, latest);
+                        Assert.True(SpinWait.SpinUntil(() => rig.Count > before, 20000), "no recalled record from " + file);
+                        AssertTone(rig.Frequency(rig.Ready[before].RecordSetId));
+                        rig.Data.FinishedWithData(rig.Analysis.ID);
+                    }
                 }
             }
             finally
             {
-                factory.Dispose();
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SchemaKey))
                 {
                     if (previousSchemaLocation == null)

@@ -77,7 +77,7 @@ namespace Stinger.Tests.GPRF
         }
 
         [Fact]
-        public void MultiCarrierPowersEachMainAndGivesInactiveMainNoPower()
+        public void MultiCarrierPowersEachMainAndMeasuresTheInactiveMainAsQuiet()
         {
             using (ACPRDSP dsp = new ACPRDSP())
             {
@@ -94,7 +94,7 @@ namespace Stinger.Tests.GPRF
                 FloatArray power = Measure(dsp, segments, samples, f, a, p, out trace);
 
                 Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.02)), Signals.dBm(power[0]), 0.3);
-                Assert.Equal(0f, power[1]);
+                Assert.True(10 * Math.Log10(power[1] / power[0]) < -60);
                 Assert.True(10 * Math.Log10(power[2] / power[0]) < -60);
                 Assert.True(10 * Math.Log10(power[3] / power[0]) < -60);
             }

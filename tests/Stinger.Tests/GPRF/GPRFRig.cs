@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Xml;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.GPRFAnalysis;
@@ -34,6 +35,7 @@ namespace Stinger.Tests.GPRF
         public readonly RFSource Source;
         readonly MeasurementsFactory factory = new MeasurementsFactory();
         readonly List<MeasurementBase> measurements = new List<MeasurementBase>();
+        static readonly MethodInfo dataReady = typeof(AnalysisTimingCells).GetMethod("OnDataReadyHandler", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public GPRFRig()
         {
@@ -42,6 +44,7 @@ namespace Stinger.Tests.GPRF
             Db = new InstrumentStateDatabase("RSA");
             Db.Initialize(system);
             system.SetISDB(Db);
+            system.SetSources(new AcquisitionSourcePlugins(system));
             RSASystem.System = system;
             // The global display settings the ISDB factory gives the system at start.
             using (Db.BeginTransaction())
@@ -49,6 +52,7 @@ namespace Stinger.Tests.GPRF
                 system.GlobalHIParameters = new GlobalHICells(Db, "globalHI");
             }
             Chain = new Analysis(Db);
+            system.SetAnalyses(new RunningAnalyses(Chain));
             Source = new RFSource(Db);
             factory.Initialize(system);
         }
@@ -65,6 +69,7 @@ namespace Stinger.Tests.GPRF
             measurement.Initialize(Chain);
             measurement.AddSource(Source, Source.Settings);
             measurement.CreationComplete();
+            Chain.Timing.AddMeasurement(measurement);
             measurements.Add(measurement);
             return measurement;
         }
@@ -86,6 +91,8 @@ namespace Stinger.Tests.GPRF
                 }
                 Chain.NextContext();
                 Record record = Source.Acquire(signal, measurement.AnalysisLength + measurement.MinimumAnalysisOffset);
+                // The record's length reaches the analysis timing as the source's data-ready event does.
+                dataReady.Invoke(Chain.Timing, new object[] { record.Length, 0m });
                 bool last;
                 result = measurement.ProcessRecord("RF", 0, record, record, false, out last);
             }
@@ -100,6 +107,31 @@ namespace Stinger.Tests.GPRF
             }
             factory.Dispose();
             RSASystem.System = previousSystem;
+        }
+
+        /// <summary>The system's analyses: the one running analysis.</summary>
+        sealed class RunningAnalyses : IAnalysisPlugins
+        {
+            readonly IAnalysis m_analysis;
+
+            public RunningAnalyses(IAnalysis analysis) { m_analysis = analysis; }
+
+            public IAnalysis GetAnalysisInstance(Identifier identifier) { return identifier == m_analysis.ID ? m_analysis : null; }
+            public IAnalysis GetAnalysisInstance(string analysisType, int indexInType) { return indexInType == 0 ? m_analysis : null; }
+            public RSAView CreateMeasurementView(Identifier analysisIdentifier, string measurementIdentifier, int viewIdentifier) { return null; }
+            public IMeasurement GetMeasurement(Identifier analysisId, string measurementId) { return null; }
+            public IMeasurement GetMeasurement(string analysisType, int indexInType, string measurementId) { return null; }
+            public string GetSaveTraceFileExtension(Identifier analysisId, string measurementId) { return null; }
+            public string GetRecallTraceFileExtension(Identifier analysisId) { return null; }
+            public void Save(XmlWriter writer, SaveSubset saveWhat) { }
+            public void Restore(XmlReader reader, SaveSubset restoreWhat) { }
+            public void Default(SaveSubset defaultWhat) { }
+            public IAnalysisMeasurementsInformation[] AvailableAnalyses { get { return new IAnalysisMeasurementsInformation[0]; } }
+            public Identifier[] InstantiatedAnalyses { get { return new[] { m_analysis.ID }; } }
+            public Identifier ActiveAnalysis { get { return m_analysis.ID; } set { } }
+            public void Export(string fileName, SaveSubset exportWhat, ExportFormat format) { }
+            public bool RunPOST(string analysisType) { return true; }
+            public IAnalysisMeasurementsInformation GetAnalysisInformation(string analysisType) { return null; }
         }
 
         /// <summary>
@@ -140,6 +172,7 @@ namespace Stinger.Tests.GPRF
             public void NextContext() { m_context++; }
             public int ContextId { get { return m_context; } }
             public ITimeContext GetTimeContext(int id) { return this; }
+            public AnalysisTimingCells Timing { get { return m_timing; } }
 
             public Identifier ID { get; } = Identifier.NewIdentifier();
             public IAnalysisInformation Info { get { return null; } }

@@ -1,10 +1,8 @@
 using System;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
-using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Stinger.Tests.HI
@@ -13,19 +11,9 @@ namespace Stinger.Tests.HI
     /// The system as RunApplication builds it (from behind the licence check, as the start tests
     /// do); HIManager opens the main window of the analysis chain on its own thread.
     /// </summary>
+    [Collection("Scope")]
     public class AnalysisWindowTests
     {
-        static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            for (int i = 0; i < seconds * 10; i++)
-            {
-                if (condition())
-                    return true;
-                Thread.Sleep(100);
-            }
-            return false;
-        }
-
         static AnalysisWindow FindWindow()
         {
             foreach (Form form in Application.OpenForms)
@@ -66,39 +54,11 @@ namespace Stinger.Tests.HI
         [Fact]
         public void MainWindowOpensForTheChainAndEachControlPanelSetsItsParameter()
         {
-            LancerSystem system = null;
-            Exception failure = null;
-            bool restored = false;
-
-            Thread main = new Thread(delegate()
+            using (RunningSystem running = new RunningSystem())
             {
-                try
-                {
-                    ClientContext.Initialize();
-                    system = new LancerSystem();
-                    SystemManager.Run(system,
-                        delegate
-                        {
-                            IAnalysisPluginsInternal analyses = system.Analyses as IAnalysisPluginsInternal;
-                            analyses.PluginStateCreate = new AnalysisPluginStateCreateDelegate(AnalysisPluginState.Create);
-                        },
-                        delegate { restored = true; });
-                }
-                catch (Exception e)
-                {
-                    failure = e;
-                }
-            });
-            main.Name = "Main";
-            main.SetApartmentState(ApartmentState.STA);
-            main.Start();
-
-            try
-            {
-                Assert.True(WaitFor(() => restored || failure != null, 120), "system not restored");
-                Assert.Null(failure);
+                LancerSystem system = running.System;
                 AnalysisWindow window = null;
-                Assert.True(WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
 
                 IAnalysis analysis = system.Analyses.GetAnalysisInstance(system.AnalysisChains.AnalysisIdentifiers[0]);
                 ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
@@ -129,13 +89,6 @@ namespace Stinger.Tests.HI
                 Assert.NotNull(Open<AmplitudeControlPanel>(window, "Amplitude"));
                 Assert.NotNull(Open<HWSetupControlPanel>(window, "Config In/Out"));
             }
-            finally
-            {
-                if (system != null && system.Shutdown != null)
-                    system.Shutdown.ShutdownTheSystem();
-                Assert.True(main.Join(60000), "system did not shut down");
-            }
-            Assert.Null(failure);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Xml;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
@@ -31,7 +32,7 @@ namespace Stinger.Tests.Measurements
         public readonly InstrumentStateDatabase Db;
         public readonly Analysis Chain;
         public readonly RFSource Source;
-        readonly MeasurementsFactory factory = new MeasurementsFactory();
+        public readonly MeasurementsFactory Factory = new MeasurementsFactory();
         readonly List<MeasurementBase> measurements = new List<MeasurementBase>();
 
         public MeasurementsRig()
@@ -46,32 +47,62 @@ namespace Stinger.Tests.Measurements
             Chain = new Analysis(Db);
             system.SetAnalyses(new RunningAnalyses(Chain));
             Source = new RFSource(Db);
-            factory.Initialize(system);
+            Factory.Initialize(system);
             // the analysis' share of the factory
-            factory.CreateState(Chain.ID);
+            Factory.CreateState(Chain.ID);
         }
 
         /// <summary>A measurement the factory registers, as AddMeasurement and the run transition make it ready.</summary>
         public T Add<T>(string measurementId) where T : MeasurementBase
         {
-            T measurement = (T)factory.CreateMeasurement(Chain, measurementId);
+            return Ready((T)Factory.CreateMeasurement(Chain, measurementId));
+        }
+
+        /// <summary>
+        /// A measurement only an option registers, made directly and readied the same way; it is
+        /// given the RF input and any further sources it takes.
+        /// </summary>
+        public T Ready<T>(T measurement, params SourceBase[] others) where T : MeasurementBase
+        {
             measurement.Initialize(Chain);
             measurement.AddSource(Source, Source.Settings);
+            foreach (SourceBase other in others)
+            {
+                measurement.AddSource(other, other.SourceSettings);
+            }
             measurement.CreationComplete();
             measurement.DataStreamIndex = 0;
+            Chain.Timing.AddMeasurement(measurement);
             measurements.Add(measurement);
             return measurement;
         }
 
-        /// <summary>Sets the measurement up and hands it 'acquisitions' records; returns the last result.</summary>
+        /// <summary>
+        /// Starts the run (the measurement leaves the stopped state) and, per acquisition, sets the
+        /// measurement up and hands it the record; returns the last result.
+        /// </summary>
         public ProcessDataResult Run(MeasurementBase measurement, Signal signal, int acquisitions = 1)
         {
+            return Run(measurement, i =>
+            {
+                double length = Math.Max(measurement.AnalysisLength, Chain.Timing.LengthRequested.Value);
+                return Source.Acquire(signal, length + measurement.MinimumAnalysisOffset, i);
+            }, acquisitions);
+        }
+
+        /// <summary>The same with the records a source makes (acquire(i) is the i-th).</summary>
+        public ProcessDataResult Run<R>(MeasurementBase measurement, Func<int, R> acquire, int acquisitions = 1)
+            where R : IRecord, IRecordSetCollection, IRecordInformation
+        {
             ProcessDataResult result = ProcessDataResult.NoResults;
+            measurement.LeavingStoppedState(false);
             for (int i = 0; i < acquisitions; i++)
             {
                 measurement.Setup();
+                measurement.SetupComplete();
                 Chain.NextContext();
-                Record record = Source.Acquire(signal, measurement.AnalysisLength + measurement.MinimumAnalysisOffset, i);
+                R record = acquire(i);
+                Chain.DataReady(record);
                 bool last;
                 result = measurement.ProcessRecord("IQ", 0, record, record, false, out last);
             }
@@ -84,7 +115,7 @@ namespace Stinger.Tests.Measurements
             {
                 measurement.Dispose();
             }
-            factory.Dispose();
+            Factory.Dispose();
             RSASystem.System = previousSystem;
         }
 
@@ -119,8 +150,10 @@ namespace Stinger.Tests.Measurements
         public class Analysis : IAnalysis, ILancerAnalysisParameters, IProvideTimeContext, ITimeContext
         {
             readonly BooleanCell m_run, m_dump, m_autoSave, m_maxRealtimeSpan;
-            readonly NumericCell m_frequency, m_bandwidth, m_start, m_stop, m_step, m_refLevel;
+            readonly FrequencyControlCells m_freqCells;
+            readonly NumericCell m_refLevel;
             readonly EnumCell<AnalysisPowerUnits> m_powerUnits;
+            readonly EnumCell<AnalysisPhaseUnits> m_phaseUnits;
             readonly AnalysisTimingCells m_timing;
             readonly TimeScaleCells m_timeScale;
             readonly MarkersCell m_markers;
@@ -135,16 +168,11 @@ namespace Stinger.Tests.Measurements
                     m_dump = new BooleanCell(db, "dump", false, false);
                     m_autoSave = new BooleanCell(db, "autoSave", false, false);
                     m_maxRealtimeSpan = new BooleanCell(db, "SetMaxRealtimeBandwidth", false, false);
-                    m_frequency = new NumericCell(db, "freq", 1e9m, 1e9m, 0);
-                    m_frequency.InitRange(0, 10e9m);
-                    m_bandwidth = new NumericCell(db, "measBW", 40e6m, 40e6m, 0);
-                    m_bandwidth.InitRange(100, 40e6m);
-                    m_start = new NumericCell(db, "start", 0.98e9m, 0.98e9m, 0);
-                    m_stop = new NumericCell(db, "stop", 1.02e9m, 1.02e9m, 0);
-                    m_step = new NumericCell(db, "step", 1e6m, 1e6m, 0);
-                    m_step.InitRange(1, 1e9m);
-                    m_refLevel = new NumericCell(db, "refLvl", 0m, 0m, 0);
+                    m_freqCells = new FrequencyControlCells(db, 40e6m, false, "global", true);
+                    m_freqCells.CreateDependencies();
+                    m_refLevel = new NumericCell(db, "refLvl", 0m, 0m);
                     m_powerUnits = new EnumCell<AnalysisPowerUnits>(db, "powerUnits", AnalysisPowerUnits.dBm, AnalysisPowerUnits.dBm);
+                    m_phaseUnits = new EnumCell<AnalysisPhaseUnits>(db, "phaseUnits", AnalysisPhaseUnits.Degrees, AnalysisPhaseUnits.Degrees);
                     m_timing = new AnalysisTimingCells(db, this, 0.001m, null, null, m_run, null);
                     m_timing.CreateDependencies();
                     m_timeScale = new TimeScaleCells(db, "glblTimeScale", m_timing.LengthRequested, m_timing.Offset, 9);
@@ -155,6 +183,16 @@ namespace Stinger.Tests.Measurements
             }
 
             public void NextContext() { m_context++; }
+
+            /// <summary>
+            /// A live record's length and trigger position reach the analysis timing, as its
+            /// DataReady handler hands them on (on the client thread) for a live acquisition.
+            /// </summary>
+            public void DataReady(IRecord record)
+            {
+                typeof(AnalysisTimingCells).GetMethod("OnDataReadyHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(m_timing, new object[] { record.Length, record.TriggerPosition });
+            }
             public int ContextId { get { return m_context; } }
             public ITimeContext GetTimeContext(int id) { return this; }
 
@@ -175,20 +213,20 @@ namespace Stinger.Tests.Measurements
             public IResultsCollectionParameter[] ResultsConsumedParameters { get { return null; } }
             public IMarkers Markers { get { return m_markers; } }
             public IStatusConditionsManager StatusManager { get { return m_status; } }
-            public INumericParameter MeasurementFrequency { get { return m_frequency; } }
+            public INumericParameter MeasurementFrequency { get { return m_freqCells.CenterCell; } }
             public bool EnableMeasurementFrequenciesStepsize { get; set; }
-            public INumericParameterEx MeasurementBandwidth { get { return m_bandwidth; } }
+            public INumericParameterEx MeasurementBandwidth { get { return m_freqCells.RangeCell; } }
             public IBooleanParameter SetMaximumRealtimeBandwidth { get { return m_maxRealtimeSpan; } }
-            public INumericParameter MeasurementStartFrequency { get { return m_start; } }
-            public INumericParameter MeasurementStopFrequency { get { return m_stop; } }
-            public INumericParameter MeasurementFrequencyStepSize { get { return m_step; } }
+            public INumericParameter MeasurementStartFrequency { get { return m_freqCells.StartCell; } }
+            public INumericParameter MeasurementStopFrequency { get { return m_freqCells.StopCell; } }
+            public INumericParameter MeasurementFrequencyStepSize { get { return m_freqCells.StepSize; } }
             public INumericParameter RFReferenceLevel { get { return m_refLevel; } }
             public INumericParameter TimeAxisOffset { get { return m_timeScale.StartCell; } }
             public INumericParameter TimeAxisScale { get { return m_timeScale.ScaleCell; } }
             public IBooleanParameter ResetTimeScale { get { return m_timeScale.ResetScaleCell; } }
             public IAxisWindow TimeAxisWindow { get { return m_timeScale.TimeAxisWindow; } }
             public IEnumParameter<AnalysisPowerUnits> PowerUnits { get { return m_powerUnits; } }
-            public IEnumParameter<AnalysisPhaseUnits> PhaseUnits { get { return null; } }
+            public IEnumParameter<AnalysisPhaseUnits> PhaseUnits { get { return m_phaseUnits; } }
             public IAnalysisTimingParameters AnalysisTiming { get { return m_timing; } }
             public IAnalysisHIParameters AnalysisHIParameters { get { return null; } }
             public IBooleanParameter IQAutoSave { get { return m_autoSave; } }
@@ -200,14 +238,17 @@ namespace Stinger.Tests.Measurements
         /// The RF input source: its settings (cells the measurement writes) and its acquisitions,
         /// made at the centre frequency and span the settings hold.
         /// </summary>
-        public sealed class RFSource : IAcquisitionSourceInternal, IAcquisitionSourceInformation
+        public sealed class RFSource : SourceBase
         {
             public readonly RFSettings Settings;
 
             public RFSource(InstrumentStateDatabase db)
+                : base("RFInputSource", typeof(IRFInputSourceSettings))
             {
                 Settings = new RFSettings(db);
             }
+
+            public override ISourceSettings SourceSettings { get { return Settings; } }
 
             public Record Acquire(Signal signal, double seconds, int id)
             {
@@ -217,6 +258,20 @@ namespace Stinger.Tests.Measurements
                 double center = Settings.CenterFrequency.Value;
                 return new Record(signal(center, fs, n), fs, span, center, id);
             }
+        }
+
+        /// <summary>An acquisition source as the analysis holds it: its type, settings and information.</summary>
+        public abstract class SourceBase : IAcquisitionSourceInternal, IAcquisitionSourceInformation
+        {
+            readonly Type m_settingsInterface;
+
+            protected SourceBase(string sourceType, Type settingsInterface)
+            {
+                SourceType = sourceType;
+                m_settingsInterface = settingsInterface;
+            }
+
+            public abstract ISourceSettings SourceSettings { get; }
 
             public Identifier ID { get; } = Identifier.NewIdentifier();
             public IAcquisitionSourceInformation Info { get { return this; } }
@@ -226,7 +281,7 @@ namespace Stinger.Tests.Measurements
             public void RegisterAnalysis(IAnalysisInternal analysis) { }
             public void UnRegisterAnalysis(Identifier analysisId) { }
             public IDataSource GetDataSourceObject(string type, int index) { return null; }
-            public ISourceSettings GetSourceSettingsObject(Identifier analysisId) { return Settings; }
+            public ISourceSettings GetSourceSettingsObject(Identifier analysisId) { return SourceSettings; }
             public bool GetControlHardware() { return true; }
             public void Save(Identifier analysisId, XmlWriter writer, SaveSubset saveWhat) { }
             public void Restore(Identifier analysisId, XmlReader reader, SaveSubset restoreWhat) { }
@@ -239,10 +294,10 @@ namespace Stinger.Tests.Measurements
             public event EventHandler RunStopped { add { } remove { } }
             public void Dispose() { }
 
-            public string SourceType { get { return "RFInputSource"; } }
-            public string DisplayName { get { return "RF"; } }
+            public string SourceType { get; }
+            public string DisplayName { get { return SourceType; } }
             public Icon DisplayIcon { get { return null; } }
-            public string[] SettingsInterfaces { get { return new[] { typeof(IRFInputSourceSettings).Name }; } }
+            public string[] SettingsInterfaces { get { return new[] { m_settingsInterface.Name }; } }
             public bool SupportsDataSharing { get { return false; } }
             public string SavedDataFileExtension { get { return null; } }
             public string SavedDataFileDescription { get { return null; } }
@@ -261,6 +316,7 @@ namespace Stinger.Tests.Measurements
             readonly BooleanCell m_multipleAcqs;
             IRFInputSourceSignalPath m_path = new SignalPath("Default");
             readonly Trigger m_trigger;
+            readonly AudioDemod m_audio;
 
             public RFSettings(InstrumentStateDatabase db)
             {
@@ -275,6 +331,7 @@ namespace Stinger.Tests.Measurements
                     m_dither = new EnumCell<DitherControl>(db, "dither", Zalrotor.RF.Lancer.Sources.DitherControl.Off, Zalrotor.RF.Lancer.Sources.DitherControl.Off);
                     m_multipleAcqs = new BooleanCell(db, "multipleAcq", false, false);
                     m_trigger = new Trigger(db);
+                    m_audio = new AudioDemod(db);
                 }
             }
 
@@ -285,7 +342,7 @@ namespace Stinger.Tests.Measurements
             public INumericSetting Span { get { return m_span; } }
             public IRFInputSourceSignalPath SignalPathObject { get { return m_path; } }
             public ITriggerSettings TriggerSettings { get { return m_trigger; } }
-            public IAudioDemodSettings AudioDemodSettings { get { return null; } }
+            public IAudioDemodSettings AudioDemodSettings { get { return m_audio; } }
             public double MaximumRealtimeSpan { get { return MaxSpan; } }
             public event EventHandler AlignmentCompleted { add { } remove { } }
 
@@ -344,6 +401,34 @@ namespace Stinger.Tests.Measurements
             public INumericSetting FrequencyMaskMinLevelSetting { get { return m_maskMin; } }
             public IReadOnlyNumericSetting PowerLevelSetting { get { return m_level; } }
             public INumericSetting PowerRequestedTDBWSetting { get { return m_tdbw; } }
+        }
+
+        /// <summary>The audio demodulation settings: off.</summary>
+        sealed class AudioDemod : IAudioDemodSettings
+        {
+            readonly EnumCell<AudioDemodulationMode> m_mode;
+            readonly EnumCell<AudioDemodulationStatus> m_status;
+            readonly BooleanCell m_enable;
+            readonly NumericCell m_ifBandwidth, m_offset, m_gain;
+
+            public AudioDemod(InstrumentStateDatabase db)
+            {
+                m_mode = new EnumCell<AudioDemodulationMode>(db, "audioMode", Zalrotor.RF.Lancer.Sources.AudioDemodulationMode.AM, Zalrotor.RF.Lancer.Sources.AudioDemodulationMode.AM);
+                m_status = new EnumCell<AudioDemodulationStatus>(db, "audioStatus", Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled, Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled);
+                m_enable = new BooleanCell(db, "audioEnable", false, false);
+                m_ifBandwidth = new NumericCell(db, "audioIFBW", 100e3m, 100e3m);
+                m_ifBandwidth.InitRange(1e3m, 10e6m);
+                m_offset = new NumericCell(db, "audioOffset", 0m, 0m);
+                m_gain = new NumericCell(db, "audioGain", 0m, 0m);
+                m_gain.InitRange(-100m, 100m);
+            }
+
+            public IEnumSetting<AudioDemodulationMode> AudioDemodulationMode { get { return m_mode; } }
+            public IEnumReadOnlySetting<AudioDemodulationStatus> AudioDemodulationStatus { get { return m_status; } }
+            public IBooleanSetting Enable { get { return m_enable; } }
+            public INumericSetting RequestedIFBandwidth { get { return m_ifBandwidth; } }
+            public INumericSetting TuningOffsetFrequency { get { return m_offset; } }
+            public INumericSetting AudioGain { get { return m_gain; } }
         }
 
         /// <summary>A signal path: the settings a measurement gives the acquisition.</summary>

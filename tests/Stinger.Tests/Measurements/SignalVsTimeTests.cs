@@ -6,9 +6,9 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 namespace Stinger.Tests.Measurements
 {
     /// <summary>
-    /// The frequency and phase versus time computations (010 FrequencyVsTimeMeasurement and
-    /// PhaseVsTimeMeasurement call InstantaneousVectorMeasurements on the analysis window), driven
-    /// directly because the measurements' base classes are not built yet.
+    /// The phase computation's wrapping rule (PhaseVsTimeMeasurement calls Phase or PhaseUnwrapped
+    /// of InstantaneousVectorMeasurements as its Y axis behaviour says), driven directly for both
+    /// branches; the measurement itself is run in TimeDomainTests.
     /// </summary>
     public class SignalVsTimeTests
     {
@@ -27,20 +27,6 @@ namespace Stinger.Tests.Measurements
                 iq[i] = new IQ { I = (float)Math.Cos(ph), Q = (float)Math.Sin(ph) };
             }
             return iq;
-        }
-
-        [Fact]
-        public void FrequencyOfChirpRisesAtItsSlope()
-        {
-            FloatArray result = new FloatArray();
-            using (InstantaneousVectorMeasurements dsp = new InstantaneousVectorMeasurements())
-            {
-                dsp.Frequency(result, Chirp(50e3, 1e8), (float)Fs, 0, Samples);
-            }
-            Assert.Equal(Samples, result.Count);
-            // 1e8 Hz/s: 100 kHz over the 1 ms record, from 50 kHz
-            Assert.Equal(50e3 + 1e8 * 100 / Fs, result[100], 200.0);
-            Assert.Equal(1e8, (result[900] - result[100]) / (800 / Fs), 1e5);
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace Stinger.Tests.Pulse
             system.SetISDB(Db);
             RSASystem.System = system;
             Chain = new Analysis(Db);
+            system.SetAnalyses(new RunningAnalyses(Chain));
 
             factory.Initialize(system);
             // The analysis' share of the factory (CreateState, which finds the analysis among the
@@ -49,9 +50,10 @@ namespace Stinger.Tests.Pulse
             }
         }
 
-        public PulseParameterCells Pulse
+        /// <summary>The analysis' shared pulse settings.</summary>
+        public IPulseParameters Pulse
         {
-            get { return (PulseParameterCells)MeasurementsFactory.GetPulseParameters(Chain); }
+            get { return MeasurementsFactory.GetPulseParameters(Chain); }
         }
 
         /// <summary>The measurement as AddMeasurement and the run transition make it ready.</summary>
@@ -93,6 +95,31 @@ namespace Stinger.Tests.Pulse
             }
             factory.Dispose();
             RSASystem.System = previousSystem;
+        }
+
+        /// <summary>The system's analyses: the one running analysis.</summary>
+        sealed class RunningAnalyses : IAnalysisPlugins
+        {
+            readonly IAnalysis m_analysis;
+
+            public RunningAnalyses(IAnalysis analysis) { m_analysis = analysis; }
+
+            public IAnalysis GetAnalysisInstance(Identifier identifier) { return identifier == m_analysis.ID ? m_analysis : null; }
+            public IAnalysis GetAnalysisInstance(string analysisType, int indexInType) { return indexInType == 0 ? m_analysis : null; }
+            public RSAView CreateMeasurementView(Identifier analysisIdentifier, string measurementIdentifier, int viewIdentifier) { return null; }
+            public IMeasurement GetMeasurement(Identifier analysisId, string measurementId) { return null; }
+            public IMeasurement GetMeasurement(string analysisType, int indexInType, string measurementId) { return null; }
+            public string GetSaveTraceFileExtension(Identifier analysisId, string measurementId) { return null; }
+            public string GetRecallTraceFileExtension(Identifier analysisId) { return null; }
+            public void Save(System.Xml.XmlWriter writer, SaveSubset saveWhat) { }
+            public void Restore(System.Xml.XmlReader reader, SaveSubset restoreWhat) { }
+            public void Default(SaveSubset defaultWhat) { }
+            public IAnalysisMeasurementsInformation[] AvailableAnalyses { get { return new IAnalysisMeasurementsInformation[0]; } }
+            public Identifier[] InstantiatedAnalyses { get { return new[] { m_analysis.ID }; } }
+            public Identifier ActiveAnalysis { get { return m_analysis.ID; } set { } }
+            public void Export(string fileName, SaveSubset exportWhat, ExportFormat format) { }
+            public bool RunPOST(string analysisType) { return true; }
+            public IAnalysisMeasurementsInformation GetAnalysisInformation(string analysisType) { return null; }
         }
 
         /// <summary>

@@ -1,39 +1,74 @@
+using System;
 using Xunit;
-using Zalrotor.RF.RSA.Shared;
+using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.PulseAnalysis;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
 
 namespace Stinger.Tests.Pulse
 {
     /// <summary>
-    /// The pulse trace's data as PulseMeasurement.ProcessFragmentResults collects it: the
-    /// fragment's intensity vector (Pls_Demodulation.GetIntensityVector) and each new pulse's rise
-    /// and fall indexes, from which SinglePulseResultsArrayCell cuts the selected pulse's trace (that
-    /// cell waits for the core's result cells).
+    /// The pulse trace as the analysis joins it (PulseRig): after a run the user picks a pulse,
+    /// the next run traces that pulse's power over time; frequency and phase results trace the
+    /// pulse's frequency or phase instead.
     /// </summary>
     public class PulseTraceTests
     {
         [Fact]
-        public void IntensityVectorHoldsThePulsePower()
+        public void TheTraceFollowsTheSelectedPulse()
         {
-            IQArray iq = PulseTrainSignal.Make(2);
-            using (Pls_Demodulation d = PulseResultsTableTests.Analyze(iq))
+            using (PulseRig rig = new PulseRig())
             {
-                FloatArray intensity = new FloatArray();
-                UIntArray rows = new UIntArray();
-                d.GetIntensityVector(intensity, rows);
-                Assert.Equal(rows.Count, intensity.Count);
-                Assert.Equal(2u, rows[2]);
+                IPulseTraceMeasurement trace = (IPulseTraceMeasurement)rig.Add<MeasurementFacade>("pulsetrace");
+                rig.Chain.Timing.LengthRequested.Value = 4 * PulseTrainSignal.Period;
+                IQArray train = PulseTrainSignal.Make(4);
+                rig.Process(train, PulseTrainSignal.Fs);
+                using (rig.Db.BeginTransaction())
+                {
+                    ((NumericCell)rig.Pulse.PulseNumber).Value = 3;
+                }
+                rig.Process(train, PulseTrainSignal.Fs);
 
-                PulseDetails details = new PulseDetails();
-                PulseScalars scalars = new PulseScalars();
-                d.GetSinglePulseResults(d.CumulativeNumberOfPulses - 1, 0, ref details, ref scalars);
-                int mid = (details.RiseIndex + details.FallIndex) / 2;
-                Assert.Equal(0.01f, intensity[mid], 4);
-                Assert.Equal(0f, intensity[details.RiseIndex - 10], 6);
-                Assert.Equal(0f, intensity[details.FallIndex + 10], 6);
-                // the rise index sits on the 10 % (voltage) crossing: 1 % of the top power
-                Assert.InRange(intensity[details.RiseIndex], 0f, 0.0001f);
-                Assert.InRange(intensity[details.RiseIndex + 1], 0.0001f, 0.01f);
+                IWaveformResult w = trace.Results.Trace;
+                Assert.Equal(2, trace.Results.ZeroBasedTracePulseNumber.Value);
+                double rise = PulseTrainSignal.Delay + 2 * PulseTrainSignal.Period;
+                double start, stop;
+                w.GetXRange(out start, out stop);
+                Assert.InRange(start, rise - 0.5e-6, rise);
+                Assert.InRange(stop, rise + PulseTrainSignal.Width + PulseTrainSignal.Ramp, rise + 2e-6);
+                for (int i = 0; i < w.Count; i++)
+                {
+                    double t = w[i].x;
+                    if (t > rise + 100e-9 && t < rise + 900e-9)
+                    {
+                        // the flat top, away from the filtered edges: 10 mW
+                        Assert.Equal(0.01, w[i].yMaximum, 3);
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void FrequencyAndPhaseResultsTraceInHertzAndDegrees()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                IPulseTraceMeasurement trace = (IPulseTraceMeasurement)rig.Add<MeasurementFacade>("pulsetrace");
+                rig.Chain.Timing.LengthRequested.Value = 4 * PulseTrainSignal.Period;
+                EnumCell<PulseResultType> resultType = (EnumCell<PulseResultType>)rig.Pulse.ResultType;
+                IQArray train = PulseTrainSignal.Make(4);
+                foreach (var expected in new[] {
+                    Tuple.Create(PulseResultType.FreqDev, UnitsType.Hertz),
+                    Tuple.Create(PulseResultType.PhaseDev, UnitsType.Degrees),
+                    Tuple.Create(PulseResultType.Width, UnitsType.dBm) })
+                {
+                    using (rig.Db.BeginTransaction())
+                    {
+                        resultType.Value = expected.Item1;
+                    }
+                    rig.Process(train, PulseTrainSignal.Fs);
+                    Assert.Equal(expected.Item2, trace.Results.Trace.YUnits);
+                }
             }
         }
     }

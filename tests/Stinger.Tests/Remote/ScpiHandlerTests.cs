@@ -2,14 +2,23 @@ using System;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
 
 namespace Stinger.Tests.Remote
 {
     /// <summary>SCPI handlers called through Module1's Func_gpibBasicCmds_ wrappers, with the command
     /// core's structures as the parser hands them over.</summary>
-    public unsafe class ScpiHandlerTests
+    [Collection("Scope")]
+    public unsafe class ScpiHandlerTests : IClassFixture<RunningSystem>
     {
+        private readonly RunningSystem running;
+
+        public ScpiHandlerTests(RunningSystem running)
+        {
+            this.running = running;
+        }
+
         private static readonly Type Module1 = typeof(CABase).Assembly.GetType("Module1");
 
         private delegate void SetWrapper(CPSrun* cp, DTOListSrun* list, DriverSrun* driver, HeaderSrun* header, ParseStatusSrun* status);
@@ -72,6 +81,42 @@ namespace Stinger.Tests.Remote
                 Marshal.FreeHGlobal((IntPtr)Header);
                 Marshal.FreeHGlobal((IntPtr)Driver);
                 Marshal.FreeHGlobal((IntPtr)Status);
+            }
+        }
+
+        [Fact]
+        public void PowerUnitsSetThroughItsWrapperChangeTheSelectedAnalysisAndAreReadBack()
+        {
+            ILancerAnalysisParameters ap = (ILancerAnalysisParameters)running.System.Analyses
+                .GetAnalysisInstance(running.System.AnalysisChains.ActiveAnalysis).SystemParameters;
+            AnalysisPowerUnits previous = ap.PowerUnits.Value;
+            string keyword = previous == AnalysisPowerUnits.dBV ? "DBM" : "DBV";
+            // As the PI client does once it has connected to the system.
+            CABase.Instance.SetSystem(running.System);
+            IntPtr text = Marshal.StringToHGlobalAnsi(keyword);
+            try
+            {
+                using (Command set = new Command())
+                using (Command query = new Command())
+                {
+                    EnumDTO* value = (EnumDTO*)Marshal.AllocHGlobal(sizeof(EnumDTO));
+                    ScpiCore.ConstructEnumDTO(value, null, (sbyte*)text);
+                    ScpiCore.AddDto(set.Input, (DTO*)value, set.Status);
+                    set.Set(67);
+                    Assert.Equal(0, set.Status->f_2060);
+                    Assert.Equal(keyword == "DBV" ? AnalysisPowerUnits.dBV : AnalysisPowerUnits.dBm, ap.PowerUnits.Value);
+
+                    query.Query(68);
+                    Assert.Equal(1, query.Output->f_8196);
+                    Assert.Equal(keyword, new string(((EnumDTO*)ScpiCore.GetDtoAt(query.Output, 0))->f_16));
+                    Assert.Equal(1, query.Status->f_2048);
+                }
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(text);
+                CABase.Instance.SetSystem(null);
+                ap.PowerUnits.Value = previous;
             }
         }
 

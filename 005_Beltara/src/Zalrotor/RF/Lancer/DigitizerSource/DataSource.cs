@@ -1620,10 +1620,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 					args = new SrcDataReadyEventArgs(this, curSV, recordSet.ID, -1, reason, 0, 0, 0, 0, new TimeStamp(0));
 				}
 				
-				this.m_eventObject.FireDataReady(args);
 				// Any DataReady reopens the wait for acknowledgement; FinishedWithData must be
-				// called again before the next acquisition.
+				// called again before the next acquisition (reopened before firing, so an
+				// acknowledgement made during the event is kept).
 				m_finishedWithData = false;
+				this.m_eventObject.FireDataReady(args);
 
 				if ((reason & DataReadyReason.RecordSetEnd) != 0)
 				{

@@ -6,6 +6,7 @@ using Zalrotor.RF.RSA.HI;
 
 namespace Stinger.Tests.HI
 {
+    [Collection("Scope")]
     public class InstallUpgradeWizardTests
     {
         /// <summary>
@@ -34,9 +35,10 @@ namespace Stinger.Tests.HI
 
             void Act()
             {
-                Form page = Form.ActiveForm;
-                if (page == null)
-                    foreach (Form f in Application.OpenForms)
+                // The wizard's page is the newest visible page form (the main window is open too).
+                Form page = null;
+                foreach (Form f in Application.OpenForms)
+                    if (f.Visible && f.GetType().Name.StartsWith("InstallUpgrade"))
                         page = f;
                 if (page == null || !page.Visible || Pages.Contains(page))
                     return;
@@ -71,17 +73,22 @@ namespace Stinger.Tests.HI
         [Fact]
         public void WizardRefusesAKeyAndSaysSo()
         {
-            LancerSystem system = new LancerSystem();
-            string keyBefore = system.Options.EnabledOptions.OptionKeyString;
+            using (RunningSystem running = new RunningSystem())
+            {
+                LancerSystem system = running.System;
+                string keyBefore = system.Options.EnabledOptions.OptionKeyString;
+                string[] optionsBefore = system.Options.EnabledOptions.EnabledOptionsStrings;
 
-            User user = new User("ABCD-EFGH-IJKL-MNOP");
-            new InstallUpdgradeWizard(system, null).Start();
-            user.Done();
+                User user = new User("ABCD-EFGH-IJKL-MNOP");
+                new InstallUpdgradeWizard(system, null).Start();
+                user.Done();
 
-            Assert.Equal(3, user.Pages.Count);
-            Assert.IsType<InstallUpgradeFail>(user.Pages[2]);
-            Assert.Contains("not valid", user.FailMessage);
-            Assert.Equal(keyBefore, system.Options.EnabledOptions.OptionKeyString);
+                Assert.Equal(3, user.Pages.Count);
+                Assert.IsType<InstallUpgradeFail>(user.Pages[2]);
+                Assert.Contains("not valid", user.FailMessage);
+                Assert.Equal(keyBefore, system.Options.EnabledOptions.OptionKeyString);
+                Assert.Equal(optionsBefore, system.Options.EnabledOptions.EnabledOptionsStrings);
+            }
         }
     }
 }

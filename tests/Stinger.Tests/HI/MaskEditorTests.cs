@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using Zalrotor.RF.Lancer.Sources;
+using Zalrotor.RF.RSA.HI;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Stinger.Tests.HI
+{
+    [Collection("Scope")]
+    public class MaskEditorTests
+    {
+        /// <summary>The frequency mask trigger settings of a source, holding the mask.</summary>
+        class MaskTrigger : ITriggerSettings
+        {
+            public readonly MaskCell Mask;
+            readonly EnumCell<TriggerSource> source;
+            readonly BooleanCell freeRun;
+            readonly EnumCell<TriggerType> type;
+            readonly NumericCell minLevel, level, tdbw;
+
+            public MaskTrigger(InstrumentStateDatabase db)
+            {
+                Mask = new MaskCell(db, "mask");
+                source = new EnumCell<TriggerSource>(db, "source", TriggerSource.None, TriggerSource.None);
+                freeRun = new BooleanCell(db, "freeRun", false, false);
+                type = new EnumCell<TriggerType>(db, "type", TriggerType.Internal, TriggerType.Internal);
+                minLevel = new NumericCell(db, "minLevel", -100, -100);
+                level = new NumericCell(db, "level", -10, -10);
+                tdbw = new NumericCell(db, "tdbw", 20000000, 20000000);
+            }
+
+            public IEnumReadOnlySetting<TriggerSource> Source { get { return source; } }
+            public IBooleanSetting FreeRunModeSetting { get { return freeRun; } }
+            public IEnumReadOnlySetting<TriggerType> SelectionSetting { get { return type; } }
+            public IMask FrequencyViolationMaskInput { get { return Mask; } }
+            public INumericSetting FrequencyMaskMinLevelSetting { get { return minLevel; } }
+            public IReadOnlyNumericSetting PowerLevelSetting { get { return level; } }
+            public INumericSetting PowerRequestedTDBWSetting { get { return tdbw; } }
+        }
+
+        static AnalysisWindow FindWindow()
+        {
+            foreach (Form form in Application.OpenForms)
+                if (form is AnalysisWindow && form.Visible)
+                    return (AnalysisWindow)form;
+            return null;
+        }
+
+        static void Pump()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        static void Click(Form editor, string button)
+        {
+            ((Button)editor.Controls.Find(button, true)[0]).PerformClick();
+            Pump();
+        }
+
+        /// <summary>
+        /// Answers the next file dialog with the given file name, as a user types it and presses
+        /// the dialog's Save or Open button.
+        /// </summary>
+        static Timer AnswerFileDialog(string fileName)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 200;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (!form.Visible || form is MaskEditor)
+                        continue;
+                    ComboBox name = null;
+                    Button ok = null;
+                    foreach (Control c in All(form))
+                    {
+                        if (c is ComboBox && c.Enabled && name == null && ((ComboBox)c).DropDownStyle == ComboBoxStyle.DropDown)
+                            name = (ComboBox)c;
+                        if (c is Button && (c.Text.Replace("&", "") == "Save" || c.Text.Replace("&", "") == "Open"))
+                            ok = (Button)c;
+                    }
+                    if (name != null && ok != null)
+                    {
+                        timer.Stop();
+                        name.Text = fileName;
+                        ok.PerformClick();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (Control child in All(c))
+                    yield return child;
+            }
+        }
+
+        [Fact]
+        public void NewMaskPointsAddedAndMovedSavedAndOpenedAgain()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "mask" + Guid.NewGuid().ToString("N") + ".msk");
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Exception failure = null;
+                // The editor is opened from the main window, on its thread.
+                window.Invoke((MethodInvoker)delegate
+                {
+                    try
+                    {
+                        InstrumentStateDatabase db = new InstrumentStateDatabase("maskEditor");
+                        db.Initialize();
+                        db.RegisterForNotifies();
+                        MaskTrigger trigger = new MaskTrigger(db);
+                        MaskCell mask = trigger.Mask;
+
+                        MaskEditor editor = MaskEditor.CreateMaskEditor();
+                        editor.AnalysisWindow = window;
+                        editor.TriggerSettings = trigger;
+                        editor.AcquisitionSpan = new NumericCell(db, "span", 10e6m, 10e6m);
+                        editor.ReferenceLevel = new NumericCell(db, "refLevel", 0, 0);
+                        editor.Show();
+                        Pump();
+
+                        // New: the default mask across the 10 MHz span at the reference level.
+                        Click(editor, "buttonNew");
+                        Assert.Equal(2, mask.Count);
+                        Assert.Equal(-5e6, mask[0].X.Value);
+                        Assert.Equal(5e6, mask[1].X.Value);
+
+                        // A click on the plot in add mode puts a point there (its middle: 0 Hz offset).
+                        ((RadioButton)editor.Controls.Find("radioButtonAddPoints", true)[0]).Checked = true;
+                        Control plot = editor.Controls.Find("plot", true)[0];
+                        MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, plot.Width / 2, plot.Height / 2, 0);
+                        typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { click });
+                        typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plot, new object[] { click });
+                        Pump();
+                        Assert.Equal(3, mask.Count);
+                        Assert.Equal(1, mask.SelectedIndex);
+                        double x = mask[1].X.Value;
+                        Assert.InRange(x, -5e6, 5e6);
+
+                        // The nudge button moves the selected point up in frequency.
+                        Click(editor, "buttonIncreaseX");
+                        Assert.True(mask[1].X.Value > x);
+                        double[] savedX = null, savedY = null;
+                        mask.GetPoints(ref savedX, ref savedY);
+
+                        using (AnswerFileDialog(file))
+                            Click(editor, "buttonSaveAs");
+                        Assert.True(File.Exists(file));
+
+                        Click(editor, "buttonNew");
+                        Assert.Equal(2, mask.Count);
+
+                        using (AnswerFileDialog(file))
+                            Click(editor, "buttonOpen");
+                        double[] openedX = null, openedY = null;
+                        mask.GetPoints(ref openedX, ref openedY);
+                        Assert.Equal(savedX.Length, openedX.Length);
+                        for (int i = 0; i < savedX.Length; i++)
+                        {
+                            Assert.Equal(savedX[i], openedX[i], 6);
+                            Assert.Equal(savedY[i], openedY[i], 6);
+                        }
+
+                        editor.Close();
+                        editor.Dispose();
+                        db.UnregisterForNotifies();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                });
+                Assert.Null(failure);
+            }
+            File.Delete(file);
+        }
+    }
+}

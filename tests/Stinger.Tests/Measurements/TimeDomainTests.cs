@@ -1,0 +1,173 @@
+using System;
+using Xunit;
+using Zalrotor.RF.Lancer.Measurements;
+using Zalrotor.RF.Lancer.PluginsShared;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Stinger.Tests.Measurements
+{
+    /// <summary>
+    /// The time-domain measurements as the analysis joins them (MeasurementsRig): a chirp or a
+    /// burst at the RF input (around the analysis' 1.5 GHz centre), the traces and scalars read
+    /// from the measurements' result cells.
+    /// </summary>
+    public class TimeDomainTests
+    {
+        const double Center = 1.5e9;
+
+        /// <summary>A unit chirp from f0 Hz off the centre, rising by slope Hz/s.</summary>
+        static MeasurementsRig.Signal Chirp(double f0, double slope)
+        {
+            return (center, fs, n) =>
+            {
+                IQ[] iq = new IQ[n];
+                for (int i = 0; i < n; i++)
+                {
+                    double t = i / fs;
+                    double ph = 2 * Math.PI * ((f0 + Center - center) * t + 0.5 * slope * t * t);
+                    iq[i] = new IQ { I = (float)(0.1 * Math.Cos(ph)), Q = (float)(0.1 * Math.Sin(ph)) };
+                }
+                return new IQArray(iq);
+            };
+        }
+
+        /// <summary>The trace point at the given fraction of the trace.</summary>
+        static WaveformPoint At(IWaveformResult trace, double fraction)
+        {
+            IWaveform w = trace.GetValue();
+            Assert.True(w.Count > 10, "points " + w.Count);
+            return w[(int)(fraction * (w.Count - 1))];
+        }
+
+        /// <summary>The analysis length the user enters.</summary>
+        static void Length(MeasurementsRig rig, double seconds)
+        {
+            using (rig.Db.BeginTransaction())
+            {
+                rig.Chain.Timing.LengthRequested.Value = seconds;
+            }
+        }
+
+        [Fact]
+        public void FrequencyOfChirpRisesAtItsSlope()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                ISignalVsTimeMeasurement fvt = (ISignalVsTimeMeasurement)rig.Add<MeasurementBase>("frequencyVsTime");
+                Length(rig, 100e-6);
+                rig.Run((MeasurementBase)fvt, Chirp(-2e6, 4e9));
+
+                // 4 GHz/s: 4 kHz per microsecond, from -2 MHz
+                IWaveformResult trace = fvt.Results.ResultTrace;
+                WaveformPoint a = At(trace, 0.25), b = At(trace, 0.75);
+                Assert.Equal(50e-6, b.x - a.x, 1e-6);
+                Assert.Equal(-2e6 + 4e9 * a.x, a.yMaximum, 20e3);
+                Assert.Equal(4e9, (b.yMaximum - a.yMaximum) / (b.x - a.x), 0.02e9);
+            }
+        }
+
+        [Fact]
+        public void PhaseOfToneTurnsAtItsFrequency()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                IPhaseVsTimeMeasurement pvt = (IPhaseVsTimeMeasurement)rig.Add<MeasurementBase>("phaseVsTime");
+                Length(rig, 100e-6);
+                rig.Run((MeasurementBase)pvt, Chirp(1e3, 0));
+
+                // 1 kHz: 0.36 degrees per microsecond
+                WaveformPoint a = At(pvt.Results.ResultTrace, 0.25), b = At(pvt.Results.ResultTrace, 0.75);
+                Assert.Equal(50e-6, b.x - a.x, 1e-6);
+                Assert.Equal(0.36e6, (b.yMaximum - a.yMaximum) / (b.x - a.x), 0.01e6);
+            }
+        }
+
+        [Fact]
+        public void IAndQFollowTheTone()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                IIQVsTimeMeasurement iqvt = (IIQVsTimeMeasurement)rig.Add<MeasurementBase>("iqVsTime");
+                Length(rig, 100e-6);
+                rig.Run((MeasurementBase)iqvt, Chirp(10e3, 0));
+
+                // 0.1 V at 10 kHz from phase 0 at the record's start
+                foreach (double fraction in new[] { 0.1, 0.4, 0.8 })
+                {
+                    WaveformPoint i = At(iqvt.Results.ITrace, fraction), q = At(iqvt.Results.QTrace, fraction);
+                    Assert.Equal(i.x, q.x);
+                    Assert.Equal(0.1 * Math.Cos(2 * Math.PI * 10e3 * i.x), i.yMaximum, 0.002);
+                    Assert.Equal(0.1 * Math.Sin(2 * Math.PI * 10e3 * i.x), q.yMaximum, 0.002);
+                }
+            }
+        }
+
+        /// <summary>A 0.1 V carrier (-10 dBm) on from 30 to 70 us, 0.001 V (-50 dBm) outside.</summary>
+        static IQArray Burst(double center, double fs, int n)
+        {
+            IQ[] iq = new IQ[n];
+            for (int i = 0; i < n; i++)
+            {
+                double t = i / fs;
+                iq[i].I = (float)(t >= 30e-6 && t < 70e-6 ? 0.1 : 0.001);
+            }
+            return new IQArray(iq);
+        }
+
+        static double dBm(double watts)
+        {
+            return 10 * Math.Log10(watts * 1000);
+        }
+
+        [Fact]
+        public void BurstsOnAndOffLevelsAndTiming()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                IMagnitudeVsTimeMeasurement mag = (IMagnitudeVsTimeMeasurement)rig.Add<MeasurementBase>("magVsTime");
+                Length(rig, 100e-6);
+                rig.Run((MeasurementBase)mag, Burst);
+
+                // the trace and scalars hold watts (their base units)
+                Assert.Equal(-50.0, dBm(At(mag.Results.Trace1, 0.1).yMaximum), 0.5);
+                Assert.Equal(-10.0, dBm(At(mag.Results.Trace1, 0.5).yMaximum), 0.5);
+                Assert.Equal(-50.0, dBm(At(mag.Results.Trace1, 0.9).yMaximum), 0.5);
+                Assert.Equal(-10.0, dBm(mag.Results.Max.Value), 0.5);
+                Assert.InRange(mag.Results.MaxLocation.Value, 30e-6, 70e-6);
+                Assert.Equal(-50.0, dBm(mag.Results.Min.Value), 1.0);
+            }
+        }
+
+        [Fact]
+        public void TimeOverviewShowsTheBurstsPower()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                ITimeOverviewMeasurement overview = (ITimeOverviewMeasurement)rig.Add<MeasurementBase>("timeoverview");
+                Length(rig, 100e-6);
+                rig.Run((MeasurementBase)overview, Burst);
+
+                Assert.Equal(-50.0, At(overview.Results.PowerTrace, 0.1).yMaximum, 0.5);
+                Assert.Equal(-10.0, At(overview.Results.PowerTrace, 0.5).yMaximum, 0.5);
+                Assert.Equal(-50.0, At(overview.Results.PowerTrace, 0.9).yMaximum, 0.5);
+            }
+        }
+
+        [Fact]
+        public void FrequencyOverviewTunesAndSetsItsTimeRanges()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                IFrequencyOverviewMeasurement overview = (IFrequencyOverviewMeasurement)rig.Add<MeasurementBase>("frequencyoverview");
+                Assert.Equal(ProcessDataResult.Success, rig.Run((MeasurementBase)overview, Chirp(1e6, 0)));
+
+                // each setup tunes the RF input to 1 GHz and a 20 MHz span
+                Assert.Equal(1e9, rig.Source.Settings.CenterFrequency.Value);
+                Assert.Equal(20e6, rig.Source.Settings.Span.Value);
+                Assert.Equal(new LineRange(50, 150), overview.Results.AnalysisTimeRange);
+                Assert.Equal(new LineRange(100, 200), overview.Results.SpectrumTimeRange);
+                Assert.Equal(new LineRange(50, 100), overview.Results.ResultsTimeRange);
+            }
+        }
+    }
+}
