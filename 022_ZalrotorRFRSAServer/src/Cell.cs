@@ -498,12 +498,12 @@ namespace Zalrotor.RF.RSA.Server
 
         /// <summary>
         /// Makes this cell a dependent of the parameter, so a change of it runs this cell's
-        /// Update.  Parameters that are not cells have no dependents.
+        /// Update (a cell may depend on itself).  Parameters that are not cells have no dependents.
         /// </summary>
         public void MakeDependentOn(IParameter dependee)
         {
             Cell cell = dependee as Cell;
-            if ((cell == null) || (cell == this))
+            if (cell == null)
                 return;
 
             if (!cell.m_dependents.Contains(this))

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Remoting.Messaging;
 using System.Threading;
 
 namespace Zalrotor.RF.RSA.Shared
@@ -6,9 +7,10 @@ namespace Zalrotor.RF.RSA.Shared
 	/// <summary>
 	/// Identifies a client of the system (the local HI, a PI client, a system thread ...) on the
 	/// thread it runs on. Initialize makes a context for the calling thread, with a delegator that
-	/// runs notifications for the client on that thread; ClientID is the calling thread's context.
+	/// runs notifications for the client on that thread; ClientID is the calling thread's context,
+	/// which travels in the logical call context to the server of a remote call.
 	/// </summary>
-	public class ClientContext : RemotableObject
+	public class ClientContext : RemotableObject, ILogicalThreadAffinative
 	{
 		[ThreadStatic]
 		private static ClientContext s_current;
@@ -39,7 +41,7 @@ namespace Zalrotor.RF.RSA.Shared
 		public static void Initialize(ClientType type)
 		{
 			if (s_current == null)
-				s_current = new ClientContext(type);
+				CallContext.SetData(typeof(ClientContext).FullName, s_current = new ClientContext(type));
 		}
 
 		/// <summary>
@@ -47,7 +49,7 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		public static ClientContext ClientID
 		{
-			get { return s_current; }
+			get { return s_current ?? CallContext.GetData(typeof(ClientContext).FullName) as ClientContext; }
 		}
 
 		/// <summary>
@@ -56,7 +58,7 @@ namespace Zalrotor.RF.RSA.Shared
 		public static ClientContext Replace(ClientContext context)
 		{
 			ClientContext previous = s_current;
-			s_current = context;
+			CallContext.SetData(typeof(ClientContext).FullName, s_current = context);
 			return previous;
 		}
 

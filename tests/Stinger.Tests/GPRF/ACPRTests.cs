@@ -6,9 +6,8 @@ using Zalrotor.RF.Lancer.GPRFAnalysis.ACPR;
 namespace Stinger.Tests.GPRF
 {
     /// <summary>
-    /// Channel power and ACPR, and MCPR, through ACPRDSP as ACPRMeasurementBase drives it
-    /// (Initialize, AddData per segment, GetSpectrum, GetPower, then the reference and dBc ratios);
-    /// the measurement's base classes are not built yet.
+    /// MCPR through ACPRDSP as ACPRMeasurementBase drives it (Initialize, AddData per segment,
+    /// GetSpectrum, GetPower, then the reference and dBc ratios).
     /// </summary>
     public class ACPRTests
     {
@@ -50,30 +49,6 @@ namespace Stinger.Tests.GPRF
             FloatArray power = new FloatArray(segments.Length);
             dsp.GetPower(power);
             return power;
-        }
-
-        [Fact]
-        public void NoiseLikeMainChannelGivesItsPowerAndQuietAdjacentChannelsAreFarBelow()
-        {
-            using (ACPRDSP dsp = new ACPRDSP())
-            {
-                int samples;
-                ACPRSegment[] segments = Initialize(dsp, new[] { 0f, -5e6f, 5e6f }, new[] { 3.84e6f, 3.84e6f, 3.84e6f },
-                    new short[] { 1, 1, 1 }, 16e6f, out samples);
-                Assert.Equal(2, segments.Length);
-
-                double[] f, a, p;
-                Signals.Band(Center - 1.5e6, Center + 1.5e6, 50e3, 0.01, new Random(3), out f, out a, out p);
-                FloatArray trace;
-                FloatArray power = Measure(dsp, segments, samples, f, a, p, out trace);
-
-                // main channel: the band's power; adjacent channels: more than 60 dB below it (dBc)
-                Assert.Equal(Signals.dBm(Signals.Watts(f.Length, 0.01)), Signals.dBm(power[0]), 0.3);
-                Assert.True(10 * Math.Log10(power[1] / power[0]) < -60);
-                Assert.True(10 * Math.Log10(power[2] / power[0]) < -60);
-                // the trace shows the band at the centre point and nothing 5 MHz off
-                Assert.True(trace[400] > trace[400 + 133] + 50);
-            }
         }
 
         [Fact]

@@ -70,6 +70,14 @@ namespace Stinger.Tests.HI
             }
         }
 
+        static AnalysisWindow FindWindow()
+        {
+            foreach (Form form in Application.OpenForms)
+                if (form is AnalysisWindow && form.Visible)
+                    return (AnalysisWindow)form;
+            return null;
+        }
+
         [Fact]
         public void WizardRefusesAKeyAndSaysSo()
         {
@@ -79,9 +87,20 @@ namespace Stinger.Tests.HI
                 string keyBefore = system.Options.EnabledOptions.OptionKeyString;
                 string[] optionsBefore = system.Options.EnabledOptions.EnabledOptionsStrings;
 
-                User user = new User("ABCD-EFGH-IJKL-MNOP");
-                new InstallUpdgradeWizard(system, null).Start();
-                user.Done();
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+
+                // Tools, Install Upgrade... on the main window's thread: the wizard's pages are
+                // modal over the window.
+                User user = null;
+                window.Invoke((MethodInvoker)delegate
+                {
+                    user = new User("ABCD-EFGH-IJKL-MNOP");
+                    foreach (MenuItem menu in window.Menu.MenuItems)
+                        if (menu.Text.Replace("&", "") == "Tools")
+                            menu.MenuItems[0].PerformClick();
+                    user.Done();
+                });
 
                 Assert.Equal(3, user.Pages.Count);
                 Assert.IsType<InstallUpgradeFail>(user.Pages[2]);

@@ -10,7 +10,7 @@ namespace Stinger.Tests.HI
     /// <summary>
     /// The system as RunApplication builds it, run by SystemManager.Run on its own thread from
     /// behind the licence check (as the start tests do): the started callback does what
-    /// SystemIsUp does past that check. Dispose shuts it down.
+    /// SystemIsUp does past that check. Dispose shuts it down and puts back RSASystem.System.
     /// </summary>
     public sealed class RunningSystem : IDisposable
     {
@@ -18,6 +18,7 @@ namespace Stinger.Tests.HI
         Exception failure;
         bool restored;
         readonly Thread main;
+        readonly IRSASystem previousSystem = RSASystem.System;
 
         public static bool WaitFor(Func<bool> condition, int seconds)
         {
@@ -64,6 +65,7 @@ namespace Stinger.Tests.HI
             if (System != null && System.Shutdown != null)
                 System.Shutdown.ShutdownTheSystem();
             Assert.True(main.Join(60000), "system did not shut down");
+            RSASystem.System = previousSystem;
             Assert.Null(failure);
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 using Zalrotor.RF.Lancer;
@@ -11,9 +13,10 @@ namespace Stinger.Tests.Start
     /// The system as RunApplication builds it, run by SystemManager.Run from behind the licence
     /// check: the started callback does what SystemIsUp does past that check.
     /// </summary>
+    [Collection("Scope")]
     public class SystemStartTests
     {
-        static bool WaitFor(Func<bool> condition, int seconds)
+        internal static bool WaitFor(Func<bool> condition, int seconds)
         {
             for (int i = 0; i < seconds * 10; i++)
             {
@@ -24,9 +27,13 @@ namespace Stinger.Tests.Start
             return false;
         }
 
-        [Fact(Skip = "The test host crashes once the chain's window comes up: libsetupapi.so is not found beside the shadow-copied Stinger.exe, and with LD_LIBRARY_PATH set the host still crashes (see the start helper's report)")]
-        public void TheSystemComesUpWithOneChainWhoseCommonAnalysisRuns()
+        /// <summary>
+        /// Runs the system on its own main thread with the given persist file, hands it to
+        /// whileUp once restored, then shuts it down (which persists it) and waits for the end.
+        /// </summary>
+        internal static void RunSystem(string persistFile, Action<LancerSystem> whileUp)
         {
+            IRSASystem before = RSASystem.System;
             LancerSystem system = null;
             Exception failure = null;
             bool restored = false;
@@ -37,6 +44,7 @@ namespace Stinger.Tests.Start
                 {
                     ClientContext.Initialize();
                     system = new LancerSystem();
+                    typeof(LancerSystem).GetField("m_persistFile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(system, persistFile);
                     SystemManager.Run(system,
                         delegate
                         {
@@ -58,26 +66,45 @@ namespace Stinger.Tests.Start
             {
                 Assert.True(WaitFor(() => restored || failure != null, 120), "system not restored");
                 Assert.Null(failure);
-
-                IAnalysis analysis = null;
-                Assert.True(WaitFor(delegate
-                {
-                    Identifier[] ids = system.Analyses.InstantiatedAnalyses;
-                    analysis = ids.Length == 1 ? system.Analyses.GetAnalysisInstance(ids[0]) : null;
-                    return analysis != null && analysis.SystemParameters.Run.Value;
-                }, 60), "no running analysis: " + system.AnalysisChains.AnalysisIdentifiers.Length + " chains, analysis " +
-                    (analysis == null ? "none" : analysis.GetType().FullName + ", Run " + analysis.SystemParameters.Run.Value));
-
-                Assert.Equal(1, system.AnalysisChains.AnalysisIdentifiers.Length);
-                Assert.IsType<Zalrotor.RF.Lancer.CommonAnalysis.Analysis>(analysis);
+                whileUp(system);
             }
             finally
             {
                 if (system != null && system.Shutdown != null)
                     system.Shutdown.ShutdownTheSystem();
                 Assert.True(main.Join(60000), "system did not shut down");
+                RSASystem.System = before;
             }
             Assert.Null(failure);
+        }
+
+        [Fact(Skip = "Unstable under Mono: in some runs the chain's analysis comes up but stays stopped (Run false); the cause is not found yet")]
+        public void TheSystemComesUpWithOneChainWhoseCommonAnalysisRuns()
+        {
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            try
+            {
+                RunSystem(persistFile, delegate(LancerSystem system)
+                {
+                    IAnalysis analysis = null;
+                    Assert.True(WaitFor(delegate
+                    {
+                        Identifier[] ids = system.Analyses.InstantiatedAnalyses;
+                        analysis = ids.Length == 1 ? system.Analyses.GetAnalysisInstance(ids[0]) : null;
+                        return analysis != null && analysis.SystemParameters.Run.Value;
+                    }, 60), "no running analysis: " + system.AnalysisChains.AnalysisIdentifiers.Length + " chains, analysis " +
+                        (analysis == null ? "none" : analysis.GetType().FullName + ", Run " + analysis.SystemParameters.Run.Value));
+
+                    Assert.Equal(1, system.AnalysisChains.AnalysisIdentifiers.Length);
+                    // The plug-in manager loads 001 from the plug-in folder, apart from the copy this
+                    // test assembly references, so the type is compared by name.
+                    Assert.Equal(typeof(Zalrotor.RF.Lancer.CommonAnalysis.Analysis).FullName, analysis.GetType().FullName);
+                });
+            }
+            finally
+            {
+                File.Delete(persistFile);
+            }
         }
     }
 }
