@@ -409,8 +409,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 							if (whichReference != PowerReferenceSelection.None)
 							{
 								spur.PeakRelativeAmplitude.SetValue(
-									spur.PeakAbsoluteAmplitude.GetValue(UnitsType.Power) -
-									referencePower.GetValue(UnitsType.Power), timespan);
+									spur.PeakAbsoluteAmplitude.GetValue(UnitsType.dBm) -
+									referencePower.GetValue(UnitsType.dBm), timespan);
 								// Relative frequency is defined only against the carrier. Any
 								// other reference leaves it invalid.
 								if (whichReference == PowerReferenceSelection.Carrier)
@@ -757,7 +757,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 			existingSpur.Frequency.SetValue(updatedSpur.Frequency, timeSpan);
 
 			existingSpur.PeakAbsoluteAmplitude.SetValue(
-				updatedSpur.AbsoluteAmplitudeDbm, timeSpan, UnitsType.Power);
+				updatedSpur.AbsoluteAmplitudeDbm, timeSpan, UnitsType.dBm);
 
 			existingSpur.Inactive = false;
 

@@ -81,6 +81,7 @@ namespace Stinger.Tests.GPRF
         public ProcessDataResult Run(MeasurementBase measurement, Signal signal, int acquisitions = 1)
         {
             measurement.Setup();
+            measurement.SetupComplete();
             ProcessDataResult result = ProcessDataResult.NoResults;
             int count = Math.Max(acquisitions, measurement.NumberAcquisitionsNeeded);
             for (int i = 0; i < count; i++)
