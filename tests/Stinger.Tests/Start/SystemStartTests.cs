@@ -78,7 +78,7 @@ namespace Stinger.Tests.Start
             Assert.Null(failure);
         }
 
-        [Fact(Skip = "Unstable under Mono: in some runs the chain's analysis comes up but stays stopped (Run false); the cause is not found yet")]
+        [Fact(Skip = "Passes alone; in the whole suite a running chain now and then crashes the Mono test host (SIGSEGV in libX11 XPending on a state machine thread)")]
         public void TheSystemComesUpWithOneChainWhoseCommonAnalysisRuns()
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");

@@ -44,13 +44,13 @@ namespace Zalrotor.RF.Lancer.Sources
         ACPR,
         CalNorm,
         // Values that no member above stands for.
-        Spectrum,
         Demodulation,
         Pulse,
         Transient,
         Audio,
         // Other names that callers use for the values above.
         Standard = Default,
+        Spectrum = HighestSFDR,
         Highest_SFDR = HighestSFDR,
         Highest_SFDR_and_NF = HighestSFDR,
         MinimizeDistortion = HighestSFDR,
