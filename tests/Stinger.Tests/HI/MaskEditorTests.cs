@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
@@ -193,6 +194,111 @@ namespace Stinger.Tests.HI
                 Assert.Null(failure);
             }
             File.Delete(file);
+        }
+
+        /// <summary>
+        /// An 801-point spectrum across 10 MHz about the centre frequency: -100 dBm with a block
+        /// of -20 dBm over its middle fifth (offsets -1 MHz to +1 MHz).
+        /// </summary>
+        static ImplicitXWaveform Block(double center)
+        {
+            ImplicitXWaveform spectrum = new ImplicitXWaveform(801, false);
+            spectrum.SetCount(801);
+            spectrum.SetXScaling(center - 5e6, center + 5e6, UnitsType.Hz);
+            spectrum.SetYUnits(UnitsType.dBm);
+            for (int i = 0; i < 801; i++)
+                spectrum.setYMax(i, i >= 320 && i <= 480 ? -20 : -100);
+            return spectrum;
+        }
+
+        /// <summary>The level of Block at an offset from the centre (widened by a margin).</summary>
+        static double BlockLevel(double offset, double widen)
+        {
+            return Math.Abs(offset) <= 1e6 + widen ? -20 : -100;
+        }
+
+        [Fact]
+        public void AutoDrawFollowsTheActiveAnalysisTraceOffsetByTheMargins()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Identifier chain = window.AnalysisChainID;
+                // The window makes its analysis the active one when it is activated, which no
+                // window manager does under Xvfb: its own activation handler is run instead.
+                window.Invoke((MethodInvoker)delegate
+                {
+                    typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { EventArgs.Empty });
+                });
+                Assert.True(RunningSystem.WaitFor(() => running.System.Analyses.ActiveAnalysis == chain, 20), "analysis not active");
+
+                Exception failure = null;
+                window.Invoke((MethodInvoker)delegate
+                {
+                    try
+                    {
+                        ILancerAnalysisParameters parameters = window.GetAnalysisParameters();
+                        double center = parameters.MeasurementFrequency.Value;
+                        // Trace 1 of the spectrum measurement, shown in the window, holds the block.
+                        IProvideMaskReferenceWaveforms spectrum =
+                            (IProvideMaskReferenceWaveforms)running.System.Analyses.GetMeasurement(chain, "specan");
+                        IWaveformResult trace1 = Array.Find(spectrum.Waveforms, w => w.Parameters.Trace == TraceSelection.Trace1);
+                        Assert.Equal(SetVal.Accepted, ((WaveformCell)trace1).SetValue(Block(center), AcquisitionTimeSpan.InvalidTimeSpan));
+
+                        InstrumentStateDatabase db = new InstrumentStateDatabase("maskEditor");
+                        db.Initialize();
+                        db.RegisterForNotifies();
+                        MaskTrigger trigger = new MaskTrigger(db);
+                        MaskCell mask = trigger.Mask;
+
+                        // The editor offers the active trace of the selected measurement.
+                        MaskEditor editor = MaskEditor.CreateMaskEditor();
+                        editor.AnalysisWindow = window;
+                        editor.TriggerSettings = trigger;
+                        editor.AcquisitionSpan = new NumericCell(db, "span", 10e6m, 10e6m);
+                        editor.Show();
+                        Pump();
+                        WaveformIdentifier reference = (WaveformIdentifier)((ComboBox)editor.Controls.Find("comboBoxReference", true)[0]).SelectedValue;
+                        Assert.Equal("specan", reference.MeasurementIdentifier);
+                        Assert.Equal(TraceSelection.Trace1, reference.TraceId);
+
+                        const double xMargin = 100e3, yMargin = 3;
+                        parameters.AnalysisHIParameters.MaskEditorXMargin.Value = xMargin;
+                        parameters.AnalysisHIParameters.MaskEditorYMargin.Value = yMargin;
+                        Click(editor, "buttonGenerateMask");
+
+                        // The points are offsets from the centre across the trace, each lying the Y
+                        // margin above the trace, which is widened by up to the X margin.
+                        double[] x = null, y = null;
+                        mask.GetPoints(ref x, ref y);
+                        Assert.True(x.Length >= 4, "mask of " + x.Length + " points");
+                        Assert.InRange(x[0], -5.025e6, -4.975e6);
+                        Assert.InRange(x[x.Length - 1], 4.975e6, 5.025e6);
+                        bool onFloor = false;
+                        double blockEdge = 0;
+                        for (int i = 0; i < x.Length; i++)
+                        {
+                            double low = BlockLevel(x[i], -50e3) + yMargin, high = BlockLevel(x[i], xMargin + 50e3) + yMargin;
+                            Assert.InRange(y[i], Math.Min(low, high) - 1, high + 1);
+                            if (Math.Abs(y[i] - (-20 + yMargin)) < 1)
+                                blockEdge = Math.Max(blockEdge, Math.Abs(x[i]));
+                            onFloor |= Math.Abs(y[i] - (-100 + yMargin)) < 1;
+                        }
+                        Assert.True(onFloor, "mask not on the floor");
+                        Assert.InRange(blockEdge, 1e6 + xMargin / 2, 1e6 + xMargin + 50e3);
+
+                        editor.Close();
+                        editor.Dispose();
+                        db.UnregisterForNotifies();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                });
+                Assert.Null(failure);
+            }
         }
     }
 }
