@@ -55,9 +55,9 @@ public unsafe partial class DspLibrary
         }
 
         /// <summary>Finds the carrier; false when it is below the threshold.</summary>
-        public static bool MeasureCarrier(PhaseNoise* p, VecCplx32* iq, double fs, out double frequencyError, out double powerdBm)
+        public static bool MeasureCarrier(PhaseNoise* p, VecCplx32* iq, double fs, out double frequencyError, out double powerWatts)
         {
-            return Engine(p).MeasureCarrier(DspMath.ReadCplx32(iq), fs, out frequencyError, out powerdBm);
+            return Engine(p).MeasureCarrier(DspMath.ReadCplx32(iq), fs, out frequencyError, out powerWatts);
         }
 
         public static void BeginSweep(PhaseNoise* p) { Engine(p).BeginSweep(); }
@@ -182,7 +182,7 @@ internal class PhaseNoiseEngine
         return m_carrierSamples;
     }
 
-    public bool MeasureCarrier(Complex[] iq, double fs, out double frequencyError, out double powerdBm)
+    public bool MeasureCarrier(Complex[] iq, double fs, out double frequencyError, out double powerWatts)
     {
         int n = Math.Min(iq.Length, m_carrierSamples);
         if (n < 16)
@@ -216,8 +216,8 @@ internal class PhaseNoiseEngine
             sum += p[k];
         }
         m_carrierWatts = sum / DspMath.NoiseBandwidthBins(w);
-        powerdBm = DspMath.WattsTodBm(m_carrierWatts);
-        return powerdBm >= m_threshold;
+        powerWatts = m_carrierWatts;
+        return DspMath.WattsTodBm(m_carrierWatts) >= m_threshold;
     }
 
     public void BeginSweep()
@@ -389,12 +389,13 @@ internal class PhaseNoiseEngine
         {
             return 0.5 * (l0 + l1) * Math.Pow((a + b) / 2, m) * (b - a);
         }
+        // in x = f / f0, so that steep slopes between close points do not overflow
         double slope = Math.Log(l1 / l0) / Math.Log(f1 / f0) + m;
-        double c = l0 / Math.Pow(f0, slope - m);
+        double c = l0 * Math.Pow(f0, m + 1);
         if (Math.Abs(slope + 1) < 1e-9)
         {
             return c * Math.Log(b / a);
         }
-        return c * (Math.Pow(b, slope + 1) - Math.Pow(a, slope + 1)) / (slope + 1);
+        return c * (Math.Pow(b / f0, slope + 1) - Math.Pow(a / f0, slope + 1)) / (slope + 1);
     }
 }

@@ -668,11 +668,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
         private void UpdateAvailableBW(Cell cell)
         {
-            if (this.ISDB.CellChangeReasonIncludes(this.optimization, ChangeReason.Range) ||
-                this.ISDB.CellChangeReasonIncludes(this.hdrRTBW, ChangeReason.Range) ||
-                this.ISDB.CellChangeReasonIncludes(this.maxRTBW, ChangeReason.Range) ||
-                this.ISDB.CellChangeReasonIncludes(this.rbw, ChangeReason.Range) ||
-                this.ISDB.CellChangeReasonIncludes(this.rbwGuard, ChangeReason.Range)
+            if (this.ISDB.CellChangeReasonIncludes(this.optimization, ChangeReason.Value | ChangeReason.Range) ||
+                this.ISDB.CellChangeReasonIncludes(this.hdrRTBW, ChangeReason.Value | ChangeReason.Range) ||
+                this.ISDB.CellChangeReasonIncludes(this.maxRTBW, ChangeReason.Value | ChangeReason.Range) ||
+                this.ISDB.CellChangeReasonIncludes(this.rbw, ChangeReason.Value | ChangeReason.Range) ||
+                this.ISDB.CellChangeReasonIncludes(this.rbwGuard, ChangeReason.Value | ChangeReason.Range)
             )
             {
                 if (this.optimization != null &&

@@ -45,7 +45,7 @@ namespace Stinger.Tests.GPRF
                 double frequencyError;
                 float carrierPower;
                 Assert.True(dsp.MeasureCarrier(iq, fs, out frequencyError, out carrierPower));
-                Assert.Equal(-10.0, carrierPower, 0.2);
+                Assert.Equal(-10.0, 10 * Math.Log10(carrierPower * 1000), 0.2);
                 Assert.Equal(0.0, frequencyError, 10.0);
 
                 dsp.BeginSweep();

@@ -468,7 +468,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         {
             IRFInputSourceSignalPath path = null;
 
-            // Every type except ACPR shares the plain RF path; a type not listed yields null.
+            // ACPR and phase noise have their own paths, the other types share the plain RF path;
+            // a type not listed yields null.
             switch (type)
             {
                 case SignalPathType.Standard:
@@ -481,6 +482,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                     break;
                 case SignalPathType.ACPR:
                     path = new ACPRSignalPath(this.Parent);
+                    break;
+                case SignalPathType.PhaseNoise:
+                    path = new PhaseNoiseSignalPath(this.Parent);
                     break;
             }
 

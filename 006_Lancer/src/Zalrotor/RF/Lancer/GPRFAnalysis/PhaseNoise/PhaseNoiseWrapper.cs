@@ -100,7 +100,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
         /// <summary>
         /// Finds the carrier in IQ tuned at its nominal frequency: its offset from there (Hz) and
-        /// power (dBm); false when it is below the threshold.
+        /// power (W); false when it is below the threshold (dBm).
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
         public bool MeasureCarrier(IQArray iq, double samplingFrequency, out double frequencyError, out float carrierPower)
