@@ -4,6 +4,7 @@ using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
+using Stinger.Tests.Start;
 
 namespace Stinger.Tests.HI
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
+using Stinger.Tests.Start;
 
 namespace Stinger.Tests.HI
 {

@@ -8,6 +8,7 @@ using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
+using Stinger.Tests.Start;
 
 namespace Stinger.Tests.HI
 {

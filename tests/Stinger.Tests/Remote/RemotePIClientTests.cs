@@ -1,6 +1,9 @@
 using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer.PI;
 using Zalrotor.RF.RSA.Shared;
@@ -38,6 +41,22 @@ namespace Stinger.Tests.Remote
             }
         }
 
+        [DllImport("libX11")]
+        static extern IntPtr XSetErrorHandler(IntPtr handler);
+
+        /// <summary>
+        /// Windows Forms on Mono sets Xlib's error handler, one for the whole process, to a delegate
+        /// of its own application domain: the client's domain set its own, which is freed when that
+        /// domain is unloaded, and the next X error would call freed code. This domain's is set again.
+        /// </summary>
+        static void RestoreXErrorHandler()
+        {
+            Type x11 = typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUIX11");
+            Delegate handler = x11 == null ? null : (Delegate)x11.GetField("ErrorHandler", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (handler != null)
+                XSetErrorHandler(Marshal.GetFunctionPointerForDelegate(handler));
+        }
+
         [Fact]
         public void PIClientConnectsAndStopsCleanlyAndTheServerShutsDownAfterIt()
         {
@@ -58,6 +77,7 @@ namespace Stinger.Tests.Remote
             }
             finally
             {
+                RestoreXErrorHandler();
                 AppDomain.Unload(domain);
             }
         }

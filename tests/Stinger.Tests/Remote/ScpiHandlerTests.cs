@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.PiNativeWrapperdll;
+using Stinger.Tests.Start;
 
 namespace Stinger.Tests.Remote
 {

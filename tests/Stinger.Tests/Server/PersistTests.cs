@@ -20,17 +20,17 @@ namespace Stinger.Tests.Server
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             try
             {
-                SystemStartTests.RunSystem(persistFile, delegate(LancerSystem system)
+                using (RunningSystem running = new RunningSystem(persistFile))
                 {
-                    Assert.NotEqual(IntensityColor.Magenta, system.GlobalHIParameters.IntensityColorGradient.Value);
-                    system.GlobalHIParameters.IntensityColorGradient.Value = IntensityColor.Magenta;
-                });
+                    Assert.NotEqual(IntensityColor.Magenta, running.System.GlobalHIParameters.IntensityColorGradient.Value);
+                    running.System.GlobalHIParameters.IntensityColorGradient.Value = IntensityColor.Magenta;
+                }
                 Assert.True(File.Exists(persistFile));
 
-                SystemStartTests.RunSystem(persistFile, delegate(LancerSystem system)
+                using (RunningSystem running = new RunningSystem(persistFile))
                 {
-                    Assert.Equal(IntensityColor.Magenta, system.GlobalHIParameters.IntensityColorGradient.Value);
-                });
+                    Assert.Equal(IntensityColor.Magenta, running.System.GlobalHIParameters.IntensityColorGradient.Value);
+                }
             }
             finally
             {
