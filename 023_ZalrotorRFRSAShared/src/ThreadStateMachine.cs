@@ -167,7 +167,21 @@ namespace Zalrotor.RF.RSA.Shared
 				if (m_init)
 				{
 					RunOnThread();
-					Application.Run(m_loopContext);
+					// As in RtlClient, Application.Run is restarted after an exception escapes it,
+					// so only the exit message ends the loop.
+					bool stopMessageLoop = false;
+					while (!stopMessageLoop)
+					{
+						try
+						{
+							Application.Run(m_loopContext);
+							stopMessageLoop = true;
+						}
+						catch (Exception exc)
+						{
+							new Error(exc).Fire(null);
+						}
+					}
 				}
 			}
 			finally
