@@ -31,17 +31,12 @@ namespace Zalrotor.Data
 		Watts,
 		Volts,
 		dB,
-		// Other names that callers use for the values above.
-		TEXT = None,
-		Hertz = Hz,
 	}	// enum Units
 
 	public enum DataNumberEndian
 	{
 		Invalid,
 		Big,
-		Little,
-		// Other names that callers use for the values above.
-		LittleEndian = Little,
+		Little
 	}
 }	// namespace Zalrotor.Data

@@ -90,7 +90,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					landingPointsProvider = new EightPSKGraticule();
 					break;
 
-				case GPModulationType.PiOverFourDQPSK:
+				case GPModulationType.PIOverFourDQPSK:
 					landingPointsProvider = new PIOverFourDQPSKGraticule();
 					break;
 
@@ -102,7 +102,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					landingPointsProvider = new QPSKGraticule();
 					break;
 
-				case GPModulationType.MSK:
+				case GPModulationType.MSK_HP:
 					landingPointsProvider = new MSK_HPGraticule();
 					break;
 

@@ -42,12 +42,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		{
 			this.m_system = system;
 			m_waveform = new ImplicitXWaveform(0,true);
-			m_waveform.YUnitsInternal = UnitsType.PolarDimensionless;
-			m_waveform.SetYUnits(UnitsType.PolarDimensionless);
+			m_waveform.YUnitsInternal = UnitsType.None;
+			m_waveform.SetYUnits(UnitsType.None);
 
 			m_decodedSymbolWaveform = new ImplicitXWaveform(0, false);
-			m_decodedSymbolWaveform.YUnitsInternal = UnitsType.SymbolLevel;
-			m_decodedSymbolWaveform.SetYUnits(UnitsType.SymbolLevel);
+			m_decodedSymbolWaveform.YUnitsInternal = UnitsType.None;
+			m_decodedSymbolWaveform.SetYUnits(UnitsType.None);
 		}
 
 		internal static MeasurementViewInformation Information
@@ -72,7 +72,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 		protected override  AvailableMarkerCapabilities MarkerSearchSupport
 		{
-			get { return AvailableMarkerCapabilities.ConstellationMin_EnvelopeArrows_Max_Min_EnvelopeArrows_Max; }
+			get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.NextRightLeft; }
 		}
 
 		public IConstellationParameters Parameters
@@ -158,7 +158,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					// The X axis is in seconds. For example, offset 1 ms with 101 points at 1 µs
 					// each spans 1 ms to 1.1 ms.
 					m_waveform.SetXScaling(	m_demodMeasurement.TimeOffset,
-											m_demodMeasurement.TimeOffset + (count - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.Seconds);
+											m_demodMeasurement.TimeOffset + (count - 1) * m_demodMeasurement.SecondsPerResultPoint, UnitsType.s);
 					Point point = new Point();
 					for (int i = 0; i < count; i++)
 					{
@@ -210,7 +210,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 					this.Results.PointsPerSymbol.SetValue(pointsPerSymbol, timeSpan);
 					
 					this.Results.Peak.SetValue(peakEVM, timeSpan);
-					this.Results.PeakLocation.SetValue(peakEVMLocation, timeSpan, UnitsType.Seconds);
+					this.Results.PeakLocation.SetValue(peakEVMLocation, timeSpan, UnitsType.s);
 					this.Results.RMS.SetValue(rmsEVM, timeSpan);
 					this.m_constCells.ResultCells.DecodedSymbols.SetValue(m_decodedSymbolWaveform, timeSpan);
 				}

@@ -55,7 +55,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			/// </summary>
 			/// <param name="parent">Measurement marker that owns this extended result.</param>
 			public MagnitudeExtendedResult(ConstellationMeasurementMarkerExtension parent)
-				: base(-3, Shared.RoundMode.NormalRounding, Shared.MetricPrefix.None, Shared.UnitsType.RawValue, false, true, name)
+				: base(-3, Shared.RoundMode.Significant, Shared.MetricPrefix.None, Shared.UnitsType.None, false, true, name)
 			{
 				m_parent = parent;
 			}
@@ -103,7 +103,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			/// </summary>
 			/// <param name="parent">Measurement marker that owns this extended result.</param>
 			public PhaseExtendedResult(ConstellationMeasurementMarkerExtension parent)
-				: base(-1, Shared.RoundMode.NormalRounding, Shared.MetricPrefix.None, Shared.UnitsType.Phase, false, true, name)
+				: base(-1, Shared.RoundMode.Significant, Shared.MetricPrefix.None, Shared.UnitsType.deg, false, true, name)
 			{
 				m_parent = parent;
 			}
@@ -150,7 +150,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			/// </summary>
 			/// <param name="parent">Measurement marker that owns this extended result.</param>
 			public SymbolNumberExtendedResult(ConstellationMeasurementMarkerExtension parent)
-				: base(0, Shared.RoundMode.Truncation, Shared.MetricPrefix.None, Shared.UnitsType.RawValue, false, false, name)
+				: base(0, Shared.RoundMode.Decimal, Shared.MetricPrefix.None, Shared.UnitsType.None, false, false, name)
 			{
 				m_parent = parent;
 			}
@@ -185,7 +185,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			/// <param name="parent">Measurement marker that owns this extended result.</param>
 			/// <param name="symbolNumberResult">Extended result object that represents the symbol number.</param>
 			public SymbolExtendedResult(ConstellationMeasurementMarkerExtension parent, SymbolNumberExtendedResult symbolNumberResult)
-				: base(0, Shared.RoundMode.Truncation, Shared.MetricPrefix.None, Shared.UnitsType.RawValue, false, false, name)
+				: base(0, Shared.RoundMode.Decimal, Shared.MetricPrefix.None, Shared.UnitsType.None, false, false, name)
 			{
 				m_parent = parent;
 				m_symbolNumberResult = symbolNumberResult;

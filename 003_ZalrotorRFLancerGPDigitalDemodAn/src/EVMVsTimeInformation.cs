@@ -25,16 +25,16 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         private static ResultLimitInformation[] s_resultInfos = new ResultLimitInformation[3]
             {
                 new ResultLimitInformation(MeasurementId, "EVM vs Time", TraceIndex,
-                    new DisplayAttributes("EVM vs Time", UnitsType.PERCENT,
-                                          MetricPrefix.None, RoundMode.STANDARD, 3)),
+                    new DisplayAttributes("EVM vs Time", UnitsType.Percent,
+                                          MetricPrefix.None, RoundMode.Significant, 3)),
 
                 new ResultLimitInformation(MeasurementId, "Peak EVM", PeakIndex,
-                    new DisplayAttributes("Peak EVM", UnitsType.PERCENT,
-                                          MetricPrefix.None, RoundMode.STANDARD, 3)),
+                    new DisplayAttributes("Peak EVM", UnitsType.Percent,
+                                          MetricPrefix.None, RoundMode.Significant, 3)),
 
                 new ResultLimitInformation(MeasurementId, "RMS EVM", RMSIndex,
-                    new DisplayAttributes("RMS EVM", UnitsType.PERCENT,
-                                          MetricPrefix.None, RoundMode.STANDARD, 3)), 
+                    new DisplayAttributes("RMS EVM", UnitsType.Percent,
+                                          MetricPrefix.None, RoundMode.Significant, 3)), 
             };
 
         public static ResultLimitInformation[] ResultsInfo

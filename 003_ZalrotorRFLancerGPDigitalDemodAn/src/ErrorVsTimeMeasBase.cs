@@ -36,8 +36,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             switch (m_measurement.Measurement)
             {
                 case ErrorVsTimeMeasurement.PhaseError:
-                    m_waveform.YUnitsInternal = UnitsType.DegreesPhase;
-                    m_waveform.SetYUnits(UnitsType.DegreesPhase);
+                    m_waveform.YUnitsInternal = UnitsType.deg;
+                    m_waveform.SetYUnits(UnitsType.deg);
                     break;
                 case ErrorVsTimeMeasurement.MagnitudeError:
                 case ErrorVsTimeMeasurement.EVM:
@@ -60,7 +60,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             base.Setup();
             bool averagingOn = m_demodAnalysisParams.EnableTraceAveraging.Value;
             // Averaging uses linear-voltage averaging; off means each trace replaces the last.
-            m_traceProcessing.MultiTraceProcessing = averagingOn ? TraceProcessing.AverageLinearVoltage : TraceProcessing.Single;
+            m_traceProcessing.MultiTraceProcessing = averagingOn ? TraceProcessing.Average : TraceProcessing.None;
         }
 
         public override void ResetTraces()
@@ -71,7 +71,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.Maximum | AvailableMarkerCapabilities.Center | AvailableMarkerCapabilities.Minimum; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum | AvailableMarkerCapabilities.MarkerToCenter; }
         }
 
         public IErrorVsTimeParameters Parameters
@@ -170,13 +170,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                                                                              m_demodMeasurement.TimeSpan.RecordSetId);
                         AcquisitionTimeSpan origTimeSpan = m_demodMeasurement.TimeSpan;
                         Results.Peak.SetValue(peak, timing);
-                        Results.PeakLocation.SetValue(peakTime, timing, UnitsType.Seconds);
+                        Results.PeakLocation.SetValue(peakTime, timing, UnitsType.s);
                         Results.RMS.SetValue(rms, timing);
-                        Results.AnalysisStart.SetValue(m_demodMeasurement.AnalysisStartReference, UnitsType.Seconds);
+                        Results.AnalysisStart.SetValue(m_demodMeasurement.AnalysisStartReference, UnitsType.s);
 
                         Results.FrequencyError.SetValue(freqErr, timing);
                         Results.FrequencyErrorType.SetValue(m_demodAnalysisParams.FrequencyErrorType.Value);
-                        Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timing, UnitsType.Seconds);
+                        Results.TriggerPosition.SetValue((double)m_demodMeasurement.TriggerPosition, timing, UnitsType.s);
 
                         // Trace time span uses the actual vector length, which may differ from the
                         // scalar span.
@@ -191,12 +191,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         // only the time axis is rescaled.
                         if (ResetTracesPending || m_vector.Count != m_traceProcessing.Count)
                         {
-                            m_traceProcessing.Reset(m_vector.Count, traceTimeSpan.Start, traceStop, UnitsType.Seconds);
+                            m_traceProcessing.Reset(m_vector.Count, traceTimeSpan.Start, traceStop, UnitsType.s);
                             ResetTracesPending = false;
                         }
                         else
                         {
-                            m_traceProcessing.SetXScaling(traceTimeSpan.Start, traceStop, UnitsType.Seconds);
+                            m_traceProcessing.SetXScaling(traceTimeSpan.Start, traceStop, UnitsType.s);
                         }
                         m_traceProcessing.AddTrace(m_vector, 0, timing);
                         // Reports FormatChange until processing has full results, so views redraw.

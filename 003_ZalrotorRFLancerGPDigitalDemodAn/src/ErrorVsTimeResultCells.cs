@@ -76,8 +76,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			adaptor.Add(m_trace);
 			// X is shown in milliseconds with three decimal places, for example 0.0012345 s is
 			// shown as 1.235 ms.
-			m_trace.SetXDisplayAttributes(new Shared.DisplayAttributes(string.Empty, Shared.UnitsType.Time, Shared.MetricPrefix.Milli,
-					Shared.RoundMode.DecimalPlaces, 3));
+			m_trace.SetXDisplayAttributes(new Shared.DisplayAttributes(string.Empty, Shared.UnitsType.s, Shared.MetricPrefix.m,
+					Shared.RoundMode.Decimal, 3));
 			m_trace.SetYDisplayAttributes(m_measInfo.TraceInfo.ResultAttributes);
 			m_trace.SearchHelper = search;
 			AddChild(m_trace);
@@ -88,7 +88,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 			// Peak location is a time value, so it is added to the adaptor and follows the time
 			// units as the trace does.
-			m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", Shared.UnitsType.Time);
+			m_peakLocation = new ScalarResultCell(ISDB, "peakLoc", Shared.UnitsType.s);
 			m_peakLocation.SetDisplayAttributes("Peak Location");
 			adaptor.Add(m_peakLocation);
 			AddChild(m_peakLocation);
@@ -98,15 +98,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 			m_freqErr = new ScalarResultCell(ISDB, "freqErr");
 			// Shown to four significant digits with the milli prefix.
-			m_freqErr.SetDisplayAttributes(new Shared.DisplayAttributes("Frequency Error", Shared.UnitsType.Frequency,
-					Shared.MetricPrefix.Milli, Shared.RoundMode.SignificantDigits, 4));
+			m_freqErr.SetDisplayAttributes(new Shared.DisplayAttributes("Frequency Error", Shared.UnitsType.Hz,
+					Shared.MetricPrefix.m, Shared.RoundMode.Significant, 4));
 			// Frequency error and trigger position are saved only in the Cal subset; this setting
 			// is not inherited from the parent.
 			m_freqErr.SaveSubsetMembershipDontInherit = Shared.SaveSubset.Cal;
 			AddChild(m_freqErr);
 
 			// Not savable, so a recalled state always starts from Normal.
-			m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.Normal, GPFrequencyErrorType.Normal);
+			m_freqErrType = new EnumCell<GPFrequencyErrorType>(ISDB, "freqErrType", GPFrequencyErrorType.Auto, GPFrequencyErrorType.Auto);
 			m_freqErrType.Savable = false;
 			AddChild(m_freqErrType);
 
@@ -117,7 +117,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			adaptor.Add(m_analysisStart);
 			AddChild(m_analysisStart);
 
-			m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", Shared.UnitsType.Time);
+			m_triggerPos = new ScalarResultCell(ISDB, "triggerPos", Shared.UnitsType.s);
 			m_triggerPos.SaveSubsetMembershipDontInherit = Shared.SaveSubset.Cal;
 			adaptor.Add(m_triggerPos);
 			AddChild(m_triggerPos);

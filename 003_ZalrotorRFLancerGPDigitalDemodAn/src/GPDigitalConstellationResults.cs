@@ -123,8 +123,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       ImplicitXWaveform newTrace = new ImplicitXWaveform( 0, true);
       newTrace.YUnitsInternal = UnitsType.None;
       m_trace = new WaveformCell( ISDB, "trace", newTrace, MarkerX.Time, m_paramCells.TraceSettings.ConstellationTrace);
-      m_trace.SetYDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.None, MetricPrefix.NONE, RoundMode.DecimalPlaces, 3));
-      m_trace.SetXDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.Sample, MetricPrefix.NONE, RoundMode.SigDigits, 2));
+      m_trace.SetYDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 3));
+      m_trace.SetXDisplayAttributes( new DisplayAttributes( string.Empty, UnitsType.Samples, MetricPrefix.None, RoundMode.Significant, 2));
       m_trace.SearchHelper = new MarkerFeatureSearch(this);
       AddChild( m_trace);
 
@@ -133,19 +133,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       AddChild( m_pointsPerSymbol);
 
       m_peak = new ScalarResultCell( ISDB, "peak");
-      m_peak.SetDisplayAttributes( new DisplayAttributes( "Peak EVM", UnitsType.dB, MetricPrefix.AUTO, RoundMode.SigDigits, 3));
+      m_peak.SetDisplayAttributes( new DisplayAttributes( "Peak EVM", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 3));
       AddChild( m_peak);
 
-      m_peakLocation = new ScalarResultCell( ISDB, "peakLoc", UnitsType.Sample);
+      m_peakLocation = new ScalarResultCell( ISDB, "peakLoc", UnitsType.Samples);
       m_peakLocation.SetDisplayAttributes( new DisplayAttributes( "Peak Location"));
       AddChild( m_peakLocation);
 
       m_rms = new ScalarResultCell( ISDB, "rms");
-      m_rms.SetDisplayAttributes( new DisplayAttributes( "RMS EVM", UnitsType.dB, MetricPrefix.AUTO, RoundMode.SigDigits, 3));
+      m_rms.SetDisplayAttributes( new DisplayAttributes( "RMS EVM", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 3));
       AddChild( m_rms);
 
       newTrace = new ImplicitXWaveform( 0, false);
-      TraceCells cells = new TraceCells( ISDB, "decodedSymbolsTrace", "Decoded Symbols Trace", TraceSelection.Length, false, true);
+      TraceCells cells = new TraceCells( ISDB, "decodedSymbolsTrace", "Decoded Symbols Trace", TraceSelection.Trace1, false, true);
       m_decodedSymbols = new WaveformCell( ISDB, "decodedSyms", newTrace, MarkerX.Time, cells);
 
       AddChild( m_decodedSymbols);

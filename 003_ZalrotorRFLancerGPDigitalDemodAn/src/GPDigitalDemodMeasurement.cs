@@ -260,11 +260,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             ILancerAnalysisParameters analysisParams = Analysis.SystemParameters as ILancerAnalysisParameters;
             switch (analysisParams.AnalysisTiming.StartReference.Value)
             {
-                case TimingReference.Trigger:
+                case TimingReference.TriggerPoint:
                     m_triggerPosition = data.TriggerPosition;
                     break;
                 case TimingReference.MostRecent:
-                case TimingReference.Beginning:
+                case TimingReference.AcquisitionStart:
                     // For Beginning and MostRecent timing the trigger is not the reference, so its
                     // position is reported as zero.
                     m_triggerPosition = 0;
@@ -401,7 +401,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                 // Only in Estimated mode is the measured error written back; in manual mode the
                 // user's value is left alone.
-                if (m_parameters.FreqErrorType.Value == GPFrequencyErrorType.Estimated)
+                if (m_parameters.FreqErrorType.Value == GPFrequencyErrorType.Auto)
                 {
                     m_parameters.FreqError.InternalSetValue(m_scalarResults.FrequencyError);
                 }
@@ -585,20 +585,20 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         private double GetAnalysisStartSeconds()
         {
-            return m_lancerAnalysisParams.AnalysisTiming.Offset.GetValue(UnitsType.Seconds);
+            return m_lancerAnalysisParams.AnalysisTiming.Offset.GetValue(UnitsType.s);
         }
 
         private double GetAnalysisLengthSeconds()
         {
-            return m_lancerAnalysisParams.AnalysisTiming.LengthActual.GetValue(UnitsType.Seconds);
+            return m_lancerAnalysisParams.AnalysisTiming.LengthActual.GetValue(UnitsType.s);
         }
 
         private double ComputeSpan(double cf, double refLevelDbm, IRFInputSourceSettings settings)
         {
             double symSamples = 0;
             float filterParam = 0;
-            GPModulationType modType = GPModulationType.QPSK_4;
-            GPFilterType measFilter = GPFilterType.NONE;
+            GPModulationType modType = GPModulationType.QPSK;
+            GPFilterType measFilter = GPFilterType.None;
             double symbolRateMax = 0;
 
             using (Sys.ISDB.BeginTransaction())
@@ -712,7 +712,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         private bool SetErrorMessageBurstDetect(GPDDErrorCode errCode, out string analysisFailureMessageBurstDetect)
         {
-            if (m_demodAnalysis.BurstMode.Value==GPBurstMode.IGNORE)
+            if (m_demodAnalysis.BurstMode.Value==GPBurstMode.Off)
             {
                 if (errCode == GPDDErrorCode.BURST_NOT_DETECTED_INCOMPLETE_BURST )   
                 {

@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          m_symbolRate.InitIncrementProportion(IncrementPolicySet.Knob, 0.1m);
 
          // setup display attributes
-         m_symbolRate.SetDisplayAttributes(new DisplayAttributes("Symbol Rate", UnitsType.None, MetricPrefix.MaxMetric));
+         m_symbolRate.SetDisplayAttributes(new DisplayAttributes("Symbol Rate", UnitsType.None, MetricPrefix.Auto));
 
          // Included in user settings so the rate is saved with other demodulation settings.
          m_symbolRate.SaveSubsetMembership |= SaveSubset.UserSettings;
@@ -101,7 +101,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          // Convert flags for the auto time unit adapters
          TimeUnitsConverter symbolsConverter = new TimeUnitsConverter(m_symbolRate, true);
 
-         m_timeUnits = new EnumCell<AnalysisTimeUnits>(ISDB, "timeUnits", AnalysisTimeUnits.Symbol, AnalysisTimeUnits.Symbol);
+         m_timeUnits = new EnumCell<AnalysisTimeUnits>(ISDB, "timeUnits", AnalysisTimeUnits.Symbols, AnalysisTimeUnits.Symbols);
          m_timeUnits.SetDisplayAttributes("Time Units");
          m_timeUnits.SaveSubsetMembership |= SaveSubset.UserSettings;
          AddChild(m_timeUnits);
@@ -160,7 +160,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          ChannelizationFilterBW.SetDisplayAttributes(
             new DisplayAttributes(
             "Chan Filter BW", UnitsType.None,
-            MetricPrefix.MaxMetric, RoundMode.MaxNumDigits, 0));
+            MetricPrefix.Auto, RoundMode.None, 0));
          // Bandwidth range is 100 to 105e6, matching the default maximum.
          ChannelizationFilterBW.InitRange(100, 1.05e8m);
          ChannelizationFilterBW.InitIncrementSize(IncrementPolicySet.Keypad, 100);
@@ -174,7 +174,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          MeasurementFilter.SaveSubsetMembership |= SaveSubset.UserSettings;
          AddChild(MeasurementFilter);
 
-         ReferenceFilter = new EnumCell<GPFilterType>(ISDB, "refFil", GPFilterType.RootCosIIR, GPFilterType.RootCosIIR);
+         ReferenceFilter = new EnumCell<GPFilterType>(ISDB, "refFil", GPFilterType.RaisedCosine, GPFilterType.RaisedCosine);
          ReferenceFilter.SetDisplayAttributes("Ref Filter");
          ReferenceFilter.SaveSubsetMembership |= SaveSubset.UserSettings;
          ReferenceFilter.Range = CreateReferenceFilterRange();
@@ -182,7 +182,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
          FilterParameter = new NumericCell(ISDB, "filtParam", (decimal)0.22, (decimal)0.22, 3);
          FilterParameter.InitializeAuto(false, false);
-         DisplayAttributes displayAttrib = new DisplayAttributes("filtParam", "Filter Param", UnitsType.Unitless, MetricPrefix.Base, RoundMode.NumDecimalPlaces, -3);
+         DisplayAttributes displayAttrib = new DisplayAttributes("filtParam", "Filter Param", UnitsType.None, MetricPrefix.None, RoundMode.Fixed, -3);
          FilterParameter.SetDisplayAttributes(displayAttrib);
          FilterParameter.SaveSubsetMembership |= SaveSubset.UserSettings;
          FilterParameter.InitRange(0.001m, 1);
@@ -193,13 +193,13 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          FilterParameter.MakeDependentOn(ReferenceFilter);
          AddChild(FilterParameter);
 
-         BurstMode = new EnumCell<GPBurstMode>(ISDB, "burstMode", GPBurstMode.Normal, GPBurstMode.Normal);
+         BurstMode = new EnumCell<GPBurstMode>(ISDB, "burstMode", GPBurstMode.On, GPBurstMode.On);
          BurstMode.SetDisplayAttributes("Burst Mode");
          BurstMode.SaveSubsetMembership |= SaveSubset.UserSettings;
          AddChild(BurstMode);
 
          BurstThreshold = new NumericCell(ISDB, "burstTh", (decimal) -20, (decimal) -20);
-         BurstThreshold.SetDisplayAttributes("burstTh", "Burst Threshold", UnitsType.AbsolutePower);
+         BurstThreshold.SetDisplayAttributes("burstTh", "Burst Threshold", UnitsType.W);
          BurstThreshold.SaveSubsetMembership |= SaveSubset.UserSettings;
          // Threshold range is -100 to -10, default -20.
          BurstThreshold.InitRange(-100, -10);
@@ -215,7 +215,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          ManualFreqError = new NumericCell(ISDB, "manFErr", (decimal) 0, (decimal) 0, 6);
          // Starts in Auto to match the default Auto frequency offset mode.
          ManualFreqError.InitializeAuto(true, true);
-         ManualFreqError.SetDisplayAttributes(new DisplayAttributes("manFErr", "Freq Offset", UnitsType.None, MetricPrefix.MaxMetric, RoundMode.SignificantDigits, 4));
+         ManualFreqError.SetDisplayAttributes(new DisplayAttributes("manFErr", "Freq Offset", UnitsType.None, MetricPrefix.Auto, RoundMode.Significant, 4));
          ManualFreqError.SaveSubsetMembership |= SaveSubset.UserSettings;
          // Manual offset is limited to plus or minus 50e3.
          ManualFreqError.InitRange(-50e3m, 50e3m);
@@ -228,12 +228,12 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          FreqError = new NumericCell(ISDB, "freqErr", (decimal) 0, (decimal) 0, 6);
          // Measured result, so it is not saved with the settings.
          FreqError.Savable = false;
-         FreqError.SetDisplayAttributes(new DisplayAttributes("freqErr", "Freq Error", UnitsType.None, MetricPrefix.MaxMetric, RoundMode.SignificantDigits, 4));
+         FreqError.SetDisplayAttributes(new DisplayAttributes("freqErr", "Freq Error", UnitsType.None, MetricPrefix.Auto, RoundMode.Significant, 4));
          FreqError.UpdateFunction = UpdateFreqError;
          FreqError.MakeDependentOn(ManualFreqError);
          AddChild(FreqError);
          
-         EVMNormalization = new EnumCell<GPEVMNormalization>(ISDB, "evmNorm", GPEVMNormalization.ReferenceLevel, GPEVMNormalization.ReferenceLevel);
+         EVMNormalization = new EnumCell<GPEVMNormalization>(ISDB, "evmNorm", GPEVMNormalization.RMSSymbolMagnitude, GPEVMNormalization.RMSSymbolMagnitude);
          EVMNormalization.SetDisplayAttributes("EVM Normalize");
          EVMNormalization.SaveSubsetMembership |= SaveSubset.UserSettings;
          AddChild(EVMNormalization);
@@ -243,7 +243,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          EnableTraceAveraging.SaveSubsetMembership |= SaveSubset.UserSettings;
          AddChild(EnableTraceAveraging);
 
-         m_processedTraceCells = new ProcessedTraceCells(this.ISDB, "gpDemodTraceParams", "gpDemodUnused", TraceSelection.Magnitude, null, null, true, true);
+         m_processedTraceCells = new ProcessedTraceCells(this.ISDB, "gpDemodTraceParams", "gpDemodUnused", TraceSelection.Trace1, null, null, true, true);
          // The trace cells are excluded from user settings, unlike the other cells here.
          m_processedTraceCells.SaveSubsetMembership &= ~SaveSubset.UserSettings;
          AddChild(m_processedTraceCells);
@@ -497,11 +497,11 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          {
             bool enable = false;
 
-            if ((this.MeasurementFilter.Value == GPFilterType.RootCosFIR) ||
-                (this.MeasurementFilter.Value == GPFilterType.RootCosIIR) ||
+            if ((this.MeasurementFilter.Value == GPFilterType.RootRaisedCosine) ||
+                (this.MeasurementFilter.Value == GPFilterType.RaisedCosine) ||
                 (this.MeasurementFilter.Value == GPFilterType.Optimum) ||
-                (this.ReferenceFilter.Value == GPFilterType.RootCosFIR) ||
-                (this.ReferenceFilter.Value == GPFilterType.RootCosIIR) ||
+                (this.ReferenceFilter.Value == GPFilterType.RootRaisedCosine) ||
+                (this.ReferenceFilter.Value == GPFilterType.RaisedCosine) ||
                 (this.ReferenceFilter.Value == GPFilterType.Optimum))
             {
                enable = true;
@@ -567,14 +567,14 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          {
             switch (m_timeUnits.Value)
             {
-               case AnalysisTimeUnits.Sample:
+               case AnalysisTimeUnits.Samples:
                   // Sample units are expressed in seconds; other unit values leave the base units
                   // unchanged.
-                  cell.BaseUnits = UnitsType.Second;
+                  cell.BaseUnits = UnitsType.s;
                   break;
 
-               case AnalysisTimeUnits.Symbol:
-                  cell.BaseUnits = UnitsType.Symbol;
+               case AnalysisTimeUnits.Symbols:
+                  cell.BaseUnits = UnitsType.Sym;
                   break;
 
                default:
@@ -755,7 +755,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       private CellUnitsAdaptor CreateUnitsAdaptor(INumericParameter parameter, IUnitsConverter unitsConverter)
       {
          CellUnitsAdaptor adaptor = new CellUnitsAdaptor(parameter as NumericCell, unitsConverter, "gpdd");
-         adaptor.SetNumericDisplayAttributes(UnitsType.Symbol, MetricPrefix.Base, RoundMode.NumDecimalPlaces, 0);
+         adaptor.SetNumericDisplayAttributes(UnitsType.Sym, MetricPrefix.None, RoundMode.Fixed, 0);
          return adaptor;
       }
 
@@ -855,7 +855,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
          // Preset file problems are reported as errors against this analysis rather than thrown to
          // the caller.
-         Error error = new Error(msg, Severity.Bug);
+         Error error = new Error(msg, Severity.Severe);
          error.Fire(this.Analysis.ID);
       }
 
@@ -880,7 +880,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          // UpdatePointsPerSymbol.
          this.PointsPerSymbol.Value = settings.PointsPerSymbol;
          // The preset length is always in symbols, whatever the current time units.
-         this.AnalysisLengthRequested.SetValue((double)settings.AnalysisLengthSymbols, UnitsType.Symbol);
+         this.AnalysisLengthRequested.SetValue((double)settings.AnalysisLengthSymbols, UnitsType.Sym);
       }
       #endregion
 

@@ -29,19 +29,19 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 MeasurementId,
                 "Phase Error",
                 TraceIndex,
-                new DisplayAttributes("Phase Error", UnitsType.DegreesPhase, MetricPrefix.None));
+                new DisplayAttributes("Phase Error", UnitsType.deg, MetricPrefix.None));
 
             s_resultInfos[PeakIndex] = new ResultLimitInformation(
                 MeasurementId,
                 "Peak Phase Error",
                 PeakIndex,
-                new DisplayAttributes("Peak Phase Error", UnitsType.DegreesPhase, MetricPrefix.None));
+                new DisplayAttributes("Peak Phase Error", UnitsType.deg, MetricPrefix.None));
 
             s_resultInfos[RMSIndex] = new ResultLimitInformation(
                 MeasurementId,
                 "RMS Phase Error",
                 RMSIndex,
-                new DisplayAttributes("RMS Phase Error", UnitsType.DegreesPhase, MetricPrefix.None));
+                new DisplayAttributes("RMS Phase Error", UnitsType.deg, MetricPrefix.None));
 
             // The resource name must match the embedded icon exactly or no icon is found.
             Icon icon = MeasurementBase.GetIcon(typeof(PhaseErrorVsTimeView), @"Zalrotor.RF.Lancer.GPDigitalDemodAnalysis.Measurements.ErrorVsTime.HI.phaseError.ico"); 
@@ -110,7 +110,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
         public UnitsType VerticalUnits
         {
-            get { return UnitsType.DegreesPhase; }
+            get { return UnitsType.deg; }
         }
 
         public ResultLimitInformation TraceInfo

@@ -68,18 +68,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         /// </summary>
         private static ResultLimitInformation[] s_resultInfos = new ResultLimitInformation[]
         {
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSEvmIndex, new DisplayAttributes("RMS EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakEvmIndex, new DisplayAttributes("Peak EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSMagIndex, new DisplayAttributes("RMS MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakMagIndex, new DisplayAttributes("Peak MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSPhaseIndex, new DisplayAttributes("RMS PhaseError", UnitsType.Degree, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakPhaseIndex, new DisplayAttributes("Peak PhaseError", UnitsType.Degree, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, FreqErrorIndex, new DisplayAttributes("Frequency Error", UnitsType.Hertz, MetricPrefix.Milli, RoundMode.None, 4)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, GainImbalanceIndex, new DisplayAttributes("Gain Imbalance", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, QuadErrorIndex, new DisplayAttributes("Quadrature Error", UnitsType.Degree, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RhoIndex, new DisplayAttributes("Rho", UnitsType.Sample, MetricPrefix.None, RoundMode.Sig, 6)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, CarrierFeedthroughIndex, new DisplayAttributes("Origin Offset", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3)),
-            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSMerIndex, new DisplayAttributes("RMS MER", UnitsType.Percent, MetricPrefix.None, RoundMode.Sig, 3))
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSEvmIndex, new DisplayAttributes("RMS EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakEvmIndex, new DisplayAttributes("Peak EVM", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSMagIndex, new DisplayAttributes("RMS MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakMagIndex, new DisplayAttributes("Peak MagError", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSPhaseIndex, new DisplayAttributes("RMS PhaseError", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, PeakPhaseIndex, new DisplayAttributes("Peak PhaseError", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, FreqErrorIndex, new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.m, RoundMode.None, 4)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, GainImbalanceIndex, new DisplayAttributes("Gain Imbalance", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, QuadErrorIndex, new DisplayAttributes("Quadrature Error", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RhoIndex, new DisplayAttributes("Rho", UnitsType.Samples, MetricPrefix.None, RoundMode.Significant, 6)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, CarrierFeedthroughIndex, new DisplayAttributes("Origin Offset", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3)),
+            new ResultLimitInformation(SignalQualityMeasurement.MeasId, SignalQualityMeasurement.Information.DisplayName, RMSMerIndex, new DisplayAttributes("RMS MER", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 3))
         };
 
         internal static ResultLimitInformation[] ResultsInfo
@@ -220,37 +220,37 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             m_rmsevm = new ScalarResultCell(ISDB, "rmsevm", s_resultInfos[RMSEvmIndex]);
             AddChild(m_rmsevm);
             // The dB variants have no limit entry. They take display attributes directly, with the
-            // same label as their percent cell and UnitsType.Decibel, so limit checks apply only
+            // same label as their percent cell and UnitsType.dB, so limit checks apply only
             // to the percent cells.
             m_rmsevmdb = new ScalarResultCell(ISDB, "rmsevmdb");
-            m_rmsevmdb.SetDisplayAttributes(new DisplayAttributes("RMS EVM", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3));
+            m_rmsevmdb.SetDisplayAttributes(new DisplayAttributes("RMS EVM", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3));
             AddChild(m_rmsevmdb);
             m_peakevm = new ScalarResultCell(ISDB, "peakevm", s_resultInfos[PeakEvmIndex]);
             AddChild(m_peakevm);
             m_peakevmdb = new ScalarResultCell(ISDB, "peakevmdb");
-            m_peakevmdb.SetDisplayAttributes(new DisplayAttributes("Peak EVM", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3));
+            m_peakevmdb.SetDisplayAttributes(new DisplayAttributes("Peak EVM", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3));
             AddChild(m_peakevmdb);
-            // The peak location cells start in UnitsType.Symbol and carry a label only. Their
+            // The peak location cells start in UnitsType.Sym and carry a label only. Their
             // units come from the time-units adaptor they are registered with at the end of this
             // method.
-            m_peakevmloc = new ScalarResultCell(ISDB, "peakevmloc", UnitsType.Symbol);
+            m_peakevmloc = new ScalarResultCell(ISDB, "peakevmloc", UnitsType.Sym);
             m_peakevmloc.SetDisplayAttributes(new DisplayAttributes("Peak EVM location"));
             AddChild(m_peakevmloc);
             m_rmsmerdb = new ScalarResultCell(ISDB, "rmsmerdb");
-            m_rmsmerdb.SetDisplayAttributes(new DisplayAttributes("RMS MER", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3));
+            m_rmsmerdb.SetDisplayAttributes(new DisplayAttributes("RMS MER", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3));
             AddChild(m_rmsmerdb);
 
             m_rmsmag = new ScalarResultCell(ISDB, "rmsmag", s_resultInfos[RMSMagIndex]);
             AddChild(m_rmsmag);
             m_rmsmagdb = new ScalarResultCell(ISDB, "rmsmagdb");
-            m_rmsmagdb.SetDisplayAttributes(new DisplayAttributes("RMS MagError", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3));
+            m_rmsmagdb.SetDisplayAttributes(new DisplayAttributes("RMS MagError", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3));
             AddChild(m_rmsmagdb);
             m_peakmag = new ScalarResultCell(ISDB, "peakmag", s_resultInfos[PeakMagIndex]);
             AddChild(m_peakmag);
             m_peakmagdb = new ScalarResultCell(ISDB, "peakmagdb");
-            m_peakmagdb.SetDisplayAttributes(new DisplayAttributes("Peak MagError", UnitsType.Decibel, MetricPrefix.None, RoundMode.Sig, 3));
+            m_peakmagdb.SetDisplayAttributes(new DisplayAttributes("Peak MagError", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 3));
             AddChild(m_peakmagdb);
-            m_peakmagloc = new ScalarResultCell(ISDB, "peakmagloc", UnitsType.Symbol);
+            m_peakmagloc = new ScalarResultCell(ISDB, "peakmagloc", UnitsType.Sym);
             m_peakmagloc.SetDisplayAttributes(new DisplayAttributes("Peak MagError location"));
             AddChild(m_peakmagloc);
 
@@ -258,7 +258,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_rmsphase);
             m_peakphase = new ScalarResultCell(ISDB, "peakphase", s_resultInfos[PeakPhaseIndex]);
             AddChild(m_peakphase);
-            m_peakphaseloc = new ScalarResultCell(ISDB, "peakphaseloc", UnitsType.Symbol);
+            m_peakphaseloc = new ScalarResultCell(ISDB, "peakphaseloc", UnitsType.Sym);
             m_peakphaseloc.SetDisplayAttributes(new DisplayAttributes("Peak PhaseErr location"));
             AddChild(m_peakphaseloc);
 
@@ -267,7 +267,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             // The frequency error type is a result, not a user setting. It is created with
             // DataAided as both its arguments and marked not savable, so it isn't written out with
             // saved state.
-            m_freqerrortype = new EnumCell<dt302.GPFrequencyErrorType>(ISDB, "freqerrortype", dt302.GPFrequencyErrorType.DataAided, dt302.GPFrequencyErrorType.DataAided);
+            m_freqerrortype = new EnumCell<dt302.GPFrequencyErrorType>(ISDB, "freqerrortype", dt302.GPFrequencyErrorType.Auto, dt302.GPFrequencyErrorType.Auto);
             m_freqerrortype.Savable = false;
             AddChild(m_freqerrortype);
 

@@ -155,18 +155,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
             this.Results.RMSEVMDB.SetValue(userRmsEvmDb, atSpan);
             this.Results.PeakEVM.SetValue(userPeakEVM, atSpan);
             this.Results.PeakEVMDB.SetValue(userPeakEVMDb, atSpan);
-            this.Results.PeakEVMLocation.SetValue( userPeakEVMLoc, atSpan, UnitsType.Seconds);
+            this.Results.PeakEVMLocation.SetValue( userPeakEVMLoc, atSpan, UnitsType.s);
             this.Results.RMSMERDB.SetValue(userRmsMERdB, atSpan);
         
             this.Results.RMSMagnitudeError.SetValue(userMagError, atSpan);
             this.Results.RMSMagnitudeErrorDB.SetValue(userMagErrDb, atSpan);
             this.Results.PeakMagnitudeError.SetValue(userPeakMagError, atSpan);
             this.Results.PeakMagnitudeErrorDB.SetValue(userPeakMagErrorDb, atSpan);
-            this.Results.PeakMagnitudeErrorLocation.SetValue(userPeakMagErrLoc, atSpan, UnitsType.Seconds);
+            this.Results.PeakMagnitudeErrorLocation.SetValue(userPeakMagErrLoc, atSpan, UnitsType.s);
         
             this.Results.RMSPhaseError.SetValue(userPhaseError, atSpan);
             this.Results.PeakPhaseError.SetValue(userPeakPhaseError, atSpan);
-            this.Results.PeakPhaseErrorLocation.SetValue(userPeakPhaseErrLoc, atSpan, UnitsType.Seconds);
+            this.Results.PeakPhaseErrorLocation.SetValue(userPeakPhaseErrLoc, atSpan, UnitsType.s);
         
             this.Results.FrequencyError.SetValue(userFrequencyError, atSpan);
             // Frequency error type is set without a time span, since it is a setting copied from

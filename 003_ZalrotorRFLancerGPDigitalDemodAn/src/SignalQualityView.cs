@@ -673,9 +673,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
     /// <param name="e">EventArgs </param>
     private void FrequencyErrorTypeValueChanged(object sender, System.EventArgs e)
     {
-        // Only the Error value switches to "Frequency Error:"; every other frequency error type
+        // Only the Auto value (the measured error) switches to "Frequency Error:"; Manual
         // falls back to "Frequency Offset:", which is also the label text set at design time.
-        if (results.FrequencyErrorType.Value == GPFrequencyErrorType.Error)
+        if (results.FrequencyErrorType.Value == GPFrequencyErrorType.Auto)
         {
             labelFreqError.Text = "Frequency Error:";
         }

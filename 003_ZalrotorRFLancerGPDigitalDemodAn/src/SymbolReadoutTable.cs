@@ -392,7 +392,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                         out x, out atPoint);
                     double lookupValue =
                         measMarker.X[MarkerX.Time].ConvertToTrace(x,
-                                               UnitsType.Symbol);
+                                               UnitsType.Sym);
                     index = symbolWaveform.GetIndexOfClosestPoint(lookupValue);
                 }
                 catch{}

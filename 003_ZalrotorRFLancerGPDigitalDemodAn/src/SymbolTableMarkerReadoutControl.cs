@@ -251,7 +251,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
                 IMeasurementMarkerXDomain timeXDomain = activeMeasurementMarker.X[MarkerX.Time];
 
-                double symbolNumOrSubSymbolOffset = timeXDomain.ConvertToTrace(symbolOffset, UnitsType.Seconds);
+                double symbolNumOrSubSymbolOffset = timeXDomain.ConvertToTrace(symbolOffset, UnitsType.s);
 
                 string[] formats;
                 // The symbol-quantized time is shown only when it lies within the symbol range;

@@ -33,8 +33,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 		{
 			this.m_system = system;
 			m_symbolWaveform = new ImplicitXWaveform(0, false);
-			m_symbolWaveform.YUnitsInternal = UnitsType.SymbolLevel;
-			m_symbolWaveform.SetYUnits(UnitsType.SymbolLevel);
+			m_symbolWaveform.YUnitsInternal = UnitsType.None;
+			m_symbolWaveform.SetYUnits(UnitsType.None);
 		}
 
 		static SymbolTableMeasurement()

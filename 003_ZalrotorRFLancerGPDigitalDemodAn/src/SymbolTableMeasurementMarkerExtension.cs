@@ -38,7 +38,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			private SymbolTableMeasurementMarkerExtension m_parent;
 
 			public SymbolNumberExtendedResult(SymbolTableMeasurementMarkerExtension parent)
-				: base(0, Shared.RoundMode.Truncation, Shared.MetricPrefix.None, Shared.UnitsType.RawValue, false, false, name)
+				: base(0, Shared.RoundMode.Decimal, Shared.MetricPrefix.None, Shared.UnitsType.None, false, false, name)
 			{
 				m_parent = parent;
 			}
@@ -68,7 +68,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			private SymbolNumberExtendedResult m_symbolNumberResult;
 
 			public SymbolExtendedResult(SymbolTableMeasurementMarkerExtension parent, SymbolNumberExtendedResult symbolNumberResult)
-				: base(0, Shared.RoundMode.Truncation, Shared.MetricPrefix.None, Shared.UnitsType.RawValue, false, false, name)
+				: base(0, Shared.RoundMode.Decimal, Shared.MetricPrefix.None, Shared.UnitsType.None, false, false, name)
 			{
 				m_parent = parent;
 				m_symbolNumberResult = symbolNumberResult;

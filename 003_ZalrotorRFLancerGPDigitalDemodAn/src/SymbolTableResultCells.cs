@@ -148,8 +148,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 			// FormatYValue rather than as physical units.
 			DecodedSymbolWaveform decodedSymbols = new DecodedSymbolWaveform(
 				0, Analysis);
-			decodedSymbols.YUnitsInternal = UnitsType.Other;
-			decodedSymbols.SetYUnits(UnitsType.Other);
+			decodedSymbols.YUnitsInternal = UnitsType.None;
+			decodedSymbols.SetYUnits(UnitsType.None);
 
             TraceCells decodedSymbolTrace =
 				new TraceCells(ISDB, "symbolTableTrace", "Symbol Table Trace",

@@ -206,7 +206,7 @@ namespace Zalrotor.RF.RSA.HI
             // selected trigger type, and the source is the trigger port.
             fmtActive = (ts != null) && (!ts.FreeRunModeSetting.Value) && 
                 (ts.SelectionSetting.Value == TriggerType.FrequencyMask) && 
-                (ts.Source.Value == TriggerSource.TriggerPort);
+                (ts.Source.Value == TriggerSource.ExternalIn1);
         }
 
         private void FrequencyMaskMinLevelSetting_ValueChanged(object sender, EventArgs e)

@@ -117,7 +117,8 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				string[] valUnits = m_parameter.ToStrings();
 				string prefix = valUnits.Length > 1 ? valUnits[1] : "";
-				Text = valUnits[0] + " " + prefix + AttributedEnum.ToString(m_parameter.BaseUnits);
+				string suffix = prefix + AttributedEnum.ToString(m_parameter.BaseUnits);
+				Text = suffix.Length > 0 ? valUnits[0] + " " + suffix : valUnits[0];
 				parser.LastValidMultiplier = ShownSuffix(prefix);
 			}
 			else

@@ -638,10 +638,10 @@ namespace Zalrotor.RF.RSA.HI
                     }
                 }
 
-                this.tsmiMarkerToPeak.Enabled = (mc & AvailableMarkerCapabilities.Peak) != 0;
+                this.tsmiMarkerToPeak.Enabled = (mc & AvailableMarkerCapabilities.MinimumMaximum) != 0;
 
-                bool enableX = activeMarkerDefined && ((mc & AvailableMarkerCapabilities.X) != 0);
-                bool enableY = activeMarkerDefined && ((mc & AvailableMarkerCapabilities.Y) != 0);
+                bool enableX = activeMarkerDefined && ((mc & AvailableMarkerCapabilities.NextRightLeft) != 0);
+                bool enableY = activeMarkerDefined && ((mc & AvailableMarkerCapabilities.NextSmallerLarger) != 0);
 
                 this.tsmiNextLeft.Enabled = enableX;
                 this.tsmiNextRight.Enabled = enableX;
@@ -1254,7 +1254,7 @@ namespace Zalrotor.RF.RSA.HI
                 switch (window.OffsetMode)
                 {
                     default:
-                    case OffsetMode.None:
+                    case OffsetMode.Undefined:
                         break;
                     case OffsetMode.Decimal:
                         pivotPosition -= 0.5;

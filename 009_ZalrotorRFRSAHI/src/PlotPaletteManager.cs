@@ -47,7 +47,7 @@ namespace Zalrotor.RF.RSA.HI
 			colorScheme.SpuriousRangeAbs = Color.LightGreen;
 			colorScheme.SpuriousRangeRel = Color.PowderBlue;
 			colorScheme.SpuriousHighlight = Color.Chartreuse;
-			palettes[ColorSchemeSelection.DefaultScheme] = colorScheme;
+			palettes[ColorSchemeSelection.Classic] = colorScheme;
 
 			PlotPalette color = new PlotPalette();
 			color.Background = Color.White;
@@ -72,7 +72,7 @@ namespace Zalrotor.RF.RSA.HI
 			color.SpuriousRangeAbs = Color.Green;
 			color.SpuriousRangeRel = Color.Blue;
 			color.SpuriousHighlight = Color.Chartreuse;
-			palettes[ColorSchemeSelection.ColorScheme] = color;
+			palettes[ColorSchemeSelection.Light] = color;
 
 			PlotPalette bw = new PlotPalette();
 			bw.Background = Color.Black;
@@ -96,7 +96,7 @@ namespace Zalrotor.RF.RSA.HI
 			bw.SpuriousRangeAbs = Color.LightGreen;
 			bw.SpuriousRangeRel = Color.PowderBlue;
 			bw.SpuriousHighlight = Color.Chartreuse;
-			palettes[ColorSchemeSelection.BlackWhite] = bw;
+			palettes[ColorSchemeSelection.Dark] = bw;
 		}
 
 		/// <summary>

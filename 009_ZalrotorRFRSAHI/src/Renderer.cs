@@ -148,7 +148,7 @@ namespace Zalrotor.RF.RSA.HI
             {
                 ILancerSystem lancerSystem = RSASystem.System as ILancerSystem;
                 // Falls back to the Secondary scheme when no Lancer system is present.
-                return (lancerSystem != null) ? lancerSystem.GlobalHIParameters.ColorScheme.Value : ColorSchemeSelection.Secondary;
+                return (lancerSystem != null) ? lancerSystem.GlobalHIParameters.ColorScheme.Value : ColorSchemeSelection.Dark;
             }
         }
 

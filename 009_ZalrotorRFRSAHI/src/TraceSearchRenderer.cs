@@ -129,7 +129,7 @@ namespace Zalrotor.RF.RSA.HI
             // Less-than comparisons shade from the top edge down to the limit line; all others
             // shade from the line to the bottom. Example: with r.Top 0, r.Bottom 300 and the limit
             // at 120, this fills 0 to 120 or 120 to 300.
-            bool fillUp = (comparison == ScalarLimitComparison.LessThanEqual) ||
+            bool fillUp = (comparison == ScalarLimitComparison.LessThanOrEqual) ||
                           (comparison == ScalarLimitComparison.LessThan);
 
             Rectangle rect = new Rectangle(
@@ -180,7 +180,7 @@ namespace Zalrotor.RF.RSA.HI
             g.Clip = this.regionClip;
 
             // The complement is taken within r, so the inverted area stays inside the plot.
-            if (operation.LimitComparison.Value == ArrayLimitComparison.LessThan)
+            if (operation.LimitComparison.Value == ArrayLimitComparison.InsideMask)
             {
                 // Inverts the search area for less than mask comparisons
                 this.regionMask.Complement(r);

@@ -31,7 +31,7 @@ namespace Zalrotor.RF.RSA.HI
         return new LargeValuePrefixUnits(AttributedEnum.ToString(unitsType));
       }
       else if (unitsType == UnitsType.dBm ||
-        unitsType == UnitsType.Sec ||
+        unitsType == UnitsType.s ||
         unitsType == UnitsType.dB)
       { 
         return new SmallValuePrefixUnits(AttributedEnum.ToString(unitsType));

@@ -149,7 +149,7 @@ namespace Zalrotor.RF.Lancer.Measurements
       // Read-only display of the demod frequency; it is set only internally from a marker or the
       // measurement frequency.
       m_freq = new NumericCell(ISDB, "freq", 0, 0);
-      m_freq.SetDisplayAttributes(new DisplayAttributes("MeasurementFrequency", UnitsType.Frequency, MetricPrefix.GigaConditional, RoundMode.SigDigits, 0));
+      m_freq.SetDisplayAttributes(new DisplayAttributes("MeasurementFrequency", UnitsType.Hz, MetricPrefix.G, RoundMode.None, 0));
       m_freq.ReadOnly = true;
       m_freq.UpdateFunction = UpdateMeasurementFreq;    // the measurement freq will depend on the system's current measurement freq
       AddChild(m_freq);
@@ -157,7 +157,7 @@ namespace Zalrotor.RF.Lancer.Measurements
       m_ifBandwidth = new NumericCell(ISDB, "ifBW", 30000, 30000);
       m_ifBandwidth.UpdateFunction = UpdateSource;
       m_ifBandwidth.MakeDependentOn(m_ifBandwidth);
-      m_ifBandwidth.SetDisplayAttributes(new DisplayAttributes("IFBandwidth", UnitsType.Frequency, MetricPrefix.GigaConditional, RoundMode.DecimalPlaces, 0));
+      m_ifBandwidth.SetDisplayAttributes(new DisplayAttributes("IFBandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 0));
       m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.NormalMultiplier, IncrPolicy.Preferred1to3);
       m_ifBandwidth.InitIncrementPolicy(IncrementPolicySet.EliteMultiplier, IncrPolicy.Proportional);
       // In elite mode each step changes the IF bandwidth by 10% of its current value, e.g. 30 kHz
@@ -389,10 +389,10 @@ namespace Zalrotor.RF.Lancer.Measurements
         switch (m_demodType.Value)
         {
           case AudioDemodType.AM:
-            settings.AudioDemodulationMode.Value = Lancer.Sources.AudioDemodulationMode.ShortLatencyAm;
+            settings.AudioDemodulationMode.Value = Lancer.Sources.AudioDemodulationMode.AM;
             break;
           case AudioDemodType.FM:
-            settings.AudioDemodulationMode.Value = Lancer.Sources.AudioDemodulationMode.ShortLatencyFm;
+            settings.AudioDemodulationMode.Value = Lancer.Sources.AudioDemodulationMode.FM;
             break;
         }
 

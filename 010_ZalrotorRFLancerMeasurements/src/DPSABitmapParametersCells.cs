@@ -66,7 +66,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_variableDotPersistence = new NumericCell(ISDB, "dotVar", 10, 10);
             m_variableDotPersistence.IntegerMode = true;
             m_variableDotPersistence.InitRange(1, 1000);
-            m_variableDotPersistence.SetDisplayAttributes(new DisplayAttributes("DotPersistVar", "Variable Dot Persistence", UnitsType.ElapsedTime, MetricPrefix.None));
+            m_variableDotPersistence.SetDisplayAttributes(new DisplayAttributes("DotPersistVar", "Variable Dot Persistence", UnitsType.s, MetricPrefix.None));
             m_variableDotPersistence.SetIncrementPolicy(IncrementPolicySet.Large, IncrPolicy.Proportional);
             m_variableDotPersistence.SetIncrementProportion(IncrementPolicySet.Large, 1.0);
             m_variableDotPersistence.SetIncrementPolicy(IncrementPolicySet.Small, IncrPolicy.Proportional);
@@ -83,7 +83,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_intensity.SetIncrementSize(IncrementPolicySet.Small, 1);
             m_intensity.SetIncrementSize(IncrementPolicySet.Large, 10);
             m_intensity.SetDisplayAttributes(new DisplayAttributes("Intensity", Zalrotor.RF.RSA.Shared.UnitsType.Percent,
-                    Zalrotor.RF.RSA.Shared.MetricPrefix.None, Zalrotor.RF.RSA.Shared.RoundMode.Auto, -1));
+                    Zalrotor.RF.RSA.Shared.MetricPrefix.None, Zalrotor.RF.RSA.Shared.RoundMode.Fixed, -1));
             AddChild(m_intensity);
         }
 

@@ -56,7 +56,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         // field is for save/recall only! Use UnitsType/ReadoutUnits for CAL and DB access.
         private AnalysisPowerUnits powerUnits;
         private UnitsType amplitudeUnits = UnitsType.dBm;
-        private UnitsType readoutUnits = UnitsType.PowerDensity;
+        private UnitsType readoutUnits = UnitsType.dBmPerHz;
         private uint densityNormalizationFactor;
 
         public DPSABitmapResultCell(InstrumentStateDatabase db, string name, int rowCount, int colCount,
@@ -139,7 +139,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         TraceSelection IMarkerTrace.Trace
         {
-            get { return null == trace ? TraceSelection.NotApplicable : trace.Trace; }
+            get { return null == trace ? TraceSelection.None : trace.Trace; }
         }
 
         bool IMarkerTrace.TraceEnabled
@@ -429,7 +429,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         else if (val.Info.DomainID == MarkerX.Frequency.DomainID)
                         {
                             retVal = frequencyFormattedNumber.GetNumberString(val.XValue);
-                            retVal[1] += AttributedEnum.ToString(UnitsType.Hertz);
+                            retVal[1] += AttributedEnum.ToString(UnitsType.Hz);
                         }
 
                         break;

@@ -189,7 +189,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // Dither is enabled only while the resolution bandwidth is at or below the maximum
                 // auto RBW.
-                RFSettings.DitherControl.Value = (rbw <= rbwMax) ? DitherControl.Enable : DitherControl.DisableDitherControl;
+                RFSettings.DitherControl.Value = (rbw <= rbwMax) ? DitherControl.On : DitherControl.DoNotCare;
 
                 // These hardware writes happen after the transaction has closed, from values
                 // captured inside it.
@@ -523,9 +523,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             IWaveformResult result = null;
             switch (selection)
             {
-                case TraceSelection.Max: result = this.Results.MaxTrace; break;
-                case TraceSelection.Min: result = this.Results.MinTrace; break;
-                case TraceSelection.Avg: result = this.Results.AvgTrace; break;
+                case TraceSelection.Trace1: result = this.Results.MaxTrace; break;
+                case TraceSelection.Trace2: result = this.Results.MinTrace; break;
+                case TraceSelection.Trace3: result = this.Results.AvgTrace; break;
             }
             return result;
         }

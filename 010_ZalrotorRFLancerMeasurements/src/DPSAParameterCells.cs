@@ -243,7 +243,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_rbw.InitIncrementPolicy(IncrementPolicySet.Manual, IncrPolicy.Manual);
 
             m_rbw.SetDisplayAttributes(new DisplayAttributes("Res BW", "Resolution Bandwidth",
-                        UnitsType.Hz, MetricPrefix.Base));
+                        UnitsType.Hz, MetricPrefix.None));
 
             m_rbw.SaveSubsetMembership |= SaveSubset.AnalysisState;
 
@@ -458,7 +458,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 AnalysisPowerUnits units = PowerUnits.Value;
                 // dBuV/m is counted as log even if the helper does not class it so.
-                return PowerUnitsFormatHelper.LogScale(units) || units == AnalysisPowerUnits.dBuVPerM;
+                return PowerUnitsFormatHelper.LogScale(units) || units == AnalysisPowerUnits.dBuVPerMeter;
             }
         }
         #endregion

@@ -53,7 +53,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             s_resultInfos = new ResultLimitInformation[4];
 
             DisplayAttributes allAmpDisplayAttributes = new DisplayAttributes(
-            "Power", UnitsType.Power, 0, RoundMode.Undecided, 0);
+            "Power", UnitsType.W, 0, RoundMode.None, 0);
             s_resultInfos[MaxTraceIndex] = new ResultLimitInformation(
                 MeasId, DPSAMeasurement.Information.DisplayName, MaxTraceIndex, allAmpDisplayAttributes);
             s_resultInfos[MinTraceIndex] = new ResultLimitInformation(
@@ -175,13 +175,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.m_matrix.UpdateFunction = UpdateBitmap;
 
             this.m_matrix.SetYDisplayAttributes(new DisplayAttributes(string.Empty,
-                                                                        UnitsType.Undecided,
+                                                                        UnitsType.None,
                                                                         MetricPrefix.None,
-                                                                        RoundMode.Mathematical, 0));
+                                                                        RoundMode.None, 0));
             this.m_matrix.SetFrequencyDisplayAttributes(new DisplayAttributes(string.Empty,
-                                                                         UnitsType.Frequency,
-                                                                         MetricPrefix.Micro,
-                                                                         RoundMode.Truncate,
+                                                                         UnitsType.Hz,
+                                                                         MetricPrefix.Auto,
+                                                                         RoundMode.None,
                                                                          0));
 
             this.m_matrix.SetDisplayAttributes("DPX");
@@ -199,13 +199,13 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Some fine tuning for the math trace.
             ImplicitXSpectrumWaveform mathWaveform = new ImplicitXSpectrumWaveform(0, false);
-            mathWaveform.XUnitsInternal = UnitsType.Frequency;
+            mathWaveform.XUnitsInternal = UnitsType.Hz;
             m_traceMath = new WaveformCell(ISDB, "traceMath", mathWaveform, MarkerX.Frequency,
                 m_paramCells.Traces.MathTrace, s_resultInfos[MathTraceIndex]);
-            m_traceMath.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Frequency,
-                MetricPrefix.Micro, RoundMode.Truncate, 0));
+            m_traceMath.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz,
+                MetricPrefix.Auto, RoundMode.None, 0));
             m_traceMath.SetYNumericDisplayAttributes(UnitsType.None, MetricPrefix.None,
-                RoundMode.UseDefault, -2);
+                RoundMode.Fixed, -2);
             this.m_traceMath.SearchHelper = new BasicFeatureSearch(this.AnalysisParameters.Markers);
 
             this.AddChild(this.m_traceMax);
@@ -238,12 +238,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Y values start in dBm per RBW and are converted dynamically when the display units
             // change.
             waveform.InitializeDynamicYUnits(new AmplitudeConverter(),
-                                             UnitsType.DbmPerRbw);
-            waveform.XUnitsInternal = UnitsType.Frequency;
+                                             UnitsType.dBm);
+            waveform.XUnitsInternal = UnitsType.Hz;
             WaveformCell cell = new WaveformCell(ISDB, name, waveform,
                 MarkerX.Frequency, trace, info);
-            cell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Frequency,
-                MetricPrefix.Micro, RoundMode.Truncate, 0));
+            cell.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz,
+                MetricPrefix.Auto, RoundMode.None, 0));
             cell.UpdateFunction = UpdateTraceWaveform;
 
             UpdateTraceVerticalUnits(cell);
@@ -267,9 +267,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateTraceVerticalUnits(WaveformCell wc)
         {
-            UnitsType units = UnitsType.Undecided;
+            UnitsType units = UnitsType.None;
             MetricPrefix scale = 0;
-            RoundMode rounding = RoundMode.Undecided;
+            RoundMode rounding = RoundMode.Significant;
             int decimals = 0;
 
             // Log mode forces dBm whatever power unit is chosen, so the unit selection only
@@ -297,9 +297,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         private void UpdateBitmapVerticalUnits(DPSABitmapResultCell bitmap)
         {
-            UnitsType units = UnitsType.Undecided;
+            UnitsType units = UnitsType.None;
             MetricPrefix scale = 0;
-            RoundMode rounding = RoundMode.Undecided;
+            RoundMode rounding = RoundMode.Significant;
             int decimals = 0;
 
             // As for the traces, log mode overrides the chosen unit with dBm so the bitmap

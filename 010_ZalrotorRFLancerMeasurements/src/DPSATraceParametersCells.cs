@@ -29,15 +29,15 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The function defaults to fcOff and is limited to off, exponential average,
             // repetitive average and accumulated.
             m_multiTraceProcessing = new RSA.Server.EnumCell<Lancer.PluginsShared.TraceProcessing>(ISDB, "multiTrace",
-                Lancer.PluginsShared.TraceProcessing.fcOff, Lancer.PluginsShared.TraceProcessing.fcOff);
-            m_multiTraceProcessing.Range = new Lancer.PluginsShared.TraceProcessing[] { Lancer.PluginsShared.TraceProcessing.fcOff, Lancer.PluginsShared.TraceProcessing.fcAverageExponential, Lancer.PluginsShared.TraceProcessing.fcAverageRepetitive, Lancer.PluginsShared.TraceProcessing.fcAccumulated };
+                Lancer.PluginsShared.TraceProcessing.None, Lancer.PluginsShared.TraceProcessing.None);
+            m_multiTraceProcessing.Range = new Lancer.PluginsShared.TraceProcessing[] { Lancer.PluginsShared.TraceProcessing.None, Lancer.PluginsShared.TraceProcessing.Average, Lancer.PluginsShared.TraceProcessing.fcAverageRepetitive, Lancer.PluginsShared.TraceProcessing.Hold };
             m_multiTraceProcessing.SetDisplayAttributes("Function");
             AddChild(m_multiTraceProcessing);
 
             // Detection defaults to Peak and is limited to Average, Sample and Peak.
             m_detection = new RSA.Server.EnumCell<Lancer.PluginsShared.TraceDetection>(ISDB, "detection",
-                Lancer.PluginsShared.TraceDetection.Peak, Lancer.PluginsShared.TraceDetection.Peak);
-            m_detection.Range = new Lancer.PluginsShared.TraceDetection[] { Lancer.PluginsShared.TraceDetection.Average, Lancer.PluginsShared.TraceDetection.Sample, Lancer.PluginsShared.TraceDetection.Peak};
+                Lancer.PluginsShared.TraceDetection.PositivePeak, Lancer.PluginsShared.TraceDetection.PositivePeak);
+            m_detection.Range = new Lancer.PluginsShared.TraceDetection[] { Lancer.PluginsShared.TraceDetection.Average, Lancer.PluginsShared.TraceDetection.Sample, Lancer.PluginsShared.TraceDetection.PositivePeak};
             m_detection.SetDisplayAttributes("Detection");
             AddChild(m_detection);
         }
@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         protected override string GetDerivedSettingsDescription()
         {
             string result = base.GetDerivedSettingsDescription();
-            if ((TraceContent.Value != TraceDataSource.Current) &&
+            if ((TraceContent.Value != TraceDataSource.CurrentAcquisition) &&
                 (TraceProcessingCompleted(m_multiTraceProcessing.Value)))
             {
                 result = AttributedEnum.ToString(m_multiTraceProcessing.Value);
@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             string result = base.GetDerivedSettingsDescription();
             // Same rule as the signal-versus-time trace: a label is built only for non-current
             // content after processing completes.
-            if ((TraceContent.Value != TraceDataSource.Current) &&
+            if ((TraceContent.Value != TraceDataSource.CurrentAcquisition) &&
                 (TraceProcessingCompleted(m_traceProcessing.Value)))
             {
                 // Trace1, Trace2 and Trace3 get the prefixes "+Pk ", "-Pk " and "Avg ". Any other

@@ -29,12 +29,12 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The bitmap is shown at first, with the +peak trace over it.
             m_bitmapTrace = new DPSABitmapParametersCells(ISDB, "Bitmap", TraceSelection.Trace5, true, true);
             AddChild(m_bitmapTrace);
-            m_maxTrace = CreateTrace("traceMax", "+Peak", TraceSelection.Max, TraceProcessing.MaxHold, true);
-            m_minTrace = CreateTrace("traceMin", "-Peak", TraceSelection.Min, TraceProcessing.MinHold, false);
-            m_avgTrace = CreateTrace("traceAvg", "Average", TraceSelection.Avg, TraceProcessing.Average, false);
-            m_mathTrace = new MathTraceCells(ISDB, "traceMath", "Math", TraceSelection.Math, DPSAResultCells.MathTraceFileExtension,
-                false, false, new TraceSelection[] { TraceSelection.Max, TraceSelection.Min, TraceSelection.Avg },
-                TraceSelection.Min, TraceSelection.Max);
+            m_maxTrace = CreateTrace("traceMax", "+Peak", TraceSelection.Trace1, TraceProcessing.MaxHold, true);
+            m_minTrace = CreateTrace("traceMin", "-Peak", TraceSelection.Trace2, TraceProcessing.MinHold, false);
+            m_avgTrace = CreateTrace("traceAvg", "Average", TraceSelection.Trace3, TraceProcessing.Average, false);
+            m_mathTrace = new MathTraceCells(ISDB, "traceMath", "Math", TraceSelection.Trace4, DPSAResultCells.MathTraceFileExtension,
+                false, false, new TraceSelection[] { TraceSelection.Trace1, TraceSelection.Trace2, TraceSelection.Trace3 },
+                TraceSelection.Trace2, TraceSelection.Trace1);
             AddChild(m_mathTrace);
         }
 

@@ -63,7 +63,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 ResetTracesPending = false;
             }
 
-            m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.Time);
+            m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.s);
 
             m_processedWaveform.AddTrace(data, 0, timeSpan, false);
 
@@ -72,7 +72,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             timeSpan.Start, stopTime, out decimatedStopTime,
             m_measurement.VerticalUnits, null);
 
-            m_processedWaveformQ.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.Time);
+            m_processedWaveformQ.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.s);
             m_processedWaveformQ.AddTrace(data, 0, timeSpan, false);
 
             // The trigger position, both traces and the decimation factor are written in one

@@ -190,13 +190,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             // The four traces use Floor with 2, while Max, Min and Average use Nearest with 4.
             // Trace 4 is in dB rather than dBm because it carries the math trace (Trace4Name is
             // "Math").
-            s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "Trace 1", TraceIndex, new DisplayAttributes("Trace 1", UnitsType.dBm, MetricPrefix.none, RoundMode.Floor, 2));
-            s_resultInfos[Trace2Index] = new ResultLimitInformation(MeasurementId, "Trace 2", Trace2Index, new DisplayAttributes("Trace 2", UnitsType.dBm, MetricPrefix.none, RoundMode.Floor, 2));
-            s_resultInfos[Trace3Index] = new ResultLimitInformation(MeasurementId, "Trace 3", Trace3Index, new DisplayAttributes("Trace 3", UnitsType.dBm, MetricPrefix.none, RoundMode.Floor, 2));
-            s_resultInfos[Trace4Index] = new ResultLimitInformation(MeasurementId, "Trace 4", Trace4Index, new DisplayAttributes("Trace 4", UnitsType.DB, MetricPrefix.none, RoundMode.Floor, 2));
-            s_resultInfos[MaxIndex] = new ResultLimitInformation(MeasurementId, "Max", MaxIndex, new DisplayAttributes("Max", UnitsType.dBm, MetricPrefix.none, RoundMode.Nearest, 4));
-            s_resultInfos[MinIndex] = new ResultLimitInformation(MeasurementId, "Min", MinIndex, new DisplayAttributes("Min", UnitsType.dBm, MetricPrefix.none, RoundMode.Nearest, 4));
-            s_resultInfos[AverageIndex] = new ResultLimitInformation(MeasurementId, "Average", AverageIndex, new DisplayAttributes("Average", UnitsType.dBm, MetricPrefix.none, RoundMode.Nearest, 4));
+            s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "Trace 1", TraceIndex, new DisplayAttributes("Trace 1", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 2));
+            s_resultInfos[Trace2Index] = new ResultLimitInformation(MeasurementId, "Trace 2", Trace2Index, new DisplayAttributes("Trace 2", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 2));
+            s_resultInfos[Trace3Index] = new ResultLimitInformation(MeasurementId, "Trace 3", Trace3Index, new DisplayAttributes("Trace 3", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 2));
+            s_resultInfos[Trace4Index] = new ResultLimitInformation(MeasurementId, "Trace 4", Trace4Index, new DisplayAttributes("Trace 4", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 2));
+            s_resultInfos[MaxIndex] = new ResultLimitInformation(MeasurementId, "Max", MaxIndex, new DisplayAttributes("Max", UnitsType.dBm, MetricPrefix.None, RoundMode.Significant, 4));
+            s_resultInfos[MinIndex] = new ResultLimitInformation(MeasurementId, "Min", MinIndex, new DisplayAttributes("Min", UnitsType.dBm, MetricPrefix.None, RoundMode.Significant, 4));
+            s_resultInfos[AverageIndex] = new ResultLimitInformation(MeasurementId, "Average", AverageIndex, new DisplayAttributes("Average", UnitsType.dBm, MetricPrefix.None, RoundMode.Significant, 4));
 
             // The resource name must match the embedded icon's path exactly. It is looked up
             // through MagnitudeVsTimeView's type.

@@ -143,7 +143,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 						m_requestedRBW = Parameters.TimeDomainBW.Value;
 					}
 
-					m_refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.Watts);
+					m_refLevel = SystemParameters.RFReferenceLevel.GetValue(UnitsType.W);
 					m_bwMethod = Parameters.BandwidthMethod.Value;
 					m_mathLeftOperand = Parameters.Traces.Trace4.LeftOperand.Value;
 					m_mathRightOperand = Parameters.Traces.Trace4.RightOperand.Value;
@@ -336,10 +336,10 @@ namespace Zalrotor.RF.Lancer.Measurements
 				// record.
 				switch (maVsTimeAnalParams.AnalysisTiming.StartReference.Value)
 				{
-					case TimingReference.Trigger:
+					case TimingReference.TriggerPoint:
 						m_triggerPosition = record.TriggerPosition;
 						break;
-					case TimingReference.Acquisition:
+					case TimingReference.AcquisitionStart:
 					case TimingReference.PeriodicTimer:
 						m_triggerPosition = 0;
 						break;
@@ -399,7 +399,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			// multi-trace processing.
 			bool resultFull = true;
 
-			m_processedWaveform.SetXScaling(timeSpan.Start, xSpacing, UnitsType.Seconds);
+			m_processedWaveform.SetXScaling(timeSpan.Start, xSpacing, UnitsType.s);
 			m_processedWaveform.AddTrace(decimatedArray, 0, timeSpan);
 			if (m_processedWaveform.Enabled && !m_processedWaveform.FullResultsComplete)
 			{
@@ -409,7 +409,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			DecimateResultArray(resultArray, out decimatedArray, detection2, m_allowDecimation, m_maxOutputCount, timeSpan.Start, stopTime, out xSpacing, m_amplUnits, IsValueValid);
 			TruncateInvalidValues(decimatedArray);
 
-			m_processedWaveform2.SetXScaling(timeSpan.Start, xSpacing, UnitsType.Seconds);
+			m_processedWaveform2.SetXScaling(timeSpan.Start, xSpacing, UnitsType.s);
 			m_processedWaveform2.AddTrace(decimatedArray, 0, timeSpan);
 			if (m_processedWaveform2.Enabled && !m_processedWaveform2.FullResultsComplete)
 			{
@@ -419,7 +419,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			DecimateResultArray(resultArray, out decimatedArray, detection3, m_allowDecimation, m_maxOutputCount, timeSpan.Start, stopTime, out xSpacing, m_amplUnits, IsValueValid);
 			TruncateInvalidValues(decimatedArray);
 
-			m_processedWaveform3.SetXScaling(timeSpan.Start, xSpacing, UnitsType.Seconds);
+			m_processedWaveform3.SetXScaling(timeSpan.Start, xSpacing, UnitsType.s);
 			m_processedWaveform3.AddTrace(decimatedArray, 0, timeSpan);
 			if (m_processedWaveform3.Enabled && !m_processedWaveform3.FullResultsComplete)
 			{

@@ -74,14 +74,14 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_timeDomainBW.InitIncrementPolicy(IncrementPolicySet.SetType_Absolute, IncrPolicy.PolicyType_ChangeUnitsUpFromBaseUnits);
 			m_timeDomainBW.InitIncrementPolicy(IncrementPolicySet.SetType_Relative, IncrPolicy.PolicyType_RangeRelative);
 			m_timeDomainBW.InitIncrementSize(IncrementPolicySet.SetType_Relative, 1m);
-			m_timeDomainBW.SetDisplayAttributes(new DisplayAttributes("Time Domain Bandwidth", UnitsType.Frequency,
-				MetricPrefix.METRIC_UNITY, RoundMode.ToNominal, 3));
+			m_timeDomainBW.SetDisplayAttributes(new DisplayAttributes("Time Domain Bandwidth", UnitsType.Hz,
+				MetricPrefix.None, RoundMode.Significant, 3));
 			m_timeDomainBW.SaveSubsetMembership |= SaveSubset.Measurement;
 			AddChild(m_timeDomainBW);
 
-			m_actualTimeDomainBW = new NumericCell(ISDB, "tdwActual", 0, 0, UnitsType.Frequency);
-			m_actualTimeDomainBW.SetDisplayAttributes(new DisplayAttributes("Actual TDBW", UnitsType.Frequency,
-				MetricPrefix.METRIC_UNITY, RoundMode.ToNominal, 4));
+			m_actualTimeDomainBW = new NumericCell(ISDB, "tdwActual", 0, 0, UnitsType.Hz);
+			m_actualTimeDomainBW.SetDisplayAttributes(new DisplayAttributes("Actual TDBW", UnitsType.Hz,
+				MetricPrefix.None, RoundMode.Significant, 4));
 			// This assignment replaces the flags that were earlier combined with |= on
 			// m_timeDomainBW, leaving only Measurement.
 			m_timeDomainBW.SaveSubsetMembership = SaveSubset.Measurement;

@@ -109,16 +109,16 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         protected override WaveformCell CreateTraceCell(string name, ITraceParameters trace, ResultLimitInformation info)
         {
-            if (trace.Trace == TraceSelection.Math)
+            if (trace.Trace == TraceSelection.Trace4)
                 return base.CreateTraceCell(name, trace, info);
 
             ImplicitXWaveform waveform = new ImplicitXWaveform(0, false);            
             waveform.InitializeDynamicYUnits(new AmplitudeConverter(), info.ResultAttributes.BaseUnits);
-            waveform.XUnitsInternal = UnitsType.Time;
+            waveform.XUnitsInternal = UnitsType.s;
 
             WaveformCell cell = new PowerWaveformCell(AnalysisParameters.PowerUnits,ISDB, name, waveform, MarkerX.Time, trace, info);
             cell.SetXDisplayAttributes(new DisplayAttributes(
-                string.Empty, UnitsType.Time, MetricPrefix.Micro, RoundMode.Hundredths, 3));
+                string.Empty, UnitsType.s, MetricPrefix.u, RoundMode.Decimal, 3));
             cell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             return cell;
         }

@@ -38,7 +38,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             TraceProcessing mtpDefault;
             if (Trace == TraceSelection.Trace1)
             {
-                mtpDefault = TraceProcessing.Off;
+                mtpDefault = TraceProcessing.None;
             }
             else if (Trace == TraceSelection.Trace2)
             {
@@ -50,7 +50,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
 
             m_multiTraceProcessing = new EnumCell<TraceProcessing>(ISDB, "multiTrace", mtpDefault, mtpDefault);
-            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.MinHold, TraceProcessing.MaxHold, TraceProcessing.RunningAvg, TraceProcessing.Off };
+            m_multiTraceProcessing.Range = new TraceProcessing[] { TraceProcessing.MinHold, TraceProcessing.MaxHold, TraceProcessing.Average, TraceProcessing.None };
             m_multiTraceProcessing.SetDisplayAttributes("Function");
             AddChild(m_multiTraceProcessing);
 
@@ -59,19 +59,19 @@ namespace Zalrotor.RF.Lancer.Measurements
             TraceDetection detectionDefault;
             if (Trace == TraceSelection.Trace1)
             {
-                detectionDefault = TraceDetection.Pos;
+                detectionDefault = TraceDetection.PositivePeak;
             }
             else if (Trace == TraceSelection.Trace2)
             {
-                detectionDefault = TraceDetection.Min;
+                detectionDefault = TraceDetection.NegativePeak;
             }
             else
             {
-                detectionDefault = TraceDetection.Pos;
+                detectionDefault = TraceDetection.PositivePeak;
             }
 
             m_detection = new EnumCell<TraceDetection>(ISDB, "detection", detectionDefault, detectionDefault);
-            m_detection.Range = new TraceDetection[] { TraceDetection.Min, TraceDetection.Sample, TraceDetection.Pos };
+            m_detection.Range = new TraceDetection[] { TraceDetection.NegativePeak, TraceDetection.Sample, TraceDetection.PositivePeak };
             m_detection.SetDisplayAttributes("Detection");
             AddChild(m_detection);
         }

@@ -11,7 +11,6 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// </summary>
         [ValueDescription("Modulo +/-PI (wrapped)")]
         ModuloPi,
-        Wrapped = ModuloPi,
         [ValueDescription("Continuous (unwrapped)")]
         Continuous
     }

@@ -63,7 +63,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.YPeak | AvailableMarkerCapabilities.XPeak | AvailableMarkerCapabilities.NextPeak; }
+            get { return AvailableMarkerCapabilities.NextSmallerLarger | AvailableMarkerCapabilities.NextRightLeft | AvailableMarkerCapabilities.MinimumMaximum; }
         }
 
         #endregion
@@ -120,7 +120,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 ResetTracesPending = false;
             }
 
-            m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.Time);
+            m_processedWaveform.SetXScaling(timeSpan.Start, decimatedStopTime, UnitsType.s);
 
             m_processedWaveform.AddTrace(data, 0, timeSpan, false);
             using (Sys.ISDB.BeginTransaction())
@@ -227,7 +227,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     case TimingReference.TriggerFrameStart:
                         m_triggerPosition = iqData.TriggerPosition;
                         break;
-                    case TimingReference.StartOfAcquisition:
+                    case TimingReference.AcquisitionStart:
                     case TimingReference.StartOfRecord:
                         m_triggerPosition = new decimal(0);
                         break;
@@ -340,20 +340,20 @@ namespace Zalrotor.RF.Lancer.Measurements
                 WaveformDecimate.DecimationMethod method = WaveformDecimate.DecimationMethod.MinMax;
                 switch (detection)
                 {
-                    case TraceDetection.MinMax:
+                    case TraceDetection.PositiveAndNegativePeak:
                         method = WaveformDecimate.DecimationMethod.MinMax;
                         break;
                     //The Norm, Positive and Negative detection values are no longer selectable
                     // but we must keep them because they remain in ISDB.
-                    case TraceDetection.Norm:
+                    case TraceDetection.Average:
                         // This is changed to Average
                         method = WaveformDecimate.DecimationMethod.Average;
                         break;
-                    case TraceDetection.Pos:
+                    case TraceDetection.PositivePeak:
                         // This is changed to Max
                         method = WaveformDecimate.DecimationMethod.Max;
                         break;
-                    case TraceDetection.Neg:
+                    case TraceDetection.NegativePeak:
                         // This is changed to Min
                         method = WaveformDecimate.DecimationMethod.Min;
                         break;
@@ -407,7 +407,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 // The message text is the acquisition bandwidth formatted the same way as the
                 // measurement bandwidth, followed by the frequency unit name.
                 string[] strings = SystemParameters.MeasurementBandwidth.ToStrings(acqBW);
-                msgInfo = strings[0] + strings[1] + UnitsType.Frequency.ToString();
+                msgInfo = strings[0] + strings[1] + UnitsType.Hz.ToString();
             }
             // The condition is set when the bandwidth is restricted and cleared otherwise.
             MeasurementStatusCondition(1024, !msgValid, msgInfo);

@@ -168,22 +168,22 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Location cells have no limit information and keep time units whatever the amplitude
             // cells use. They show in microseconds at tenths, with 4 as the last display setting.
-            m_maxLocation = new ScalarResultCell(ISDB, "maxLoc", UnitsType.Time);
+            m_maxLocation = new ScalarResultCell(ISDB, "maxLoc", UnitsType.s);
             m_maxLocation.SetDisplayAttributes(new DisplayAttributes(
-                "Max Location", UnitsType.Time, MetricPrefix.Micro, RoundMode.Tenths, 4));
+                "Max Location", UnitsType.s, MetricPrefix.u, RoundMode.Decimal, 4));
             AddChild(m_maxLocation);
 
             m_min = CreateScalarResultCell("min", m_measInfo.MinInfo);
             m_min.SetDisplayAttributes("Min Value");
             AddChild(m_min);
 
-            m_minLocation = new ScalarResultCell(ISDB, "minLoc", UnitsType.Time);
+            m_minLocation = new ScalarResultCell(ISDB, "minLoc", UnitsType.s);
             m_minLocation.SetDisplayAttributes(new DisplayAttributes(
-                "Min Location", UnitsType.Time, MetricPrefix.Micro, RoundMode.Tenths, 4));
+                "Min Location", UnitsType.s, MetricPrefix.u, RoundMode.Decimal, 4));
             AddChild(m_minLocation);
 
             // The trigger position has no display attributes, unlike the min and max locations.
-            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Time);
+            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s);
             // Don't Save TriggerPosition so that we don't look for it on recall.
             m_triggerPosition.Savable = false;
             AddChild(m_triggerPosition);
@@ -202,7 +202,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             WaveformCell cell = new WaveformCell(ISDB, name, waveform, MarkerX.Time, 
                 trace, info);
             cell.SetXDisplayAttributes(new DisplayAttributes(
-                string.Empty, UnitsType.Time, MetricPrefix.Micro, RoundMode.Hundredths, 3));
+                string.Empty, UnitsType.s, MetricPrefix.u, RoundMode.Decimal, 3));
             cell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             return cell;
         }

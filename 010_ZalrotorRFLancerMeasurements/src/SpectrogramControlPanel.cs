@@ -561,7 +561,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Only the Save source disables the vertical controls; any other content value, live
             // or otherwise, re-enables them, so a new source that should also lock them needs
             // adding here.
-            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.Save)
+            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.Saved)
             {
                 isSave = true;
             }

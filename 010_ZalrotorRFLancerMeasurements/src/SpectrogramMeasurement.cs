@@ -176,7 +176,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             bool nonContiguousData;
             return GetAnalysisWindow(record, 1.0 / dataSettings.SamplingFrequency,
                 (int)dataSettings.AcquisitionSamples,
-                0, SpectrumAnalysisTimeMode.FixedTime, 1000000000,
+                0, SpectrumAnalysisTimeMode.Independent, 1000000000,
                 out acqStart, out computedStart, out computedLength,
                 out analysisLength, out computedOverlap, out computedOverlap, out nonContiguousData,
                 out analysisStartTime, 0);

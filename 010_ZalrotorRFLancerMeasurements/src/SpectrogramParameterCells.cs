@@ -531,7 +531,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_colorMapMax.InitIncrementSize(IncrementPolicySet.Coarse, 1);
             m_colorMapMax.InitIncrementSize(IncrementPolicySet.Fine, 10);
             m_colorMapMax.SetDisplayAttributes(
-                new DisplayAttributes("ColorMax", "Color Maximum", UnitsType.dBm, MetricPrefix.None, RoundMode.Hardware,
+                new DisplayAttributes("ColorMax", "Color Maximum", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal,
                     DisplayMethod.Default));
             // Depending on itself makes the update function run whenever this cell changes, so the
             // min/max ordering check in UpdateColorRange sees every new value.
@@ -547,7 +547,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_colorMapMin.InitIncrementSize(IncrementPolicySet.Coarse, 1);
             m_colorMapMin.InitIncrementSize(IncrementPolicySet.Fine, 10);
             m_colorMapMin.SetDisplayAttributes(
-                new DisplayAttributes("ColorMin", "Color Minimum", UnitsType.dBm, MetricPrefix.None, RoundMode.Hardware,
+                new DisplayAttributes("ColorMin", "Color Minimum", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal,
                     DisplayMethod.Default));
             m_colorMapMin.MakeDependentOn(m_colorMapMin);
             m_colorMapMin.MakeDependentOn(AnalysisParameters.PowerUnits);
@@ -573,7 +573,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_vertOffset.SaveSubsetMembership |= SaveSubset.MenuCfg; // this seems like overkill to have in menu and inst states, but okay...
             m_vertOffset.IntegerMode = true;
             m_vertOffset.SetDisplayAttributes(
-                new DisplayAttributes("Vertical Offset", UnitsType.Empty, MetricPrefix.None, RoundMode.Normal,
+                new DisplayAttributes("Vertical Offset", UnitsType.None, MetricPrefix.None, RoundMode.Significant,
                     DisplayMethod.Default));
             m_vertOffset.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.Linear);
             m_vertOffset.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Linear);
@@ -614,7 +614,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_overlapAmount.SaveSubsetMembership = SaveSubset.MenuCfg;
             m_overlapAmount.SetUnits(UnitsType.Percent);
             m_overlapAmount.SetDisplayAttributes(
-                new DisplayAttributes("Overlap", UnitsType.Percent, MetricPrefix.None, RoundMode.Normal, DisplayMethod.Default));
+                new DisplayAttributes("Overlap", UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, DisplayMethod.Default));
             m_overlapAmount.SaveSubsetMembership |= SaveSubset.MenuCfg; // this seems like overkill to have in menu and inst states, but okay...
 
             AddChild(m_overlapAmount);

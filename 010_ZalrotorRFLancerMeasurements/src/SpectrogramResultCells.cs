@@ -118,8 +118,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             // than the display needs.
             this.m_trace = new SpectrogramWaveformCell(ISDB, "ogram", SpectrogramMeasurement.MeasId, this.m_paramCells.Traces.Trace, 1500); // number of columns - assigned a constant and not used because we cannot get the viewable columns here.  It could be larger than needed for now.
             this.m_trace.FrequencySearchHelper = new BasicFeatureSearch(this.AnalysisParameters.Markers);
-            this.m_trace.SetTimeDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.RecordLineNumber, MetricPrefix.Non, RoundMode.Fixed, 3));
-            this.m_trace.SetFrequencyDisplayAttributes(new DisplayAttributes("Spectrogram", UnitsType.NoU, MetricPrefix.Non, RoundMode.Decimal, 0));
+            this.m_trace.SetTimeDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Fixed, 3));
+            this.m_trace.SetFrequencyDisplayAttributes(new DisplayAttributes("Spectrogram", UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 0));
             this.m_trace.SetDisplayAttributes("Power", "Trace");
             this.m_trace.SaveSubsetMembership = SaveSubset.All;
             this.m_trace.InitializeYUnits(UnitsType.dBm);
@@ -226,7 +226,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Only a switch to Current content clears the stored lines and rebuilds the range;
             // other content values leave the data in place.
             if (ISDB.ParameterChangeReasonIncludes(this.m_paramCells.Traces.Trace.TraceContent, ChangeReason.ValueNew) &&
-                (this.m_paramCells.Traces.Trace.TraceContent.Value == TraceDataSource.Current))
+                (this.m_paramCells.Traces.Trace.TraceContent.Value == TraceDataSource.CurrentAcquisition))
             {
                 this.m_trace.Clear(false);
                 this.SetRangeOfLinesFromRangeOffset(true);

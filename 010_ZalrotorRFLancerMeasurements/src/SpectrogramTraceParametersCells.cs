@@ -50,12 +50,12 @@ namespace Zalrotor.RF.Lancer.Measurements
       base.CreateChildren();
 
       {//Trace Processing belonging to Processed Trace
-        m_processing = new EnumCell<TraceProcessing>(base.ISDB, "process", TraceProcessing.TRACE_PROCESS_NONE, TraceProcessing.TRACE_PROCESS_NONE);
+        m_processing = new EnumCell<TraceProcessing>(base.ISDB, "process", TraceProcessing.None, TraceProcessing.None);
         m_processing.SetDisplayAttributes("Function");
-        m_processing.Range = new TraceProcessing[] { TraceProcessing.TRACE_PROCESS_NONE, TraceProcessing.TRACE_PROCESS_AVERAGE, TraceProcessing.TRACE_PROCESS_MAXHOLD, TraceProcessing.TRACE_PROCESS_MINHOLD };
+        m_processing.Range = new TraceProcessing[] { TraceProcessing.None, TraceProcessing.Average, TraceProcessing.MaxHold, TraceProcessing.MinHold };
         base.AddChild(m_processing);
 
-        TraceDetection defaultDetection = TraceDetection.TRACE_DETECTION_MIN_MAX;
+        TraceDetection defaultDetection = TraceDetection.PositiveAndNegativePeak;
         m_detectionExternal = new EnumCell<TraceDetection>(base.ISDB, "detectionExternal", defaultDetection, defaultDetection); //External Detection cell
         // The external cell is not defaultable and is saved only in the advanced subset, so a
         // default reset goes through the internal cells and the external value is then derived
@@ -64,7 +64,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         m_detectionExternal.SaveSubsetMembership = SaveSubset.AdvancedMode;
         m_detectionExternal.Defaultable = false;
         m_detectionExternal.UpdateFunction = UpdateDetectionExternal;
-        m_detectionExternal.Range = new TraceDetection[] { TraceDetection.TRACE_DETECTION_PEAK, TraceDetection.TRACE_DETECTION_RMS, TraceDetection.TRACE_DETECTION_MIN_MAX, TraceDetection.TRACE_DETECTION_CISPR };
+        m_detectionExternal.Range = new TraceDetection[] { TraceDetection.PositivePeak, TraceDetection.Average, TraceDetection.PositiveAndNegativePeak, TraceDetection.CISPRPk };
         m_detectionExternal.SetDisplayAttributes("Detection", "Detection");
         base.AddChild(m_detectionExternal);
 
@@ -72,15 +72,15 @@ namespace Zalrotor.RF.Lancer.Measurements
         m_detection_NonCISPR = new EnumCell<TraceDetection>(base.ISDB, "detection", defaultDetection, defaultDetection);
         m_detection_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.AdvancedMode;
         m_detection_NonCISPR.UpdateFunction = UpdateDetectionInternal;
-        m_detection_NonCISPR.Range = new TraceDetection[] { TraceDetection.TRACE_DETECTION_PEAK, TraceDetection.TRACE_DETECTION_RMS, TraceDetection.TRACE_DETECTION_MIN_MAX };
+        m_detection_NonCISPR.Range = new TraceDetection[] { TraceDetection.PositivePeak, TraceDetection.Average, TraceDetection.PositiveAndNegativePeak };
         base.AddChild(m_detection_NonCISPR);
 
         //Trace detection, used when CISPR is true.
-        TraceDetection cisprDefaultDetection = TraceDetection.TRACE_DETECTION_CISPR;
+        TraceDetection cisprDefaultDetection = TraceDetection.CISPRPk;
         m_detection_CISPR = new EnumCell<TraceDetection>(base.ISDB, "detection_cispr", cisprDefaultDetection, cisprDefaultDetection);
         m_detection_CISPR.SaveSubsetMembershipDontInherit = SaveSubset.AdvancedMode;
         m_detection_CISPR.UpdateFunction = UpdateDetectionInternal;
-        m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.TRACE_DETECTION_CISPR };
+        m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.CISPRPk };
         base.AddChild(m_detection_CISPR);
 
       }
@@ -91,7 +91,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         m_updateTime = new NumericCell(base.ISDB, "updateTime", 0.02m, 0.02m);
         // The lower bound is one sixtieth of a second, and the upper bound is 60 seconds.
         m_updateTime.InitRange(0.0166666666666666666666666667m, 60m);
-        m_updateTime.SetDisplayAttributes(new DisplayAttributes("Update Time", UnitsType.UNITS_TIME, MetricPrefix.MetricNone, RoundMode.RoundSignificantDigits, 2));
+        m_updateTime.SetDisplayAttributes(new DisplayAttributes("Update Time", UnitsType.s, MetricPrefix.None, RoundMode.Significant, 2));
         base.AddChild(m_updateTime);
       }
     }
@@ -164,15 +164,15 @@ namespace Zalrotor.RF.Lancer.Measurements
         // False leaves the ranges as they are, so this setter only ever widens the choices.
         if (value)
         {
-          m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.TRACE_DETECTION_REAL_TIME_CISPR,
-                                                                   TraceDetection.TRACE_DETECTION_CISPR,
-                                                                   TraceDetection.TRACE_DETECTION_AVERAGE_POWER };
-          m_detectionExternal.Range = new TraceDetection[] {TraceDetection.TRACE_DETECTION_PEAK,
-                                                              TraceDetection.TRACE_DETECTION_RMS, 
-                                                              TraceDetection.TRACE_DETECTION_MIN_MAX, 
-                                                              TraceDetection.TRACE_DETECTION_REAL_TIME_CISPR,
-                                                              TraceDetection.TRACE_DETECTION_CISPR,
-                                                              TraceDetection.TRACE_DETECTION_AVERAGE_POWER};
+          m_detection_CISPR.Range = new TraceDetection[] { TraceDetection.CISPRQuasiPeak,
+                                                                   TraceDetection.CISPRPk,
+                                                                   TraceDetection.CISPRAvg };
+          m_detectionExternal.Range = new TraceDetection[] {TraceDetection.PositivePeak,
+                                                              TraceDetection.Average, 
+                                                              TraceDetection.PositiveAndNegativePeak, 
+                                                              TraceDetection.CISPRQuasiPeak,
+                                                              TraceDetection.CISPRPk,
+                                                              TraceDetection.CISPRAvg};
         }
       }
     }

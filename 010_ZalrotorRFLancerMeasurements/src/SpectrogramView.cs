@@ -470,7 +470,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private void OnTraceContentChanged(object sender, EventArgs e)
         {
             bool enable = false;
-            if (parameters.Traces.Trace.TraceContent.Value == TraceDataSource.ExternalFile)
+            if (parameters.Traces.Trace.TraceContent.Value == TraceDataSource.File)
             {
                 enable = true;
             }

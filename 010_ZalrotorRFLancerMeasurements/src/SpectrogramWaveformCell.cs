@@ -87,7 +87,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_timeFormatter = new FormattedDecimalNumber();
             m_timeFormatter.UnitsPrefix = MetricPrefix.Auto;
-            m_timeFormatter.RoundingMode = RoundMode.SignificantDigits;
+            m_timeFormatter.RoundingMode = RoundMode.Significant;
             m_timeFormatter.NumberDigits = 4;
         }
 
@@ -946,7 +946,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             using (ISDB.BeginImplicitTransaction())
             {
                 decimal timeRel = GetRelativeTime(line);
-                result = m_timeFormattedNumber.GetNumberString((double)timeRel, UnitsType.Second);
+                result = m_timeFormattedNumber.GetNumberString((double)timeRel, UnitsType.s);
             }
             return result;
         }
@@ -1452,7 +1452,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                         if (MarkerX.Time.DomainID == xValue.Info.DomainID)
                         {
                             values = m_timeFormattedNumber.GetNumberString(xValue.XValue);
-                            values[1] += AttributedEnum.ToString(UnitsType.Second);
+                            values[1] += AttributedEnum.ToString(UnitsType.s);
                         }
                         else if (MarkerX.Frequency.DomainID == xValue.Info.DomainID)
                         {
@@ -1757,7 +1757,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_requestedRange.ResetRangeToZero();
             // The shared search waveform has one point per spectrogram line point.
             m_markerSearchWaveform = new ImplicitXSpectrumWaveform(SpectrogramLine.Length, false);
-            InternalSetYUnits(UnitsType.Dbm);
+            InternalSetYUnits(UnitsType.dBm);
             m_selectedLine = new MarkerLine(null, this);
         }
 
@@ -2693,7 +2693,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 // In Analysis mode the general offset is used. In any other mode the spectrum
                 // offset is used. Without timing parameters the offset is 0.
-                if( m_timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Analysis )
+                if( m_timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Common )
                 {
                     specanOffset = m_timing.Offset.ValueDecimal;
                 }

@@ -183,7 +183,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 // The auto flag comes from the spectrum-specific length unless the spectrum timing
                 // is the same as the analysis timing.
-                isAutoLength = base.SystemParameters.AnalysisTiming.SpectrumMode.Value != SpectrumAnalysisTimeMode.SameAsAnalysis ?
+                isAutoLength = base.SystemParameters.AnalysisTiming.SpectrumMode.Value != SpectrumAnalysisTimeMode.Common ?
                     base.SystemParameters.AnalysisTiming.SpectrumLengthRequested.Auto :
                     base.SystemParameters.AnalysisTiming.LengthRequested.Auto;
                 // CISPR mode with more than peak detection needs an auto analysis length on the
@@ -547,7 +547,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                                     mathComputeRslt == SpectrumMathTrace.ComputeStatus.UnableToCompute);
 
                                 m_cells.ResultCells.NoiseMarkerCorrection.SetValue(noiseMarkerCorrection, m_acqTimespan, 
-                                    UnitsType.Decibels);
+                                    UnitsType.dB);
                                 m_cells.ResultCells.ActualResolutionBandwidth.SetValue(rbwProduced, m_acqTimespan);
 
                             }
@@ -606,7 +606,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				case TraceSelection.Trace1: waveform = Results.Trace1; break;
 				case TraceSelection.Trace2: waveform = Results.Trace2; break;
 				case TraceSelection.Trace3: waveform = Results.Trace3; break;
-                case TraceSelection.MD1: waveform = Results.Trace5; break;
+                case TraceSelection.Trace5: waveform = Results.Trace5; break;
             }
 
 			return waveform;
@@ -662,7 +662,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // then narrows the start, length and start time.
             bool got = GetAnalysisWindow(m_measImpl.IQData, 1.0 / dataSettings.SamplingFrequency, 
                 (int)dataSettings.AcquisitionSamples,
-                0,  SpectrumAnalysisTimeMode.FixedTime, 1000000000,
+                0,  SpectrumAnalysisTimeMode.Independent, 1000000000,
                 out acqStart, out computedStart, out computedLength,
                 out analysisLength, out computedOverlap, out computedOverlap, out nonContiguousData, 
                 out analysisStartTime, 0);

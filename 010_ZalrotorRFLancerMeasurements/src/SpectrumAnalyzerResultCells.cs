@@ -110,18 +110,18 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // Trace4 is a math trace: dimensionless units with a -100 to 100 axis, unlike the dBm
             // power traces.
-            DisplayAttributes mathDa = new DisplayAttributes(m_parameters.Traces.Trace4.ShortDescription, UnitsType.Dimensionless, MetricPrefix.None, RoundMode.ThreeSigFig, -2);
-            ArrayResultDomain mathXAxis = new ArrayResultDomain(DomainAxis.X, "Frequency", UnitsType.Hertz, 0, 100e9, MetricPrefix.Tera, RoundMode.ThreeSigFig, 0, ReferencePosition.Left);
-            ArrayResultDomain mathYAxis = new ArrayResultDomain(DomainAxis.Y, "Power", UnitsType.Dimensionless, -100, 100, MetricPrefix.None, RoundMode.Default, 2, ReferencePosition.Right);
-            DisplayAttributes mathLimitDa = new DisplayAttributes("Math Trace", UnitsType.Dimensionless, MetricPrefix.None, RoundMode.OneDecimal, 0);
+            DisplayAttributes mathDa = new DisplayAttributes(m_parameters.Traces.Trace4.ShortDescription, UnitsType.None, MetricPrefix.None, RoundMode.Fixed, -2);
+            ArrayResultDomain mathXAxis = new ArrayResultDomain(DomainAxis.X, "Frequency", UnitsType.Hz, 0, 100e9, MetricPrefix.Auto, RoundMode.None, 0, ReferencePosition.Left);
+            ArrayResultDomain mathYAxis = new ArrayResultDomain(DomainAxis.Y, "Power", UnitsType.None, -100, 100, MetricPrefix.None, RoundMode.Significant, 2, ReferencePosition.Right);
+            DisplayAttributes mathLimitDa = new DisplayAttributes("Math Trace", UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 0);
 
             ResultLimitInformation mathLimits = new ResultLimitInformation(SpectrumAnalyzerMeasurement.MeasId, SpectrumAnalyzerMeasurement.DisplayName, currentResultIndex++, mathLimitDa, ArrayLimitType.TraceSpecific, mathYAxis.MinimumValue, mathYAxis.MaximumValue, 0, new ArrayResultDomain[] { mathXAxis, mathYAxis });
             ImplicitXSpectrumWaveform traceMath = new ImplicitXSpectrumWaveform(0, false);
-            traceMath.YUnitsInternal = UnitsType.Dimensionless;
-            traceMath.XUnitsInternal = UnitsType.Hertz;
+            traceMath.YUnitsInternal = UnitsType.None;
+            traceMath.XUnitsInternal = UnitsType.Hz;
 
             m_trace4 = new WaveformCell(ISDB, "trace4", traceMath, MarkerX.Frequency, m_parameters.Traces.Trace4, mathLimits);            
-            m_trace4.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hertz, MetricPrefix.Tera, RoundMode.ThreeDecimal, 0));
+            m_trace4.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz, MetricPrefix.Auto, RoundMode.None, 0));
             m_trace4.SetYNumericDisplayAttributes(mathDa.BaseUnits, mathDa.UnitsPrefix, mathDa.RoundingMode, mathDa.NumberRoundingDigits);
             m_trace4.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_trace4);
@@ -132,7 +132,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_trace5.TraceParameters = m_parameters.Traces.Trace5;
             AddChildNotParent(m_trace5);
 
-            m_noiseMarkerOffset = new ScalarResultCell(ISDB, "noiseOffset", UnitsType.Dimensionless);
+            m_noiseMarkerOffset = new ScalarResultCell(ISDB, "noiseOffset", UnitsType.None);
             m_noiseMarkerOffset.SetDisplayAttributes("Noise Marker Offset");
             AddChild(m_noiseMarkerOffset);
 
@@ -177,12 +177,12 @@ namespace Zalrotor.RF.Lancer.Measurements
         private PowerWaveformCell CreateTraceCell(string name, ITraceParameters trace, int resultIndex)
         {
             DisplayAttributes traceDa = new DisplayAttributes(trace.ShortDescription, UnitsType.dBm, MetricPrefix.None,
-                                                       RoundMode.OneDecimal, 0);
-            ArrayResultDomain traceXAxis = new ArrayResultDomain(DomainAxis.X, "Frequency", UnitsType.Hertz, 0, 100e9,
-                                            MetricPrefix.Tera, RoundMode.ThreeSigFig, 0, ReferencePosition.Left);
+                                                       RoundMode.Decimal, 0);
+            ArrayResultDomain traceXAxis = new ArrayResultDomain(DomainAxis.X, "Frequency", UnitsType.Hz, 0, 100e9,
+                                            MetricPrefix.Auto, RoundMode.None, 0, ReferencePosition.Left);
             // The power axis spans -170 to 100 dBm, with the limit reference placed at -20.
             ArrayResultDomain traceYAxis = new ArrayResultDomain(DomainAxis.Y, "Power", UnitsType.dBm, -170.0, 100.0, MetricPrefix.None,
-                                            RoundMode.Default, 2, ReferencePosition.Right);
+                                            RoundMode.Significant, 2, ReferencePosition.Right);
 
             ResultLimitInformation traceLimitInformation = new ResultLimitInformation(
                 SpectrumAnalyzerMeasurement.MeasId, //measurementId
@@ -199,11 +199,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Dynamic Y units let the trace change power units through the amplitude converter,
             // starting from dBm.
             traceWaveform.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
-            traceWaveform.XUnitsInternal = UnitsType.Hertz;
+            traceWaveform.XUnitsInternal = UnitsType.Hz;
 
             PowerWaveformCell returnVal = new PowerWaveformCell(AnalysisParameters.PowerUnits,
                 ISDB, name, traceWaveform, MarkerX.Frequency, trace, traceLimitInformation);
-            returnVal.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hertz, MetricPrefix.Tera, RoundMode.ThreeDecimal, 0));
+            returnVal.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz, MetricPrefix.Auto, RoundMode.None, 0));
             
             returnVal.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
 

@@ -80,7 +80,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             SpectrumMeasurementMarkerExtension m_parent;
 
             public dBmPerHzExtendedResult(SpectrumMeasurementMarkerExtension parent)
-                : base(-1, RSA.Shared.RoundMode.ThreeSigFig, RSA.Shared.MetricPrefix.None, RSA.Shared.UnitsType.PplusHz, true, true, name)
+                : base(-1, RSA.Shared.RoundMode.Significant, RSA.Shared.MetricPrefix.None, RSA.Shared.UnitsType.dBcPerHz, true, true, name)
             {
                 m_parent = parent;
             }
@@ -113,10 +113,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 if (delta)
                 {
-                    return RSA.Shared.UnitsType.PplusHz;
+                    return RSA.Shared.UnitsType.dBcPerHz;
                 }
                 else
-                    return RSA.Shared.UnitsType.MplusHz;
+                    return RSA.Shared.UnitsType.dBmPerHz;
             }
 
             /// <summary>

@@ -169,7 +169,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 requestedSpan = m_cells.SpecanParameterCells.Span.Value;
                 m_rbw = m_cells.SpecanParameterCells.ResolutionBandwidth.Value;
                 rfReferenceLevel =
-                    SystemParameters.RFReferenceLevel.GetValue(UnitsType.Voltage);
+                    SystemParameters.RFReferenceLevel.GetValue(UnitsType.V);
                 rbwWindowType = ConvertToWindowType(
                     m_cells.SpecanParameterCells.ResolutionBandwidthWindowType.Value);
                 traceSelection =
@@ -566,7 +566,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 incD = true;
                 string[] txt = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(rbw);
-                additionalMessage = txt[0] + txt[1] + UnitsType.Frequency.ToString();
+                additionalMessage = txt[0] + txt[1] + UnitsType.Hz.ToString();
             }
 
             return incD;
@@ -770,7 +770,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (m_rbwDecreased)
             {
                 string[] txt = m_cells.SpecanParameterCells.ResolutionBandwidth.ToStrings(m_rbw);
-                additionalMessage = txt[0] + txt[1] + UnitsType.Frequency.ToString();
+                additionalMessage = txt[0] + txt[1] + UnitsType.Hz.ToString();
             }
 
             bool platformReady;

@@ -164,21 +164,21 @@ namespace Zalrotor.RF.Lancer.Measurements
                 case TraceDetection.Average:
                     type = DetectorType.CISPR_Average;
                     break;
-                case TraceDetection.Peak:
+                case TraceDetection.PositivePeak:
                     type = DetectorType.CISPR_Peak;
                     break;
                 case TraceDetection.NegativePeak:
                     type = DetectorType.CISPR_NegativePeak;
                     break;
-                case TraceDetection.CISPR_Peak:
+                case TraceDetection.CISPRPk:
                     type = DetectorType.CISPR_Max_Peak;
                     break;
-                case TraceDetection.CISPR_Average:
+                case TraceDetection.CISPRAvg:
                     type = DetectorType.CISPR_VAverage;
                     break;
                 // CISPR_RMS maps to the quasi-peak detector, which matches CISPRDetectorUsage
                 // turning on quasi-peak for RMS.
-                case TraceDetection.CISPR_RMS:
+                case TraceDetection.CISPRQuasiPeak:
                     type = DetectorType.CISPR_QP;
                     break;
             }
@@ -224,12 +224,12 @@ namespace Zalrotor.RF.Lancer.Measurements
                         // CISPR_RMS reaches the code after the switch.
                         switch (d)
                         {
-                            case TraceDetection.CISPR_Peak:
+                            case TraceDetection.CISPRPk:
                                 continue;
-                            case TraceDetection.CISPR_Average:
+                            case TraceDetection.CISPRAvg:
                                 usePkOnly = false;
                                 continue;
-                            case TraceDetection.CISPR_RMS:
+                            case TraceDetection.CISPRQuasiPeak:
                                 break;
                             default:
                                 continue;
@@ -375,7 +375,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_selectedSpectrogramLine.Touchable = false;
             m_selectedSpectrogramLine.IntegerMode = true;
             m_selectedSpectrogramLine.Minimum = 0;
-            m_selectedSpectrogramLine.SetDisplayAttributes(new DisplayAttributes("Selected Line", UnitsType.NONE, MetricPrefix.POWER_ZERO, RoundMode.Auto, 0));
+            m_selectedSpectrogramLine.SetDisplayAttributes(new DisplayAttributes("Selected Line", UnitsType.None, MetricPrefix.None, RoundMode.None, 0));
             m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.DialControl, IncrPolicy.Linear);
             m_selectedSpectrogramLine.InitIncrementPolicy(IncrementPolicySet.AbsoluteUnitsUpdateFunction, IncrPolicy.Linear);
             m_selectedSpectrogramLine.InitIncrementSize(IncrementPolicySet.DialControl, 1);
@@ -404,7 +404,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             AddChild(m_tracePoints);
 
             m_selectedSpectrogramResultParameters = new SavableTraceCells(ISDB, "trace5", "Spectrogram Trace",
-                 TraceSelection.Spectrogram, SpectrumAnalyzerTracesCells.TraceFileExtension, null, false, true);
+                 TraceSelection.Trace5, SpectrumAnalyzerTracesCells.TraceFileExtension, null, false, true);
             m_selectedSpectrogramResultParameters.UpdateFunction = UpdateSelectedSpectrogramResultParameters;
             AddChild(m_selectedSpectrogramResultParameters);
 
@@ -443,7 +443,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             // The axis window is built on the center and span properties, so it follows whichever
             // cells those return; it is released in Dispose.
-            m_xAxisWindow = new AxisWindow(CenterFrequency, Span, OffsetMode.Center, null);
+            m_xAxisWindow = new AxisWindow(CenterFrequency, Span, OffsetMode.Mid, null);
         }
 
         public override void CreateDependencies()

@@ -42,10 +42,10 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             base.CreateChildren();
 
-            DisplayAttributes z = new DisplayAttributes(m_paramCells.SelectedSpectrogramTraceParameters.ShortDescription, UnitsType.AmplitudeLog,
-                 MetricPrefix.None, RoundMode.Round, 0);
-            ArrayResultDomain xAxis = new ArrayResultDomain(DomainAxis.Xaxis, "Frequency", UnitsType.Hertz, 0, 100e9, MetricPrefix.Auto, RoundMode.Auto, 0, ReferencePosition.Left);
-            ArrayResultDomain yAxis = new ArrayResultDomain(DomainAxis.Yaxis, "Power", UnitsType.AmplitudeLog, -100, 100, MetricPrefix.None, RoundMode.Floor, 2, ReferencePosition.Right);
+            DisplayAttributes z = new DisplayAttributes(m_paramCells.SelectedSpectrogramTraceParameters.ShortDescription, UnitsType.dBm,
+                 MetricPrefix.None, RoundMode.None, 0);
+            ArrayResultDomain xAxis = new ArrayResultDomain(DomainAxis.Xaxis, "Frequency", UnitsType.Hz, 0, 100e9, MetricPrefix.Auto, RoundMode.None, 0, ReferencePosition.Left);
+            ArrayResultDomain yAxis = new ArrayResultDomain(DomainAxis.Yaxis, "Power", UnitsType.dBm, -100, 100, MetricPrefix.None, RoundMode.Decimal, 2, ReferencePosition.Right);
             ResultLimitInformation info = new ResultLimitInformation(SpectrumAnalyzerMeasurement.MeasId, // measurement ID
                             SpectrumAnalyzerMeasurement.DisplayName, // measurement display name
                             1*10,	            // result number
@@ -59,16 +59,16 @@ namespace Zalrotor.RF.Lancer.Measurements
             // be switched at run time through the amplitude converter.
             ImplicitXSpectrumWaveform arrayData = new ImplicitXSpectrumWaveform(0, false);
 
-            arrayData.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.AmplitudeLog);
+            arrayData.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
 
-            arrayData.XUnitsInternal = UnitsType.Hertz;
+            arrayData.XUnitsInternal = UnitsType.Hz;
 
             m_selectedSpectrogramResult = new PowerWaveformCell(AnalysisParameters.PowerUnits,
                                                                 ISDB, "spectrogramTrace", arrayData, MarkerX.Frequency,
                                                                 m_paramCells.SelectedSpectrogramTraceParameters,
                                                                 info);
             m_selectedSpectrogramResult.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Fixed, 0));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Fixed, 0));
             // attach the FeatureSearch helper
             m_selectedSpectrogramResult.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_selectedSpectrogramResult);

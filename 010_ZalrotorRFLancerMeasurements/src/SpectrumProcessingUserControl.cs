@@ -108,7 +108,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public Zalrotor.RF.RSA.Shared.UnitsType VerticalUnits
         {
-            get { return UnitsType.Degrees; }
+            get { return UnitsType.deg; }
         }
 
         public ResultLimitInformation TraceInfo
@@ -161,15 +161,15 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // set up result information
             s_resultInfos = new ResultLimitInformation[3];
-            // The trace value is shown with RoundMode.Round and 3 digits, while Max and Min use
-            // RoundMode.Normal and 4 digits. Degrees always use MetricPrefix.Unity, so no kilo or
+            // The trace value is shown with RoundMode.Significant and 3 digits, while Max and Min use
+            // RoundMode.Significant and 4 digits. Degrees always use MetricPrefix.None, so no kilo or
             // milli prefix is applied.
             s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "Phase", TraceIndex,
-                new DisplayAttributes("Phase", UnitsType.Degrees, MetricPrefix.Unity, RoundMode.Round, 3));
+                new DisplayAttributes("Phase", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 3));
             s_resultInfos[MaxIndex] = new ResultLimitInformation(MeasurementId, "Max Phase", MaxIndex,
-                new DisplayAttributes("Max Phase", UnitsType.Degrees, MetricPrefix.Unity, RoundMode.Normal, 4));
+                new DisplayAttributes("Max Phase", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             s_resultInfos[MinIndex] = new ResultLimitInformation(MeasurementId, "Min Phase", MinIndex,
-                new DisplayAttributes("Min Phase", UnitsType.Degrees, MetricPrefix.Unity, RoundMode.Normal, 4));
+                new DisplayAttributes("Min Phase", UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
             
             // set up measurement view information
             Icon icon = MeasurementBase.GetIcon(typeof(PhaseVsTimeView), "Zalrotor.RF.Lancer.Measurements.Measurements.SignalVsTime.HI.phase.ico");
@@ -287,7 +287,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public Zalrotor.RF.RSA.Shared.UnitsType VerticalUnits
         {
-            get { return UnitsType.Hertz; }
+            get { return UnitsType.Hz; }
         }
 
         public ResultLimitInformation TraceInfo
@@ -335,11 +335,11 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             s_resultInfos = new ResultLimitInformation[3];
             s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "Frequency", TraceIndex,
-                new DisplayAttributes("Frequency", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Round, 3));
+                new DisplayAttributes("Frequency", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 3));
             s_resultInfos[MaxIndex] = new ResultLimitInformation(MeasurementId, "Max Frequency", MaxIndex,
-                new DisplayAttributes("Max Frequency", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Normal, 4));
+                new DisplayAttributes("Max Frequency", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             s_resultInfos[MinIndex] = new ResultLimitInformation(MeasurementId, "Min Frequency", MinIndex,
-                new DisplayAttributes("Min Frequency", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.Normal, 4));
+                new DisplayAttributes("Min Frequency", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             // set up measurement view information
             Icon icon = MeasurementBase.GetIcon(typeof(FrequencyVsTimeView), "Zalrotor.RF.Lancer.Measurements.Measurements.SignalVsTime.HI.freq.ico");
@@ -439,7 +439,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         public Zalrotor.RF.RSA.Shared.UnitsType VerticalUnits
         {
-            get { return UnitsType.Volts; }
+            get { return UnitsType.V; }
         }
 
         public ResultLimitInformation TraceInfo
@@ -488,13 +488,13 @@ namespace Zalrotor.RF.Lancer.Measurements
             // set up result information
             s_resultInfos = new ResultLimitInformation[4];
             s_resultInfos[TraceIndex] = new ResultLimitInformation(MeasurementId, "I", TraceIndex,
-                new DisplayAttributes("I", UnitsType.Volts, MetricPrefix.Auto, RoundMode.Round, 3));
+                new DisplayAttributes("I", UnitsType.V, MetricPrefix.Auto, RoundMode.Significant, 3));
             s_resultInfos[Trace2Index] = new ResultLimitInformation(MeasurementId, "Q", Trace2Index,
-                new DisplayAttributes("Q", UnitsType.Volts, MetricPrefix.Auto, RoundMode.Round, 3));
+                new DisplayAttributes("Q", UnitsType.V, MetricPrefix.Auto, RoundMode.Significant, 3));
             s_resultInfos[MaxIndex] = new ResultLimitInformation(MeasurementId, "Max", MaxIndex,
-                new DisplayAttributes("Max", UnitsType.Volts, MetricPrefix.Auto, RoundMode.Normal, 4));
+                new DisplayAttributes("Max", UnitsType.V, MetricPrefix.Auto, RoundMode.Significant, 4));
             s_resultInfos[MinIndex] = new ResultLimitInformation(MeasurementId, "Min", MinIndex,
-                new DisplayAttributes("Min", UnitsType.Volts, MetricPrefix.Auto, RoundMode.Normal, 4));
+                new DisplayAttributes("Min", UnitsType.V, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             // set up measurement view information
             Icon icon = MeasurementBase.GetIcon(typeof(IQVsTimeView), "Zalrotor.RF.Lancer.Measurements.Measurements.SignalVsTime.HI.iq.ico");

@@ -31,7 +31,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             m_system = system;
             wfm = new ImplicitXWaveform(0, false);
-            wfm.YUnitsInternal = UnitsType.AbsoluteAmpl;
+            wfm.YUnitsInternal = UnitsType.dBm;
         }
 
         #region Static Properties
@@ -99,9 +99,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             get
             {
-                return AvailableMarkerCapabilities.SearchOnTrace1
-                       | AvailableMarkerCapabilities.SearchOnTrace2
-                       | AvailableMarkerCapabilities.SearchOnTrace3;
+                return AvailableMarkerCapabilities.All
+                       | AvailableMarkerCapabilities.All
+                       | AvailableMarkerCapabilities.All;
             }
         }
 
@@ -307,8 +307,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 Results.TriggerPosition.SetValue(horiCenterTime, m_timeSpan);
                 
                 // Update the fields in the parameter cells that are based off the analysis settings.
-                Parameters.AcquisitionStart.SetValue(startTime, UnitsType.Seconds);
-                Parameters.AcquisitionLength.SetValue(iq.Length, UnitsType.Seconds);
+                Parameters.AcquisitionStart.SetValue(startTime, UnitsType.s);
+                Parameters.AcquisitionLength.SetValue(iq.Length, UnitsType.s);
                             
                 // Update your results
                 m_cells.ParameterCells.DecimationFactorParameter.Value = decFactor;

@@ -123,24 +123,24 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_vertCells = new PowerVerticalCells(ISDB, "toVertParams", Analysis.ID);
             AddChild(m_vertCells);
 
-            m_acquisitionStart = new NumericCell(ISDB, "acqStart", 0, 0, UnitsType.Seconds);
+            m_acquisitionStart = new NumericCell(ISDB, "acqStart", 0, 0, UnitsType.s);
             m_acquisitionStart.Touchable = false;
             m_acquisitionStart.Defaultable = false;
             AddChild(m_acquisitionStart);
 
-            m_acquisitionLength = new NumericCell(ISDB, "acqLength", 0, 0, UnitsType.Seconds);
+            m_acquisitionLength = new NumericCell(ISDB, "acqLength", 0, 0, UnitsType.s);
             m_acquisitionLength.Touchable = false;
             m_acquisitionLength.Defaultable = false;
             AddChild(m_acquisitionLength);
 
-            m_horizontalStart = new NumericCell(ISDB, "horizStart", 0, 0, UnitsType.Seconds);
-            m_horizontalStart.SetDisplayAttributes(new DisplayAttributes("Horizontal Start", UnitsType.Seconds,
-                MetricPrefix.METRIC_UNITY, RoundMode.ToNominal, 4));
+            m_horizontalStart = new NumericCell(ISDB, "horizStart", 0, 0, UnitsType.s);
+            m_horizontalStart.SetDisplayAttributes(new DisplayAttributes("Horizontal Start", UnitsType.s,
+                MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(m_horizontalStart);
 
-            m_horizontalScale = new NumericCell(ISDB, "horizScale", 1e-3m, 1e-3m, UnitsType.Seconds);
-            m_horizontalScale.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.Seconds,
-                MetricPrefix.METRIC_UNITY, RoundMode.ToNominal, 4));
+            m_horizontalScale = new NumericCell(ISDB, "horizScale", 1e-3m, 1e-3m, UnitsType.s);
+            m_horizontalScale.SetDisplayAttributes(new DisplayAttributes("Horizontal Scale", UnitsType.s,
+                MetricPrefix.None, RoundMode.Significant, 4));
             AddChild(m_horizontalScale);
 
             // A pending reset makes the time axis cover the next acquisition.

@@ -25,7 +25,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             string id = TimeOverviewMeasurement.MeasId;
             // Only one result, the power trace, has limit information.
             s_resultInfos = new ResultLimitInformation[1];
-            Zalrotor.RF.RSA.Shared.DisplayAttributes attributes = new DisplayAttributes("Overview", UnitsType.dBm, MetricPrefix.NoPrefix, RoundMode.Nearest3SigFigs, 0);
+            Zalrotor.RF.RSA.Shared.DisplayAttributes attributes = new DisplayAttributes("Overview", UnitsType.dBm, MetricPrefix.None, RoundMode.None, 0);
             s_resultInfos[PowerTraceIndex] = new ResultLimitInformation(id, TimeOverviewMeasurement.Information.DisplayName, PowerTraceIndex, attributes);
         }
 
@@ -79,19 +79,19 @@ namespace Zalrotor.RF.Lancer.Measurements
             // X is in seconds; Y uses dynamic amplitude units, so the trace follows the power unit
             // setting.
             ImplicitXWaveform wfm = new ImplicitXWaveform(0, false);
-            wfm.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.AbsoluteAmpl);
-            wfm.XUnitsInternal = UnitsType.Seconds;
+            wfm.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
+            wfm.XUnitsInternal = UnitsType.s;
             
             m_powerTrace = new Zalrotor.RF.Lancer.PluginsShared.PowerWaveformCell(AnalysisParameters.PowerUnits, 
                                                                       ISDB, 
                                                                       "timeOverview",
                                                                       wfm, MarkerX.Time, m_paramCells.Traces.PowerTrace, s_resultInfos[Trace1Index]);
 
-            m_powerTrace.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Seconds, MetricPrefix.Auto, RoundMode.FixedDecimals, 3));
+            m_powerTrace.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.s, MetricPrefix.Auto, RoundMode.Decimal, 3));
             m_powerTrace.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_powerTrace);
 
-            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Seconds);
+            m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.s);
             // The trigger position is derived from each record, so it is not saved with the state.
             m_triggerPosition.Savable = false;
             AddChild(m_triggerPosition);

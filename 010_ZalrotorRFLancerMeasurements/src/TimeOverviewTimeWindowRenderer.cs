@@ -38,7 +38,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 if (
                     (overviewControl == OverviewControl.RBW) ||
                     (overviewControl == OverviewControl.AnalysisOffset) ||
-                    (timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Off))
+                    (timing.SpectrumMode.Value == SpectrumAnalysisTimeMode.Common))
                 {
                     // Get new offset and set times to marker render points
                     startFreq = this.timing.Offset.Value;

@@ -78,7 +78,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 int height = r.Height / 2;
 
                 // The spectrum window is only shown in the top half when its mode is Auto.
-                if (spectrumMode == SpectrumAnalysisTimeMode.Auto)
+                if (spectrumMode == SpectrumAnalysisTimeMode.Independent)
                 {
                     // Each band is one pixel shorter than its half, which leaves a gap between the
                     // two bands. With r.Height 8, height is 4, each band is 3 pixels tall, and the

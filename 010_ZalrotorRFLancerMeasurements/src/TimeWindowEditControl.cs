@@ -264,7 +264,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 				case OverviewControl.SpectrumOffset:
 					// In Fixed spectrum mode the spectrum time comes from the analysis time. In
 					// that mode the edit box is replaced by the "Using Analysis Time" label.
-					showEditBoxes = timing.SpectrumMode.Value != SpectrumAnalysisTimeMode.Fixed;
+					showEditBoxes = timing.SpectrumMode.Value != SpectrumAnalysisTimeMode.Common;
 					break;
 			}
 			necTimingParameter.Visible = showEditBoxes;

@@ -19,7 +19,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // Any unit pair other than dB to unitless or unitless to dB is returned unchanged.
             decimal retVal = x;
 
-            if ((originalUnits == UnitsType.Decibel10) && (targetUnits == UnitsType.Unitless))
+            if ((originalUnits == UnitsType.dB) && (targetUnits == UnitsType.None))
             {
                 // x is rounded to a whole dB/div first. Positive values map to 100 divided by the
                 // value using integer division, so 3 dB/div gives 33, not 33.33. Negative values
@@ -36,7 +36,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     retVal = 100 * -dbPerDiv;
                 }
             }
-            else if ((targetUnits == UnitsType.Decibel10) && (originalUnits == UnitsType.Unitless))
+            else if ((targetUnits == UnitsType.dB) && (originalUnits == UnitsType.None))
             {
                 // Account for potential divide by zero errors
                 if (x == 0)

@@ -507,7 +507,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             // Best-fit edges are only drawn in linear power units; in any other unit this returns
             // before drawing anything, so no markers appear.
-            if (m_powerUnits != UnitsType.LIN || details.LinesAndIntersectionsValid == PulseValueStatus.INVALID)
+            if (m_powerUnits != UnitsType.W || details.LinesAndIntersectionsValid == PulseValueStatus.INVALID)
             {
                 return;
             }
@@ -748,7 +748,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private double ZeroVoltsInPowerUnits()
         { 
-            return (double)AmplitudeConverter.convert(0.0m, UnitsType.LIN, m_powerUnits);
+            return (double)AmplitudeConverter.convert(0.0m, UnitsType.W, m_powerUnits);
         }
     }
 }

@@ -238,7 +238,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             xWave.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
             m_trace = new PulseTraceWaveformCell(AnalysisParameters.PowerUnits,
                 this.ISDB, "trace", xWave, MarkerX.Time, m_paramCells.Traces.Trace, s_resultInfos[Trace1Index]);
-            m_trace.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Seconds, MetricPrefix.None, RoundMode.Significant, 3));
+            m_trace.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.s, MetricPrefix.None, RoundMode.Significant, 3));
             m_trace.SearchHelper = new BasicFeatureSearch(this.AnalysisParameters.Markers);
             // UpdateTrace runs when a dependency of the trace changes, such as the result type
             // wired up in CreateDependencies.
@@ -300,14 +300,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 case PulseResultType.RMSPhaseErr:
                 case PulseResultType.PkPhaseErr:
                 case PulseResultType.PhaseDev:
-                    SetPhaseFreqUnits(UnitsType.Degrees, type);
+                    SetPhaseFreqUnits(UnitsType.deg, type);
                     break;
 
                 case PulseResultType.PpFreq:
                 case PulseResultType.RMSFreqErr:
                 case PulseResultType.PkFreqErr:
                 case PulseResultType.FreqDev:
-                    SetPhaseFreqUnits(UnitsType.Hertz, type);
+                    SetPhaseFreqUnits(UnitsType.Hz, type);
                     break;
 
                 default:
@@ -322,7 +322,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Reuses the display format of the train's average result for the same type. If that
             // result is not a ScalarResultCell, only the units change.
             ScalarResultCell sampleRes =
-                Measurement.Results.TrainResults.GetResult(resultType, StatisticsType.Average) as ScalarResultCell;
+                Measurement.Results.TrainResults.GetResult(resultType, StatisticsType.Avg) as ScalarResultCell;
 
             if (sampleRes != null)
             {

@@ -19,7 +19,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         private decimal m_minScale = -1;
         private decimal m_maxScale = -1;
         private int m_numDecimalDigits = int.MaxValue - 1;
-        private UnitsType m_units = UnitsType.Hertz;
+        private UnitsType m_units = UnitsType.Hz;
 
 
         public PulseHorizontalCells(InstrumentStateDatabase db, string name, decimal minScale, decimal maxScale, UnitsType units, int numDecimalDigit)
@@ -161,8 +161,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_scaleCells.ResetScaleOnInputsChanged = true;
             m_scaleCells.ResetScaleAndOffsetOnInputsChanged = false;
             AddChild(m_scaleCells);
-            m_scaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", m_units, MetricPrefix.Pico, RoundMode.RoundHalfToEven, 3));
-            m_scaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", m_units, MetricPrefix.Pico, RoundMode.RoundHalfToEven, 3));
+            m_scaleCells.OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", m_units, MetricPrefix.p, RoundMode.Significant, 3));
+            m_scaleCells.ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", m_units, MetricPrefix.p, RoundMode.Significant, 3));
         }
 
         public override void CreateDependencies()

@@ -1432,7 +1432,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             {
                 returnedBW = false;
                 string[] str = base.SystemParameters.MeasurementBandwidth.ToStrings(acqBW);
-                args = str[0] + str[1] + UnitsType.Hertz.ToString();
+                args = str[0] + str[1] + UnitsType.Hz.ToString();
             }
             this.MeasurementStatusCondition(s_measurementBwRestriction, !returnedBW, args);
         }

@@ -107,7 +107,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             get { return m_cells.Mode; }
             set
             {
-                OffsetMode anchor = value == OffsetMode.Mid ? OffsetMode.Mid : OffsetMode.Bottom;
+                OffsetMode anchor = value == OffsetMode.Mid ? OffsetMode.Mid : OffsetMode.Beginning;
                 m_cells.Mode = anchor;
                 m_yAxisWindow.SetParameters(anchor == OffsetMode.Mid ? OffsetCell : BottomOfGraphCell, ScaleCell, anchor);
             }
@@ -159,9 +159,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         public override void CreateChildren()
         {
-            m_cells = new OffsetScaleCells(ISDB, "npvScaleCells", m_maxScale, m_minBottom, OffsetMode.Bottom, m_numDigits);
+            m_cells = new OffsetScaleCells(ISDB, "npvScaleCells", m_maxScale, m_minBottom, OffsetMode.Beginning, m_numDigits);
             m_cells.ScaleCell.UpdateFunction = UpdateScale;
-            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.NONE, RoundMode.SignificantDigit, 4);
+            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.None, RoundMode.Significant, 4);
             AddChild(m_cells);
 
             m_perDiv = new NumericCell(ISDB, "perDiv", m_maxScale / 10, m_maxScale / 10);
@@ -188,7 +188,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(m_resetScale);
 
             InitRanges();
-            m_yAxisWindow = new AxisWindow(BottomOfGraphCell, ScaleCell, OffsetMode.Bottom, m_resetScale);
+            m_yAxisWindow = new AxisWindow(BottomOfGraphCell, ScaleCell, OffsetMode.Beginning, m_resetScale);
         }
 
         public override void CreateDependencies()

@@ -123,7 +123,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         maxScale = 0m;
         prefix = MetricPrefix.None;
         units = UnitsType.None;
-        rounding = RoundMode.RoundOff;
+        rounding = RoundMode.Significant;
         numDigits = 0;
         offsetMode = OffsetMode.AlwaysDigitWide;
 
@@ -138,7 +138,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
                 prefix = MetricPrefix.None;
                 units = UnitsType.Percent;
-                rounding = RoundMode.RoundNearest;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 break;
             }
@@ -152,7 +152,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
                 prefix = MetricPrefix.None;
                 units = UnitsType.Percent;
-                rounding = RoundMode.RoundNearest;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 break;
             }
@@ -166,7 +166,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
                 prefix = MetricPrefix.None;
                 units = UnitsType.None;
-                rounding = RoundMode.RoundUp;
+                rounding = RoundMode.Fixed;
                 // Unlike the other cases this uses a negative digit count, with RoundUp rounding.
                 numDigits = -4;
                 break;
@@ -185,8 +185,8 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 maxScale = 5000000m;
 
                 prefix = MetricPrefix.n; // s
-                units = UnitsType.Seconds;
-                rounding = RoundMode.RoundNearest;
+                units = UnitsType.s;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 break;
             }
@@ -203,8 +203,8 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 maxScale = 30000000000m;
 
                 prefix = MetricPrefix.G; // GHz
-                units = UnitsType.Hertz;
-                rounding = RoundMode.RoundNearest;
+                units = UnitsType.Hz;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 offsetMode = OffsetMode.AlwaysDigitWidePlus;
                 break;
@@ -226,7 +226,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 
                 prefix = MetricPrefix.None;
                 units = UnitsType.Radians;
-                rounding = RoundMode.RoundNearest;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 offsetMode = OffsetMode.AlwaysDigitWidePlus;
                 break;
@@ -240,8 +240,8 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
                 minScale = 0.1m;
                 maxScale = 30000000000m;
                 prefix = MetricPrefix.G; // GHz
-                units = UnitsType.Hertz;
-                rounding = RoundMode.RoundNearest;
+                units = UnitsType.Hz;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 offsetMode = OffsetMode.AlwaysDigitWidePlus;
                 break;
@@ -256,7 +256,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
                 prefix = MetricPrefix.None;
                 units = UnitsType.Radians;
-                rounding = RoundMode.RoundNearest;
+                rounding = RoundMode.Significant;
                 numDigits = 3;
                 offsetMode = OffsetMode.AlwaysDigitWidePlus;
                 break;
@@ -285,7 +285,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         MeasurementBW = new NumericCell(ISDB, "measurementBW", 20000000, 20000000);
         MeasurementBW.InitializeAuto(true, true);
-        MeasurementBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.G));
+        MeasurementBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hz, MetricPrefix.G));
         // test20 limits
         MeasurementBW.InitRange(152m, 110000000);
         MeasurementBW.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.DefaultLinearOrLogarithmic);
@@ -296,7 +296,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         MeasurementFilterBW = new NumericCell(ISDB, "measurementFilterBW", 20000000, 20000000);
         MeasurementFilterBW.InitializeAuto(false, false);
-        MeasurementFilterBW.SetDisplayAttributes(new DisplayAttributes("Filter Bandwidth", UnitsType.Hertz, MetricPrefix.G));
+        MeasurementFilterBW.SetDisplayAttributes(new DisplayAttributes("Filter Bandwidth", UnitsType.Hz, MetricPrefix.G));
         MeasurementFilterBW.SaveSubsetMembership |= SaveSubset.Measurement;
         // test20 limits
         MeasurementFilterBW.InitRange(100m, 55000000);
@@ -319,7 +319,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         AddChild(SignalType);
         
         PowerThreshold = new NumericCell(ISDB, "powerThreshold", -10m, -10m);
-        PowerThreshold.SetDisplayAttributes(new DisplayAttributes("Power Threshold", UnitsType.Decibel));
+        PowerThreshold.SetDisplayAttributes(new DisplayAttributes("Power Threshold", UnitsType.dB));
         PowerThreshold.SaveSubsetMembership |= SaveSubset.Measurement;
         // test20 limits
         PowerThreshold.InitRange(-70m, -3m);
@@ -344,7 +344,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         // The minimum off time starts at the bottom of its 1 ns to 100 ms range.
         TimeThreshold = new NumericCell(ISDB, "timeThreshold",  0.000000001m, 0.000000001m);
-        TimeThreshold.SetDisplayAttributes(new DisplayAttributes("Mimimum OFF time", UnitsType.Seconds, MetricPrefix.n, RoundMode.RoundDown, 3));
+        TimeThreshold.SetDisplayAttributes(new DisplayAttributes("Mimimum OFF time", UnitsType.s, MetricPrefix.n, RoundMode.Decimal, 3));
         TimeThreshold.SaveSubsetMembership |= SaveSubset.Measurement;
         // test20 limits
         TimeThreshold.InitRange(0.000000001m, 0.1m);
@@ -376,7 +376,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         // Auto stays on so the cell is display-only while the reference is automatic.
         // UpdateManualFrequencyOffset turns it off to make the cell editable.
         ManualFrequencyOffset.InitializeAuto(true, true); // only displayable regardless of auto setting.
-        ManualFrequencyOffset.SetDisplayAttributes(new DisplayAttributes("Pulse Frequency Ref Offset", UnitsType.Hertz, MetricPrefix.G, RoundMode.RoundNearest, 4));
+        ManualFrequencyOffset.SetDisplayAttributes(new DisplayAttributes("Pulse Frequency Ref Offset", UnitsType.Hz, MetricPrefix.G, RoundMode.Significant, 4));
         ManualFrequencyOffset.SaveSubsetMembership |= SaveSubset.Measurement;
         ManualFrequencyOffset.InitRange(-50000m, 50000m);
         ManualFrequencyOffset.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Logarithmic);
@@ -391,7 +391,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         FrequencyError = new NumericCell(ISDB, "frequencyError", 0m, 0m, 6);
         FrequencyError.Savable = false;
-        FrequencyError.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hertz, MetricPrefix.G, RoundMode.RoundNearest, 4));
+        FrequencyError.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.G, RoundMode.Significant, 4));
         FrequencyError.UpdateFunction = UpdateFrequencyError;
         AddChild(FrequencyError);
         
@@ -423,7 +423,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         AddChild(RipplePortionOfPulseTop);
 
         PhaseMeasurementLocation = new NumericCell(ISDB, "phaseMeasurementLocation", 0.0000005m, 0.0000005m);
-        PhaseMeasurementLocation.SetDisplayAttributes(new DisplayAttributes("Phase Measurement Location", UnitsType.Seconds, MetricPrefix.n, RoundMode.RoundDown, 3));
+        PhaseMeasurementLocation.SetDisplayAttributes(new DisplayAttributes("Phase Measurement Location", UnitsType.s, MetricPrefix.n, RoundMode.Decimal, 3));
         PhaseMeasurementLocation.SaveSubsetMembership |= SaveSubset.Measurement;
         // test20 limits
         PhaseMeasurementLocation.InitRange(0.000000005m, 0.1m);
@@ -508,7 +508,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         ChirpBandwidth = new NumericCell(ISDB, "chirpBW", 1000000m, 1000000m);
         ChirpBandwidth.SetDisplayAttributes("Chirp Width");
         ChirpBandwidth.SaveSubsetMembership |= SaveSubset.Measurement;
-        ChirpBandwidth.SetNumericDisplayAttributes(UnitsType.Hertz, MetricPrefix.G, RoundMode.RoundUp, 3);
+        ChirpBandwidth.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.G, RoundMode.Decimal, 3);
         ChirpBandwidth.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Linear);
         ChirpBandwidth.InitIncrementSize(IncrementPolicySet.Proportional, 1000m);
         ChirpBandwidth.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Log125);
@@ -527,7 +527,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         FreqPhaseMeasurementTimeStart.InitRange(-0.1m, 0.1m);
         FreqPhaseMeasurementTimeStart.SetDisplayAttributes("Meas Time Start");
         FreqPhaseMeasurementTimeStart.SaveSubsetMembership |= SaveSubset.Measurement;
-        FreqPhaseMeasurementTimeStart.SetNumericDisplayAttributes(UnitsType.Seconds, MetricPrefix.n, RoundMode.RoundDown, 3);
+        FreqPhaseMeasurementTimeStart.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.n, RoundMode.Decimal, 3);
         FreqPhaseMeasurementTimeStart.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Linear);
         FreqPhaseMeasurementTimeStart.InitIncrementSize(IncrementPolicySet.Proportional, 0.000000001m);
         FreqPhaseMeasurementTimeStart.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Log125);
@@ -541,7 +541,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         FreqPhaseMeasurementTimeStop.InitRange(-0.1m, 0.1m);
         FreqPhaseMeasurementTimeStop.SetDisplayAttributes("Meas Time Stop");
         FreqPhaseMeasurementTimeStop.SaveSubsetMembership |= SaveSubset.Measurement;
-        FreqPhaseMeasurementTimeStop.SetNumericDisplayAttributes(UnitsType.Seconds, MetricPrefix.n, RoundMode.RoundDown, 3);
+        FreqPhaseMeasurementTimeStop.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.n, RoundMode.Decimal, 3);
         FreqPhaseMeasurementTimeStop.InitIncrementPolicy(IncrementPolicySet.Proportional, IncrPolicy.Linear);
         FreqPhaseMeasurementTimeStop.InitIncrementSize(IncrementPolicySet.Proportional, 0.000000001m);
         FreqPhaseMeasurementTimeStop.InitIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Log125);

@@ -197,11 +197,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_trainResultsCell.UpdateFunction = UpdateTrainResultCell;
             AddChild(m_trainResultsCell);
 
-			m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.Scalar);
+			m_triggerPosition = new ScalarResultCell(ISDB, "triggerPos", UnitsType.None);
 			m_triggerPosition.Savable = false;
 			AddChild(m_triggerPosition);
 
-            m_allPulsesTimeWindow = new ScalarResultCell(ISDB, "allPulsesTimeWindow", UnitsType.Scalar);
+            m_allPulsesTimeWindow = new ScalarResultCell(ISDB, "allPulsesTimeWindow", UnitsType.None);
             m_allPulsesTimeWindow.Savable = false;
             AddChild(m_allPulsesTimeWindow);
 

@@ -180,7 +180,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         protected override AvailableMarkerCapabilities MarkerSearchSupport
         {
-            get { return AvailableMarkerCapabilities.MaximumAndMinimum; }
+            get { return AvailableMarkerCapabilities.MinimumMaximum; }
         }
         #endregion
 
@@ -536,7 +536,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             left = (xL + xR) / 2.0 - (xR - xL) * 5.0 / 2.0;
             right = (xL + xR) / 2.0 + (xR - xL) * 5.0 / 2.0;
-            IScalarResult cycleFrxRate = trainResults.GetResult(resultType, StatisticsType.Average);
+            IScalarResult cycleFrxRate = trainResults.GetResult(resultType, StatisticsType.Avg);
             if (cycleFrxRate != null)
             {
                 width = cycleFrxRate.Value * 5.0 / 2.0;

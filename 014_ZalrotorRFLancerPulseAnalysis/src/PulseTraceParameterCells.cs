@@ -182,13 +182,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 INumericParameter result = null;
                 switch (VerticalScalingOffsetMode)
                 {
-                    case Zalrotor.RF.RSA.Shared.OffsetMode.Bottom:
+                    case Zalrotor.RF.RSA.Shared.OffsetMode.Beginning:
                         result = BottomOfGraph;
                         break;
-                    case Zalrotor.RF.RSA.Shared.OffsetMode.Top:
+                    case Zalrotor.RF.RSA.Shared.OffsetMode.End:
                         result = TopOfGraph;
                         break;
-                    case Zalrotor.RF.RSA.Shared.OffsetMode.Middle:
+                    case Zalrotor.RF.RSA.Shared.OffsetMode.Mid:
                         result = MidGraph;
                         break;
                 }
@@ -299,7 +299,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 0,
                 0,
                 0,
-                UnitsType.Hertz,
+                UnitsType.Hz,
                 12);
 
             // The update function reapplies vertical scaling when the result type changes by
@@ -339,8 +339,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             NumericCell lengthRequestedCell = new NumericCell(ISDB, name + "lengthRequested", 0.00001m, 0.00001m);
             lengthRequestedCell.Savable = false;
             AddChild(lengthRequestedCell);
-            horizCells = new PulseHorizontalCells(ISDB, name, lengthRequestedCell, UnitsType.Second, 9);
-            horizCells.SetNumericDisplayAttributes(UnitsType.Second, MetricPrefix.Pico, RoundMode.Round, 3);
+            horizCells = new PulseHorizontalCells(ISDB, name, lengthRequestedCell, UnitsType.s, 9);
+            horizCells.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.p, RoundMode.Significant, 3);
             
             LinkCell link = new LinkCell(ISDB, "Link-" + name,
                 lengthRequestedCell, AnalysisParameters.AnalysisTiming.LengthRequested, 

@@ -11,7 +11,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
     public class StatisticsFftVerticalCells : PulseNonPowerVerticalCells
     {
         public StatisticsFftVerticalCells(InstrumentStateDatabase db, string name)
-            : base(db, name, 0m, 1000000000000m, 0.000000000001m, 1000000000000m, UnitsType.Default, 12)
+            : base(db, name, 0m, 1000000000000m, 0.000000000001m, 1000000000000m, UnitsType.None, 12)
         {
         }
     }

@@ -97,10 +97,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             m_system = system;
             m_waveform = new ImplicitXWaveform( 0, false );
-            m_waveform.YUnitsInternal = UnitsType.Unitless;
+            m_waveform.YUnitsInternal = UnitsType.None;
 
             m_fftWaveform = new ImplicitXWaveform( 0, false );
-            m_fftWaveform.YUnitsInternal = UnitsType.Unitless;
+            m_fftWaveform.YUnitsInternal = UnitsType.None;
         }
 
         public IStatisticsParameters Parameters
@@ -244,7 +244,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // every search.
             if( m_plotType == PulseStatisticsPlotType.Trend )
             {
-                this.SetMarkerSearchSupport( AvailableMarkerCapabilities.Value );
+                this.SetMarkerSearchSupport( AvailableMarkerCapabilities.MinimumMaximum );
             }
             else
             {

@@ -131,7 +131,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             offsetMode = m_powerVerticalCells.OffsetMode;
                             break;
                         default:
-                            offsetMode = OffsetMode.Bottom;
+                            offsetMode = OffsetMode.Beginning;
                             break;
                     }
                 }
@@ -146,9 +146,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 var param = default(INumericParameter);
                 switch (VerticalScalingOffsetMode)
                 {
-                    case OffsetMode.Bottom: param = BottomOfGraph; break;
-                    case OffsetMode.Top: param = TopOfGraph; break;
-                    case OffsetMode.Center: param = MidGraph; break;
+                    case OffsetMode.Beginning: param = BottomOfGraph; break;
+                    case OffsetMode.End: param = TopOfGraph; break;
+                    case OffsetMode.Mid: param = MidGraph; break;
                 }
                 return param;
             }
@@ -215,15 +215,15 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // whole numbers with no prefix and no decimals.
             m_trendHorizontalCells = new PulseHorizontalCells(ISDB, "horizParams", 1, 
                                                               PulseParameterCells.MaxNumberPulses,
-                                                              UnitsType.Default, 0);
+                                                              UnitsType.None, 0);
             m_trendHorizontalCells.IntegerMode = true;
-            m_trendHorizontalCells.SetNumericDisplayAttributes(UnitsType.Default, MetricPrefix.Unit, RoundMode.SI, 0);
+            m_trendHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 0);
             AddChild(m_trendHorizontalCells);
 
             // The spectrum axis is in seconds, from 1 to 120e6, shown in nanoseconds with three
             // decimals.
-            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120e6m, UnitsType.Seconds, 3);
-            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.Seconds, MetricPrefix.Nano, RoundMode.Auto, 3);
+            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120e6m, UnitsType.s, 3);
+            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.n, RoundMode.Significant, 3);
             AddChild(m_fftHorizontalCells);
 
             m_powerVerticalCells = new PulsePowerVerticalCells(ISDB, "vertParams", Analysis.ID);
@@ -231,7 +231,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             // The ranges start at zero; ChangeVerticalScaling sets the real ones for the current
             // result type.
-            m_nonPowerVerticalCells = new PulseNonPowerVerticalCells(ISDB, "nonPwrVertParams", 0, 0, 0, 0, UnitsType.Default, 12);
+            m_nonPowerVerticalCells = new PulseNonPowerVerticalCells(ISDB, "nonPwrVertParams", 0, 0, 0, 0, UnitsType.None, 12);
             m_nonPowerVerticalCells.UpdateFunction=UpdateNonPowerVerticalCells;
             AddChild(m_nonPowerVerticalCells);
 
@@ -363,7 +363,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                                         out prefix, out units, out round, out precision,out offsetMode);
             // Non-power scaling is always anchored at the bottom, whatever offset mode
             // GetVerticalScaling reports for the result type.
-            m_nonPowerVerticalCells.Mode = OffsetMode.Bottom;
+            m_nonPowerVerticalCells.Mode = OffsetMode.Beginning;
             m_nonPowerVerticalCells.SetRanges(topOfGraph, bottomOfGraph, dBpDiv, midGraph);
             m_nonPowerVerticalCells.SetNumericDisplayAttributes( units, prefix, round, precision);
         }

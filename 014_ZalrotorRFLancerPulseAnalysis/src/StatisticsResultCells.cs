@@ -66,10 +66,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis{
             // Trend trace: unspecified absolute units, no metric prefix, 3 digits with
             // half-to-even rounding.
             s_resultInfos[Trace1Index] = new ResultLimitInformation(id,
-                string.Empty, Trace1Index, new DisplayAttributes("Trend", UnitsType.UnspecifiedAbsolute, MetricPrefix.NoMetricPrefix, RoundMode.HalfToEven, 3));
+                string.Empty, Trace1Index, new DisplayAttributes("Trend", UnitsType.None, MetricPrefix.None, RoundMode.Significant, 3));
             // FFT trace: power units, otherwise the same display format as the trend.
             s_resultInfos[Trace2Index] = new ResultLimitInformation(id,
-                string.Empty, Trace2Index, new DisplayAttributes("FFT", UnitsType.Power, MetricPrefix.NoMetricPrefix, RoundMode.HalfToEven, 3));
+                string.Empty, Trace2Index, new DisplayAttributes("FFT", UnitsType.W, MetricPrefix.None, RoundMode.Significant, 3));
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis{
             // Starts empty; Y units begin as unspecified absolute to match the trend display
             // attributes.
             ImplicitXWaveform waveform = new ImplicitXWaveform(0, false);
-            waveform.YUnitsInternal = UnitsType.UnspecifiedAbsolute;
+            waveform.YUnitsInternal = UnitsType.None;
             // Trend trace uses time as its marker X domain and is bound to the trend trace
             // parameters.
             m_trace = new WaveformCell(ISDB,
@@ -247,12 +247,12 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis{
             // The FFT waveform's internal units are unspecified absolute, while its display
             // attributes declare power.
             ImplicitXWaveform waveformFft = new ImplicitXWaveform(0, false);
-            waveformFft.YUnitsInternal = UnitsType.UnspecifiedAbsolute;
+            waveformFft.YUnitsInternal = UnitsType.None;
             // FFT trace uses frequency as its marker X domain, matching the plot's XDomain.
             m_traceFft = new WaveformCell(ISDB,
                 "traceFft", waveformFft, MarkerX.Frequency,
                 m_paramCells.Traces.TraceFft, s_resultInfos[Trace2Index]);
-            m_traceFft.SetXDisplayAttributes(new DisplayAttributes(string.Empty, default(UnitsType), MetricPrefix.NoMetricPrefix, RoundMode.HalfToEven, 3));
+            m_traceFft.SetXDisplayAttributes(new DisplayAttributes(string.Empty, default(UnitsType), MetricPrefix.None, RoundMode.Significant, 3));
             m_traceFft.SetYDisplayAttributes(s_resultInfos[Trace2Index].ResultAttributes);
             m_traceFft.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(m_traceFft);

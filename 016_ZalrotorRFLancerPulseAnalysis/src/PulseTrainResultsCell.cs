@@ -21,7 +21,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             #region Protected Members
 
-            protected UnitsType m_internalUnits = UnitsType.UNITLESS;
+            protected UnitsType m_internalUnits = UnitsType.None;
             protected ScalarResultCell m_max;
             protected ScalarResultCell m_min;
             protected ScalarResultCell m_avg;
@@ -54,7 +54,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 PulseResultType resultType, ResultLimitInformation info)
                 : base(db, name)
             {
-                Initialize(resultType, UnitsType.UNITLESS, info);
+                Initialize(resultType, UnitsType.None, info);
             }
 
             /// <summary>
@@ -293,7 +293,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             PulseTrainResult cell = new PulseTrainResult(ISDB, "avgOn", PulseResultType.AvgON, UnitsType.W);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgON),
-                UnitsType.W, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.W, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             cell.InitializeDynamicUnits(converter);
 
@@ -303,7 +303,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             cell = new PulseTrainResult(ISDB, "pkPower", PulseResultType.PkPower, UnitsType.W);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPower),
-                UnitsType.W, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.W, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             cell.InitializeDynamicUnits(converter);
 
@@ -313,159 +313,159 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             cell = new AvgTxPulseTrainResult(ISDB, "avgTx", PulseResultType.AvgTx, UnitsType.W);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.AvgTx),
-                UnitsType.W, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.W, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             cell.InitializeDynamicUnits(converter);
 
             AddChild(cell);
             m_results.Add(PulseResultType.AvgTx, cell);
 
-            cell = new PulseTrainResult(ISDB, "dutyRatio", PulseResultType.DutyRatio, UnitsType.UNITLESS);
+            cell = new PulseTrainResult(ISDB, "dutyRatio", PulseResultType.DutyRatio, UnitsType.None);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyRatio),
-                UnitsType.UNITLESS, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.None, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.DutyRatio, cell);
 
-            cell = new PulseTrainResult(ISDB, "dutyPct", PulseResultType.DutyPct, UnitsType.PERCENT);
+            cell = new PulseTrainResult(ISDB, "dutyPct", PulseResultType.DutyPct, UnitsType.Percent);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.DutyPct),
-                UnitsType.PERCENT, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.DutyPct, cell);
 
-            cell = new PulseTrainResult(ISDB, "width", PulseResultType.Width, UnitsType.TIME);
+            cell = new PulseTrainResult(ISDB, "width", PulseResultType.Width, UnitsType.s);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Width),
-                UnitsType.TIME, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.Width, cell);
 
-            cell = new PulseTrainResult(ISDB, "repRate", PulseResultType.RepRate, UnitsType.FREQUENCY);
+            cell = new PulseTrainResult(ISDB, "repRate", PulseResultType.RepRate, UnitsType.Hz);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepRate),
-                UnitsType.FREQUENCY, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.RepRate, cell);
 
-            cell = new PulseTrainResult(ISDB, "repInt", PulseResultType.RepInt, UnitsType.TIME);
+            cell = new PulseTrainResult(ISDB, "repInt", PulseResultType.RepInt, UnitsType.s);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RepInt),
-                UnitsType.TIME, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.RepInt, cell);
 
-            cell = new PulseTrainResult(ISDB, "rise", PulseResultType.Rise, UnitsType.TIME);
+            cell = new PulseTrainResult(ISDB, "rise", PulseResultType.Rise, UnitsType.s);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Rise),
-                UnitsType.TIME, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.Rise, cell);
 
-            cell = new PulseTrainResult(ISDB, "fall", PulseResultType.Fall, UnitsType.TIME);
+            cell = new PulseTrainResult(ISDB, "fall", PulseResultType.Fall, UnitsType.s);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Fall),
-                UnitsType.TIME, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.Fall, cell);
 
-            m_rippleV = new RipplePulseTrainResult(ISDB, "rippleV", PulseResultType.Ripple, UnitsType.PERCENT, UnitsType.W);
+            m_rippleV = new RipplePulseTrainResult(ISDB, "rippleV", PulseResultType.Ripple, UnitsType.Percent, UnitsType.W);
 
             m_rippleV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple),
-                UnitsType.PERCENT, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(m_rippleV);
 
-            m_rippleW = new RipplePulseTrainResult(ISDB, "rippleW", PulseResultType.Ripple, UnitsType.PERCENT, UnitsType.V);
+            m_rippleW = new RipplePulseTrainResult(ISDB, "rippleW", PulseResultType.Ripple, UnitsType.Percent, UnitsType.V);
 
             m_rippleW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple),
-                UnitsType.PERCENT, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(m_rippleW);
 
-            cell = new PulseTrainResult(ISDB, "droop", PulseResultType.Droop, UnitsType.PERCENT);
+            cell = new PulseTrainResult(ISDB, "droop", PulseResultType.Droop, UnitsType.Percent);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Droop),
-                UnitsType.PERCENT, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.Droop, cell);
 
-            cell = new PulseTrainResult(ISDB, "ppPhase", PulseResultType.PpPhase, UnitsType.PHASE);
+            cell = new PulseTrainResult(ISDB, "ppPhase", PulseResultType.PpPhase, UnitsType.deg);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpPhase),
-                UnitsType.PHASE, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.PpPhase, cell);
 
-            cell = new PulseTrainResult(ISDB, "ppFreq", PulseResultType.PpFreq, UnitsType.FREQUENCY);
+            cell = new PulseTrainResult(ISDB, "ppFreq", PulseResultType.PpFreq, UnitsType.Hz);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PpFreq),
-                UnitsType.FREQUENCY, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.PpFreq, cell);
 
-            cell = new PulseTrainResult(ISDB, "rmsFreqErr", PulseResultType.RMSFreqErr, UnitsType.FREQUENCY);
+            cell = new PulseTrainResult(ISDB, "rmsFreqErr", PulseResultType.RMSFreqErr, UnitsType.Hz);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSFreqErr),
-                UnitsType.FREQUENCY, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.RMSFreqErr, cell);
 
-            cell = new PulseTrainResult(ISDB, "pkFreqErr", PulseResultType.PkFreqErr, UnitsType.FREQUENCY);
+            cell = new PulseTrainResult(ISDB, "pkFreqErr", PulseResultType.PkFreqErr, UnitsType.Hz);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkFreqErr),
-                UnitsType.FREQUENCY, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.PkFreqErr, cell);
 
-            cell = new PulseTrainResult(ISDB, "rmsPhsErr", PulseResultType.RMSPhaseErr, UnitsType.PHASE);
+            cell = new PulseTrainResult(ISDB, "rmsPhsErr", PulseResultType.RMSPhaseErr, UnitsType.deg);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.RMSPhaseErr),
-                UnitsType.PHASE, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.RMSPhaseErr, cell);
 
-            cell = new PulseTrainResult(ISDB, "pkPhsErr", PulseResultType.PkPhaseErr, UnitsType.PHASE);
+            cell = new PulseTrainResult(ISDB, "pkPhsErr", PulseResultType.PkPhaseErr, UnitsType.deg);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PkPhaseErr),
-                UnitsType.PHASE, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.PkPhaseErr, cell);
 
-            cell = new PulseTrainResult(ISDB, "freqDev", PulseResultType.FreqDev, UnitsType.FREQUENCY);
+            cell = new PulseTrainResult(ISDB, "freqDev", PulseResultType.FreqDev, UnitsType.Hz);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.FreqDev),
-                UnitsType.FREQUENCY, MetricPrefix.AUTO, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.FreqDev, cell);
 
-            cell = new PulseTrainResult(ISDB, "phsDev", PulseResultType.PhaseDev, UnitsType.PHASE);
+            cell = new PulseTrainResult(ISDB, "phsDev", PulseResultType.PhaseDev, UnitsType.deg);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.PhaseDev),
-                UnitsType.PHASE, MetricPrefix.NONE, RoundMode.RSA_3_SIG_DIG_SEL_DECPLACE, 4));
+                UnitsType.deg, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(cell);
             m_results.Add(PulseResultType.PhaseDev, cell);
 
-            cell = new PulseTrainResult(ISDB, "time", PulseResultType.Time, UnitsType.TIME);
+            cell = new PulseTrainResult(ISDB, "time", PulseResultType.Time, UnitsType.s);
 
             cell.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Time),
-                UnitsType.TIME, MetricPrefix.AUTO, RoundMode.RSA_NUM_DSPY_DIG, -9));
+                UnitsType.s, MetricPrefix.Auto, RoundMode.Fixed, -9));
 
             // Unlike its siblings, this time result does not inherit the parent's save-subset
             // membership; it is assigned to the analysis configuration subset.
@@ -474,14 +474,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(cell);
             m_results.Add(PulseResultType.Time, cell);
 
-            m_freqError = new ScalarResultCell(ISDB, "freqErr", UnitsType.FREQUENCY);
+            m_freqError = new ScalarResultCell(ISDB, "freqErr", UnitsType.Hz);
             // Frequency error, pulse count and on-threshold are live readings and are excluded
             // from saving.
             m_freqError.Savable = false;
 
             AddChild(m_freqError);
 
-            m_cumPulses = new ScalarResultCell(ISDB, "cumPls", UnitsType.UNITLESS);
+            m_cumPulses = new ScalarResultCell(ISDB, "cumPls", UnitsType.None);
             m_cumPulses.Savable = false;
 
             AddChild(m_cumPulses);
@@ -834,7 +834,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 // Same ordering rule as the other constructor: assign first, then Initialize.
                 m_powerUnits = powerUnits;
 
-                Initialize(resultType, UnitsType.UNITLESS, info);
+                Initialize(resultType, UnitsType.None, info);
             }
 
             #endregion

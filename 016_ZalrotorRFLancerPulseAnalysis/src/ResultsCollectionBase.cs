@@ -33,9 +33,6 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         Avg,
         Min,
         Max,
-        Minimum = Min,
-        Maximum = Max,
-        Average = Avg,
     }
 
 }  // namespace zalrotor.rf.lancer.pulseanalysis

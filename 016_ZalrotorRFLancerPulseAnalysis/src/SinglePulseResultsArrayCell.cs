@@ -59,49 +59,49 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Only the power results use the converter so they can switch units; ratio, time,
             // frequency and angle results keep fixed units.
             IUnitsConverter converter = new AmplitudeConverter();
-            ScalarResultArrayCell resultCell = new ScalarResultArrayCell(this.ISDB, "avgOn", UnitsType.Power);
+            ScalarResultArrayCell resultCell = new ScalarResultArrayCell(this.ISDB, "avgOn", UnitsType.W);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.AvgON),
-                    UnitsType.Power,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.W,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             resultCell.InitializeDynamicUnits(converter);
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.AvgON, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "pkPower", UnitsType.Power);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "pkPower", UnitsType.W);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PkPower),
-                    UnitsType.Power,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.W,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             resultCell.InitializeDynamicUnits(converter);
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PkPower, resultCell);
 
-            resultCell = new AverageTxResultArrayCell(this.ISDB, "avgTx", UnitsType.Power);
+            resultCell = new AverageTxResultArrayCell(this.ISDB, "avgTx", UnitsType.W);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.AvgTx),
-                    UnitsType.Power,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.W,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             resultCell.InitializeDynamicUnits(converter);
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.AvgTx, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "dutyRatio", UnitsType.Ratio);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "dutyRatio", UnitsType.None);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.DutyRatio),
-                    UnitsType.Ratio,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    UnitsType.None,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.DutyRatio, resultCell);
@@ -111,63 +111,63 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.DutyPct),
                     UnitsType.Percent,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.DutyPct, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "width", UnitsType.Time);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "width", UnitsType.s);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Width),
-                    UnitsType.Time,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.s,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.Width, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "repRate", UnitsType.Frequency);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "repRate", UnitsType.Hz);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.RepRate),
-                    UnitsType.Frequency,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.Hz,
+                    MetricPrefix.Auto,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.RepRate, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "repInt", UnitsType.Time);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "repInt", UnitsType.s);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.RepInt),
-                    UnitsType.Time,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.s,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.RepInt, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "rise", UnitsType.Time);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "rise", UnitsType.s);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Rise),
-                    UnitsType.Time,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.s,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.Rise, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "fall", UnitsType.Time);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "fall", UnitsType.s);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Fall),
-                    UnitsType.Time,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.s,
+                    MetricPrefix.m,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.Fall, resultCell);
@@ -177,8 +177,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Ripple),
                     UnitsType.Percent,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(this.m_rippleCell);
             this.m_results.Add(PulseResultType.Ripple, this.m_rippleCell);
@@ -188,107 +188,107 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Droop),
                     UnitsType.Percent,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.Droop, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "ppPhase", UnitsType.Angle);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "ppPhase", UnitsType.deg);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PpPhase),
-                    UnitsType.Angle,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    UnitsType.deg,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PpPhase, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "ppFreq", UnitsType.Frequency);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "ppFreq", UnitsType.Hz);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PpFreq),
-                    UnitsType.Frequency,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.Hz,
+                    MetricPrefix.Auto,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PpFreq, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "rmsFreqErr", UnitsType.Frequency);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "rmsFreqErr", UnitsType.Hz);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.RMSFreqErr),
-                    UnitsType.Frequency,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.Hz,
+                    MetricPrefix.Auto,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.RMSFreqErr, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "pkFreqErr", UnitsType.Frequency);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "pkFreqErr", UnitsType.Hz);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PkFreqErr),
-                    UnitsType.Frequency,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.Hz,
+                    MetricPrefix.Auto,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PkFreqErr, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "rmsPhsErr", UnitsType.Angle);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "rmsPhsErr", UnitsType.deg);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.RMSPhaseErr),
-                    UnitsType.Angle,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    UnitsType.deg,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.RMSPhaseErr, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "pkPhsErr", UnitsType.Angle);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "pkPhsErr", UnitsType.deg);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PkPhaseErr),
-                    UnitsType.Angle,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    UnitsType.deg,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PkPhaseErr, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "freqDev", UnitsType.Frequency);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "freqDev", UnitsType.Hz);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.FreqDev),
-                    UnitsType.Frequency,
-                    MetricPrefix.milli,
-                    RoundMode.ToEven,
+                    UnitsType.Hz,
+                    MetricPrefix.Auto,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.FreqDev, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "phsDev", UnitsType.Angle);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "phsDev", UnitsType.deg);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.PhaseDev),
-                    UnitsType.Angle,
-                    MetricPrefix.none,
-                    RoundMode.ToEven,
+                    UnitsType.deg,
+                    MetricPrefix.None,
+                    RoundMode.Significant,
                     4));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.PhaseDev, resultCell);
 
-            resultCell = new ScalarResultArrayCell(this.ISDB, "time", UnitsType.Time);
+            resultCell = new ScalarResultArrayCell(this.ISDB, "time", UnitsType.s);
             resultCell.SetDisplayAttributes(
                 new DisplayAttributes(
                     AttributedEnum.ToString(PulseResultType.Time),
-                    UnitsType.Time,
-                    MetricPrefix.milli,
-                    RoundMode.Truncate,
+                    UnitsType.s,
+                    MetricPrefix.m,
+                    RoundMode.Fixed,
                     -9));
             this.AddChild(resultCell);
             this.m_results.Add(PulseResultType.Time, resultCell);
@@ -997,7 +997,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // Stored values are in the internal power units and are converted to the currently
             // selected power units.
             return (float)(float)
-                AmplitudeConverter.convert(RSAMath.SafeConvert(val), UnitsType.Power, this.m_powerUnits);
+                AmplitudeConverter.convert(RSAMath.SafeConvert(val), UnitsType.W, this.m_powerUnits);
         }
 
         public class RippleScalarResultArrayCell : ScalarResultArrayCell
@@ -1437,7 +1437,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // actually written.
             int maxCount = this.GetMaxWaveformCount(startSample, startFragment, endSample, endFragment);
             waveform.SetCount(maxCount);
-            waveform.SetYUnits(UnitsType.Power);
+            waveform.SetYUnits(UnitsType.W);
             int count = 0;
             try
             {
@@ -1490,8 +1490,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                             float value = vector.Vector[firstTrueIndex + subItem];
                             float convertedValue = (float)(float)AmplitudeConverter.convert(
                                 RSAMath.SafeConvert(value),
-                                UnitsType.Power,
-                                UnitsType.MilliWatts);
+                                UnitsType.W,
+                                UnitsType.W);
 
                             // Samples whose power converts to exactly 0 mW are drawn as invalid
                             // points, so they leave a gap instead of plotting a value.

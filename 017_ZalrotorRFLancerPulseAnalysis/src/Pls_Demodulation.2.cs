@@ -298,21 +298,21 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             details.RefLevelsForPulseWidthValid = MapStatus(!float.IsNaN(riseRef) && !float.IsNaN(fallRef), false);
 
             bool timingValid = timing == PulseValueStatus.Valid;
-            SetScalar(ref scalars.OnAmplitude, p->OnPower, UnitsType.Power, true);
-            SetScalar(ref scalars.PeakAmplitude, p->PeakPower, UnitsType.Power, true);
-            SetScalar(ref scalars.PulseWidthTime, p->Width, UnitsType.Time, timingValid);
-            SetScalar(ref scalars.RiseTime, p->RiseTime, UnitsType.Time, timingValid);
-            SetScalar(ref scalars.FallTime, p->FallTime, UnitsType.Time, timingValid);
+            SetScalar(ref scalars.OnAmplitude, p->OnPower, UnitsType.W, true);
+            SetScalar(ref scalars.PeakAmplitude, p->PeakPower, UnitsType.W, true);
+            SetScalar(ref scalars.PulseWidthTime, p->Width, UnitsType.s, timingValid);
+            SetScalar(ref scalars.RiseTime, p->RiseTime, UnitsType.s, timingValid);
+            SetScalar(ref scalars.FallTime, p->FallTime, UnitsType.s, timingValid);
             SetScalar(ref scalars.TopRippleV, p->RippleV, UnitsType.Percent, Tag(p->Top));
             SetScalar(ref scalars.TopRippleW, p->RippleW, UnitsType.Percent, Tag(p->Top));
             SetScalar(ref scalars.Droop, p->Droop, UnitsType.Percent, Tag(p->Top));
-            SetScalar(ref scalars.RMSFreqErr, p->RmsFreqErr, UnitsType.Frequency, Tag(p->Frequency));
-            SetScalar(ref scalars.PkFreqErr, p->PkFreqErr, UnitsType.Frequency, Tag(p->Frequency));
-            SetScalar(ref scalars.RMSPhaseErr, p->RmsPhaseErr * RadToDeg, UnitsType.Angle, Tag(p->Phase));
-            SetScalar(ref scalars.PkPhaseErr, p->PkPhaseErr * RadToDeg, UnitsType.Angle, Tag(p->Phase));
-            SetScalar(ref scalars.FreqDeviation, p->FreqDev, UnitsType.Frequency, Tag(p->Frequency));
-            SetScalar(ref scalars.PhaseDeviation, p->PhaseDev * RadToDeg, UnitsType.Angle, Tag(p->Phase));
-            SetScalar(ref scalars.Time, details.Rise50percent, UnitsType.Time, timingValid);
+            SetScalar(ref scalars.RMSFreqErr, p->RmsFreqErr, UnitsType.Hz, Tag(p->Frequency));
+            SetScalar(ref scalars.PkFreqErr, p->PkFreqErr, UnitsType.Hz, Tag(p->Frequency));
+            SetScalar(ref scalars.RMSPhaseErr, p->RmsPhaseErr * RadToDeg, UnitsType.deg, Tag(p->Phase));
+            SetScalar(ref scalars.PkPhaseErr, p->PkPhaseErr * RadToDeg, UnitsType.deg, Tag(p->Phase));
+            SetScalar(ref scalars.FreqDeviation, p->FreqDev, UnitsType.Hz, Tag(p->Frequency));
+            SetScalar(ref scalars.PhaseDeviation, p->PhaseDev * RadToDeg, UnitsType.deg, Tag(p->Phase));
+            SetScalar(ref scalars.Time, details.Rise50percent, UnitsType.s, timingValid);
             if (train)
             {
                 scalars.AverageTXAmplitude.Status = PulseValueStatus.Incomplete;
@@ -325,13 +325,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 return;
             }
             DSPL.SinglePulseResultStateTag rep = Tag(p->Repetition);
-            SetScalar(ref scalars.RepetitionInt, p->RepInterval, UnitsType.Time, rep);
-            SetScalar(ref scalars.RepetitionRate, p->RepInterval > 0 ? 1.0 / p->RepInterval : 0, UnitsType.Frequency, rep);
-            SetScalar(ref scalars.AverageTXAmplitude, p->AvgTxPower, UnitsType.Power, rep);
-            SetScalar(ref scalars.DutyCycle, p->DutyRatio, UnitsType.Ratio, Tag(p->Duty));
+            SetScalar(ref scalars.RepetitionInt, p->RepInterval, UnitsType.s, rep);
+            SetScalar(ref scalars.RepetitionRate, p->RepInterval > 0 ? 1.0 / p->RepInterval : 0, UnitsType.Hz, rep);
+            SetScalar(ref scalars.AverageTXAmplitude, p->AvgTxPower, UnitsType.W, rep);
+            SetScalar(ref scalars.DutyCycle, p->DutyRatio, UnitsType.None, Tag(p->Duty));
             SetScalar(ref scalars.DutyCyclePct, p->DutyRatio * 100.0, UnitsType.Percent, Tag(p->Duty));
-            SetScalar(ref scalars.PulseToPulseCarrierPhase, p->PpPhase * RadToDeg, UnitsType.Angle, Tag(p->Phase));
-            SetScalar(ref scalars.PulseToPulseCarrierFreq, p->PpFreq, UnitsType.Frequency, Tag(p->Frequency));
+            SetScalar(ref scalars.PulseToPulseCarrierPhase, p->PpPhase * RadToDeg, UnitsType.deg, Tag(p->Phase));
+            SetScalar(ref scalars.PulseToPulseCarrierFreq, p->PpFreq, UnitsType.Hz, Tag(p->Frequency));
         }
 
         /// <summary>A level in the 50 % unit (volts or watts) as watts.</summary>
@@ -415,8 +415,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             float avgRepRate = repCount > 0 && repSum > 0 ? (float)(repCount / repSum) : -1f;
             train.SetArrayResultFullScale(avgRepRate > 0 ? avgRepRate / 2f : 0f);
             train.CumulativeNofPulses.SetValue(total, timeSpan);
-            train.OnThreshold.SetValue(DSPL.PulseTrain.ThresholdW(Demod), timeSpan, UnitsType.Power);
-            train.FrequencyError.SetValue(DSPL.PulseTrain.TrainFrequencyError(Demod), timeSpan, UnitsType.Frequency);
+            train.OnThreshold.SetValue(DSPL.PulseTrain.ThresholdW(Demod), timeSpan, UnitsType.W);
+            train.FrequencyError.SetValue(DSPL.PulseTrain.TrainFrequencyError(Demod), timeSpan, UnitsType.Hz);
 
             DSPL.SpectrumData* spectrum = DSPL.SpectrumData.New();
             try
@@ -434,7 +434,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     DSPL.SpectrumData.Compute(spectrum, values, values.Length);
                     SetStatisticsResults(train, type, timeSpan, units, min, max, avg, &spectrum->Bins, values.Length, avgRepRate);
                 }
-                foreach (UnitsType powerUnits in new UnitsType[] { UnitsType.Power, UnitsType.V })
+                foreach (UnitsType powerUnits in new UnitsType[] { UnitsType.W, UnitsType.V })
                 {
                     UnitsType units;
                     double[] values = Collect(all, PulseResultType.Ripple, out units, powerUnits);
@@ -466,13 +466,13 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private static double[] Collect(PulseScalars[] all, PulseResultType type, out UnitsType units)
         {
-            return Collect(all, type, out units, UnitsType.Power);
+            return Collect(all, type, out units, UnitsType.W);
         }
 
         private static double[] Collect(PulseScalars[] all, PulseResultType type, out UnitsType units, UnitsType powerUnits)
         {
             System.Collections.Generic.List<double> list = new System.Collections.Generic.List<double>();
-            units = UnitsType.Power;
+            units = UnitsType.W;
             foreach (PulseScalars s in all)
             {
                 PulseScalarValue v = Pick(s, type, powerUnits);

@@ -51,9 +51,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private unsafe void SetStatisticsResults(IPulseTrainResultsInternal train, PulseResultType resultType, AcquisitionTimeSpan timeSpan, UnitsType scalarUnits, float minVal, float maxVal, float avgVal, DSPL.VecReal32* fftVector, int count, float avgRepRate)
         {
-            SetScalarResult(train.GetResult(resultType, StatisticsType.Minimum), timeSpan, minVal, scalarUnits, count);
-            SetScalarResult(train.GetResult(resultType, StatisticsType.Maximum), timeSpan, maxVal, scalarUnits, count);
-            SetScalarResult(train.GetResult(resultType, StatisticsType.Average), timeSpan, avgVal, scalarUnits, count);
+            SetScalarResult(train.GetResult(resultType, StatisticsType.Min), timeSpan, minVal, scalarUnits, count);
+            SetScalarResult(train.GetResult(resultType, StatisticsType.Max), timeSpan, maxVal, scalarUnits, count);
+            SetScalarResult(train.GetResult(resultType, StatisticsType.Avg), timeSpan, avgVal, scalarUnits, count);
             CopyFFTArrayResult(fftVector, train.GetArrayResult(resultType), count);
             // The x scaling divides the average repetition rate by a value from the spectrum
             // vector. A non-positive rate passes -1 instead.
@@ -69,9 +69,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private unsafe void SetStatisticsResultsRipple(IPulseTrainResultsInternal train, AcquisitionTimeSpan timeSpan, UnitsType scalarUnits, UnitsType powerUnits, float minVal, float maxVal, float avgVal, DSPL.VecReal32* fftVector, int count, float avgRepRate)
         {
-            SetScalarResult(train.GetResultRipple(StatisticsType.Minimum, powerUnits), timeSpan, minVal, scalarUnits, count);
-            SetScalarResult(train.GetResultRipple(StatisticsType.Maximum, powerUnits), timeSpan, maxVal, scalarUnits, count);
-            SetScalarResult(train.GetResultRipple(StatisticsType.Average, powerUnits), timeSpan, avgVal, scalarUnits, count);
+            SetScalarResult(train.GetResultRipple(StatisticsType.Min, powerUnits), timeSpan, minVal, scalarUnits, count);
+            SetScalarResult(train.GetResultRipple(StatisticsType.Max, powerUnits), timeSpan, maxVal, scalarUnits, count);
+            SetScalarResult(train.GetResultRipple(StatisticsType.Avg, powerUnits), timeSpan, avgVal, scalarUnits, count);
             CopyFFTArrayResult(fftVector, train.GetArrayResultRipple(powerUnits), count);
             if (avgRepRate > 0f)
             {

@@ -464,7 +464,7 @@ namespace Zalrotor.RF.RSA.HI
 
             // Only radioButtonIndependent is wired to this handler, so unchecking it while the
             // other button becomes checked is what selects UseAnalysisTime.
-            SpectrumAnalysisTimeMode mode = radioButtonIndependent.Checked ? SpectrumAnalysisTimeMode.Independent : SpectrumAnalysisTimeMode.UseAnalysisTime;
+            SpectrumAnalysisTimeMode mode = radioButtonIndependent.Checked ? SpectrumAnalysisTimeMode.Independent : SpectrumAnalysisTimeMode.Common;
 
             parameters.AnalysisTiming.SpectrumMode.Value = mode;
 		}

@@ -113,13 +113,13 @@ namespace Zalrotor.RF.RSA.HI {
             plot.WorldCoordinatesChanged += new WorldCoordinatesChangedHandler(plot_WorldCoordinatesChanged);
 
             // X Axis Formatting (Frequency)
-			formatX.UnitsPrefix  = MetricPrefix.Mega;
-			formatX.RoundingMode = RoundMode.RoundHalfUp;
+			formatX.UnitsPrefix  = MetricPrefix.M;
+			formatX.RoundingMode = RoundMode.Significant;
 			formatX.NumberDigits = 3;
 
 			// Y Axis Formatting (Amplitude)
 			formatY.UnitsPrefix  = MetricPrefix.None;
-			formatY.RoundingMode = RoundMode.RoundHalfUp;
+			formatY.RoundingMode = RoundMode.Significant;
 			formatY.NumberDigits = 1;
 
 			UpdateReferenceComboBox();
@@ -911,7 +911,7 @@ namespace Zalrotor.RF.RSA.HI {
 
 							// adjust margin if neccesary
 							UnitsType units =
-								UnitsTypeHelper.IsLogaramithic(item.YUnits) ? UnitsType.Decibels : item.YUnits;
+								UnitsTypeHelper.IsLogaramithic(item.YUnits) ? UnitsType.dB : item.YUnits;
 
 							analysisParameters.AnalysisHIParameters.SetMaskEditorMarginUnits(
 									item.XUnits, item.XRange, units, item.YRange);
@@ -928,7 +928,7 @@ namespace Zalrotor.RF.RSA.HI {
             double span = acqSpan.Value;
             // The default mask is built from the current acquisition span and the reference level
             // in decibels.
-            mask.CreateDefault( span, refLevel.GetValue(UnitsType.Decibels) );
+            mask.CreateDefault( span, refLevel.GetValue(UnitsType.dB) );
 
             Filename = defaultFilename;
 		}

@@ -194,7 +194,7 @@ namespace Zalrotor.RF.RSA.HI
 
             private int number = -1;
 
-            WhichLimit type = WhichLimit.None;
+            WhichLimit type = WhichLimit.NA;
 
             /// <summary>
             /// Only x and yMaximum are copied into the editor's points; any other point fields are

@@ -135,7 +135,7 @@ namespace Zalrotor.RF.Lancer
             // RF Reference Level
             m_refLevel = new ReflevelCell(base.ISDB, "refLvl", 0m, 0m);
             m_refLevel.SaveSubsetMembership |= SaveSubset.Default;
-            m_refLevel.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.Amplitude);
+            m_refLevel.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
             // These starting increments apply until the first power-units change picks log or
             // linear policies.
             m_refLevel.InitIncrementSize(IncrementPolicySet.Auto, 1);
@@ -146,7 +146,7 @@ namespace Zalrotor.RF.Lancer
 
             // Power Units format
             m_powerUnits = new EnumCell<AnalysisPowerUnits>(base.ISDB, "powerUnits",
-                AnalysisPowerUnits.Dbm, AnalysisPowerUnits.Dbm);
+                AnalysisPowerUnits.dBm, AnalysisPowerUnits.dBm);
             m_powerUnits.SaveSubsetMembership |= SaveSubset.UnderlyingData;
             AddChild(m_powerUnits);
 
@@ -339,9 +339,9 @@ namespace Zalrotor.RF.Lancer
             {
                 AnalysisPowerUnits powerUnits = m_powerUnits.Value;
 
-                UnitsType units = UnitsType.Power;
+                UnitsType units = UnitsType.W;
                 MetricPrefix prefix = MetricPrefix.None;
-                RoundMode round = RoundMode.RoundSignificant;
+                RoundMode round = RoundMode.Significant;
                 int digits = 0;
 
                 PowerUnitsFormatHelper.GetFormatParameters(powerUnits,
@@ -366,9 +366,9 @@ namespace Zalrotor.RF.Lancer
             {
                 // We must round at 6 digits here so that the link cells do not set float values
                 // that are really close to the integer/decimal boundary.
-                m_doubleFormatter.RoundingMode = RoundMode.RoundPlaces;
+                m_doubleFormatter.RoundingMode = RoundMode.Decimal;
                 m_doubleFormatter.NumberDigits = 6;
-                m_decimalFormatter.RoundingMode = RoundMode.RoundPlaces;
+                m_decimalFormatter.RoundingMode = RoundMode.Decimal;
                 m_decimalFormatter.NumberDigits = 6;
             }
 
@@ -938,16 +938,16 @@ namespace Zalrotor.RF.Lancer
         {
             m_refLevel.SetIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Step125);
             m_refLevel.SetIncrementPolicy(IncrementPolicySet.Auto, IncrPolicy.Step125);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Fixed, 1, UnitsType.Amplitude);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Auto, 0.1, UnitsType.Amplitude);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Fixed, 1, UnitsType.dBm);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Auto, 0.1, UnitsType.dBm);
         }
 
         private void SetLogIncrementPolicies()
         {
             m_refLevel.SetIncrementPolicy(IncrementPolicySet.Fixed, IncrPolicy.Standard1X);
             m_refLevel.SetIncrementPolicy(IncrementPolicySet.Auto, IncrPolicy.Standard1X);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Fixed, 10, UnitsType.Amplitude);
-            m_refLevel.SetIncrementSize(IncrementPolicySet.Auto, 1, UnitsType.Amplitude);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Fixed, 10, UnitsType.dBm);
+            m_refLevel.SetIncrementSize(IncrementPolicySet.Auto, 1, UnitsType.dBm);
         }
 
 		/// <summary>

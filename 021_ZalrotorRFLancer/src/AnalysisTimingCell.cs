@@ -24,7 +24,7 @@ namespace Zalrotor.RF.Lancer
                                   decimal defaultValue,
                                   EnumCell<AnalysisTimeUnits> unitsCell,
                                   NumericCell symbolRateCell)
-            : base(db, name, initialValue, defaultValue, UnitsType.Seconds)
+            : base(db, name, initialValue, defaultValue, UnitsType.s)
         {
             // Timing cells are always shown in whole symbols, never fractions of a symbol.
             const bool roundSymbols = true;

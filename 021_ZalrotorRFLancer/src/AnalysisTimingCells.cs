@@ -240,9 +240,9 @@ namespace Zalrotor.RF.Lancer
         #region Overrides of CompositeCell
         public override void CreateChildren()
         {
-            UnitsType units = UnitsType.Seconds;
-            MetricPrefix prefix = MetricPrefix.Nano;
-            RoundMode roundmode = RoundMode.Nearest;
+            UnitsType units = UnitsType.s;
+            MetricPrefix prefix = MetricPrefix.n;
+            RoundMode roundmode = RoundMode.Significant;
             int sigFigs = 3;
 
             m_analysisOffset = new NumericCell(ISDB, "anOffset", 0, 0);
@@ -322,8 +322,8 @@ namespace Zalrotor.RF.Lancer
                 SpectrumAnalysisTimeMode.Display, SpectrumAnalysisTimeMode.Display);
             AddChild(m_spectrumMode);
 
-            m_startReference = new EnumCell<TimingReference>(ISDB, "anStartRef", TimingReference.Start, TimingReference.Start);
-            m_startReference.Range = new TimingReference[] { TimingReference.Start, TimingReference.Trigger };
+            m_startReference = new EnumCell<TimingReference>(ISDB, "anStartRef", TimingReference.AcquisitionStart, TimingReference.AcquisitionStart);
+            m_startReference.Range = new TimingReference[] { TimingReference.AcquisitionStart, TimingReference.TriggerPoint };
             m_startReference.SetDisplayAttributes(string.Empty, "Analysis Start Reference");
             m_startReference.UpdateFunction = UpdateAnalysisStartReference;
             // Self-dependency makes the evaluator run when the start reference itself is set.
@@ -463,8 +463,8 @@ namespace Zalrotor.RF.Lancer
             if (ISDB.CellChangeReasonIncludes(m_analysisOffset, ChangeReason.Set) ||
                 ISDB.CellChangeReasonIncludes(m_analysisLengthActual, ChangeReason.Set))
             {
-                m_analysisStop.InternalSetValue(m_analysisOffset.GetValueDecimal(UnitsType.Seconds) +
-                    m_analysisLengthActual.GetValueDecimal(UnitsType.Seconds), false, IncrementPolicySet.User);
+                m_analysisStop.InternalSetValue(m_analysisOffset.GetValueDecimal(UnitsType.s) +
+                    m_analysisLengthActual.GetValueDecimal(UnitsType.s), false, IncrementPolicySet.User);
             }
         }
 
@@ -473,8 +473,8 @@ namespace Zalrotor.RF.Lancer
             if (ISDB.CellChangeReasonIncludes(m_spectrumOffset, ChangeReason.Set) ||
                 ISDB.CellChangeReasonIncludes(m_spectrumLengthActual, ChangeReason.Set))
             {
-                m_spectrumStop.InternalSetValue(m_spectrumOffset.GetValueDecimal(UnitsType.Seconds) +
-                    m_spectrumLengthActual.GetValueDecimal(UnitsType.Seconds), false, IncrementPolicySet.User);
+                m_spectrumStop.InternalSetValue(m_spectrumOffset.GetValueDecimal(UnitsType.s) +
+                    m_spectrumLengthActual.GetValueDecimal(UnitsType.s), false, IncrementPolicySet.User);
             }
         }
 
@@ -895,15 +895,15 @@ namespace Zalrotor.RF.Lancer
             double trigPositionPct = (double)trigPosn;
             switch (m_startReference.Value)
             {
-                case TimingReference.Start:
+                case TimingReference.AcquisitionStart:
                     changed = lengthChanged;
                     minAO = minAnlReq = 0.0;
                     minAnlReq = aqlAct;
-                    ano = m_analysisOffset.GetValue(UnitsType.Seconds);
-                    spano = m_spectrumOffset.GetValue(UnitsType.Seconds);
+                    ano = m_analysisOffset.GetValue(UnitsType.s);
+                    spano = m_spectrumOffset.GetValue(UnitsType.s);
                     break;
 
-                case TimingReference.Trigger:
+                case TimingReference.TriggerPoint:
                 case TimingReference.Auto:
                     // A trigger change only counts when the trigger lies strictly inside the
                     // record (0 < position < 100 percent); at the ends the trigger-relative ranges
@@ -911,15 +911,15 @@ namespace Zalrotor.RF.Lancer
                     changed = lengthChanged || (triggerChanged && (m_sourceSettings.TriggerPosition > 0 && m_sourceSettings.TriggerPosition < 100));
                     minAO = -trigPositionPct;
                     minAnlReq = aqlAct - trigPositionPct;
-                    ano = trigPositionPct + m_analysisOffset.GetValue(UnitsType.Seconds);
-                    spano = trigPositionPct + m_spectrumOffset.GetValue(UnitsType.Seconds);
+                    ano = trigPositionPct + m_analysisOffset.GetValue(UnitsType.s);
+                    spano = trigPositionPct + m_spectrumOffset.GetValue(UnitsType.s);
                     break;
 
                 default:
                     break;
             }
 
-            double preCharge = m_preCharge.GetValue(UnitsType.Seconds);
+            double preCharge = m_preCharge.GetValue(UnitsType.s);
             // determine if any ranges need to be set
             if (changed || m_refreshRequestedRanges)
             {
@@ -929,13 +929,13 @@ namespace Zalrotor.RF.Lancer
                 // One symbol is held back so at least one symbol of analysis length fits after the
                 // largest offset, and the bound never falls below m_minTime.
                 double analysisOffsetMin = Math.Max(minAnlReq - m_oneSymbol, m_minTime);
-                m_analysisOffset.SetRange(analysisOffsetMax, analysisOffsetMin, UnitsType.Seconds);
+                m_analysisOffset.SetRange(analysisOffsetMax, analysisOffsetMin, UnitsType.s);
                 // The auto offset is recomputed once the new range is in place, so it can widen
                 // the range again if needed.
                 SetAutoAnalysisOffset();
 
                 double spectrumOffsetMin = Math.Max(minAnlReq, m_minTime);
-                m_spectrumOffset.SetRange(minAO, spectrumOffsetMin, UnitsType.Seconds);
+                m_spectrumOffset.SetRange(minAO, spectrumOffsetMin, UnitsType.s);
                 // Cleared here so the range refresh asked for by range widening happens only once.
                 m_refreshRequestedRanges = false;
             }
@@ -950,7 +950,7 @@ namespace Zalrotor.RF.Lancer
                 // of 8.9 us; the max with one symbol keeps the range from inverting on short
                 // records.
                 double analysisLengthActualMax = aqlAct - ano - m_oneSymbol;
-                m_analysisLengthActual.SetRange(m_oneSymbol, Math.Max(analysisLengthActualMax, m_oneSymbol), UnitsType.Seconds);
+                m_analysisLengthActual.SetRange(m_oneSymbol, Math.Max(analysisLengthActualMax, m_oneSymbol), UnitsType.s);
 
                 // Re-applies the requested length so the actual value is clamped into the new
                 // range.
@@ -958,7 +958,7 @@ namespace Zalrotor.RF.Lancer
 
                 double spectrumLengthActualMax = aqlAct - spano;
 
-                m_spectrumLengthActual.SetRange(m_minTime, Math.Max(spectrumLengthActualMax, m_minTime), UnitsType.Seconds);
+                m_spectrumLengthActual.SetRange(m_minTime, Math.Max(spectrumLengthActualMax, m_minTime), UnitsType.s);
 
                 SetSpectrumLengthActualFromRequested();
             }
@@ -1032,7 +1032,7 @@ namespace Zalrotor.RF.Lancer
             if (m_analysisOffset.Auto)
             {
                 double newOffsetValue = 0.0;
-                if (m_startReference.Value == TimingReference.Start)
+                if (m_startReference.Value == TimingReference.AcquisitionStart)
                 {
                     newOffsetValue = m_preCharge.Value;
                 }
@@ -1114,16 +1114,16 @@ namespace Zalrotor.RF.Lancer
 
                 switch (m_startReference.Value)
                 {
-                    case TimingReference.Start:
+                    case TimingReference.AcquisitionStart:
                         if (m_sourceSettings != null)
                         {
                             maxASLength = m_sourceSettings.MaxAcquisitionLength;
-                            maxTPPct = m_analysisOffset.GetValue(UnitsType.Seconds);
-                            maxSPLength = m_spectrumOffset.GetValue(UnitsType.Seconds);
+                            maxTPPct = m_analysisOffset.GetValue(UnitsType.s);
+                            maxSPLength = m_spectrumOffset.GetValue(UnitsType.s);
                         }
                         break;
 
-                    case TimingReference.Trigger:
+                    case TimingReference.TriggerPoint:
                     case TimingReference.Auto:
                         {
                             if (m_sourceSettings != null)
@@ -1140,8 +1140,8 @@ namespace Zalrotor.RF.Lancer
                                 // Converts the trigger percent to the time before the trigger in a
                                 // maximum-length record and adds the offset. Example: 1 ms
                                 // maximum, 25 percent trigger, offset 10 us gives 260 us.
-                                maxTPPct = (maxASLength * trigPosn) + m_analysisOffset.GetValue(UnitsType.Seconds);
-                                maxSPLength = (maxASLength * trigPosn) + m_spectrumOffset.GetValue(UnitsType.Seconds);
+                                maxTPPct = (maxASLength * trigPosn) + m_analysisOffset.GetValue(UnitsType.s);
+                                maxSPLength = (maxASLength * trigPosn) + m_spectrumOffset.GetValue(UnitsType.s);
                             }
                         }
                         break;
@@ -1151,7 +1151,7 @@ namespace Zalrotor.RF.Lancer
                 {
                     if (cv)
                     {
-                        double precharge = m_preCharge.GetValue(UnitsType.Seconds);
+                        double precharge = m_preCharge.GetValue(UnitsType.s);
 
                         double oneSymbol = m_oneSymbol;
                         // A zero symbol period, from a missing or non-positive symbol rate, would
@@ -1159,7 +1159,7 @@ namespace Zalrotor.RF.Lancer
                         if (oneSymbol == 0.0)
                             oneSymbol = m_minTime;
 
-                        m_acqLength.SetRange(oneSymbol, maxASLength, UnitsType.Seconds);
+                        m_acqLength.SetRange(oneSymbol, maxASLength, UnitsType.s);
 
                         oneSymbol = m_oneSymbol;
                         if (oneSymbol == 0.0)
@@ -1170,12 +1170,12 @@ namespace Zalrotor.RF.Lancer
                         // the requested length never drops below one symbol.
                         double maxAnlReqValue = Math.Max(maxASLength - maxTPPct - precharge - m_oneSymbol, m_oneSymbol);
 
-                        m_analysisLengthRequested.SetRange(oneSymbol, maxAnlReqValue, UnitsType.Seconds);
+                        m_analysisLengthRequested.SetRange(oneSymbol, maxAnlReqValue, UnitsType.s);
 
                         // The spectrum request needs no precharge or symbol margin, only room
                         // after its offset.
                         double maxSpecanReqValue = Math.Max(maxASLength - maxSPLength, m_minTime);
-                        m_spectrumLengthRequested.SetRange(m_minTime, maxSpecanReqValue, UnitsType.Seconds);
+                        m_spectrumLengthRequested.SetRange(m_minTime, maxSpecanReqValue, UnitsType.s);
                     }
                 }
             }
@@ -1233,7 +1233,7 @@ namespace Zalrotor.RF.Lancer
             // zero.
             if (analAcqLen > 0.0)
             {
-                m_acqLength.SetValue(analAcqLen, UnitsType.Seconds);
+                m_acqLength.SetValue(analAcqLen, UnitsType.s);
                 SetSourceAcqLength();
             }
         }
@@ -1243,17 +1243,17 @@ namespace Zalrotor.RF.Lancer
             // The margin passed is two symbol periods; it is zero when the symbol rate is zero or
             // negative.
             return ComputeAcqLength(
-                m_analysisOffset.GetValue(UnitsType.Seconds),
-                m_analysisLengthRequested.GetValue(UnitsType.Seconds),
-                m_preCharge.GetValue(UnitsType.Seconds), m_oneSymbol * 2.0);
+                m_analysisOffset.GetValue(UnitsType.s),
+                m_analysisLengthRequested.GetValue(UnitsType.s),
+                m_preCharge.GetValue(UnitsType.s), m_oneSymbol * 2.0);
         }
 
         private double ComputeSpectrumAcqLength()
         {
             // Spectrum acquisitions add no precharge and no symbol margin.
             return ComputeAcqLength(
-                m_spectrumOffset.GetValue(UnitsType.Seconds),
-                m_spectrumLengthRequested.GetValue(UnitsType.Seconds),
+                m_spectrumOffset.GetValue(UnitsType.s),
+                m_spectrumLengthRequested.GetValue(UnitsType.s),
                 0.0, 0.0);
         }
 
@@ -1279,7 +1279,7 @@ namespace Zalrotor.RF.Lancer
                 {
                     // Trigger positions of exactly 0 or 1 are excluded because the formulas divide
                     // by trigPosn and by 1 - trigPosn.
-                    if (m_startReference.Value != TimingReference.Start && trigPosn != 0 && trigPosn != 1)
+                    if (m_startReference.Value != TimingReference.AcquisitionStart && trigPosn != 0 && trigPosn != 1)
                     {
                         // the 1.1 factor here gives the UUT a little more time to produce all
                         // of the data needed (particularly for upsampling applications).
@@ -1296,7 +1296,7 @@ namespace Zalrotor.RF.Lancer
                 {
                     // With a nonzero trigger position under a trigger reference, a position of
                     // exactly 1 leaves result at 0 because the divisor 1 - trigPosn would be zero.
-                    if (m_startReference.Value != TimingReference.Start && trigPosn != 0)
+                    if (m_startReference.Value != TimingReference.AcquisitionStart && trigPosn != 0)
                     {
                         if (trigPosn != 1)
                         {
@@ -1340,14 +1340,14 @@ namespace Zalrotor.RF.Lancer
 
         private void SetAnalysisLengthActualFromRequested()
         {
-            decimal value = m_analysisLengthRequested.GetValueDecimal(UnitsType.Seconds);
+            decimal value = m_analysisLengthRequested.GetValueDecimal(UnitsType.s);
 
             m_analysisLengthActual.InternalSetValue((value), false, IncrementPolicySet.User);
         }
 
         private void SetSpectrumLengthActualFromRequested()
         {
-            decimal value = m_spectrumLengthRequested.GetValueDecimal(UnitsType.Seconds);
+            decimal value = m_spectrumLengthRequested.GetValueDecimal(UnitsType.s);
 
             m_spectrumLengthActual.InternalSetValue((value), false, IncrementPolicySet.User);
         }
@@ -1377,7 +1377,7 @@ namespace Zalrotor.RF.Lancer
         /// </summary>
         private void SetSourceAcqLength()
         {
-            double val = m_acqLength.GetValue(UnitsType.Seconds);
+            double val = m_acqLength.GetValue(UnitsType.s);
             if (val > 0.0)
             {
                 m_sourceSettings.AcquisitionLength = val;

@@ -120,8 +120,8 @@ namespace Zalrotor.RF.Lancer
 
             // With no valid positive symbol rate the value goes through unconverted, so the units
             // label can change while the number stays in seconds.
-            if (originalUnits == UnitsType.Seconds
-               && targetUnits == UnitsType.Symbols)
+            if (originalUnits == UnitsType.s
+               && targetUnits == UnitsType.Sym)
             {
                 if (symbolRate > 0)
                 {
@@ -144,8 +144,8 @@ namespace Zalrotor.RF.Lancer
                     }
                 }
             }
-            else if (originalUnits == UnitsType.Symbols
-                     && targetUnits == UnitsType.Seconds
+            else if (originalUnits == UnitsType.Sym
+                     && targetUnits == UnitsType.s
                      && symbolRate > 0)
             {
                 if (m_roundSymbols)
@@ -349,7 +349,7 @@ namespace Zalrotor.RF.Lancer
                     int i = 0;
                     foreach (NumericCell cell in m_cells)
                     {
-                        if (cell.BaseUnits != UnitsType.Symbols)
+                        if (cell.BaseUnits != UnitsType.Sym)
                         {
                             // Stops at the first cell not in symbols, so cells after it are not
                             // carried over either.
@@ -363,7 +363,7 @@ namespace Zalrotor.RF.Lancer
                     i = 0;
                     foreach (NumericCell cell in m_cells)
                     {
-                        if (cell.BaseUnits != UnitsType.Symbols)
+                        if (cell.BaseUnits != UnitsType.Sym)
                         {
                             break;
                         }
@@ -426,7 +426,7 @@ namespace Zalrotor.RF.Lancer
         private void SetupCell(NumericCell cell)
         {
             // Seconds is the stored unit; symbols come only through Convert on this adaptor.
-            cell.InitializeDynamicUnits(this, UnitsType.Seconds);
+            cell.InitializeDynamicUnits(this, UnitsType.s);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The waveform cell being acted on.</param>
         private void SetupCell(WaveformCell cell)
         {
-            cell.InitializeDynamicXUnits(this, UnitsType.Seconds);
+            cell.InitializeDynamicXUnits(this, UnitsType.s);
         }
 
         /// <summary>
@@ -453,8 +453,8 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The numeric cell being acted on.</param>
         private void SetUnitsSeconds(NumericCell cell)
         {
-            cell.SetUnits(UnitsType.Seconds);
-            cell.SetNumericDisplayAttributes(UnitsType.Seconds, MetricPrefix.Femto, RoundMode.SignificantDigits, 3);
+            cell.SetUnits(UnitsType.s);
+            cell.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 3);
         }
 
         /// <summary>
@@ -464,8 +464,8 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The result cell being acted on.</param>
         private void SetUnitsSeconds(ScalarResultCell cell)
         {
-            cell.SetUnits(UnitsType.Seconds);
-            cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Seconds, MetricPrefix.Femto, RoundMode.SignificantDigits, 3));
+            cell.SetUnits(UnitsType.s);
+            cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 3));
         }
 
         /// <summary>
@@ -475,8 +475,8 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The waveform cell being acted on.</param>
         private void SetUnitsSeconds(WaveformCell cell)
         {
-            cell.SetXUnits(UnitsType.Seconds);  //WaveformCell attribute methods are unlike NumericCell, 
-            cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Seconds, MetricPrefix.Femto, RoundMode.SignificantDigits, 3));
+            cell.SetXUnits(UnitsType.s);  //WaveformCell attribute methods are unlike NumericCell, 
+            cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 3));
         }
         /// <summary>
         /// Sets the cell units to symbols based on the provided cell.
@@ -484,12 +484,12 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The numeric cell being acted on.</param>
         private void SetUnitsSymbols(NumericCell cell)
         {
-            cell.SetUnits(UnitsType.Symbols);
+            cell.SetUnits(UnitsType.Sym);
             // Writes the current value back in symbols so the cell's stored value goes through
             // Convert with the new units.
-            cell.InternalSetValueDecimal(cell.ValueDecimal, UnitsType.Symbols, false);
+            cell.InternalSetValueDecimal(cell.ValueDecimal, UnitsType.Sym, false);
             // Two significant digits in symbols against three in seconds.
-            cell.SetNumericDisplayAttributes(UnitsType.Symbols, MetricPrefix.Femto, RoundMode.SignificantDigits, 2);
+            cell.SetNumericDisplayAttributes(UnitsType.Sym, MetricPrefix.Auto, RoundMode.Significant, 2);
         }
 
         /// <summary>
@@ -499,8 +499,8 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell">The result cell being acted on.</param>
         private void SetUnitsSymbols(ScalarResultCell cell)
         {
-            cell.SetUnits(UnitsType.Symbols);
-            cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Symbols, MetricPrefix.Femto, RoundMode.SignificantDigits, 2));
+            cell.SetUnits(UnitsType.Sym);
+            cell.SetDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Sym, MetricPrefix.Auto, RoundMode.Significant, 2));
         }
 
         /// <summary>
@@ -510,8 +510,8 @@ namespace Zalrotor.RF.Lancer
         /// <param name="cell"></param>
         private void SetUnitsSymbols(WaveformCell cell)
         {
-            cell.SetXUnits(UnitsType.Symbols);  //WaveformCell attribute methods are unlike NumericCell, 
-            cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Symbols, MetricPrefix.Femto, RoundMode.SignificantDigits, 2));
+            cell.SetXUnits(UnitsType.Sym);  //WaveformCell attribute methods are unlike NumericCell, 
+            cell.SetXDisplayAttributes(new DisplayAttributes(cell.LongName, UnitsType.Sym, MetricPrefix.Auto, RoundMode.Significant, 2));
         }
 
         #endregion

@@ -37,8 +37,8 @@ namespace Zalrotor.RF.Lancer
             {
                 return x;
             }
-            else if ( originalUnits == UnitsType.TIME_SEC &&
-                targetUnits == UnitsType.DIMENSIONLESS )
+            else if ( originalUnits == UnitsType.s &&
+                targetUnits == UnitsType.Sym )
             {
                 // A rate of zero or less leaves the input unchanged instead of dividing by zero.
                 // Unit pairs not handled below also pass through unchanged.
@@ -56,8 +56,8 @@ namespace Zalrotor.RF.Lancer
                     }
                 }
             }
-            else if ( originalUnits == UnitsType.DIMENSIONLESS &&
-                targetUnits == UnitsType.TIME_SEC )
+            else if ( originalUnits == UnitsType.Sym &&
+                targetUnits == UnitsType.s )
             {
                 if ( rate > 0 )
                 {

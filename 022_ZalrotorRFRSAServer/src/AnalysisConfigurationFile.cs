@@ -217,7 +217,7 @@ namespace Zalrotor.RF.RSA.Server
             {
                 Error err = new Error(e);
 
-                err.ErrorLevel = Severity.Critical;
+                err.ErrorLevel = Severity.Severe;
                 err.Fire(null);
             }
             finally

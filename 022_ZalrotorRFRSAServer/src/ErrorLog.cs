@@ -84,7 +84,7 @@ namespace Zalrotor.RF.RSA.Server
 
             // Mapping: ClientInfoNoError becomes Information, Warning stays Warning, and every
             // other severity becomes Error.
-            if (e.ErrorLevel == Severity.ClientInfoNoError)
+            if (e.ErrorLevel == Severity.Informational)
             {
                 eventLogEntryType = EventLogEntryType.Information;
             }
@@ -140,7 +140,7 @@ namespace Zalrotor.RF.RSA.Server
 
             EventLogEntryType eventLogEntryType = EventLogEntryType.Information;
 
-            if (s == Severity.ClientInfoNoError)
+            if (s == Severity.Informational)
             {
                 eventLogEntryType = EventLogEntryType.Information;
             }

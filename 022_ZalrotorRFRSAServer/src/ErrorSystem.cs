@@ -35,7 +35,7 @@ namespace Zalrotor.RF.RSA.Server
             public ErrorForLogging(string message)
             {
                 this.message = message;
-                ErrorLevel = Severity.ClientInfoNoError;
+                ErrorLevel = Severity.Informational;
                 PrepareError();
             }
         }
@@ -258,7 +258,7 @@ namespace Zalrotor.RF.RSA.Server
                     exceptionMessage += exception.Message;
 
                 // Log the error without disturbing clients further down the event chain.
-                ErrorLog.LogError(exceptionMessage, Severity.ClientError, Name);
+                ErrorLog.LogError(exceptionMessage, Severity.Medium, Name);
             }
         }
 

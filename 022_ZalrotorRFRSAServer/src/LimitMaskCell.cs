@@ -473,8 +473,8 @@ namespace Zalrotor.RF.RSA.Server
                     if (file != null)
                     {
                         TableInformation info = new TableInformation(this);
-                        UnitsType xUnitsOut = UnitsType.Notapplicable;
-                        UnitsType yUnitsOut = UnitsType.Notapplicable;
+                        UnitsType xUnitsOut = UnitsType.invalid;
+                        UnitsType yUnitsOut = UnitsType.invalid;
                         Table tb;
                         UnitsType xUnits2;
                         // xUnits2 is received but not used further.

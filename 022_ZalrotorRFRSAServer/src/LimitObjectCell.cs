@@ -665,13 +665,13 @@ namespace Zalrotor.RF.RSA.Server
                     case ScalarLimitComparison.GreaterThan:
                         compareSuccess = roundedResult > m_scalarLimit;
                         break;
-                    case ScalarLimitComparison.GreaterThanEqual:
+                    case ScalarLimitComparison.GreaterThanOrEqual:
                         compareSuccess = roundedResult >= m_scalarLimit;
                         break;
                     case ScalarLimitComparison.LessThan:
                         compareSuccess = roundedResult < m_scalarLimit;
                         break;
-                    case ScalarLimitComparison.LessThanEqual:
+                    case ScalarLimitComparison.LessThanOrEqual:
                         compareSuccess = roundedResult <= m_scalarLimit;
                         break;
                 }
@@ -732,11 +732,11 @@ namespace Zalrotor.RF.RSA.Server
                 PassFail masterResult = result.Value;
                 switch (m_passFailComparison)
                 {
-                    case PassFailLimitComparison.TheseFail:
+                    case PassFailLimitComparison.Fail:
                         shouldProduceMatch = masterResult == PassFail.Fail;
                         break;
                     // TheseAreNotFail matches only Pass; any other PassFail value gives no match.
-                    case PassFailLimitComparison.TheseAreNotFail:
+                    case PassFailLimitComparison.Pass:
                         shouldProduceMatch = masterResult == PassFail.Pass;
                         break;
                 }
@@ -776,10 +776,10 @@ namespace Zalrotor.RF.RSA.Server
             bool b = false;
             switch (compare.Value)
             {
-                case ArrayLimitComparison.WaveformIsInside:
+                case ArrayLimitComparison.InsideMask:
                     b = true;
                     break;
-                case ArrayLimitComparison.WaveformIsOutside:
+                case ArrayLimitComparison.OutsideMask:
                     b = false;
                     break;
                 default:
@@ -1199,14 +1199,14 @@ namespace Zalrotor.RF.RSA.Server
 			// or minus 10 MHz, rising to -10 dBm between -2 MHz and +2 MHz, with x relative and y
 			// absolute.
 			if( 
-				maskCell.XDomainInformation.Units == UnitsType.Hertz 
-				&& maskCell.YDomainInformation.Units == UnitsType.DBm )
+				maskCell.XDomainInformation.Units == UnitsType.Hz 
+				&& maskCell.YDomainInformation.Units == UnitsType.dBm )
 			{
                 LimitMaskSegment[] segments = new LimitMaskSegment[1] 
                 { 
                     new LimitMaskSegment( 
-                    UnitsType.Hertz,
-                    UnitsType.DBm, 
+                    UnitsType.Hz,
+                    UnitsType.dBm, 
                     WhichLimit.Upper, 
                     new Triplet[]
                 {
@@ -1218,8 +1218,8 @@ namespace Zalrotor.RF.RSA.Server
                     new Triplet(  10e6, -20, 0 )
                 })
                 };
-                maskCell.SetSegments(false, true, UnitsType.Hertz, 
-                                     UnitsType.DBm, segments);
+                maskCell.SetSegments(false, true, UnitsType.Hz, 
+                                     UnitsType.dBm, segments);
 			}
 			else
 			{

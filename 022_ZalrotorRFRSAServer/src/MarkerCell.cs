@@ -1146,7 +1146,7 @@ namespace Zalrotor.RF.RSA.Server
 
             // Establish the marker as normal mode
             m_mode = MarkerMode.Delta;
-            setMode(MarkerMode.Normal);
+            setMode(MarkerMode.Absolute);
         }
 
         /// <summary>
@@ -1577,7 +1577,7 @@ namespace Zalrotor.RF.RSA.Server
                         // Delta is derived, never stored: a reference marker is never delta, and
                         // any mode other than Normal makes a non-reference marker delta.
                         val = !(m_reference ||
-                            (m_mode == MarkerMode.Normal));
+                            (m_mode == MarkerMode.Absolute));
                         break;
                     case markerCellAttribute.trackReference: // Track Reference attribute
                         // The forced flag ORs with the stored flag, the same as for enable; Save

@@ -35,7 +35,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             m_domain = domain;
             // New instances start in the result's own units until SetUnits is called.
-            m_units = UnitsType.ResultUnits;
+            m_units = UnitsType.None;
         }
         #endregion
 

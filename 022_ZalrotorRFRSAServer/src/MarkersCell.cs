@@ -493,7 +493,7 @@ namespace Zalrotor.RF.RSA.Server
 
             // Mode starts as Normal. The dependency on m_mode is what Update relies on when it
             // checks m_mode for a value change.
-            m_mode = new EnumCell<MarkerMode>(ISDB, "mode", MarkerMode.Normal, MarkerMode.Delta);
+            m_mode = new EnumCell<MarkerMode>(ISDB, "mode", MarkerMode.Absolute, MarkerMode.Delta);
             MakeDependentOn(m_mode);
             AddChild(m_mode);
 
@@ -520,7 +520,7 @@ namespace Zalrotor.RF.RSA.Server
             m_peakExcursion.SetDisplayAttributes(
                 "peakExcursion",
                 "Peak Search Excursion",
-                UnitsType.DeltaDB);
+                UnitsType.dB);
             AddChild(m_peakExcursion);
 
             // The signal-density limits are counted in samples and range from 1 to 50000. Defaults
@@ -656,7 +656,7 @@ namespace Zalrotor.RF.RSA.Server
                 1,
                 NumFreeMarkers,
                 reference,
-                MarkerMode.Normal,
+                MarkerMode.Absolute,
                 this.m_measurements,
                 this.m_associatedTraces);
         }

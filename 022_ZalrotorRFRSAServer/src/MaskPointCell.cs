@@ -59,7 +59,7 @@ namespace Zalrotor.RF.RSA.Server
       // display.
       x.SetIncrementSize(IncrementPolicySet.Large, 1e6);
       x.SetIncrementSize(IncrementPolicySet.Small, 1e5);
-      x.SetDisplayAttributes(new DisplayAttributes("x", UnitsType.HERTZ, MetricPrefix.MEGA, RoundMode.TRUNCATE, 3));
+      x.SetDisplayAttributes(new DisplayAttributes("x", UnitsType.Hz, MetricPrefix.M, RoundMode.Decimal, 3));
 
       MakeDependentOn(x);
       AddChild(x);
@@ -71,9 +71,9 @@ namespace Zalrotor.RF.RSA.Server
       y.SetIncrementPolicy(IncrementPolicySet.Small, IncrPolicy.Add);
       y.SetIncrementSize(IncrementPolicySet.Large, 10);
       y.SetIncrementSize(IncrementPolicySet.Small, 1);
-      y.SetDisplayAttributes(new DisplayAttributes("y", UnitsType.ABSOLUTE_AMPLITUDE, MetricPrefix.NONE, RoundMode.TRUNCATE, 1));
+      y.SetDisplayAttributes(new DisplayAttributes("y", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 1));
       // Dynamic units let y be shown in other amplitude units through the AmplitudeConverter.
-      y.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.ABSOLUTE_AMPLITUDE);
+      y.InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
 
       MakeDependentOn(y);
       AddChild(y);
@@ -162,9 +162,9 @@ namespace Zalrotor.RF.RSA.Server
         SetNonLogIncrementPolicies();
         }
 
-      UnitsType unitsType = UnitsType.NONE;
-      MetricPrefix unitsPrefix = MetricPrefix.NONE;
-      RoundMode rmode = RoundMode.DEFAULT;
+      UnitsType unitsType = UnitsType.None;
+      MetricPrefix unitsPrefix = MetricPrefix.None;
+      RoundMode rmode = RoundMode.Significant;
       int prec = 0;
 
       PowerUnitsFormatHelper.GetFormatParameters(units, out unitsType, out unitsPrefix, out rmode, out prec);
@@ -231,11 +231,11 @@ namespace Zalrotor.RF.RSA.Server
 
       public PowerCell(InstrumentStateDatabase db, String name, decimal initVal, decimal defVal) : base(db, name, initVal, defVal)
         {
-        m_doubleFormatter.RoundingMode = RoundMode.ROUND;
+        m_doubleFormatter.RoundingMode = RoundMode.Significant;
         // Outgoing values are rounded to 6 digits, not truncated like the displayed value.
         m_doubleFormatter.NumberDigits = 6;
 
-        m_decimalFormatter.RoundingMode = RoundMode.ROUND;
+        m_decimalFormatter.RoundingMode = RoundMode.Significant;
         m_decimalFormatter.NumberDigits = 6;
         }
 

@@ -319,7 +319,7 @@ namespace Zalrotor.RF.RSA.Server
                         return this.m_trace.YUnits;
                     }
 
-                    return UnitsType.Invalid;
+                    return UnitsType.invalid;
                 }
             }
         }
@@ -1398,14 +1398,14 @@ namespace Zalrotor.RF.RSA.Server
                 case SearchMode.NextPeak:
                 {
                     // Peak and next peak share the peak search capability bit.
-                    enabled = !((current & AvailableMarkerCapabilities.AllowsPeakSearch) == 0);
+                    enabled = !((current & AvailableMarkerCapabilities.MinimumMaximum) == 0);
                     break;
                 }
 
                 case SearchMode.Center:
                 case SearchMode.CenterDelta:
                 {
-                    enabled = !((current & AvailableMarkerCapabilities.AllowsCenterEntry) == 0);
+                    enabled = !((current & AvailableMarkerCapabilities.MarkerToCenter) == 0);
                     break;
                 }
 
@@ -1502,7 +1502,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     using (ITransaction t = this.m_parent.ISDB.BeginImplicitTransaction())
                     {
-                        UnitsType units = UnitsType.Invalid;
+                        UnitsType units = UnitsType.invalid;
 
                         if (this.m_parent.m_trace != null)
                         {

@@ -12,7 +12,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             message = _message;
             // Every plug-in error is critical and is not logged.
-            errorLevel = Severity.Critical;
+            errorLevel = Severity.Severe;
             logError = false;
             additionalMessage = _addnlMessage;
         }

@@ -2017,7 +2017,7 @@ namespace Zalrotor.RF.RSA.Server
             m_toStringsOnlyRounding = true;
 
             m_numFormatterDouble = new FormattedDoubleNumber();
-            SetupNumFormatterDouble(m_numFormatterDouble, MetricPrefix.Unity, RoundMode.Advanced, 0);
+            SetupNumFormatterDouble(m_numFormatterDouble, MetricPrefix.None, RoundMode.None, 0);
             SetupNumFormatterDecimal(m_numFormatterDouble.UnitsPrefix, m_numFormatterDouble.RoundingMode, m_numFormatterDouble.NumberDigits);
 
             // Decimal holds at most 28 fractional digits. Asking for 28 or more, including the
@@ -2027,11 +2027,11 @@ namespace Zalrotor.RF.RSA.Server
             {
 
                 m_roundInDouble = new FormattedDoubleNumber();
-                m_roundInDouble.RoundingMode = RoundMode.RoundTraditional;
+                m_roundInDouble.RoundingMode = RoundMode.Decimal;
                 m_roundInDouble.NumberDigits = numDecimalDigits;
 
                 m_roundInDecimal = new FormattedDecimalNumber();
-                m_roundInDecimal.RoundingMode = RoundMode.RoundTraditional;
+                m_roundInDecimal.RoundingMode = RoundMode.Decimal;
                 m_roundInDecimal.NumberDigits = numDecimalDigits;
             }
 

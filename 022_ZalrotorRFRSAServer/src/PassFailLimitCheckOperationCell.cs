@@ -78,7 +78,7 @@ namespace Zalrotor.RF.RSA.Server {
         /// to null.
         /// </summary>
         protected override Object PickAllowableComparison(IResult result) {
-            return PassFailLimitComparison.EqualTo;
+            return PassFailLimitComparison.Pass;
         }
 
         /// <summary>

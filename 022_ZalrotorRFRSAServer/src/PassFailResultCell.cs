@@ -39,7 +39,7 @@ namespace Zalrotor.RF.RSA.Server
     {
       m_cellType = s_saveType;
       // A new result starts UNKNOWN until SetValue is given a value.
-      m_value = PassFail.UNKNOWN;
+      m_value = PassFail.Invalid;
       
       // Membership in RESULTS is added to the existing set, keeping any subsets the base already
       // assigned.
@@ -80,9 +80,9 @@ namespace Zalrotor.RF.RSA.Server
           base.Invalidate();
 
           // Listeners hear of the change only when the value was not already UNKNOWN.
-          if (m_value != PassFail.UNKNOWN)
+          if (m_value != PassFail.Invalid)
           {
-            m_value = PassFail.UNKNOWN;
+            m_value = PassFail.Invalid;
             
             NewValue();
             Changed(ChangeReason.ValueChanged);

@@ -15,7 +15,7 @@ namespace Zalrotor.RF.RSA.Server
       : base()
     {
       message = _message;
-      errorLevel = Shared.Severity.LogicError;
+      errorLevel = Shared.Severity.Severe;
       logError = false;
       additionalMessage = _addnlMessage;
     }

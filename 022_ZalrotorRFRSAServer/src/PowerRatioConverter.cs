@@ -19,7 +19,7 @@ namespace Zalrotor.RF.RSA.Server
 
       double value = (double)x;
 
-      if (originalUnits == UnitsType.POWER_RATIO_DB || originalUnits == UnitsType.POWER_RATIO_DBC)
+      if (originalUnits == UnitsType.dB || originalUnits == UnitsType.dBc)
         {
         // dB is first turned into linear, for example 20 dB gives 10^(20/10) = 100.
         value = Math.Pow(10, (double)x / 10.0);
@@ -27,7 +27,7 @@ namespace Zalrotor.RF.RSA.Server
 
       double retVal = value;
 
-      if (targetUnits == UnitsType.POWER_RATIO_DB || targetUnits == UnitsType.POWER_RATIO_DBC)
+      if (targetUnits == UnitsType.dB || targetUnits == UnitsType.dBc)
         {
         // A zero or negative ratio has no logarithm, so the result becomes the lowest double
         // value.

@@ -41,7 +41,7 @@ namespace Zalrotor.RF.RSA.Server
             {
               m_traceParameters.SourceFilename.Value = filename.LocalPath;
               // Marking the content as a loaded trace makes ReadOnly return true from here on.
-              m_traceParameters.TraceContent.Value = TraceDataSource.LoadedTrace;
+              m_traceParameters.TraceContent.Value = TraceDataSource.File;
             }
           }
         }
@@ -60,7 +60,7 @@ namespace Zalrotor.RF.RSA.Server
         {
           if (m_traceParameters.TraceContent != null)
           {
-            if ((m_traceParameters.TraceContent.Value == TraceDataSource.LoadedTrace) || (m_traceParameters.FreezeInView.Value == true))
+            if ((m_traceParameters.TraceContent.Value == TraceDataSource.File) || (m_traceParameters.FreezeInView.Value == true))
               return true;
           }
         }

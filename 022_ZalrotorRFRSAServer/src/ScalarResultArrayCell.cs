@@ -143,8 +143,8 @@ namespace Zalrotor.RF.RSA.Server
         private List<double> m_values = new List<double>();
 
         private FormattedDoubleNumber m_formatter = new FormattedDoubleNumber();
-        private UnitsType m_baseUnits = UnitsType.Unknown;
-        private UnitsType m_internalUnits = UnitsType.Unknown;
+        private UnitsType m_baseUnits = UnitsType.None;
+        private UnitsType m_internalUnits = UnitsType.None;
 
         /// <summary>
         /// Element wrappers are created on demand and reused so callers asking twice for an index

@@ -22,8 +22,8 @@ namespace Zalrotor.RF.RSA.Server
         /// The base units are what callers see and may change later; the internal units stay fixed
         /// after construction and define how m_value is stored.
         /// </summary>
-        private UnitsType m_baseUnits = UnitsType.Unitless;
-        private UnitsType m_internalUnits = UnitsType.Unitless;
+        private UnitsType m_baseUnits = UnitsType.None;
+        private UnitsType m_internalUnits = UnitsType.None;
         private IUnitsConverter m_unitsConverter;
         private string m_unitsSuffix;
 
@@ -329,9 +329,9 @@ namespace Zalrotor.RF.RSA.Server
                 }
             }
             string unitstring = "";
-            if (this.BaseUnits != UnitsType.Unitless)
+            if (this.BaseUnits != UnitsType.None)
             {
-                unitstring = " " + this.BaseUnits;
+                unitstring = " " + AttributedEnum.ToString(this.BaseUnits);
             }
             return "--" + unitstring;
         }

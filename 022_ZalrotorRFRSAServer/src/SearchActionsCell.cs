@@ -145,9 +145,9 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (this.SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.FullSpan;
+                FileNames.DefaultSaveAction = SaveAction.SaveAcquisitionData;
                 string filename = FileNames.GenerateSaveFilename(m_analysisId);
-                RSASystem.System.SaveData(filename, true, DataFormat.SDBMatlab, m_analysisId, new SourceRecordsetRange[0]);
+                RSASystem.System.SaveData(filename, true, DataFormat.Internal, m_analysisId, new SourceRecordsetRange[0]);
             }
         }
 
@@ -155,7 +155,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (this.SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.Traces;
+                FileNames.DefaultSaveAction = SaveAction.SaveTrace;
                 foreach (ISearchResult result in matches)
                 {
                     // Only trace-type results with matches are saved, one file per measurement.
@@ -175,7 +175,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             if (this.SystemParameters.Run.Value)
             {
-                FileNames.DefaultSaveAction = SaveAction.Picture;
+                FileNames.DefaultSaveAction = SaveAction.ExportScreenDump;
                 string filename = FileNames.GenerateSaveFilename(m_analysisId);
                 RSASystem.System.Save(filename, SaveSubset.LastScreenSnapshot, m_analysisId);
             }

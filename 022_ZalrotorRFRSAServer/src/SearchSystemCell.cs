@@ -415,14 +415,14 @@ namespace Zalrotor.RF.RSA.Server
             // scalars
             search = new ScalarLimitCheckOperationCell(ISDB, "sc");
             ((ScalarLimitCheckOperationCell)search).SearchSystem = this;
-            ((ScalarLimitCheckOperationCell)search).Comparison = ScalarLimitComparison.GreaterThanOrEqualTo;
+            ((ScalarLimitCheckOperationCell)search).Comparison = ScalarLimitComparison.GreaterThanOrEqual;
             // Each operation is stored by its SearchOp index, so the enum order sets the order of
             // the array.
             this.m_availableSearchOperations[(int)SearchOp.ScalarGE] = (ScalarLimitCheckOperationCell)search;
 
             search = new ScalarLimitCheckOperationCell(ISDB, "sc");
             ((ScalarLimitCheckOperationCell)search).SearchSystem = this;
-            ((ScalarLimitCheckOperationCell)search).Comparison = ScalarLimitComparison.LessThanOrEqualTo;
+            ((ScalarLimitCheckOperationCell)search).Comparison = ScalarLimitComparison.LessThanOrEqual;
             this.m_availableSearchOperations[(int)SearchOp.ScalarLE] = (ScalarLimitCheckOperationCell)search;
 
             search = new ScalarLimitCheckOperationCell(ISDB, "sc");
@@ -443,12 +443,12 @@ namespace Zalrotor.RF.RSA.Server
             // arrays
             search = new ArrayLimitCheckOperationCell(ISDB, "ar");
             ((ArrayLimitCheckOperationCell)search).SearchSystem = this;
-            ((ArrayLimitCheckOperationCell)search).Comparison = ArrayLimitComparison.LessThan;
+            ((ArrayLimitCheckOperationCell)search).Comparison = ArrayLimitComparison.InsideMask;
             this.m_availableSearchOperations[(int)SearchOp.ArrayLT] = (ArrayLimitCheckOperationCell)search;
 
             search = new ArrayLimitCheckOperationCell(ISDB, "ar");
             ((ArrayLimitCheckOperationCell)search).SearchSystem = this;
-            ((ArrayLimitCheckOperationCell)search).Comparison = ArrayLimitComparison.GreaterThan;
+            ((ArrayLimitCheckOperationCell)search).Comparison = ArrayLimitComparison.OutsideMask;
             this.m_availableSearchOperations[(int)SearchOp.ArrayGT] = (ArrayLimitCheckOperationCell)search;
 
             // passfail
@@ -459,7 +459,7 @@ namespace Zalrotor.RF.RSA.Server
 
             search = new PassFailLimitCheckOperationCell(ISDB, "pf");
             ((PassFailLimitCheckOperationCell)search).SearchSystem = this;
-            ((PassFailLimitCheckOperationCell)search).Comparison = PassFailLimitComparison.IsFail;
+            ((PassFailLimitCheckOperationCell)search).Comparison = PassFailLimitComparison.Fail;
             this.m_availableSearchOperations[(int)SearchOp.PassFailIsFail] = (PassFailLimitCheckOperationCell)search;
         }
 

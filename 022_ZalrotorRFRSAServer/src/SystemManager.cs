@@ -650,7 +650,7 @@ namespace Zalrotor.RF.RSA.Server
 				try
 				{
 					// With the default 20000 ms this logs "20 seconds".
-					ErrorLog.LogError("ShutdownMonitor killed process after " + (shutdown_wait / 1000) + " seconds", Severity.ShutdownRelated, "SystemManager");
+					ErrorLog.LogError("ShutdownMonitor killed process after " + (shutdown_wait / 1000) + " seconds", Severity.Informational, "SystemManager");
 					DebugFile.dfile.Close();
 					Process.GetCurrentProcess().Kill(); // Release the hounds!
 				}

@@ -302,10 +302,10 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // A time-domain trace maps the given X bounds to seconds. Any other domain ignores
                 // startX and endX and covers the whole acquisition span.
-                if (this.m_waveform.XUnitsInternal == UnitsType.Time)
+                if (this.m_waveform.XUnitsInternal == UnitsType.s)
                 {
-                    dSec = this.m_waveform.ConvertX(startX, this.m_waveform.XUnits, UnitsType.Time);
-                    num2 = this.m_waveform.ConvertX(endX, this.m_waveform.XUnits, UnitsType.Time);
+                    dSec = this.m_waveform.ConvertX(startX, this.m_waveform.XUnits, UnitsType.s);
+                    num2 = this.m_waveform.ConvertX(endX, this.m_waveform.XUnits, UnitsType.s);
                 }
                 else
                 {
@@ -1075,7 +1075,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     return this.m_saveParameters.TraceContent.Value;
                 }
-                return TraceDataSource.Live;
+                return TraceDataSource.CurrentAcquisition;
             }
         }
 

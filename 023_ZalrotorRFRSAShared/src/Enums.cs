@@ -89,26 +89,7 @@ namespace Zalrotor.RF.RSA.Shared
       // Values that no member above stands for.
       DisableMarker = 32,
       AllowsReferenceEntry = 64,
-      X = 128,
-      Y = 256,
       Delta = 512,
-      // Other names that callers use for the values above.
-      AllowsPeakSearch = MinimumMaximum,
-      Peak = MinimumMaximum,
-      MaximumAndMinimum = MinimumMaximum,
-      Maximum = MinimumMaximum,
-      Minimum = MinimumMaximum,
-      Value = MinimumMaximum,
-      AllowsCenterEntry = MarkerToCenter,
-      Center = MarkerToCenter,
-      NextPeak = NextRightLeft,
-      DeltaMarkers = Delta,
-      YPeak = MinimumMaximum,
-      XPeak = NextRightLeft,
-      SearchOnTrace1 = All,
-      SearchOnTrace2 = All,
-      SearchOnTrace3 = All,
-      ConstellationMin_EnvelopeArrows_Max_Min_EnvelopeArrows_Max = MinimumMaximum | NextRightLeft,
    }
 
    /// <summary>
@@ -149,13 +130,6 @@ namespace Zalrotor.RF.RSA.Shared
       Internal,
       Legacy,
       Export,
-      // Values that no member above stands for.
-      SDBMatlab,
-      // Other names that callers use for the values above.
-      Native = Internal,
-      Wav = Internal,
-      Tiq = Legacy,
-      bitfields = Export,
    }
 
    /// <summary>

@@ -8,8 +8,6 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum ImageFileFormat {
         Png,
         Jpg,
-        Bmp,
-        // Other names that callers use for the values above.
-        BMP = Bmp,
+        Bmp
     }
 }

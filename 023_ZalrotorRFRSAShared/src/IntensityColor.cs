@@ -16,9 +16,6 @@ namespace Zalrotor.RF.RSA.Shared {
         Magenta,
         Gray,
         Temperature,
-        Spectral,
-        // Other names that callers use for the values above.
-        Color = Temperature,
-        WidebandIQ = Spectral,
+        Spectral
     }
 }

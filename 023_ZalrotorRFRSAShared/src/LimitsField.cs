@@ -10,7 +10,6 @@ namespace Zalrotor.RF.RSA.Shared
         ///<summary>
         ///unit type is Hz
         ///</summary>
-        [ValueDescription("0")]
         Hz = 0,
 
         /// <summary>
@@ -187,199 +186,6 @@ namespace Zalrotor.RF.RSA.Shared
         /// </summary>
         [ValueDescription("")]
         invalid,
-
-        // Other spellings that callers use for the units above.
-        [ValueDescription("Hz")]
-        Hertz = Hz,
-        [ValueDescription("Hz")]
-        HERTZ = Hz,
-        [ValueDescription("Hz")]
-        Frequency = Hz,
-        [ValueDescription("Hz")]
-        FREQUENCY = Hz,
-        [ValueDescription("Hz")]
-        AbsoluteFrequency = Hz,
-        [ValueDescription("s")]
-        Seconds = s,
-        [ValueDescription("s")]
-        Second = s,
-        [ValueDescription("s")]
-        Sec = s,
-        [ValueDescription("s")]
-        Time = s,
-        [ValueDescription("s")]
-        TIME = s,
-        [ValueDescription("s")]
-        TIME_SEC = s,
-        [ValueDescription("s")]
-        UNITS_TIME = s,
-        [ValueDescription("s")]
-        TimeSpan = s,
-        [ValueDescription("s")]
-        ElapsedTime = s,
-        [ValueDescription("W")]
-        Watts = W,
-        [ValueDescription("W")]
-        Watt = W,
-        [ValueDescription("W")]
-        Power = W,
-        [ValueDescription("W")]
-        AbsolutePower = W,
-        [ValueDescription("W")]
-        Linear = W,
-        [ValueDescription("W")]
-        LIN = W,
-        [ValueDescription("W")]
-        mW = W,
-        [ValueDescription("W")]
-        MilliWatts = W,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        DBm = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        Dbm = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        DBM = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        Amplitude = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        AmplitudeLog = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        ABSOLUTE_AMPLITUDE = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        AbsoluteAmpl = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        Level = dBm,
-        [LogUnits]
-        [ValueDescription("dBm")]
-        DbmPerRbw = dBm,
-        [LogUnits]
-        [ValueDescription("dB")]
-        DB = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        Decibel = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        Decibels = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        Decibel10 = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        DBL = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        LogRatio = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        POWER_RATIO_DB = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        DeltaDB = dB,
-        [LogUnits]
-        [ValueDescription("dB")]
-        Log = dB,
-        [LogUnits]
-        [ValueDescription("dBc")]
-        POWER_RATIO_DBC = dBc,
-        [LogUnits]
-        [ValueDescription("dBm/Hz")]
-        PowerDensity = dBmPerHz,
-        [ValueDescription("dBc/Hz")]
-        [LogUnits]
-        DecibelsPerHertz = dBcPerHz,
-        [ValueDescription("dBc/Hz")]
-        [LogUnits]
-        PplusHz = dBcPerHz,
-        [ValueDescription("dBm/Hz")]
-        [LogUnits]
-        MplusHz = dBmPerHz,
-        [ValueDescription("Percent")]
-        PERCENT = Percent,
-        [ValueDescription("°")]
-        Degrees = deg,
-        [ValueDescription("°")]
-        Degree = deg,
-        [ValueDescription("°")]
-        DegreesPhase = deg,
-        [ValueDescription("°")]
-        PHASE = deg,
-        [ValueDescription("°")]
-        Phase = deg,
-        [ValueDescription("°")]
-        Angle = deg,
-        [ValueDescription("°")]
-        PLPhase = deg,
-        [ValueDescription("")]
-        Unitless = None,
-        [ValueDescription("")]
-        UNITLESS = None,
-        [ValueDescription("")]
-        Dimensionless = None,
-        [ValueDescription("")]
-        DIMENSIONLESS = None,
-        [ValueDescription("")]
-        NONE = None,
-        [ValueDescription("")]
-        Scalar = None,
-        [ValueDescription("")]
-        Ratio = None,
-        [ValueDescription("")]
-        PowerRatio = None,
-        [ValueDescription("")]
-        Default = None,
-        [ValueDescription("")]
-        UnspecifiedAbsolute = None,
-        [ValueDescription("")]
-        Absolute = None,
-        [ValueDescription("")]
-        RawValue = None,
-        [ValueDescription("")]
-        Undecided = None,
-        [ValueDescription("")]
-        Other = None,
-        [ValueDescription("")]
-        PolarDimensionless = None,
-        [ValueDescription("")]
-        SymbolLevel = None,
-        [ValueDescription("")]
-        ANY = None,
-        [ValueDescription("")]
-        NoU = None,
-        [ValueDescription("")]
-        Empty = None,
-        [ValueDescription("")]
-        Unknown = None,
-        [ValueDescription("")]
-        ResultUnits = None,
-        [ValueDescription("")]
-        RecordLineNumber = None,
-        [ValueDescription("")]
-        Invalid = invalid,
-        [ValueDescription("")]
-        Notapplicable = invalid,
-        [ValueDescription("Sym")]
-        Symbols = Sym,
-        [ValueDescription("Sym")]
-        Symbol = Sym,
-        [ValueDescription("Samples")]
-        Sample = Samples,
-        [ValueDescription("Samples/s")]
-        SampleRate = SamplesPerSecord,
-        [ValueDescription("sec/Sample")]
-        SampleInterval = SecordsPerSample,
-        [ValueDescription("V")]
-        Volts = V,
-        [ValueDescription("V")]
-        Voltage = V,
     }
 
     /// <summary>
@@ -391,7 +197,6 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// represent the upper limit is changed
         /// </summary>
-        [ValueDescription("0")]
         Upper = 0,
 
         /// <summary>
@@ -402,8 +207,6 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// represent only the unit is changed, which does not affect the limits value
         /// </summary>
-        NA,
-        // Other names that callers use for the values above.
-        None = NA,
+        NA
     }
 }

@@ -7,8 +7,6 @@ namespace Zalrotor.RF.RSA.Shared {
         /// Absolute markers show their own reading; delta markers show the difference.
         /// </summary>
         Absolute,
-        Delta,
-        // Other names that callers use for the values above.
-        Normal = Absolute,
+        Delta
     }
 }

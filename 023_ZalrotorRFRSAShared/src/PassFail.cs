@@ -8,10 +8,6 @@ namespace Zalrotor.RF.RSA.Shared {
     public enum PassFail {
         Pass,
         Fail,
-        Invalid,
-        // Other names that callers use for the values above.
-        Passed = Pass,
-        Failed = Fail,
-        UNKNOWN = Invalid,
+        Invalid
     }
 }

@@ -8,15 +8,6 @@ namespace Zalrotor.RF.RSA.Shared {
         [ValueDescription("pass")]
         Pass,
         // Values that no member above stands for.
-        HasChanged,
-        // Other names that callers use for the values above.
-        [ValueDescription("fail")]
-        TheseFail = Fail,
-        [ValueDescription("fail")]
-        IsFail = Fail,
-        [ValueDescription("pass")]
-        TheseAreNotFail = Pass,
-        [ValueDescription("pass")]
-        EqualTo = Pass,
+        HasChanged
     }
 }

@@ -13,7 +13,5 @@ namespace Zalrotor.RF.RSA.Shared {
         SystemParameters,
         AnalyseHalf,
         Current,
-        // Other names that callers use for the values above.
-        AnalyseAll = All,
     }
 }

@@ -9,16 +9,6 @@ namespace Zalrotor.RF.RSA.Shared {
         SaveTrace,
         ExportResults,
         ExportScreenDump,
-        ExportSetup,
-        // Values that no member above stands for.
-        Plugin,
-        FullSpan,
-        // Other names that callers use for the values above.
-        Trace = SaveTrace,
-        Traces = SaveTrace,
-        Result = ExportResults,
-        Screen = ExportScreenDump,
-        Picture = ExportScreenDump,
-        Save = SaveSetup,
+        ExportSetup
     }
 }

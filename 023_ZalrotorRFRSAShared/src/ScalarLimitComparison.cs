@@ -15,15 +15,6 @@ namespace Zalrotor.RF.RSA.Shared {
         GreaterThan,
         // Values that no member above stands for.
         NotEqual,
-        Changed,
-        // Other names that callers use for the values above.
-        [ValueDescription("is less than or equal to")]
-        LessThanEqual = LessThanOrEqual,
-        [ValueDescription("is less than or equal to")]
-        LessThanOrEqualTo = LessThanOrEqual,
-        [ValueDescription("is greater than or equal to")]
-        GreaterThanEqual = GreaterThanOrEqual,
-        [ValueDescription("is greater than or equal to")]
-        GreaterThanOrEqualTo = GreaterThanOrEqual,
+        Changed
     }
 }

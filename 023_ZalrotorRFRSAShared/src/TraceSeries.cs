@@ -25,20 +25,9 @@ namespace Zalrotor.RF.RSA.Shared
         // Values that no member above stands for.
         Saved,
         New,
-        // Other names that callers use for the values above.
-        Current = CurrentAcquisition,
-        Default = CurrentAcquisition,
-        Live = CurrentAcquisition,
-        LoadedTrace = File,
-        FromFile = File,
-        ExternalFile = File,
-        // Values that no member above stands for.
         SameAsTrace1,
         Math,
-        TraceSourceNone,
-        // Other names that callers use for the values above.
-        SavedForDisplayOnly = Saved,
-        Save = Saved,
+        TraceSourceNone
     }
 
     /// <summary>
@@ -96,19 +85,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Default: trace one
         /// </summary>
-        Default = Trace1,
-        // Other names that callers use for the values above.
-        Max = Trace1,
-        Min = Trace2,
-        Avg = Trace3,
-        Math = Trace4,
-        Spectrogram = Trace5,
-        NotApplicable = None,
-        // Other names that callers use for the values above.
-        REF = Trace1,
-        Magnitude = Trace1,
-        Length = Trace1,
-        MD1 = Trace5,
+        Default = Trace1
     }
     
     /// <summary>

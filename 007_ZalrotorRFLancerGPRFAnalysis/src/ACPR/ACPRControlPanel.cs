@@ -785,7 +785,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         {
             // The filter parameter and chip rate only apply to the RRC filter, so they are hidden
             // for every other filter type.
-            bool showFilterParameter = parameters.ChannelFilter.Value == ACPRFilterType.Rrc;
+            bool showFilterParameter = parameters.ChannelFilter.Value == ACPRFilterType.RootRaisedCosine;
 
             labelRRCRolloff.Visible = showFilterParameter;
             necRRCRolloff.Visible = showFilterParameter;

@@ -124,7 +124,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 this.center = this.Parameters.CenterFrequency.Value;
                 this.start = this.Parameters.StartFrequency.Value;
                 this.stop = this.Parameters.StopFrequency.Value;
-                var _ = this.SystemParameters.RFReferenceLevel.GetValue(UnitsType.DBM);
+                var _ = this.SystemParameters.RFReferenceLevel.GetValue(UnitsType.dBm);
 
                 rbw = Parameters.RBW.Value;
                 // The span is widened by the RBW guard on top of the requested span. For example,
@@ -240,7 +240,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 }
 
                 // configure the RF Input settings
-                settings.DitherControl.Value = DitherControl.Manual;
+                settings.DitherControl.Value = DitherControl.Off;
                 settings.SetSignalPathObject(this.acprSignalPath);
                 this.acprSignalPath.MeasurementBandwidth = rbw;
                 this.acprSignalPath.UseNoiseCorrection = this.useNoiseCorrection;
@@ -255,7 +255,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 {
                     // toggle dither to auto-update path presel filter bank, should not see a hardware fail in a non align state.
                     DitherControl curDither = settings.DitherControl.Value;
-                    settings.DitherControl.Value = curDither == DitherControl.Auto ? DitherControl.On : DitherControl.Auto;
+                    settings.DitherControl.Value = curDither == DitherControl.DoNotCare ? DitherControl.On : DitherControl.DoNotCare;
                     settings.DitherControl.Value = curDither;
                     tweak = false;
                 }
@@ -296,7 +296,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     rbw = maxRBW;
                     rbwCoerced = true;
                     string[] rbwAsString = Parameters.RBW.ToStrings(rbw);
-                    rbwErrorMessage = rbwAsString[0] + " " + rbwAsString[1] + UnitsType.Hertz.ToString();
+                    rbwErrorMessage = rbwAsString[0] + " " + rbwAsString[1] + UnitsType.Hz.ToString();
                 }
                 this.MeasurementStatusCondition(ResultsMessages.RBWCoerced, rbwCoerced, rbwErrorMessage);
 
@@ -799,7 +799,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             float powerWatts = hasValidRefPower ? refPower : 0;
 
             if (hasValidRefPower)
-                Results.ReferencePower.SetValue(powerWatts, timeSpan, UnitsType.Watt);
+                Results.ReferencePower.SetValue(powerWatts, timeSpan, UnitsType.W);
             else
                 Results.ReferencePower.Invalidate();
 

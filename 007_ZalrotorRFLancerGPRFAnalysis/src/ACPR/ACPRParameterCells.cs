@@ -322,9 +322,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 			this.rbw.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
 			this.rbw.SetDisplayAttributes(new DisplayAttributes(
 				"Res BW",
-				UnitsType.Absolute,
-				MetricPrefix.Hertz,
-				RoundMode.Normal,
+				UnitsType.None,
+				MetricPrefix.None,
+				RoundMode.Significant,
 				3));
 			this.rbw.SaveSubsetMembership |= SaveSubset.Tab;
 			this.rbw.UpdateFunction = this.UpdateResolutionBandwidth;
@@ -342,9 +342,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             this.vbw = new NumericCell(this.ISDB, "vidBW", 0, 0);
             vbw.SetDisplayAttributes(new DisplayAttributes(
             "Video Bandwidth",
-            UnitsType.Absolute,
-            MetricPrefix.Hertz,
-            RoundMode.Normal,
+            UnitsType.None,
+            MetricPrefix.None,
+            RoundMode.None,
             0));
 
             this.vbw.InitIncrementPolicy(0, IncrPolicy.Sequence);
@@ -375,8 +375,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             this.channelFilter = new EnumCell<ACPRFilterType>(
 				   this.ISDB,
 				   "channelfilter",
-				   ACPRFilterType.Rectangular,
-				   ACPRFilterType.Rectangular);
+				   ACPRFilterType.None,
+				   ACPRFilterType.None);
 			this.channelFilter.SetDisplayAttributes("Chan Filter");
 			this.channelFilter.SaveSubsetMembership |= SaveSubset.Tab;
 			this.AddChild(this.channelFilter);
@@ -398,9 +398,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             this.chipRate.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
             this.chipRate.SetDisplayAttributes(new DisplayAttributes(
                 "Chip Rate",
-                UnitsType.Absolute,
-                MetricPrefix.Hertz,
-                RoundMode.Round,
+                UnitsType.None,
+                MetricPrefix.None,
+                RoundMode.None,
                 0));
 			this.chipRate.SaveSubsetMembership |= SaveSubset.Tab;
 			this.AddChild(this.chipRate);

@@ -107,8 +107,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR {
             // Bandwidth has a floor of 1 and no practical ceiling.
             bandwidth.InitRange(1, decimal.MaxValue);
             bandwidth.SetDisplayAttributes(new DisplayAttributes("bw",
-                                UnitsType.Frequency, MetricPrefix.Mega,
-                                RoundMode.ExactDigits, 3));
+                                UnitsType.Hz, MetricPrefix.M,
+                                RoundMode.Significant, 3));
             bandwidth.SaveSubsetMembership |= SaveSubset.XFR;
 
             // Arrow keys change the bandwidth by 10 percent of its value and dragging by 1
@@ -130,8 +130,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR {
                 offset.InitRange(1, 1000000000);
             }
             offset.SetDisplayAttributes(new DisplayAttributes("offset",
-                                UnitsType.Frequency, MetricPrefix.Mega,
-                                RoundMode.ExactDigits, 3));
+                                UnitsType.Hz, MetricPrefix.M,
+                                RoundMode.Significant, 3));
             offset.SaveSubsetMembership |= SaveSubset.XFR;
             // Offset steps scale with the bandwidth, not the offset, so with 5 MHz bandwidth an
             // arrow key moves the offset by 500 kHz.

@@ -26,7 +26,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
             // One limit entry, for the single spectrum trace at index 0.
             s_resultInfos = new ResultLimitInformation[1];
-            DisplayAttributes resultDisplayInfo = new DisplayAttributes("Power", UnitsType.Amplitude, MetricPrefix.None, RoundMode.Double, 0);
+            DisplayAttributes resultDisplayInfo = new DisplayAttributes("Power", UnitsType.dBm, MetricPrefix.None, RoundMode.None, 0);
             s_resultInfos[Trace1Index] = new ResultLimitInformation(spectrumId, ACPRMeasurement.Information.DisplayName, Trace1Index, resultDisplayInfo);
         }
 
@@ -97,17 +97,17 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             channelPowers.UpdateFunction = new Cell.CellUpdateFunction(UpdateChannels);
             AddChild(channelPowers);
 
-            referencePower = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, "refPower", UnitsType.Power);
+            referencePower = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, "refPower", UnitsType.W);
             referencePower.SetDisplayAttributes("Reference Power");
             AddChild(referencePower);
 
             ImplicitXWaveform implicitXWaveform = new ImplicitXWaveform(0, false);
-            implicitXWaveform.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.Amplitude);
-            implicitXWaveform.XUnitsInternal = UnitsType.Hertz;
+            implicitXWaveform.InitializeDynamicYUnits(new AmplitudeConverter(), UnitsType.dBm);
+            implicitXWaveform.XUnitsInternal = UnitsType.Hz;
             // The x axis of the spectrum is frequency in hertz, displayed in MHz.
             spectrum = new PowerWaveformCell(AnalysisParameters.PowerUnits, ISDB, "acpr", implicitXWaveform, MarkerX.Frequency, paramCells.SpectrumTrace, s_resultInfos[Trace1Index]);
             spectrum.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz, MetricPrefix.Mega, RoundMode.BigDecimalSignificantDigits, 0));
+                UnitsType.Hz, MetricPrefix.M, RoundMode.None, 0));
             spectrum.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
             AddChild(spectrum);
 
@@ -152,14 +152,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     // relative to it.
                     if (paramCells.IsReferenceChannel(channel))
                     {
-                        channelResult = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, channel.Name, UnitsType.Power);
+                        channelResult = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, channel.Name, UnitsType.W);
                         channelResult.SetDisplayAttributes(fullPath);
                     }
                     else
                     {
                         channelResult = new ScalarResultCell(ISDB, channel.Name);
                         channelResult.InitializeDynamicUnits(converter);
-                        channelResult.SetDisplayAttributes(new DisplayAttributes(fullPath, UnitsType.LogRatio, MetricPrefix.None, RoundMode.SingleDigit, 2));					
+                        channelResult.SetDisplayAttributes(new DisplayAttributes(fullPath, UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 2));					
                     }
                     // New cells start invalid so they read as having no result until the next
                     // measurement fills them.

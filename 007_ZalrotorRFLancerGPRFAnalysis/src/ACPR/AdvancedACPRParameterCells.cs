@@ -197,7 +197,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
       mainBandwidth.InitRange(1m, 
         decimal.MaxValue);
       mainBandwidth.SetDisplayAttributes(new DisplayAttributes("BW", "Channel Bandwidth", 
-       UnitsType.Frequency, MetricPrefix.Mega, RoundMode.Round, 3));
+       UnitsType.Hz, MetricPrefix.M, RoundMode.Significant, 3));
       mainBandwidth.SetIncrementPolicy(IncrementPolicySet.BackEnd, IncrPolicy.AsRange);
       mainBandwidth.SetIncrementProportion(IncrementPolicySet.BackEnd, 0.1);
       mainBandwidth.SetIncrementPolicy(IncrementPolicySet.FrontEnd, IncrPolicy.AsRange);
@@ -213,7 +213,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         5000000m, 
         5000000m, 0);
       mainSpacing.SetDisplayAttributes(new DisplayAttributes("Spacing", "Channel Spacing", 
-        UnitsType.Frequency, MetricPrefix.Mega, RoundMode.Round, 3));
+        UnitsType.Hz, MetricPrefix.M, RoundMode.Significant, 3));
       // Spacing increments scale with the main bandwidth rather than with the spacing value.
       mainSpacing.ProportionIncrementCell = mainBandwidth;
       mainSpacing.InitRange(1m, 1000000000m);

@@ -54,7 +54,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             bandwidth.InitRange(1, decimal.MaxValue);
             bandwidth.SetDisplayAttributes(new DisplayAttributes("BW",
                 "Channel Bandwidth",
-                UnitsType.Hertz, MetricPrefix.Kilo, RoundMode.Decimal, 3));
+                UnitsType.Hz, MetricPrefix.k, RoundMode.Decimal, 3));
             bandwidth.SetIncrementPolicy(IncrementPolicySet.ActiveDelta, IncrPolicy.Multiply);
             bandwidth.SetIncrementProportion(IncrementPolicySet.ActiveDelta, .1);
             bandwidth.SetIncrementPolicy(IncrementPolicySet.Resolution, IncrPolicy.Multiply);
@@ -71,7 +71,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             spacing.InitRange(1, 1e9m);
             spacing.SetDisplayAttributes(new DisplayAttributes("Spacing",
                 "Channel Spacing",
-                UnitsType.Hertz, MetricPrefix.Kilo, RoundMode.Decimal, 3));
+                UnitsType.Hz, MetricPrefix.k, RoundMode.Decimal, 3));
             // Spacing steps are scaled from the bandwidth value rather than from the spacing
             // itself.
             spacing.ProportionIncrementCell = bandwidth;

@@ -93,10 +93,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
       // Create the output waveform objects
       m_waveform = new ExplicitXWaveform(0, false);
       m_waveform.XUnitsInternal = UnitsType.Percent;
-      m_waveform.YUnitsInternal = UnitsType.Decibels;
+      m_waveform.YUnitsInternal = UnitsType.dB;
       m_waveformGaussian = new ExplicitXWaveform(0, false);
       m_waveformGaussian.XUnitsInternal = UnitsType.Percent;
-      m_waveformGaussian.YUnitsInternal = UnitsType.Decibels;
+      m_waveformGaussian.YUnitsInternal = UnitsType.dB;
     }
 
     /// <summary>
@@ -160,7 +160,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
     {
       get
       {
-        return AvailableMarkerCapabilities.DeltaMarkers;
+        return AvailableMarkerCapabilities.Delta;
       }
     }
 
@@ -533,7 +533,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         // Store the gassuian reference data
         this.Results.Trace3.SetValue(this.m_waveformGaussian, m_acqTimeSpan, fullResults);
 
-        this.Results.AveragePower.SetValue(avgPower, m_acqTimeSpan, UnitsType.DBm, fullResults);
+        this.Results.AveragePower.SetValue(avgPower, m_acqTimeSpan, UnitsType.dBm, fullResults);
         this.Results.AveragePercent.SetValue(avgPercent, m_acqTimeSpan, fullResults);
         this.Results.PeakToAverage.SetValue(peakToAvgratio, m_acqTimeSpan, fullResults);
 

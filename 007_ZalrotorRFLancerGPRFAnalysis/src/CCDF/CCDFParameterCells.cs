@@ -67,7 +67,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_measBW.InitIncrementPolicy(IncrementPolicySet.Shift1, IncrPolicy.proportional);
             m_measBW.InitIncrementProportion(IncrementPolicySet.Shift1, .01m);
             m_measBW.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.octave);
-            m_measBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.RoundClosest, 4));
+            m_measBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_measBW.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_measBW);
 
@@ -79,7 +79,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_totalTime = new NumericCell(ISDB, "totalTime", 0.1m, 0.1m);
             m_totalTime.InitRange(1.0e-3m, 1000m);
             m_totalTime.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.decade1_2_5);
-            m_totalTime.SetDisplayAttributes(new DisplayAttributes("Total Time", UnitsType.Seconds, MetricPrefix.Auto, RoundMode.RoundClosest, 4));
+            m_totalTime.SetDisplayAttributes(new DisplayAttributes("Total Time", UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_totalTime.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_totalTime);
 
@@ -88,7 +88,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_measTime.ReadOnly = true;
             m_measTime.Savable = false;
             m_measTime.Defaultable = false;
-            m_measTime.SetDisplayAttributes(new DisplayAttributes("Measurement Time", UnitsType.Seconds, MetricPrefix.Auto, RoundMode.RoundClosest, 4));
+            m_measTime.SetDisplayAttributes(new DisplayAttributes("Measurement Time", UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_measTime.UpdateFunction = new CellUpdateFunction(UpdateMeasTime);
             AddChild(m_measTime);
 
@@ -98,7 +98,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_readoutTotalTime.ReadOnly = true;
             m_readoutTotalTime.Savable = false;
             m_readoutTotalTime.Defaultable = false;
-            m_readoutTotalTime.SetDisplayAttributes(new DisplayAttributes("Total Time", UnitsType.Seconds, MetricPrefix.Auto, RoundMode.RoundClosest, 4));
+            m_readoutTotalTime.SetDisplayAttributes(new DisplayAttributes("Total Time", UnitsType.s, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_readoutTotalTime.UpdateFunction = new CellUpdateFunction(UpdateReadoutTotalTime);
             AddChild(m_readoutTotalTime);
 
@@ -109,7 +109,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_readoutX.InitRange(0m, 100m);
             m_readoutX.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.add);
             m_readoutX.InitIncrementSize(IncrementPolicySet.AllOther, 0.1m);
-            m_readoutX.SetDisplayAttributes(new DisplayAttributes("Readout Position", UnitsType.dB, MetricPrefix.None, RoundMode.DecimalPlaces, 2));
+            m_readoutX.SetDisplayAttributes(new DisplayAttributes("Readout Position", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 2));
             AddChild(m_readoutX);
 
             m_graph = new GraphCells(ISDB);

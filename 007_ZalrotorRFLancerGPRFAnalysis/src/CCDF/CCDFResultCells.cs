@@ -85,7 +85,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
 
             // The three distribution traces share one set of display attributes, so a change here
             // applies to all of them.
-            DisplayAttributes defaultDisplayAttributes = new DisplayAttributes("CCDF", UnitsType.PowerRatio, MetricPrefix.Auto, RoundMode.None, 0);
+            DisplayAttributes defaultDisplayAttributes = new DisplayAttributes("CCDF", UnitsType.None, MetricPrefix.Auto, RoundMode.None, 0);
             s_resultInfos[Trace1Index] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName, Trace1Index, defaultDisplayAttributes);
             s_resultInfos[Trace2Index] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName, Trace2Index, defaultDisplayAttributes);
             s_resultInfos[Trace3Index] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName, Trace3Index, defaultDisplayAttributes);
@@ -95,23 +95,23 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             #region Scalar Results
 
             s_resultInfos[AveragePowerIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                AveragePowerIndex, new DisplayAttributes("Average", UnitsType.Power, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                AveragePowerIndex, new DisplayAttributes("Average", UnitsType.W, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[AveragePercentIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                AveragePercentIndex, new DisplayAttributes("% of Average", UnitsType.PowerRatio, MetricPrefix.None, RoundMode.Floor, 4));
+                AveragePercentIndex, new DisplayAttributes("% of Average", UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 4));
             s_resultInfos[PeakToAverageIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                PeakToAverageIndex, new DisplayAttributes("Peak/Average", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                PeakToAverageIndex, new DisplayAttributes("Peak/Average", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct10fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct10fIndex, new DisplayAttributes("Table 10%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct10fIndex, new DisplayAttributes("Table 10%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct1fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct1fIndex, new DisplayAttributes("Table 1%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct1fIndex, new DisplayAttributes("Table 1%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct0point1fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct0point1fIndex, new DisplayAttributes("Table 0.1%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct0point1fIndex, new DisplayAttributes("Table 0.1%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct0point01fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct0point01fIndex, new DisplayAttributes("Table 0.01%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct0point01fIndex, new DisplayAttributes("Table 0.01%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct0point001fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct0point001fIndex, new DisplayAttributes("Table 0.001%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct0point001fIndex, new DisplayAttributes("Table 0.001%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             s_resultInfos[Pct0point0001fIndex] = new ResultLimitInformation(measId, CCDFMeasurement.Information.DisplayName,
-                Pct0point0001fIndex, new DisplayAttributes("Table 0.0001%", UnitsType.DB, MetricPrefix.Auto, RoundMode.Nearest, 2));
+                Pct0point0001fIndex, new DisplayAttributes("Table 0.0001%", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 2));
             #endregion
         }
 
@@ -174,7 +174,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_tracePercent.Savable = false;
             // Percent values are shown as a power ratio, unlike the three distribution traces,
             // whose Y values are shown in dB.
-            m_tracePercent.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.PowerRatio, MetricPrefix.Auto, RoundMode.None, 0));
+            m_tracePercent.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.Auto, RoundMode.None, 0));
             AddChild(m_tracePercent);
 
             #endregion
@@ -218,7 +218,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_readoutY = new ScalarResultCell(ISDB, "readoutY");
             m_readoutY.Savable = false;
             m_readoutY.SetDisplayAttributes(new DisplayAttributes("Readout Y Value",
-                                                                  UnitsType.PowerRatio, MetricPrefix.None, RoundMode.Floor, 4));
+                                                                  UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 4));
             m_readoutY.UpdateFunction = UpdateReadoutY;
             // Both Active and Enable of each trace are dependencies, because either one changes
             // which trace feeds the readout.
@@ -243,7 +243,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_readoutYPosition = new ScalarResultCell(ISDB, "readoutYPosition");
             m_readoutYPosition.Savable = false;
             m_readoutYPosition.SetDisplayAttributes(new DisplayAttributes("Readout Y Position",
-                                                                          UnitsType.PowerRatio, MetricPrefix.None, RoundMode.Floor, 4));
+                                                                          UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 4));
             AddChild(m_readoutYPosition);
 
             #endregion
@@ -259,12 +259,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             // The waveform starts with no points, so Count is zero until data arrives and
             // UpdateReadoutY skips the trace.
             waveform = new ExplicitXWaveform(0, false);
-            waveform.XUnitsInternal = UnitsType.DB;
-            waveform.InitializeDynamicYUnits(new CCDFUnitsConverter(), UnitsType.PowerRatio);
+            waveform.XUnitsInternal = UnitsType.dB;
+            waveform.InitializeDynamicYUnits(new CCDFUnitsConverter(), UnitsType.None);
 
             WaveformCell cell = new CCDFWaveformCell(ISDB, name, waveform, null, trace, info);
-            cell.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.DB, MetricPrefix.Auto, RoundMode.None, 0));
-            cell.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.DB, MetricPrefix.Auto, RoundMode.None, 0));
+            cell.SetXDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.dB, MetricPrefix.Auto, RoundMode.None, 0));
+            cell.SetYDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.dB, MetricPrefix.Auto, RoundMode.None, 0));
             // Marker searches on these traces use the analysis markers.
             cell.SearchHelper = new BasicFeatureSearch(AnalysisParameters.Markers);
 
@@ -321,7 +321,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                             {
                                 // Trace Y values are held in dB, and the readout is shown as a
                                 // power ratio, so the stored value is converted.
-                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.dB, UnitsType.None);
                             }
                         }
                     }
@@ -337,7 +337,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                             m_trace2.Waveform.GetXRange(out min, out max);
                             if ((min <= readoutX) && (readoutX <= max))
                             {
-                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                                mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.dB, UnitsType.None);
                             }
                         }
                     }
@@ -351,7 +351,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                         m_trace3.Waveform.GetXRange(out min, out max);
                         if ((min <= readoutX) && (readoutX <= max))
                         {
-                            mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.DB, UnitsType.PowerRatio);
+                            mag = (double)CCDFUnitsConverter.convert(RSAMath.SafeConvert(point.yMaximum), UnitsType.dB, UnitsType.None);
                         }
                     }
                 }
@@ -394,7 +394,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 UnitsType oldYUnits = Waveform.YUnits;
                 // Switching units before the base call makes the saved file independent of the
                 // current display unit, and the original unit is put back afterwards.
-                Waveform.SetYUnits(UnitsType.PowerRatio);
+                Waveform.SetYUnits(UnitsType.None);
                 base.Save(archive, saveWhat);
                 Waveform.SetYUnits(oldYUnits);
             }
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                 UnitsType oldYUnits = Waveform.YUnits;
                 // The archive holds power ratios, so the waveform is set to that unit before
                 // reading and returned to its earlier unit afterwards.
-                Waveform.SetYUnits(UnitsType.PowerRatio);
+                Waveform.SetYUnits(UnitsType.None);
                 base.Restore(archive, restoreWhat);
                 Waveform.SetYUnits(oldYUnits);
             }

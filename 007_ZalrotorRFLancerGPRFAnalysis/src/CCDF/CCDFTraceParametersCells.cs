@@ -58,9 +58,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             string s = base.GetDerivedSettingsDescription();
 
             // Traces saved for display only keep the base description unchanged.
-            if (this.TraceContent.Value != TraceDataSource.SavedForDisplayOnly)
+            if (this.TraceContent.Value != TraceDataSource.Saved)
             {
-                if (this.Trace == TraceSelection.REF)
+                if (this.Trace == TraceSelection.Trace1)
                 {
                     s = "Reference";
                 }

@@ -29,7 +29,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 
             m_waveform = new ImplicitXSpectrumWaveform();
             m_waveform.YUnitsInternal = UnitsType.V2;
-            m_waveform.SetXUnits(UnitsType.Hertz);
+            m_waveform.SetXUnits(UnitsType.Hz);
         }
 
         #endregion Constructors
@@ -119,7 +119,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 adjusted = true;
 
                 string[] parts = Parameters.RBW.ToStrings(m_requestedRBW);
-                message = parts[0] + parts[1] + UnitsType.Hertz.ToString();
+                message = parts[0] + parts[1] + UnitsType.Hz.ToString();
             }
             // Called on every setup with the outcome, so an earlier adjustment warning clears once
             // the RBW is back within range.
@@ -396,7 +396,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             {
                 ret = true;
                 string[] parts = Parameters.RBW.ToStrings(rbw);
-                additionalMessage = parts[0] + parts[1] + UnitsType.Hertz.ToString();
+                additionalMessage = parts[0] + parts[1] + UnitsType.Hz.ToString();
             }
             return ret;
         }

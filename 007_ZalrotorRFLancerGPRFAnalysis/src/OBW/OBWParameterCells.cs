@@ -201,7 +201,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             m_percentPower.InitIncrementSize(IncrementPolicySet.Shift1, 0.1m);
             m_percentPower.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.add);
             m_percentPower.InitIncrementSize(IncrementPolicySet.AllOther, 1.0m);
-            m_percentPower.SetDisplayAttributes(new DisplayAttributes("OBW Percent Power", UnitsType.Percent, MetricPrefix.None, RoundMode.DecimalPlaces, 1));
+            m_percentPower.SetDisplayAttributes(new DisplayAttributes("OBW Percent Power", UnitsType.Percent, MetricPrefix.None, RoundMode.Decimal, 1));
             m_percentPower.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_percentPower);
 
@@ -212,7 +212,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             m_xDBLevel.InitIncrementSize(IncrementPolicySet.Shift1, 0.1m);
             m_xDBLevel.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.add);
             m_xDBLevel.InitIncrementSize(IncrementPolicySet.AllOther, 1.0m);
-            m_xDBLevel.SetDisplayAttributes(new DisplayAttributes("x dB Level", UnitsType.dB, MetricPrefix.None, RoundMode.DecimalPlaces, 1));
+            m_xDBLevel.SetDisplayAttributes(new DisplayAttributes("x dB Level", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 1));
             m_xDBLevel.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_xDBLevel);
 
@@ -223,7 +223,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             m_measBW.InitIncrementPolicy(IncrementPolicySet.Shift1, IncrPolicy.proportional);
             m_measBW.InitIncrementProportion(IncrementPolicySet.Shift1, .01m);
             m_measBW.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.octave);
-            m_measBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.RoundClosest, 4));
+            m_measBW.SetDisplayAttributes(new DisplayAttributes("Measurement Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_measBW.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_measBW);
 
@@ -245,7 +245,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 			m_rbw.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.decade1_2_5);
 			m_rbw.InitIncrementPolicy(IncrementPolicySet.Shift1, IncrPolicy.proportional);
             m_rbw.InitIncrementSize(IncrementPolicySet.Shift1, 0.01m);
-			m_rbw.SetDisplayAttributes(new DisplayAttributes("Resolution Bandwidth", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.DecimalPlaces, 0));
+			m_rbw.SetDisplayAttributes(new DisplayAttributes("Resolution Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 0));
             m_rbw.SaveSubsetMembership |= SaveSubset.Analysis;
             m_rbw.UpdateFunction = new CellUpdateFunction(UpdateResolutionBandwidth);
 			AddChild(m_rbw);
@@ -256,7 +256,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             AddChild(m_vbwEnable);
 
             m_vbw = new NumericCell(ISDB, "vidBW", 0, 0);
-            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hertz, MetricPrefix.Auto, RoundMode.DecimalPlaces, 0));
+            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Decimal, 0));
             m_vbw.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.decade1_2_5);
             m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Shift1, 0.01m);
             m_vbw.UpdateFunction = new CellUpdateFunction(UpdateVideoBandwidth);
@@ -347,7 +347,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 			base.Initialize();
 			// This rounder is used for span only. It must exist before UpdateSpan first runs.
 			m_traceSpanRounder = new FormattedDecimalNumber();
-			m_traceSpanRounder.RoundingMode = RoundMode.RoundClosest;
+			m_traceSpanRounder.RoundingMode = RoundMode.Significant;
 			m_traceSpanRounder.NumberDigits = 2;
 		}
 

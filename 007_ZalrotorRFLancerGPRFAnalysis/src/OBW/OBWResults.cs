@@ -75,9 +75,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 20,
                 new DisplayAttributes("Freq Error",
-                    UnitsType.Hertz,
+                    UnitsType.Hz,
                     MetricPrefix.Auto,
-                    RoundMode.SignificantDigits,
+                    RoundMode.Significant,
                     4
             ));
             m_freqError = new ScalarResultCell(ISDB, "fErr", dAttr);
@@ -121,9 +121,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
         private PowerWaveformCell CreateTraceCell(string name, ITraceParameters traceParams, int resultIndex)
         {
             DisplayAttributes dAttr = new DisplayAttributes(name,
-                UnitsType.Amplitude,
-                MetricPrefix.Number,
-                RoundMode.CustomDecimals,
+                UnitsType.dBm,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 0);
 
             ResultLimitInformation limits = new ResultLimitInformation(
@@ -136,8 +136,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             // waveform when data arrives.
             ImplicitXSpectrumWaveform waveform = new ImplicitXSpectrumWaveform(0, false);
             waveform.InitializeDynamicYUnits(new AmplitudeConverter(),
-                UnitsType.Amplitude);
-            waveform.XUnitsInternal = UnitsType.Hertz;
+                UnitsType.dBm);
+            waveform.XUnitsInternal = UnitsType.Hz;
 
             PowerWaveformCell trace = new PowerWaveformCell(
                 AnalysisParameters.PowerUnits,
@@ -151,9 +151,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             // An empty display name for the X axis, with no rounding, so marker frequencies are
             // shown at full precision.
             trace.SetXDisplayAttributes(new DisplayAttributes(string.Empty,
-                UnitsType.Hertz,
+                UnitsType.Hz,
                 MetricPrefix.Auto,
-                RoundMode.NoRounding,
+                RoundMode.None,
                 0));
 
             // Peak and feature searches on this trace use the analysis markers.
@@ -218,9 +218,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase,
                 new DisplayAttributes(m_displayName + " Bandwidth",
-                UnitsType.Hertz,
+                UnitsType.Hz,
                 MetricPrefix.Auto,
-                RoundMode.SignificantDigits,
+                RoundMode.Significant,
                 3
             ));
             // Cell names are prefixed with Name so the "OBW" and "x dB BW" instances register
@@ -234,9 +234,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase+1,
                 new DisplayAttributes(m_displayName + " Ref Power",
-                UnitsType.Amplitude,
-                MetricPrefix.Number,
-                RoundMode.DigitsAfterDecimal,
+                UnitsType.dBm,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 1
             ));
             m_refPwr = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, Name + "_refPwr", dAttr);
@@ -249,9 +249,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase + 2,
                 new DisplayAttributes(m_displayName + " Frequency left",
-                UnitsType.Hertz,
-                MetricPrefix.Number,
-                RoundMode.SignificantDigits,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4
             ));
             m_leftFreq = new ScalarResultCell(ISDB, Name + "_lFreq", dAttr);
@@ -263,9 +263,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase + 3,
                 new DisplayAttributes(m_displayName + " Frequency right",
-                UnitsType.Hertz,
-                MetricPrefix.Number,
-                RoundMode.SignificantDigits,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4
             ));
             m_rightFreq = new ScalarResultCell(ISDB, Name + "_rFreq", dAttr);
@@ -279,8 +279,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 m_resultIdBase+4,
                 new DisplayAttributes(m_displayName + " Level left",
                 UnitsType.Percent,
-                MetricPrefix.Number,
-                RoundMode.DigitsAfterDecimal,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 1
             ));
             m_leftLvlRel = new ScalarResultCell(ISDB, Name + "_lLvlRel", dAttr);
@@ -293,8 +293,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 m_resultIdBase + 5,
                 new DisplayAttributes(m_displayName + " Level right",
                 UnitsType.Percent,
-                MetricPrefix.Number,
-                RoundMode.DigitsAfterDecimal,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 1
             ));
             m_rightLvlRel = new ScalarResultCell(ISDB, Name + "_rLvlRel", dAttr);
@@ -306,9 +306,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase + 4,
                 new DisplayAttributes(m_displayName + " Level left",
-                UnitsType.Amplitude,
-                MetricPrefix.Number,
-                RoundMode.DigitsAfterDecimal,
+                UnitsType.dBm,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 1
             ));
             // The absolute edge levels follow the analysis power units.
@@ -323,9 +323,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
                 OBWMeasurement.Info.DisplayName,
                 m_resultIdBase + 4,
                 new DisplayAttributes(m_displayName + " Level right",
-                UnitsType.Amplitude,
-                MetricPrefix.Number,
-                RoundMode.DigitsAfterDecimal,
+                UnitsType.dBm,
+                MetricPrefix.None,
+                RoundMode.Decimal,
                 1
             ));
             m_rightLvlAbs = new PowerScalarResultCell(AnalysisParameters.PowerUnits, ISDB, "_rLvlAbs", dAttr);

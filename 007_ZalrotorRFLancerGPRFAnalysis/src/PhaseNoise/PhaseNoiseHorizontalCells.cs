@@ -43,9 +43,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_measStart = new NumericCell(ISDB, "measStart", 100, 100);
             m_measStart.SetDisplayAttributes(new DisplayAttributes(
                 "Measurement Start",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
             m_measStart.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.RemotableAdjacentLoop);
             m_measStart.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.RemotableAdjacentLoop);
@@ -60,9 +60,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_measStop = new NumericCell(ISDB, "measStop", 100000000, 100000000);
             m_measStop.SetDisplayAttributes(new DisplayAttributes(
                 "Measurement Stop",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
             m_measStop.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.RemotableAdjacentLoop);
             m_measStop.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.RemotableAdjacentLoop);
@@ -74,9 +74,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_intStart = new NumericCell(ISDB, "intStart", 100, 100);
             m_intStart.SetDisplayAttributes(new DisplayAttributes(
                 "Integration Start",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
             // Fine steps are a proportion of the value, 0.01 here, so each step is about 1% of the
             // current value.
@@ -90,9 +90,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_intStop = new NumericCell(ISDB, "intStop", 100000000, 100000000);
             m_intStop.SetDisplayAttributes(new DisplayAttributes(
                 "Integration Stop",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
             m_intStop.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.ProportionalCycling);
             m_intStop.InitIncrementProportion(IncrementPolicySet.Fine, 0.01m);
@@ -107,9 +107,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             m_dispStart.SetDisplayAttributes(new DisplayAttributes(
                 "Display Start",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
 
             m_dispStart.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.StatefulA125);
@@ -126,9 +126,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             m_dispStop.SetDisplayAttributes(new DisplayAttributes(
                 "Display Stop",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
 
             m_dispStop.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.StatefulA125);
@@ -164,9 +164,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             m_markerOffset.SetDisplayAttributes(new DisplayAttributes(
                 "Marker Offset",
-                UnitsType.Frequency,
-                MetricPrefix.Hz,
-                RoundMode.SmallRoom,
+                UnitsType.Hz,
+                MetricPrefix.None,
+                RoundMode.Significant,
                 4));
 
             m_markerOffset.SetIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.StatefulA125);

@@ -186,17 +186,17 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
                 integrationBandwidthStart = Parameters.IntegrationFrequencyStart.Value;
                 integrationBandwidthStop = Parameters.IntegrationFrequencyStop.Value;
                 m_carrierTrackingEnabled = Parameters.TrackCarrierFrequency.Value;
-                carrierThreshold = (float)Parameters.CarrierThreshold.GetValue(UnitsType.Level);
+                carrierThreshold = (float)Parameters.CarrierThreshold.GetValue(UnitsType.dBm);
                 optimizeDynamicRange = (Parameters.Optimization.Value == PhaseNoiseOptimization.DynamicRange);
                 double freqStartMin = Parameters.MeasurementFrequencyStart.Minimum;
                 double freqStopMax = Parameters.MeasurementFrequencyStop.Maximum;
 
                 m_traces[0].MultiTraceProcessing = Parameters.Traces.Trace1.MultiTraceProcessing.Value;
                 m_traces[0].Detection = Parameters.Traces.Trace1.Detection.Value;
-                m_traces[0].MinMax = Parameters.Traces.Trace1.Detection.Value == TraceDetection.MinMax;
+                m_traces[0].MinMax = Parameters.Traces.Trace1.Detection.Value == TraceDetection.PositiveAndNegativePeak;
                 m_traces[1].MultiTraceProcessing = Parameters.Traces.Trace2.MultiTraceProcessing.Value;
                 m_traces[1].Detection = Parameters.Traces.Trace2.Detection.Value;
-                m_traces[1].MinMax = Parameters.Traces.Trace2.Detection.Value == TraceDetection.MinMax;
+                m_traces[1].MinMax = Parameters.Traces.Trace2.Detection.Value == TraceDetection.PositiveAndNegativePeak;
             }
 
             m_signalFrequencyMeasured = m_signalFrequencyNominal;
@@ -474,7 +474,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
                                         m_carrierDetected = m_dsp.MeasureCarrier(m_iqArray, samplingFreq, out frequencyError, out carrierPwr);
                                         if (m_carrierDetected)
                                         {
-                                            Results.CarrierPower.SetValue(carrierPwr, timeSpan, UnitsType.Power);
+                                            Results.CarrierPower.SetValue(carrierPwr, timeSpan, UnitsType.W);
                                             // The reported error is measured against the nominal
                                             // frequency. It includes the drift already tracked
                                             // plus the offset found now.
@@ -695,7 +695,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
                 case TraceDetection.PositivePeak:
                     ret = DetectorType.PeakDetector;
                     break;
-                case TraceDetection.MinMax:
+                case TraceDetection.PositiveAndNegativePeak:
                     ret = DetectorType.MinMax;
                     break;
             }

@@ -102,7 +102,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_carrierThreshold.InitRange(-200m, 30m);
             m_carrierThreshold.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.add);
             m_carrierThreshold.InitIncrementSize(IncrementPolicySet.AllOther, 1.0m);
-            m_carrierThreshold.SetDisplayAttributes(new DisplayAttributes("Carrier Threshold", UnitsType.Level, MetricPrefix.None, RoundMode.DecimalPlaces, 1));
+            m_carrierThreshold.SetDisplayAttributes(new DisplayAttributes("Carrier Threshold", UnitsType.dBm, MetricPrefix.None, RoundMode.Decimal, 1));
             m_carrierThreshold.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_carrierThreshold);
 
@@ -119,7 +119,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_spurExcursion.InitRange(0m, 100m);
             m_spurExcursion.InitIncrementPolicy(IncrementPolicySet.AllOther, IncrPolicy.add);
             m_spurExcursion.InitIncrementSize(IncrementPolicySet.AllOther, 1.0m);
-            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.dB, MetricPrefix.None, RoundMode.DecimalPlaces, 1));
+            m_spurExcursion.SetDisplayAttributes(new DisplayAttributes("Spur Excursion", UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 1));
             m_spurExcursion.SaveSubsetMembership |= SaveSubset.Analysis;
             AddChild(m_spurExcursion);
 

@@ -67,34 +67,34 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 
             // Carrier power is built from the analysis power units so that it follows the user's
             // chosen power unit rather than a fixed one.
-            m_carrierPower = new PowerScalarResultCell(this.AnalysisParameters.PowerUnits, this.ISDB, "carrierPower", UnitsType.Power);
+            m_carrierPower = new PowerScalarResultCell(this.AnalysisParameters.PowerUnits, this.ISDB, "carrierPower", UnitsType.W);
             m_carrierPower.SetDisplayAttributes("Carrier Power");
             this.AddChild(m_carrierPower);
 
-            m_frequencyError = new ScalarResultCell(this.ISDB, "frequencyError", UnitsType.AbsoluteFrequency);
-            m_frequencyError.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.AbsoluteFrequency, MetricPrefix.FemtoOrSmaller, RoundMode.RoundToSigDigitsFixedFormat, 4));
+            m_frequencyError = new ScalarResultCell(this.ISDB, "frequencyError", UnitsType.Hz);
+            m_frequencyError.SetDisplayAttributes(new DisplayAttributes("Frequency Error", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             // The |= adds Reports to whatever subsets the cell already belongs to instead of
             // replacing them; each scalar result below does the same.
             m_frequencyError.SaveSubsetMembership |= SaveSubset.Reports;
             this.AddChild(m_frequencyError);
 
-            m_phaseNoise = new ScalarResultCell(this.ISDB, "phaseNoise", UnitsType.Decibels);
-            m_phaseNoise.SetDisplayAttributes(new DisplayAttributes("Phase Noise", UnitsType.Decibels, MetricPrefix.None, RoundMode.RoundToSigDigitsFixedFormat, 4));
+            m_phaseNoise = new ScalarResultCell(this.ISDB, "phaseNoise", UnitsType.dB);
+            m_phaseNoise.SetDisplayAttributes(new DisplayAttributes("Phase Noise", UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 4));
             m_phaseNoise.SaveSubsetMembership |= SaveSubset.Reports;
             this.AddChild(m_phaseNoise);
 
-            m_totalJitter = new ScalarResultCell(this.ISDB, "totalJitter", UnitsType.TimeSpan);
-            m_totalJitter.SetDisplayAttributes(new DisplayAttributes("Total Jitter", UnitsType.TimeSpan, MetricPrefix.FemtoOrSmaller, RoundMode.RoundToSigDigitsFixedFormat, 4));
+            m_totalJitter = new ScalarResultCell(this.ISDB, "totalJitter", UnitsType.s);
+            m_totalJitter.SetDisplayAttributes(new DisplayAttributes("Total Jitter", UnitsType.s, MetricPrefix.f, RoundMode.Significant, 4));
             m_totalJitter.SaveSubsetMembership |= SaveSubset.Reports;
             this.AddChild(m_totalJitter);
 
-            m_randomJitter = new ScalarResultCell(this.ISDB, "randomJitter", UnitsType.TimeSpan);
-            m_randomJitter.SetDisplayAttributes(new DisplayAttributes("Random Jitter", UnitsType.TimeSpan, MetricPrefix.FemtoOrSmaller, RoundMode.RoundToSigDigitsFixedFormat, 4));
+            m_randomJitter = new ScalarResultCell(this.ISDB, "randomJitter", UnitsType.s);
+            m_randomJitter.SetDisplayAttributes(new DisplayAttributes("Random Jitter", UnitsType.s, MetricPrefix.f, RoundMode.Significant, 4));
             m_randomJitter.SaveSubsetMembership |= SaveSubset.Reports;
             this.AddChild(m_randomJitter);
 
-            m_residualFM = new ScalarResultCell(this.ISDB, "residualFM", UnitsType.AbsoluteFrequency);
-            m_residualFM.SetDisplayAttributes(new DisplayAttributes("Residual FM", UnitsType.AbsoluteFrequency, MetricPrefix.FemtoOrSmaller, RoundMode.RoundToSigDigitsFixedFormat, 4));
+            m_residualFM = new ScalarResultCell(this.ISDB, "residualFM", UnitsType.Hz);
+            m_residualFM.SetDisplayAttributes(new DisplayAttributes("Residual FM", UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 4));
             m_residualFM.SaveSubsetMembership |= SaveSubset.Reports;
             this.AddChild(m_residualFM);
         }
@@ -200,21 +200,21 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         {
             // Trace y values are shown in dB/Hz rounded to 2 significant digits; the name is used
             // as the display label.
-            DisplayAttributes da = new DisplayAttributes(name, UnitsType.DecibelsPerHertz, MetricPrefix.None, RoundMode.RoundToSigDigitsFixedFormat, 2);
+            DisplayAttributes da = new DisplayAttributes(name, UnitsType.dBcPerHz, MetricPrefix.None, RoundMode.Significant, 2);
             ResultLimitInformation resultLimitInfo = new ResultLimitInformation(PhaseNoiseMeasurement.Info.MeasurementIdentifier, PhaseNoiseMeasurement.Info.DisplayName, resultIndex, da);
 
             // Each trace starts as an empty waveform of zero points, with frequency on x and dB/Hz
             // on y, so it has the right units before any data arrives.
             ExplicitXWaveform empty = new ExplicitXWaveform(0, false);
-            empty.XUnitsInternal = UnitsType.AbsoluteFrequency;
-            empty.YUnitsInternal = UnitsType.DecibelsPerHertz;
+            empty.XUnitsInternal = UnitsType.Hz;
+            empty.YUnitsInternal = UnitsType.dBcPerHz;
 
             // No x-domain description is passed, so the x values come from the explicit-x waveform
             // itself.
             WaveformCell waveform = new PhaseNoiseWaveformCell(this.ISDB,
                 name, empty, null, traceParams, resultLimitInfo);
 
-            waveform.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.AbsoluteFrequency, MetricPrefix.FemtoOrSmaller, RoundMode.RoundToSigDigitsFixedFormat, 2));
+            waveform.SetXDisplayAttributes(new DisplayAttributes(string.Empty, UnitsType.Hz, MetricPrefix.Auto, RoundMode.Significant, 2));
             // Marker searches on this trace use the analysis marker settings.
             waveform.SearchHelper = new BasicFeatureSearch(this.AnalysisParameters.Markers);
             return waveform;

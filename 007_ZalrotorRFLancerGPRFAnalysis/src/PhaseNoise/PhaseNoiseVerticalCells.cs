@@ -93,10 +93,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
 		public override void CreateChildren()
 		{
             // 100 is the starting scale and -50 the starting offset from the reference.
-            m_cells = new OffsetScaleCells(ISDB, "pnOffsetScaleCells", 100m, defaultOffset, OffsetMode.OFFSET_FROM_REF);
+            m_cells = new OffsetScaleCells(ISDB, "pnOffsetScaleCells", 100m, defaultOffset, OffsetMode.Mid);
             m_cells.ScaleCell.SetRange(0.1, 200);
             m_cells.ScaleCell.UpdateFunction = UpdateScale;
-            m_cells.SetNumericDisplayAttributes(UnitsType.ANY, UnitsType.DBL, MetricPrefix.NONE, RoundMode.SIG_DIG, 2);
+            m_cells.SetNumericDisplayAttributes(UnitsType.None, UnitsType.dB, MetricPrefix.None, RoundMode.Significant, 2);
             // These cells are not defaultable; DoResetScale restores the view through
             // MakeDefaultCurrent on dB/div and the top of graph instead.
             m_cells.ScaleCell.Defaultable = false;
@@ -111,7 +111,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_dBperDiv.SetIncrementPolicy(IncrementPolicySet.LRC, IncrPolicy.SET_TO_1_2_5);
             m_dBperDiv.SetIncrementPolicy(IncrementPolicySet.ARC_UP, IncrPolicy.USER_ARC);
             m_dBperDiv.SetIncrementProportion(IncrementPolicySet.ARC_UP, 0.1);
-            m_dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.DBL, MetricPrefix.NONE, RoundMode.NO_ROUNDING, 3));
+            m_dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div", UnitsType.dB, MetricPrefix.None, RoundMode.None, 3));
             m_dBperDiv.UpdateFunction = UpdatedBPerDiv;
             m_dBperDiv.ConstraintPriority = NotifyPriority.POST_NOTIFIES_ATTRIBUTES;
             AddChild(m_dBperDiv);
@@ -138,7 +138,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_resetScale.MakeDependentOn(m_resetScale); 
             AddChild(m_resetScale);
 
-            m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.OFFSET_FROM_REF, ResetScaleCell);
+            m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.Mid, ResetScaleCell);
 		}
 
 		/// <summary>

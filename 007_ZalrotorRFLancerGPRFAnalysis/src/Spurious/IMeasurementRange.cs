@@ -7,8 +7,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
     public enum SpursSelection
     {
         All,
-        OverLimitOnly,
-        OverLimit = OverLimitOnly,
+        OverLimitOnly
     }
 
     [Serializable]

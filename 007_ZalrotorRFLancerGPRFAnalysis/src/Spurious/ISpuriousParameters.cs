@@ -8,8 +8,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious {
     public enum FrequencyRangeSelection
     {
         Multi,
-        Single,
-        All = Multi,
+        Single
     }
 
     /// <summary>

@@ -286,35 +286,35 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 		{
 			base.CreateChildren();
 
-			m_frequency = new ScalarResultArrayCell(ISDB, "freq", UnitsType.Hertz);
+			m_frequency = new ScalarResultArrayCell(ISDB, "freq", UnitsType.Hz);
 			m_frequency.SetDisplayAttributes(new DisplayAttributes(
-				"Freq Abs", UnitsType.Hertz,
-				MetricPrefix.Base, RoundMode.Normal, 6));
+				"Freq Abs", UnitsType.Hz,
+				MetricPrefix.None, RoundMode.Significant, 6));
 			AddChild(m_frequency);
 
-			m_relFrequency = new ScalarResultArrayCell(ISDB, "relFreq", UnitsType.Hertz);
+			m_relFrequency = new ScalarResultArrayCell(ISDB, "relFreq", UnitsType.Hz);
 			m_relFrequency.SetDisplayAttributes(DisplayAttributes.GetDefault(
-				"Freq Rel", UnitsType.Hertz));
+				"Freq Rel", UnitsType.Hz));
 			AddChild(m_relFrequency);
 
 			m_absAmpl = new PowerScalarResultArrayCell(ISDB, "absAmpl",
-				UnitsType.Power, m_analysisParameters.PowerUnits);
+				UnitsType.W, m_analysisParameters.PowerUnits);
 			m_absAmpl.SetDisplayAttributes("Ampl Abs");
 			AddChild(m_absAmpl);
 
-			m_relAmpl = new ScalarResultArrayCell(ISDB, "relAmpl", UnitsType.Decibel);
+			m_relAmpl = new ScalarResultArrayCell(ISDB, "relAmpl", UnitsType.dB);
 			m_relAmpl.SetDisplayAttributes(DisplayAttributes.GetDefault(
-				"Ampl Rel", UnitsType.Decibel, 2));
+				"Ampl Rel", UnitsType.dB, 2));
 			AddChild(m_relAmpl);
 
-			m_limitAbs = new PowerScalarResultArrayCell(ISDB, "absLim", UnitsType.Power,
+			m_limitAbs = new PowerScalarResultArrayCell(ISDB, "absLim", UnitsType.W,
 				m_analysisParameters.PowerUnits);
 			m_limitAbs.SetDisplayAttributes("Limit Abs");
 			AddChild(m_limitAbs);
 
-			m_limitRel = new ScalarResultArrayCell(ISDB, "relLim", UnitsType.Decibel);
+			m_limitRel = new ScalarResultArrayCell(ISDB, "relLim", UnitsType.dB);
 			m_limitRel.SetDisplayAttributes(DisplayAttributes.GetDefault(
-				"Limit Rel", UnitsType.Decibel, 2));
+				"Limit Rel", UnitsType.dB, 2));
 			AddChild(m_limitRel);
 		}
 

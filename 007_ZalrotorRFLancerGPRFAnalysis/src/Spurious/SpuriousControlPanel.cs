@@ -203,7 +203,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             this.parameters.IncludeSpurs.Value = (this.radioButtonAllSpurs.Checked)
                 ? SpursSelection.All 
-                : SpursSelection.OverLimit;
+                : SpursSelection.OverLimitOnly;
         }
         private void buttonEditRangeFrequencies_Click(object sender, EventArgs e)
         {

@@ -328,7 +328,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                             // Only the first range with a decreased RBW is named in the message.
                             // The value shown is the RBW after it has been clamped.
                             formattedRbwString = Parameters.CarrierResolutionBandwidth.ToStrings(rangeSettings.ResolutionBandwidth);
-                            m_rbwDecreasedMessage = formattedRbwString[0] + formattedRbwString[1] + UnitsType.Hertz.ToString() + " " + rangeSettings.RangeMessage;
+                            m_rbwDecreasedMessage = formattedRbwString[0] + formattedRbwString[1] + UnitsType.Hz.ToString() + " " + rangeSettings.RangeMessage;
                         }
 
                         if (rangeSettings.CISPRMode)
@@ -402,7 +402,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_whichRanges = m_parameters.WhichRanges.Value;
             m_whichSpurs = m_parameters.IncludeSpurs.Value;
             m_whichReference = m_parameters.PowerReference.Value;
-            m_manualReferencePowerLevelWatts = m_parameters.ReferencePowerLevel.GetValue(UnitsType.Watts);
+            m_manualReferencePowerLevelWatts = m_parameters.ReferencePowerLevel.GetValue(UnitsType.W);
             m_carrierFreq = m_parameters.CarrierFrequency.Value;
             m_carrierIntegBw = m_parameters.CarrierIntegrationBandwidth.Value;
             m_carrierResolutionBw = m_parameters.CarrierResolutionBandwidth.Value;
@@ -438,7 +438,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 ISpuriousMeasurementRange range = m_parameters.Ranges[i];
                 if (range != null && range.Enabled.Value == true && (
-                    m_whichRanges == FrequencyRangeSelection.All || (m_whichRanges == FrequencyRangeSelection.Single && m_singleRangeId == range.RangeName)))
+                    m_whichRanges == FrequencyRangeSelection.Multi || (m_whichRanges == FrequencyRangeSelection.Single && m_singleRangeId == range.RangeName)))
                 {
                     CompleteRangeSettings crSettings = new CompleteRangeSettings();
                     crSettings.RangeName = range.RangeName;
@@ -466,7 +466,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             // The reference range spans one channel width centred on the carrier frequency. It
             // always uses a Gaussian IF filter and no limits.
-            if (m_whichReference == PowerReferenceSelection.Carrier && m_whichRanges == FrequencyRangeSelection.All)
+            if (m_whichReference == PowerReferenceSelection.Carrier && m_whichRanges == FrequencyRangeSelection.Multi)
             {
                 CompleteRangeSettings crSettings = new CompleteRangeSettings();
                 crSettings.RangeName = "Ref";
@@ -474,7 +474,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 crSettings.StopFrequency = m_carrierFreq + m_carrierChannelWidth / 2;
                 crSettings.ResolutionBandwidth = (float)m_carrierResolutionBw;
                 crSettings.RangeType = RangeType.Reference;
-                crSettings.FilterShape = Filter.GaussianIF;
+                crSettings.FilterShape = Filter.RBW;
                 crSettings.Detector = m_carrierDetector;
                 crSettings.TracePoints = m_numTracePointsPerRange;
                 m_rangeSettings.Add(crSettings);
@@ -778,7 +778,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                                     if (lastInMeasurement)
                                                     {
                                                         PassFail allPass = ((ISpuriiInternal)m_results.SpurCollection).AllPass ? 
-                                                            PassFail.Passed : PassFail.Failed;
+                                                            PassFail.Pass : PassFail.Fail;
                                                         m_results.LimitTestResult.SetValue(allPass, m_timeSpan);
                                                     }
                                                 } // END USING
@@ -1129,7 +1129,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 increased = true;
                 string[] formattedRbwString = m_parameters.CarrierChannelWidth.ToStrings(actualRBW);
-                additionalMessage = formattedRbwString[0] + formattedRbwString[1] + UnitsType.Hertz.ToString();
+                additionalMessage = formattedRbwString[0] + formattedRbwString[1] + UnitsType.Hz.ToString();
             }
             return increased;
         }
@@ -1236,7 +1236,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                             // NoReference.
                             if (m_carrierNotFoundError)
                             {
-                                m_carrierAmplProcessing.Add(Double.NaN, timeSpan, UnitsType.Watts);
+                                m_carrierAmplProcessing.Add(Double.NaN, timeSpan, UnitsType.W);
                                 return;
                             }
 
@@ -1245,13 +1245,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                             // acquisition.
                             double carrierPower = m_dsp.GetCarrierPower(m_carrierRangeIndex);
                             refPowerStatus = ReferencePowerStatus.Valid;
-                            m_carrierAmplProcessing.Add(carrierPower, timeSpan, UnitsType.Watts);
+                            m_carrierAmplProcessing.Add(carrierPower, timeSpan, UnitsType.W);
                             refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.dBm);
                         }
                         break;
                     }
                 case PowerReferenceSelection.Manual:
-                    m_results.ReferencePower.SetValue(m_manualReferencePowerLevelWatts, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.Watts);
+                    m_results.ReferencePower.SetValue(m_manualReferencePowerLevelWatts, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.W);
                     refPowerDbm = m_results.ReferencePower.GetValue(UnitsType.dBm);
                     refPowerStatus = ReferencePowerStatus.Valid;
                     break;

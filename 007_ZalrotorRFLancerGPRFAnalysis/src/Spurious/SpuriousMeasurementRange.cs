@@ -82,7 +82,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 maxFilterBW = 1e9M;
             }
 
-            m_filterShapeExternal = new EnumCell<Filter>(ISDB, "filtShape", Filter.Gaussian, Filter.Gaussian);
+            m_filterShapeExternal = new EnumCell<Filter>(ISDB, "filtShape", Filter.RBW, Filter.RBW);
             m_filterShapeExternal.InheritSaveSubsetMembership = false;
             m_filterShapeExternal.Touchable = false;
             m_filterShapeExternal.SaveSubsetMembership = SaveSubset.ExportImport;
@@ -90,10 +90,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             m_filterShapeExternal.UpdateFunction = UpdateFilterShapeExternal;
             AddChild(m_filterShapeExternal);
 
-            m_filterShape_NonCISPR = new EnumCell<Filter>(ISDB, "filtShape_nc", Filter.Gaussian, Filter.Gaussian);
+            m_filterShape_NonCISPR = new EnumCell<Filter>(ISDB, "filtShape_nc", Filter.RBW, Filter.RBW);
             m_filterShape_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ExportImport;
             m_filterShape_NonCISPR.UpdateFunction = UpdateFilterShapeInternal;
-            m_filterShape_NonCISPR.Range = new Filter[] { Filter.Gaussian, Filter.FFT };
+            m_filterShape_NonCISPR.Range = new Filter[] { Filter.RBW, Filter.MIL6dB };
             AddChild(m_filterShape_NonCISPR);
 
             m_filterShape_CISPR = new EnumCell<Filter>(ISDB, "filtShape_c", Filter.CISPR, Filter.CISPR);
@@ -142,7 +142,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             AddChild(m_vbwEnable_NonCISPR);
 
             m_vbw = new MyNumericCell(ISDB, "vbw", defaultFilterBW, defaultFilterBW);
-            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz, MetricPrefix.Unity, RoundMode.Normal, 0));
+            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz, MetricPrefix.None, RoundMode.None, 0));
             m_vbw.InitIncrementPolicy(IncrementPolicySet.Linear, IncrPolicy.NumberOfDigitsMode);
             m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.Logarithmic, 0.01M);
             m_vbw.UpdateFunction = UpdateVideoBandwidth;
@@ -157,26 +157,26 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             m_spurExcursion = new NumericCell(ISDB, "excursion", 6, 6);
             m_spurExcursion.SetDisplayAttributes("Excursion");
-            m_spurExcursion.SetNumericDisplayAttributes(UnitsType.Ratio, MetricPrefix.NoPrefix, RoundMode.Normal, 1);
+            m_spurExcursion.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Significant, 1);
             m_spurExcursion.InitRange(1, 50);
             m_spurExcursion.InitFixedIncrementPolicy(IncrementPolicySet.Logarithmic, 0.1M);
             m_spurExcursion.InitFixedIncrementPolicy(IncrementPolicySet.Linear, 1);
             AddChild(m_spurExcursion);
 
-            m_detectorExternal = new EnumCell<DetectorType>(ISDB, "detector", DetectorType.Peak, DetectorType.Peak);
+            m_detectorExternal = new EnumCell<DetectorType>(ISDB, "detector", DetectorType.CISPRPeak, DetectorType.CISPRPeak);
             m_detectorExternal.InheritSaveSubsetMembership = false;
             m_detectorExternal.Touchable = false;
             m_detectorExternal.SaveSubsetMembership = SaveSubset.ExportImport;
             m_detectorExternal.UpdateFunction = UpdateDetectorExternal;
             m_detectorExternal.SetDisplayAttributes("Detection");
-            m_detectorExternal.Range = new DetectorType[]{DetectorType.Positive, DetectorType.Peak,
+            m_detectorExternal.Range = new DetectorType[]{DetectorType.PlusPeak, DetectorType.CISPRPeak,
                 DetectorType.QuasiPeak};
             AddChild(m_detectorExternal);
 
-            m_detector_NonCISPR = new EnumCell<DetectorType>(ISDB, "detector_nc", DetectorType.Peak, DetectorType.Peak);
+            m_detector_NonCISPR = new EnumCell<DetectorType>(ISDB, "detector_nc", DetectorType.CISPRPeak, DetectorType.CISPRPeak);
             m_detector_NonCISPR.SaveSubsetMembershipDontInherit = SaveSubset.ExportImport;
             m_detector_NonCISPR.UpdateFunction = UpdateDetectorInternal;
-            m_detector_NonCISPR.Range = new DetectorType[] { DetectorType.Positive, DetectorType.Peak};
+            m_detector_NonCISPR.Range = new DetectorType[] { DetectorType.PlusPeak, DetectorType.CISPRPeak};
             AddChild(m_detector_NonCISPR);
 
             m_detector_CISPR = new EnumCell<DetectorType>(ISDB, "detector_c", DetectorType.QuasiPeak, DetectorType.QuasiPeak);
@@ -500,10 +500,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             {
                 if (value == true)
                 {
-                    m_detector_CISPR.Range = new DetectorType[] { DetectorType.RMS100,
+                    m_detector_CISPR.Range = new DetectorType[] { DetectorType.CISPRAvg,
                         DetectorType.QuasiPeak, DetectorType.Average };
-                    m_detectorExternal.Range = new DetectorType[] { DetectorType.Positive, DetectorType.Peak,
-                        DetectorType.RMS100, DetectorType.QuasiPeak, DetectorType.Average};
+                    m_detectorExternal.Range = new DetectorType[] { DetectorType.PlusPeak, DetectorType.CISPRPeak,
+                        DetectorType.CISPRAvg, DetectorType.QuasiPeak, DetectorType.Average};
                 }
             }
         }
@@ -556,8 +556,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             NumericCell cell = new NumericCell(db, name, init, init);
             cell.InitRange(m_minF, m_maxF);
             string displayName = start ? "Start Frequency" : "Stop Frequency";
-            cell.SetDisplayAttributes(new DisplayAttributes(displayName, UnitsType.Hz, MetricPrefix.Unity, 
-                RoundMode.Normal, 6));
+            cell.SetDisplayAttributes(new DisplayAttributes(displayName, UnitsType.Hz, MetricPrefix.None, 
+                RoundMode.Significant, 6));
             cell.InitIncrementPolicy(IncrementPolicySet.Linear, IncrPolicy.NumberOfDivisionsMode);
             cell.InitProportionalIncrementPolicy(IncrementPolicySet.Logarithmic, 0.1M);
             cell.IntegerMode = true;
@@ -581,7 +581,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             NumericCell cell = new NumericCell(ISDB, name, init, init);
             cell.SetDisplayAttributes(DisplayAttributes.GetDefault(start ? "Rel Ampl Start" : 
-                "Rel Ampl Stop", UnitsType.Ratio));
+                "Rel Ampl Stop", UnitsType.None));
             cell.InitRange(-125, 0);
             cell.InitFixedIncrementPolicy(IncrementPolicySet.Linear, 10);
             cell.InitFixedIncrementPolicy(IncrementPolicySet.Logarithmic, 0.1M);

@@ -354,8 +354,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // default bandwidth that DefaultSpanRatio leaves over.
             decimal carrierF = measurementFrequency - measurementBandwidth * (1 - SpuriousMeasurementRange.DefaultSpanRatio);
             m_carrierF = new NumericCell(ISDB, "carrierF", carrierF, carrierF);
-            m_carrierF.SetDisplayAttributes(new DisplayAttributes("Carrier Freq", UnitsType.Frequency,
-                MetricPrefix.None, RoundMode.DigitsAfterPoint, 6));
+            m_carrierF.SetDisplayAttributes(new DisplayAttributes("Carrier Freq", UnitsType.Hz,
+                MetricPrefix.None, RoundMode.Decimal, 6));
             m_carrierF.InitIncrementPolicy(IncrementPolicySet.Remote, IncrPolicy.Spot);
             m_carrierF.InitProportionalIncrementPolicy(IncrementPolicySet.User, (decimal).1);
             m_carrierF.SaveSubsetMembership |= SaveSubset.User;
@@ -373,8 +373,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             decimal carWidth = intBw / 4;
 
             m_integrationBw = new NumericCell(ISDB, "intBw", carWidth, carWidth);
-            m_integrationBw.SetDisplayAttributes(new DisplayAttributes("Integ BW", UnitsType.Frequency,
-                MetricPrefix.None, RoundMode.DigitsAfterPoint, 0));
+            m_integrationBw.SetDisplayAttributes(new DisplayAttributes("Integ BW", UnitsType.Hz,
+                MetricPrefix.None, RoundMode.Decimal, 0));
             m_integrationBw.InitRange(AnalysisParameters.MeasurementBandwidth.MinimumDecimal,
                 AnalysisParameters.MeasurementBandwidth.MaximumDecimal);
             m_integrationBw.InitIncrementPolicy(IncrementPolicySet.Remote, IncrPolicy.Spot);
@@ -385,8 +385,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             m_rbw = new NumericCell(ISDB, "rbw", 400000, 400000);
             m_rbw.UpdateFunction = UpdateCarrierResolutionBandwidth;
-            m_rbw.SetDisplayAttributes(new DisplayAttributes("Res BW", UnitsType.Frequency,
-                MetricPrefix.None, RoundMode.DigitsAfterPoint, 0));
+            m_rbw.SetDisplayAttributes(new DisplayAttributes("Res BW", UnitsType.Hz,
+                MetricPrefix.None, RoundMode.Decimal, 0));
             m_rbw.InitializeAuto(true, true);
             m_rbw.InitRange(1, 5000000);
             m_rbw.InitIncrementPolicy(IncrementPolicySet.Remote, IncrPolicy.Sequence);
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             AddChild(m_threshold);
 
             m_carrierWidth = new NumericCell(ISDB, "carWidth", intBw, intBw);
-            m_carrierWidth.SetDisplayAttributes(DisplayAttributes.GetDefault("Channel Width", UnitsType.Frequency));
+            m_carrierWidth.SetDisplayAttributes(DisplayAttributes.GetDefault("Channel Width", UnitsType.Hz));
             m_carrierWidth.InitIncrementPolicy(IncrementPolicySet.Remote, IncrPolicy.Spot);
             m_carrierWidth.InitProportionalIncrementPolicy(IncrementPolicySet.User, (decimal).1);
             m_carrierWidth.SaveSubsetMembership |= SaveSubset.User;

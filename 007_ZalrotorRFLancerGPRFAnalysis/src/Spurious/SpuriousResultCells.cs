@@ -106,7 +106,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                         peaks = m_spurSearcher.FindAllPeaks (waveform,
                                                      wfmIndexStart,
                                                      wfmIndexStart + wfmPoints,
-                                                     UnitsType.Hertz,
+                                                     UnitsType.Hz,
                                                      UnitsType.dBm,
                                                      limits.SpurAbsoluteThreshold.GetValue (UnitsType.dBm),
                                                      limits.SpurExcursion.GetValue (UnitsType.dB));
@@ -248,8 +248,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
             // X axis spans 0 Hz to 100 GHz, shown in giga units.
             ArrayResultDomain xRange = new ArrayResultDomain (DomainAxis.X, "Frequency",
-                                                              UnitsType.Hertz, 0.0, 1e11, MetricPrefix.Giga,
-                                                              RoundMode.SigFigDisplay, 0);
+                                                              UnitsType.Hz, 0.0, 1e11, MetricPrefix.G,
+                                                              RoundMode.None, 0);
 
             // Y axis spans -170 to 100 dBm with the reference at the top.
             ArrayResultDomain yRange = new ArrayResultDomain (DomainAxis.Y, "Power", UnitsType.dBm, -170, 100, 0, 0,
@@ -259,11 +259,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // The X values are held explicitly per point, with the Y units convertible from dBm.
             ExplicitXWaveform wfm = new ExplicitXWaveform (0, false);
             wfm.InitializeDynamicYUnits (new AmplitudeConverter (), UnitsType.dBm);
-            wfm.XUnitsInternal = UnitsType.Hertz;
+            wfm.XUnitsInternal = UnitsType.Hz;
             PowerWaveformCell cell = new PowerWaveformCell (AnalysisParameters.PowerUnits, ISDB,
                                                               name, wfm, MarkerX.Frequency, trace, null);
 
-            cell.SetXDisplayAttributes (DisplayAttributes.GetDefault (String.Empty, UnitsType.Hertz));
+            cell.SetXDisplayAttributes (DisplayAttributes.GetDefault (String.Empty, UnitsType.Hz));
 
             cell.SearchHelper = new BasicFeatureSearch (AnalysisParameters.Markers);
             return cell;

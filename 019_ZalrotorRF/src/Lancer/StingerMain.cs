@@ -58,7 +58,7 @@ namespace Zalrotor.RF.Lancer
                 {
                     // A second copy only reports the clash; it still runs the finally block, which
                     // signals shutdown complete under the shared synchronizer name.
-                    ErrorDialog.Show(null, Severity.ERROR, "Another instance of application is already running");
+                    ErrorDialog.Show(null, Severity.High, "Another instance of application is already running");
                    
                 }
                 else
@@ -138,7 +138,7 @@ namespace Zalrotor.RF.Lancer
                 // Thrown from SystemIsUp when the licence option is off; the splash is stopped
                 // here because startup never completes.
                 ErrorDialog.Show(null,
-                                 Severity.ERROR,
+                                 Severity.High,
                                  "The Application is not enabled to run, and will now close.\nSee your local Zalrotor account manager for ordering information");
                 SplashScreen.Stop();
             }
@@ -163,7 +163,7 @@ namespace Zalrotor.RF.Lancer
 
         private static void HandleError(Error e, object errorContext)
         {
-            bool isFatal = (e.ErrorLevel == Severity.APPLICATION_FATAL);
+            bool isFatal = (e.ErrorLevel == Severity.Fatal);
 
             //dont show an error if one is currently being handled unless
             //we just had a fatal error.  We always want to show fatal errors.
@@ -252,7 +252,7 @@ namespace Zalrotor.RF.Lancer
             {
                 // A thrown object that is not an Exception is treated as fatal.
                 err = new Error( "Internal error",
-                                       Severity.APPLICATION_FATAL );
+                                       Severity.Fatal );
             }
 
             if ((m_system != null) && (m_system.Error != null))

@@ -224,7 +224,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // Read in linear units although named dBm; the same value is written straight to
                 // the source.
-                double rfRefLvlDBm = m_systemParameters.RFReferenceLevel.GetValue(UnitsType.Linear);
+                double rfRefLvlDBm = m_systemParameters.RFReferenceLevel.GetValue(UnitsType.W);
                 double freq = m_systemParameters.MeasurementFrequency.Value;
 
                 if (m_rfSSProxyManager != null)

@@ -149,7 +149,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_start = new StartStopCell(base.ISDB, true, m_parameters.CellNamePrefix + "start", (decimal)m_parameters.Start.Default, (decimal)m_parameters.Start.Default,
                 m_parameters.decimalDigits);
             m_start.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.Start.Name,
-                m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Normal, 0));
+                m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.None, 0));
             m_start.Defaultable = false;
             m_start.Touchable = false;
             m_start.Savable = false; //saved as part of center
@@ -158,7 +158,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_stop = new StartStopCell(base.ISDB, false, m_parameters.CellNamePrefix + "stop", (decimal)m_parameters.Stop.Default, (decimal)m_parameters.Stop.Default,
                 m_parameters.decimalDigits);
             m_stop.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.Stop.Name,
-                m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Normal, 0));
+                m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.None, 0));
             m_stop.Defaultable = false;
             m_stop.Touchable = false;
             m_stop.Savable = false; //saved as part of center
@@ -168,7 +168,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_center = new CenterRangeCell(base.ISDB, true, m_parameters.CellNamePrefix + "center", (decimal)m_parameters.Center.Default, (decimal)m_parameters.Center.Default,
                 m_parameters.decimalDigits);
             m_center.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.Center.Name,
-                    m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Normal, 0));
+                    m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.None, 0));
             // The single CenterSavable flag sets whether center is saved, defaulted and touched.
             m_center.Defaultable = m_parameters.CenterSavable;
             m_center.Savable = m_parameters.CenterSavable;
@@ -182,7 +182,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_range.InitIncrementPolicy(IncrementPolicySet.Up, IncrPolicy.One);
             m_range.InitIncrementPolicy(IncrementPolicySet.Down, IncrPolicy.TenPercent);            
             m_range.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.Range.Name,
-                 m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Normal, 0));
+                 m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.None, 0));
             AddChild(m_range);
 
             // two cells necessary as the range cell is controlled by the gui toolbox
@@ -211,7 +211,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // kHz.
                 m_stepSize.ProportionIncrementCell = m_range; // sets a 1% proportion down.               
                 m_stepSize.SetDisplayAttributes(new DisplayAttributes(string.Empty, m_parameters.StepSize.Name,
-                    m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Ceiling, 4));
+                    m_parameters.BaseUnits, m_parameters.Prefix, RoundMode.Decimal, 4));
                 m_stepSize.UpdateFunction = UpdateStepSize;
                 AddChild(m_stepSize);
             }

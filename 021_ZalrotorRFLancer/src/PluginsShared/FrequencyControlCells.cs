@@ -65,7 +65,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // int.MaxValue as decimal digits leaves frequency values unrounded in the display.
             AxisControlCellsParameters parameters = new AxisControlCellsParameters(int.MaxValue);
 
-            parameters.BaseUnits = UnitsType.Hertz;
+            parameters.BaseUnits = UnitsType.Hz;
             parameters.Prefix = MetricPrefix.Auto;
             parameters.Start = new AxisControlCellParameters(defaultCF, "Start Frequency");
             parameters.Stop = new AxisControlCellParameters(defaultCF, "Stop Frequency");

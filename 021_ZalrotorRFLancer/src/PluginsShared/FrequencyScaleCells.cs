@@ -25,8 +25,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // The base class defaults come from the center and span cells, so a defaulted display
             // shows the full measured span.
             InitializeCenter(centerCell, spanCell, centerCell.DefaultValueDecimal, spanCell.DefaultValueDecimal, true);
-            OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", UnitsType.Hz, MetricPrefix.MegaOr1, RoundMode.Absolute, 0));
-            ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", UnitsType.Hz, MetricPrefix.MegaOr1, RoundMode.Absolute, 0));
+            OffsetCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Offset", UnitsType.Hz, MetricPrefix.M, RoundMode.None, 0));
+            ScaleCell.SetDisplayAttributes(new DisplayAttributes(string.Empty, "Scale", UnitsType.Hz, MetricPrefix.M, RoundMode.None, 0));
         }
 
         public FrequencyScaleCells(InstrumentStateDatabase db, string name, NumericCell centerCell, NumericCell spancell, 
@@ -68,7 +68,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             ScaleCell.UpdateFunction = UpdateDisplayOffsetScale;
 
             dispStart = new NumericCell(ISDB, "dispStart", 1, 1);
-            dispStart.SetDisplayAttributes(new DisplayAttributes("Display Start", UnitsType.Hz, MetricPrefix.MegaOr1, RoundMode.Round, 4));
+            dispStart.SetDisplayAttributes(new DisplayAttributes("Display Start", UnitsType.Hz, MetricPrefix.M, RoundMode.Significant, 4));
             dispStart.SetIncrementPolicy(IncrementPolicySet.DataEntry, IncrPolicy.OneFixed);
             dispStart.SetIncrementPolicy(IncrementPolicySet.RotaryKnob, IncrPolicy.Proportion);
             dispStart.SetIncrementProportion(IncrementPolicySet.RotaryKnob, .01);
@@ -78,7 +78,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             AddChild(dispStart);
 
             dispStop = new NumericCell(ISDB, "dispStop", 10, 10);
-            dispStop.SetDisplayAttributes(new DisplayAttributes("Display Stop", UnitsType.Hz, MetricPrefix.MegaOr1, RoundMode.Round, 4));
+            dispStop.SetDisplayAttributes(new DisplayAttributes("Display Stop", UnitsType.Hz, MetricPrefix.M, RoundMode.Significant, 4));
             dispStop.SetIncrementPolicy(IncrementPolicySet.DataEntry, IncrPolicy.OneFixed);
             dispStop.SetIncrementPolicy(IncrementPolicySet.RotaryKnob, IncrPolicy.Proportion);
             dispStop.SetIncrementProportion(IncrementPolicySet.RotaryKnob, .01);

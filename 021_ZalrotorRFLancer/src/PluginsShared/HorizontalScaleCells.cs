@@ -282,7 +282,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // The axis window is built after the offset and scale cells because it takes those
             // cells as arguments.
-            m_xAxisWindow = new AxisWindow(OffsetCell, ScaleCell, CenterMode ? OffsetMode.Center : OffsetMode.Start, ResetScaleCell); 
+            m_xAxisWindow = new AxisWindow(OffsetCell, ScaleCell, CenterMode ? OffsetMode.Mid : OffsetMode.Beginning, ResetScaleCell); 
 
             m_quantizedScale.MakeDependentOn(m_scale);
 

@@ -1399,7 +1399,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // Start =  0.0 + Offset
                     triggerPosition = 0.0M;
                     break;
-                case TimingReference.TriggerTime:
+                case TimingReference.TriggerPoint:
                 case TimingReference.TriggerPosition:
                     // Start = TriggerPosition + Offset
                     triggerPosition = record.TriggerPosition;
@@ -1433,15 +1433,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Spectrum measurements in Custom spectrum mode take their offset and length from the
             // spectrum-specific timing parameters. Every other case uses the general analysis
             // offset and length.
-            if (thisIsASpectrumMeasurement && (SpectrumAnalysisTimeMode.Custom == m_systemParameters.AnalysisTiming.SpectrumMode.Value))
+            if (thisIsASpectrumMeasurement && (SpectrumAnalysisTimeMode.Independent == m_systemParameters.AnalysisTiming.SpectrumMode.Value))
             {
-                offset = SystemParameters.AnalysisTiming.SpectrumOffset.GetValueDecimal(UnitsType.Time);
-                length = SystemParameters.AnalysisTiming.SpectrumLengthActual.GetValueDecimal(UnitsType.Time);
+                offset = SystemParameters.AnalysisTiming.SpectrumOffset.GetValueDecimal(UnitsType.s);
+                length = SystemParameters.AnalysisTiming.SpectrumLengthActual.GetValueDecimal(UnitsType.s);
             }
             else
             {
-                offset = m_systemParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.Time);
-                length = m_systemParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.Time);
+                offset = m_systemParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.s);
+                length = m_systemParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s);
             }
             // A non-positive length cannot form a window. The method reports a truncated analysis
             // and leaves every out value at the zero assigned above.
@@ -2165,8 +2165,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     {
                         // Lets add the frequency, span and RBW
                         FormattedDoubleNumber fd = new FormattedDoubleNumber();
-                        fd.UnitsPrefix = MetricPrefix.Mega;
-                        fd.RoundingMode = RoundMode.Symmetrical;
+                        fd.UnitsPrefix = MetricPrefix.M;
+                        fd.RoundingMode = RoundMode.Significant;
                         fd.NumberDigits = 4;
                         string[] cf = fd.GetNumberString(rec.CenterFrequency);
                         fd.NumberDigits = 3;

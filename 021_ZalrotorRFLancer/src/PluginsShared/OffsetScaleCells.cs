@@ -281,7 +281,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // Middle mode is resolved here rather than in BOG and EOG, because it needs offset and
             // scale together. BOG and EOG only widen their limits in that mode.
-            if (this.Mode == OffsetMode.MiddleConstraint)
+            if (this.Mode == OffsetMode.Mid)
             {
                 if (this.ISDB.CellChangeReasonIncludes(this.m_offset, ChangeReason.ValueChanged) ||
                     this.ISDB.CellChangeReasonIncludes(this.m_scale, ChangeReason.ValueChanged))
@@ -398,17 +398,17 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // other cells be derived from it. Unknown modes leave the flags as they were.
             switch (mode)
             {
-                case OffsetMode.BeginningConstraint:
+                case OffsetMode.Beginning:
                     this.m_offset.Defaultable = false;
                     this.m_bog.Defaultable = true;
                     this.m_eog.Defaultable = false;
                     break;
-                case OffsetMode.EndConstraint:
+                case OffsetMode.End:
                     this.m_offset.Defaultable = false;
                     this.m_bog.Defaultable = false;
                     this.m_eog.Defaultable = true;
                     break;
-                case OffsetMode.MiddleConstraint:
+                case OffsetMode.Mid:
                     this.m_offset.Defaultable = true;
                     this.m_bog.Defaultable = false;
                     this.m_eog.Defaultable = false;
@@ -551,7 +551,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // passed on by the edge cells.
                 switch (this.m_mode)
                 {
-                    case OffsetMode.EndConstraint:
+                    case OffsetMode.End:
                         if (this.ISDB.CellChangeReasonIncludes(this.m_bog, ChangeReason.ValueChanged))
                         {
                             // Example: end 0 and a beginning moved to -80 give a scale of 80.
@@ -559,14 +559,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         }
 
                         break;
-                    case OffsetMode.BeginningConstraint:
+                    case OffsetMode.Beginning:
                         if (this.ISDB.CellChangeReasonIncludes(this.m_eog, ChangeReason.ValueChanged))
                         {
                             this.ValueDecimal = this.m_eog.ValueDecimal - this.m_bog.ValueDecimal;
                         }
 
                         break;
-                    case OffsetMode.MiddleConstraint:
+                    case OffsetMode.Mid:
                         // With the offset held as the centre, moving one edge changes the scale by
                         // twice that move: end 30 and offset 0 give a scale of 60.
                         if (this.ISDB.CellChangeReasonIncludes(this.m_eog, ChangeReason.ValueChanged))
@@ -653,7 +653,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 // In beginning mode nothing is done here: this cell is the anchor and keeps the
                 // value the user set.
-                if (this.m_mode == OffsetMode.MiddleConstraint)
+                if (this.m_mode == OffsetMode.Mid)
                 {
                     if (this.ISDB.CellChangeReasonIncludes(this.m_offset, ChangeReason.ValueChanged) ||
                         this.ISDB.CellChangeReasonIncludes(this.m_scale, ChangeReason.ValidationChanged))
@@ -661,7 +661,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         this.UpdateMidModeRange();
                     }
                 }
-                else if (this.m_mode == OffsetMode.EndConstraint)
+                else if (this.m_mode == OffsetMode.End)
                 {
                     // Limits are refreshed when the end moves or the scale's own range changes, so
                     // every allowed beginning leaves a scale inside the scale's range.
@@ -761,7 +761,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             public override void Update()
             {
                 // Mirror of the end-mode branch in BOGCell, with the beginning as the anchor.
-                if (this.m_mode == OffsetMode.BeginningConstraint)
+                if (this.m_mode == OffsetMode.Beginning)
                 {
                     if (this.ISDB.CellChangeReasonIncludes(this.m_bog, ChangeReason.ValueChanged) ||
                         this.ISDB.CellChangeReasonIncludes(this.m_scale, ChangeReason.ValidationChanged))
@@ -780,7 +780,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         this.ValueDecimal = this.m_bog.ValueDecimal + this.m_scale.ValueDecimal;
                     }
                 }
-                else if (this.m_mode == OffsetMode.MiddleConstraint)
+                else if (this.m_mode == OffsetMode.Mid)
                 {
                     // Only the limits are kept here; the value in middle mode is written by the
                     // composite's Update.

@@ -16,7 +16,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             m_powerUnits = unitsParameter;
             // Amplitude converter lets the stored value convert when units change.
-            InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.Amplitude);
+            InitializeDynamicUnits(new AmplitudeConverter(), UnitsType.dBm);
         }
 
         public override void CreateDependencies()

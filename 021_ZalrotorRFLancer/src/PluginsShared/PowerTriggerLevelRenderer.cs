@@ -12,7 +12,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 	/// </summary>
 	public class PowerTriggerLevelRenderer : Renderer
 	{
-		private UnitsType verticalDisplayUnits = UnitsType.DBM;
+		private UnitsType verticalDisplayUnits = UnitsType.dBm;
 
 		private ITriggerSettings ts;
 		private double powerTriggerLevel;
@@ -169,7 +169,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			// The trigger level is held in dBm and converted to the current vertical units, e.g.
 			// dBm to dBmV when the display changes.
 			this.powerTriggerLevel = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(ts.PowerLevelSetting.Value),
-					UnitsType.DBM, this.verticalDisplayUnits);
+					UnitsType.dBm, this.verticalDisplayUnits);
 		}
 
 		private void DeterminePowerTriggerState()
@@ -178,8 +178,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			// source.
 			this.powerTriggerActive = ts != null &&
 				ts.FreeRunModeSetting.Value == false &&
-				ts.SelectionSetting.Value == TriggerType.IQPowerLevel &&
-				ts.Source.Value == TriggerSource.External;
+				ts.SelectionSetting.Value == TriggerType.Power &&
+				ts.Source.Value == TriggerSource.ExternalIn1;
 		}
 	}
 }

@@ -119,7 +119,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public override void CreateChildren()
         {
             // add scale cells
-            m_cells = new OffsetScaleCells(ISDB, @"pvScaleCells", 100, 0, OffsetMode.Log);
+            m_cells = new OffsetScaleCells(ISDB, @"pvScaleCells", 100, 0, OffsetMode.End);
             m_cells.EndOfGraphCell.UpdateFunction = UpdateTOG;
             m_cells.BeginningOfGraphCell.UpdateFunction = UpdateBOG;
             m_cells.ScaleCell.UpdateFunction = UpdateScale;
@@ -136,7 +136,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_dBperDiv.SetIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.Proportional);
             m_dBperDiv.SetIncrementProportion(IncrementPolicySet.Fine, 0.1);
             m_dBperDiv.SetDisplayAttributes(new DisplayAttributes("dB/div", "dB Per Div",
-                UnitsType.dB, MetricPrefix.NONE, RoundMode.NormalDecimal, 3));
+                UnitsType.dB, MetricPrefix.None, RoundMode.Decimal, 3));
             m_dBperDiv.UpdateFunction = UpdatedBPerDiv;
             m_dBperDiv.ConstraintPriority = NotifyPriority.Normal;
             AddChild(m_dBperDiv);
@@ -162,7 +162,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_resetScale.MakeDependentOn(m_resetScale);
             AddChild(m_resetScale);
 
-            m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.Log, ResetScaleCell);
+            m_yAxisWindow = new AxisWindow(TopOfGraphCell, ScaleCell, OffsetMode.End, ResetScaleCell);
         }
 
         public override void CreateDependencies()
@@ -394,11 +394,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 bool logMode = PowerUnitsFormatHelper.LogScale(units);
                 
-                m_cells.Mode = logMode ? OffsetMode.Log : OffsetMode.Linear;
+                m_cells.Mode = logMode ? OffsetMode.End : OffsetMode.Beginning;
                 
                 UnitsType scaleAndTOGUnits = UnitsType.None;
-                MetricPrefix metricPrefix = MetricPrefix.NONE;
-                RoundMode roundMode = RoundMode.SignificantDigit;
+                MetricPrefix metricPrefix = MetricPrefix.None;
+                RoundMode roundMode = RoundMode.Significant;
                 int precision = 0;
                 PowerUnitsFormatHelper.GetFormatParameters(units, out scaleAndTOGUnits, out metricPrefix, out roundMode, out precision);
                 // In log mode the bottom of graph is shown in dB relative to the top, while the
@@ -447,11 +447,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // matches how TrackRefLevel positions each mode.
             if (LogMode) // log mode windows look ref at tog
             {
-                m_yAxisWindow.SetParameters(TopOfGraphCell, ScaleCell, OffsetMode.Log);
+                m_yAxisWindow.SetParameters(TopOfGraphCell, ScaleCell, OffsetMode.End);
             }
             else // for now linear windows only look ref at bog
             {
-                m_yAxisWindow.SetParameters(BottomOfGraphCell, ScaleCell, OffsetMode.Linear);
+                m_yAxisWindow.SetParameters(BottomOfGraphCell, ScaleCell, OffsetMode.Beginning);
             }
         }
 

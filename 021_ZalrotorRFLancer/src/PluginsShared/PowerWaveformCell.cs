@@ -73,7 +73,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // parameters must be assigned.
             UnitsType yunits = UnitsType.dBm;
             MetricPrefix metricPrefix = MetricPrefix.None;
-            RoundMode roundMode = RoundMode.Round;
+            RoundMode roundMode = RoundMode.Significant;
             int numDecimalPlaces = 0;
 
             PowerUnitsFormatHelper.GetFormatParameters(analysisPowerUnits.Value, out yunits, out metricPrefix,

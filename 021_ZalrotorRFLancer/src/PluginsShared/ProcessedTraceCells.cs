@@ -90,7 +90,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			string settingsDescription = base.GetDerivedSettingsDescription();
 			// Trace data recalled from a file has no running count, so the base description is
 			// kept for it.
-			if (EnableCountedTraceProcessing.Value && TraceContent.Value != TraceDataSource.FromFile)
+			if (EnableCountedTraceProcessing.Value && TraceContent.Value != TraceDataSource.File)
 			{
 				// Values are rounded to whole numbers for display, e.g. 2.9999 shows as 3.
 				int num = (int)Math.Round(CurrentProcessedTraceNumber.Value);

@@ -44,7 +44,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 // prevent setting TraceContent to Current when restored in Trace file.
                 if (Value == TraceDataSource.File)
-                    Value = TraceDataSource.Current;
+                    Value = TraceDataSource.CurrentAcquisition;
             }
         }
 
@@ -134,7 +134,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             base.CreateChildren();
 
             // must use internal name since cell keys off of these names.
-            m_traceContent = new MyTraceSourceCell(ISDB, "source", TraceDataSource.Default, TraceDataSource.Default);
+            m_traceContent = new MyTraceSourceCell(ISDB, "source", TraceDataSource.CurrentAcquisition, TraceDataSource.CurrentAcquisition);
             // These two cells belong only to the ApplicationState save subset. They are saved with
             // application state but are not part of the Trace subset that DoTraceRestore reads
             // back from a trace file.
@@ -206,7 +206,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 if (this.m_sourceFilename.Value == string.Empty)
                 {
                     // default to hardware/analyzer
-                    this.m_traceContent.Value = TraceDataSource.Default;
+                    this.m_traceContent.Value = TraceDataSource.CurrentAcquisition;
                 }
                 else
                 {
@@ -217,14 +217,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     {
                         // if client has provided a filename and a data source of file then
                         // pretend they want to restore it as current even though they haven't told us so.
-                        this.m_traceContent.Value = TraceDataSource.Current;
+                        this.m_traceContent.Value = TraceDataSource.CurrentAcquisition;
                     }
                 }
             }
 
             // forced restore of file into current trace. Since TraceContent cell manages the content then cell owning the content must ask Traces to do this.
             if (this.ISDB.CellChangeReasonIncludes(_cell, ChangeReason.Restored) && 
-                (this.m_traceContent.Value == TraceDataSource.Current) && 
+                (this.m_traceContent.Value == TraceDataSource.CurrentAcquisition) && 
                 (this.m_sourceFilename.Value != string.Empty))
             {
                 // perform restore but since the data is coming from file the trace content stays Current.

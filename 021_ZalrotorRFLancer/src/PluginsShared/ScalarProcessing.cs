@@ -147,10 +147,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // dBm, not -15 dBm.
                 if (AmplitudeConverter.SupportsUnits(units))
                 {
-                    double p = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(input), units, UnitsType.Watts);
-                    double pAverage = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(average), units, UnitsType.Watts);
+                    double p = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(input), units, UnitsType.W);
+                    double pAverage = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(average), units, UnitsType.W);
                     decimal newAverage = RSAMath.SafeConvert((p + ((n - 1) * pAverage)) / n);
-                    value = (double)AmplitudeConverter.convert(newAverage, UnitsType.Watts, units);
+                    value = (double)AmplitudeConverter.convert(newAverage, UnitsType.W, units);
                 }
                 else
                 {

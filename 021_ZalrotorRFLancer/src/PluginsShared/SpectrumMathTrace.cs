@@ -658,7 +658,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                             // Power is averaged linearly in milliwatts, not in dB. For example, 0
                             // dBm and -10 dBm become 1 mW and 0.1 mW, whose mean of 0.55 mW is
                             // about -2.6 dBm.
-                            sum += (double)AmplitudeConverter.convert(RSAMath.SafeConvert(p.yMaximum), wfm_units, UnitsType.mW);
+                            sum += (double)AmplitudeConverter.convert(RSAMath.SafeConvert(p.yMaximum), wfm_units, UnitsType.W);
                             valid++;
                         }
                     }
@@ -667,7 +667,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     {
                         // The sum is divided by the total point count, not the valid count, so
                         // invalid points pull the average down.
-                        avg_local = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(sum / Number_of_Points), UnitsType.mW, wfm_units);
+                        avg_local = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(sum / Number_of_Points), UnitsType.W, wfm_units);
                     }
 
                     avg = avg_local;

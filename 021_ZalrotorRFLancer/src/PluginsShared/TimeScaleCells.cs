@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                         base.CreateChildren();
                         this.m_scaleCells = new HorizontalScaleCells( this.ISDB, this.Name + "HScale", this.m_numDecimalDigits,
-                                                                                                                Zalrotor.RF.RSA.Shared.UnitsType.Time );
+                                                                                                                Zalrotor.RF.RSA.Shared.UnitsType.s );
                         // The start and length come from the analysis offset and requested length
                         // parameters.
                         this.m_scaleCells.InitializeStart( this.m_analysisOffset, this.m_analysisLengthRequested, 0, 0, false );
@@ -90,13 +90,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         else
                         {
                                 this.m_scaleCells.OffsetCell.SetDisplayAttributes( new RSA.Shared.DisplayAttributes( string.Empty,
-                                        "Offset", RSA.Shared.UnitsType.Time, RSA.Shared.MetricPrefix.Nano, RSA.Shared.RoundMode.Normal, 3 ) );
+                                        "Offset", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.n, RSA.Shared.RoundMode.Significant, 3 ) );
                                 this.m_scaleCells.ScaleCell.SetDisplayAttributes( new RSA.Shared.DisplayAttributes( string.Empty,
-                                        "Scale", RSA.Shared.UnitsType.Time, RSA.Shared.MetricPrefix.Nano, RSA.Shared.RoundMode.Normal, 3 ) );
+                                        "Scale", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.n, RSA.Shared.RoundMode.Significant, 3 ) );
                         }
                         // The axis window reads StartCell, ScaleCell and ResetScaleCell, so it
                         // must be created after m_scaleCells exists.
-                        this.m_timeAxisWindow = new AxisWindow( this.StartCell, this.ScaleCell, Zalrotor.RF.RSA.Shared.OffsetMode.Low,
+                        this.m_timeAxisWindow = new AxisWindow( this.StartCell, this.ScaleCell, Zalrotor.RF.RSA.Shared.OffsetMode.Beginning,
                                 this.ResetScaleCell );
                 }
                 public override void CreateDependencies()

@@ -22,19 +22,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         Hold = 4,
         // The DPX average trace's repetitive average; the processing leaves such a trace as it is.
         [ValueDescriptionAttribute("Repetitive Avg")]
-        fcAverageRepetitive = 5,
-        // Other names that callers use for the values above.
-        Off = None,
-        Single = None,
-        fcOff = None,
-        TRACE_PROCESS_NONE = None,
-        RunningAvg = Average,
-        AverageLinearVoltage = Average,
-        fcAverageExponential = Average,
-        TRACE_PROCESS_AVERAGE = Average,
-        TRACE_PROCESS_MAXHOLD = MaxHold,
-        TRACE_PROCESS_MINHOLD = MinHold,
-        fcAccumulated = Hold,
+        fcAverageRepetitive = 5
     }
 
     /// <summary>
@@ -64,22 +52,6 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         [ValueDescriptionAttribute("CISPR Pk")]
         CISPRPk = 6,
         // Each point is the sample at its position.
-        Sample = 7,
-        // Other names that callers use for the values above.
-        Norm = Average,
-        TRACE_DETECTION_RMS = Average,
-        Peak = PositivePeak,
-        Pos = PositivePeak,
-        TRACE_DETECTION_PEAK = PositivePeak,
-        Neg = NegativePeak,
-        Min = NegativePeak,
-        MinMax = PositiveAndNegativePeak,
-        TRACE_DETECTION_MIN_MAX = PositiveAndNegativePeak,
-        CISPR_RMS = CISPRQuasiPeak,
-        TRACE_DETECTION_REAL_TIME_CISPR = CISPRQuasiPeak,
-        CISPR_Average = CISPRAvg,
-        TRACE_DETECTION_AVERAGE_POWER = CISPRAvg,
-        CISPR_Peak = CISPRPk,
-        TRACE_DETECTION_CISPR = CISPRPk,
+        Sample = 7
     }
 }

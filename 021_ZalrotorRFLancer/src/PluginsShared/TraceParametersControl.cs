@@ -308,7 +308,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			switch (this.savableParameters.TraceContent.Value)
 			{
 				case TraceDataSource.New:
-				case TraceDataSource.Current:
+				case TraceDataSource.CurrentAcquisition:
 					checkBoxSavedTrace.Checked = false;
 					break;
 				case TraceDataSource.Saved:
@@ -338,7 +338,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			if (checkBoxSavedTrace.Checked)
 				this.savableParameters.TraceContent.Value = TraceDataSource.Saved;
 			else
-				this.savableParameters.TraceContent.Value = TraceDataSource.Current;
+				this.savableParameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
 		}
 
 		private void textBoxSavedTrace_Leave(object sender, EventArgs e)
@@ -404,7 +404,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			if (FileNames.GeneratedSaveFilenameEnable)
 			{
 				// Set before GenerateSaveFilename so the generated name matches a save.
-				FileNames.DefaultSaveAction = SaveAction.Save;
+				FileNames.DefaultSaveAction = SaveAction.SaveSetup;
 				string filename = FileNames.GenerateSaveFilename();
 				FileInfo fi = new FileInfo(filename);
 				// Only the name part goes into the dialog; the folder comes from InitialDirectory.
@@ -437,7 +437,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			else
 			{
 				// Changing to current trace
-				this.savableParameters.TraceContent.Value = TraceDataSource.Current;
+				this.savableParameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
 			}
 		}
         #region Initialization functions

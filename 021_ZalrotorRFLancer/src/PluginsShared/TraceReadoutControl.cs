@@ -131,9 +131,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 		/// <summary>
 		/// The setter needs TraceCollection to be set first. If no trace in the collection matches,
-		/// the current selection stays. The getter gives Max while nothing is selected.
+		/// the current selection stays. The getter gives Trace1 while nothing is selected.
 		/// </summary>
-		[DefaultValue(typeof(TraceSelection), "Max")]
+		[DefaultValue(typeof(TraceSelection), "Trace1")]
 		[Browsable(false)]
 		public TraceSelection SelectedTrace
 		{
@@ -151,7 +151,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 			get
 			{
-				TraceSelection ret = TraceSelection.Max;
+				TraceSelection ret = TraceSelection.Trace1;
 				if ( selectedTraceParameters != null )
 				{
 					ret = selectedTraceParameters.Trace;

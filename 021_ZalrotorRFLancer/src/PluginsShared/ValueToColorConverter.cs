@@ -25,7 +25,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
       return colors[index];
     }
     /// <udbmap type="internal"/>
-    private System.Drawing.Color[] colors = Zalrotor.RF.RSA.Shared.ColorGradientGenerator.GenerateColors(IntensityColor.WidebandIQ /* A mere default. */);
+    private System.Drawing.Color[] colors = Zalrotor.RF.RSA.Shared.ColorGradientGenerator.GenerateColors(IntensityColor.Spectral /* A mere default. */);
     /// <summary>
     /// valueMin starts at 0 and valueMax at 1. If the two are ever equal, m becomes infinite.
     /// </summary>

@@ -37,7 +37,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             decimal minScale, decimal maxScale, UnitsType units, OffsetMode axisMode)
             : base(db, "vertParams")
         {
-            m_constraint = OffsetMode.BeginningConstraint;
+            m_constraint = OffsetMode.Beginning;
             Initialize(minBottom, maxBottom, minScale, maxScale, minBottom + minScale, maxBottom + maxScale,
                 minBottom + minScale / 2, maxBottom + maxScale / 2, units, axisMode, int.MaxValue);
         }
@@ -50,7 +50,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             decimal minOffset, decimal maxOffset, UnitsType units, OffsetMode axisMode, int numDigits)
             : base(db, "vertParams")
         {
-            m_constraint = OffsetMode.MiddleConstraint;
+            m_constraint = OffsetMode.Mid;
             Initialize(minBottom, maxBottom, minScale, maxScale, minTop, maxTop, minOffset, maxOffset,
                 units, axisMode, numDigits);
         }
@@ -133,10 +133,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public override void CreateChildren()
         {
             decimal defaultScale = m_maxScale;
-            decimal defaultOffset = m_constraint == OffsetMode.MiddleConstraint
+            decimal defaultOffset = m_constraint == OffsetMode.Mid
                 ? Clamp(0, m_minOffset, m_maxOffset) : Clamp(0, m_minBottom, m_maxBottom);
             m_cells = new OffsetScaleCells(ISDB, "vScaleCells", defaultScale, defaultOffset, m_constraint, m_numDigits);
-            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.NONE, RoundMode.SignificantDigit, 4);
+            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.None, RoundMode.Significant, 4);
             m_cells.ScaleCell.SetRangeDecimal(m_minScale, m_maxScale);
             m_cells.BeginningOfGraphCell.SetRangeDecimal(m_minBottom, m_maxBottom);
             m_cells.EndOfGraphCell.SetRangeDecimal(Math.Min(m_minTop, m_maxTop), Math.Max(m_minTop, m_maxTop));
@@ -164,7 +164,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             m_resetScale.MakeDependentOn(m_resetScale);
             AddChild(m_resetScale);
 
-            NumericCell windowOffset = m_constraint == OffsetMode.MiddleConstraint ? OffsetCell : BottomOfGraphCell;
+            NumericCell windowOffset = m_constraint == OffsetMode.Mid ? OffsetCell : BottomOfGraphCell;
             m_yAxisWindow = new AxisWindow(windowOffset, ScaleCell, m_axisMode, m_resetScale);
         }
 
@@ -234,7 +234,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 m_pendingAutoScale = false;
                 SetScale(m_cells.ScaleCell.DefaultValueDecimal,
-                    m_constraint == OffsetMode.MiddleConstraint ? m_cells.OffsetCell.DefaultValueDecimal
+                    m_constraint == OffsetMode.Mid ? m_cells.OffsetCell.DefaultValueDecimal
                         : m_cells.BeginningOfGraphCell.DefaultValueDecimal);
             }
         }
@@ -262,7 +262,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
             span = Clamp(span, m_minScale, m_maxScale);
             decimal middle = (low + high) / 2;
-            SetScale(span, m_constraint == OffsetMode.MiddleConstraint ? middle : middle - span / 2);
+            SetScale(span, m_constraint == OffsetMode.Mid ? middle : middle - span / 2);
         }
 
         /// <summary>
@@ -271,7 +271,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void SetScale(decimal scale, decimal anchor)
         {
             m_cells.ScaleCell.ValueDecimal = Clamp(scale, m_minScale, m_maxScale);
-            if (m_constraint == OffsetMode.MiddleConstraint)
+            if (m_constraint == OffsetMode.Mid)
             {
                 m_cells.OffsetCell.ValueDecimal = Clamp(anchor, m_minOffset, m_maxOffset);
             }

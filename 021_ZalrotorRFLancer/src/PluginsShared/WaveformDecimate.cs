@@ -144,7 +144,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // averaging decibels directly would understate the power.
                     if (IsLogUnits(units))
                     {
-                        d = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(d), units, UnitsType.Linear);
+                        d = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(d), units, UnitsType.W);
                     }
 
                     dValue += d;
@@ -155,7 +155,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     double avg = dValue / decimationDouble;
                     if (IsLogUnits(units))
                     {
-                        avg = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(avg), UnitsType.Linear, units);
+                        avg = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(avg), UnitsType.W, units);
                     }
 
                     output[outFrom++] = (float)avg;

@@ -322,7 +322,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         /// <summary>
         /// Y Units are applied to all data points.  dBm is 
-        /// common, but UnitsType.Watts gets a little funky.
+        /// common, but UnitsType.W gets a little funky.
         /// Units are in Watts, not dBm at this point.  So now
         /// you have to do the dBm conversion for user
         /// </summary>
@@ -722,7 +722,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         {
                             // Averaging is done in linear power. For example, -10 dBm and -20 dBm
                             // average to 0.055 mW, which is about -12.6 dBm, not -15 dBm.
-                            sum += (double)AmplitudeConverter.convert(RSAMath.SafeConvert(pt.yMaximum), yunits, UnitsType.Watts);
+                            sum += (double)AmplitudeConverter.convert(RSAMath.SafeConvert(pt.yMaximum), yunits, UnitsType.W);
                             usedCount++;
                         }
                     }
@@ -730,7 +730,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // no divide by zero.
                     if (0 < usedCount) // not all of data is invalid
                     {
-                        avg = (double)AmplitudeConverter.convert((RSAMath.SafeConvert(sum / usedCount)), UnitsType.Watts, yunits);
+                        avg = (double)AmplitudeConverter.convert((RSAMath.SafeConvert(sum / usedCount)), UnitsType.W, yunits);
                     }
                 }
             }
@@ -1077,12 +1077,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 float ret;
                 if (AmplitudeConverter.SupportsUnits(units))
                 {
-                    double dinput = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(yInput), units, UnitsType.Watts);
-                    double davg = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(yAverage), units, UnitsType.Watts);
+                    double dinput = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(yInput), units, UnitsType.W);
+                    double davg = (double)AmplitudeConverter.convert(RSAMath.SafeConvert(yAverage), units, UnitsType.W);
                     // Running mean in watts: new = (x + (n-1)·avg)/n. For example, with n = 3, avg
                     // 3 mW and input 6 mW, the result is (6 + 2·3)/3 = 4 mW.
                     decimal dresult = RSAMath.SafeConvert((dinput + (n - 1) * davg) / n);
-                    ret = (float)AmplitudeConverter.convert(dresult, UnitsType.Watts, units);
+                    ret = (float)AmplitudeConverter.convert(dresult, UnitsType.W, units);
                 }
                 else
                 {

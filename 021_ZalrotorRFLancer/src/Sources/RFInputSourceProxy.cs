@@ -278,7 +278,7 @@ namespace Zalrotor.RF.Lancer.Sources
             this.cellCollection.AddChild(link);
 
             //DitherControl
-            this.ditherControlCell = new Zalrotor.RF.RSA.Server.EnumCell<DitherControl>(isdb, "DitherControl", Zalrotor.RF.Lancer.Sources.DitherControl.Auto, Zalrotor.RF.Lancer.Sources.DitherControl.Auto);
+            this.ditherControlCell = new Zalrotor.RF.RSA.Server.EnumCell<DitherControl>(isdb, "DitherControl", Zalrotor.RF.Lancer.Sources.DitherControl.DoNotCare, Zalrotor.RF.Lancer.Sources.DitherControl.DoNotCare);
             this.ditherControlCell.UpdateFunction = new Cell.CellUpdateFunction(this.DitherControlUpdate);
             this.ditherControlCell.MakeDependentOn(this.ditherControlCell);
             this.cellCollection.AddChild(this.ditherControlCell);
@@ -384,7 +384,7 @@ namespace Zalrotor.RF.Lancer.Sources
       {
          // Exchange with its own value is an atomic read of the enabled flag.
          if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
-            setNumericRange(sender, this.cellCenterFrequency, UnitsType.Hertz);
+            setNumericRange(sender, this.cellCenterFrequency, UnitsType.Hz);
       }
       private void cellNextCenterFrequencyHint_RangeChanged
          (
@@ -393,7 +393,7 @@ namespace Zalrotor.RF.Lancer.Sources
          )
       {
          if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
-            setNumericRange(sender, this.cellNextCenterFrequencyHint, UnitsType.Hertz);
+            setNumericRange(sender, this.cellNextCenterFrequencyHint, UnitsType.Hz);
       }
       private void cellSpan_RangeChanged
          (
@@ -402,7 +402,7 @@ namespace Zalrotor.RF.Lancer.Sources
          )
       {
          if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
-            setNumericRange(sender, this.cellSpan, UnitsType.Hertz);
+            setNumericRange(sender, this.cellSpan, UnitsType.Hz);
       }
       private void fastFrameRequestedFramesRangeChanged
          (
@@ -424,7 +424,7 @@ namespace Zalrotor.RF.Lancer.Sources
       {
          if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
          {
-            this.setNumericRange(sender, fastFrameInterval, UnitsType.Seconds);
+            this.setNumericRange(sender, fastFrameInterval, UnitsType.s);
          }
       }
 

@@ -1169,7 +1169,7 @@ namespace Zalrotor.RF.RSA.RTL
                     // If we are reanalyzing half or one, let this record count as a full results
                     recordSetComplete = true;
                     break;
-                case ReanalysisSelection.AnalyseAll:
+                case ReanalysisSelection.All:
                     // If we are reanalyzing all, only count this as full results when we've reached the end of the set.
                     if (m_dataSource != null)
                     {

@@ -15,7 +15,7 @@ namespace Zalrotor.RF.RSA.RTL
             // The fixed message and FATAL level are the same for both constructors; only the
             // caller's text varies through additionalMessage.
             message = "Invalid Operation";
-            errorLevel = Severity.FATAL;
+            errorLevel = Severity.Fatal;
             logError = true;
             additionalMessage = msg;
             helpLink = string.Empty;
@@ -24,7 +24,7 @@ namespace Zalrotor.RF.RSA.RTL
         public RtlInvalidOperationError(string msg, Exception e)
         {
             message = "Invalid Operation";
-            errorLevel = Severity.FATAL;
+            errorLevel = Severity.Fatal;
             logError = true;
             // The caller's text is followed by a newline and the exception's string form, so the
             // inner error's details are kept in the logged message.

@@ -70,8 +70,8 @@ namespace Stinger.Tests.Demod
             {
                 demod.SymbolRate.Value = SymbolRate;
                 demod.ModType.Value = modulation;
-                demod.MeasurementFilter.Value = GPFilterType.NONE;
-                demod.ReferenceFilter.Value = GPFilterType.NONE;
+                demod.MeasurementFilter.Value = GPFilterType.None;
+                demod.ReferenceFilter.Value = GPFilterType.None;
                 if (syncWord != null)
                 {
                     demod.SyncWord.SetValue(new RSAArray<short>(syncWord));

@@ -91,5 +91,46 @@ namespace Stinger.Tests.HI
                 Assert.NotNull(Open<HWSetupControlPanel>(window, "Config In/Out"));
             }
         }
+
+        /// <summary>The text of the entry box beside the label in the window's spectrum view.</summary>
+        static string EntryText(Control control, string label)
+        {
+            foreach (Control child in control.Controls)
+            {
+                if (child is Label && child.Text == label)
+                    foreach (Control sibling in control.Controls)
+                        if (sibling is NumericEntryControl)
+                            return sibling.Text;
+                string text = EntryText(child, label);
+                if (text != null)
+                    return text;
+            }
+            return null;
+        }
+
+        /// <summary>The spectrum view's CF entry reads the centre frequency in prefixed units.</summary>
+        [Fact]
+        public void SpectrumViewShowsTheCenterFrequencyWithItsPrefix()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = 250e6;
+
+                string cf = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    OnWindowThread(window, delegate
+                    {
+                        foreach (Form view in window.MdiChildren)
+                            if (view.GetType().Name == "SpectrumView")
+                                cf = EntryText(view, "CF:");
+                    });
+                    return cf == "250 MHz";
+                }, 30), "CF reads '" + cf + "'");
+            }
+        }
     }
 }

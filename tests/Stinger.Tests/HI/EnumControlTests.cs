@@ -1,4 +1,6 @@
 using Xunit;
+using Zalrotor.RF.Lancer.DSPLWrapper;
+using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -22,6 +24,24 @@ namespace Stinger.Tests.HI
                 int other = (control.SelectedIndex + 1) % control.Items.Count;
                 control.SelectedIndex = other;
                 Assert.Equal(cell.Range[other], cell.Value);
+            }
+        }
+
+        /// <summary>
+        /// The constellation's modulation list: each modulation once, by its description or name.
+        /// </summary>
+        [Fact]
+        public void ModulationListNamesEachModulationOnce()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase("modulationControl");
+            db.Initialize();
+            EnumCell<GPModulationType> cell = new EnumCell<GPModulationType>(db, "modType", GPModulationType.BPSK, GPModulationType.BPSK);
+            using (GPModulationTypeControl control = new GPModulationTypeControl())
+            {
+                control.Parameter = cell;
+                string[] items = new string[control.Items.Count];
+                control.Items.CopyTo(items, 0);
+                Assert.Equal(new[] { "QPSK", "8PSK", "D8PSK", "DQPSK", "PI/4DQPSK", "BPSK", "16QAM", "32QAM", "64QAM", "128QAM", "256QAM", "MSK" }, items);
             }
         }
     }

@@ -100,7 +100,7 @@ namespace Stinger.Tests.HI
             using (SpectrumPlot plot = new SpectrumPlot())
             {
                 plot.Markers = markers;
-                plot.HorizontalWindow = new AxisWindow(offset, scale, OffsetMode.None, reset);
+                plot.HorizontalWindow = new AxisWindow(offset, scale, OffsetMode.Undefined, reset);
 
                 plot.Click("tsmiMarkerToPeak");
                 IMeasurementMarkerParameter marker = markers.ActiveMarker.GetMeasurementMarker("spectrum");

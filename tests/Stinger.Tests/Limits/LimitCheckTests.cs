@@ -23,7 +23,7 @@ namespace Stinger.Tests.Limits
             InstrumentStateDatabase db = NewDatabase();
             SearchSystemCell search = new SearchSystemCell(db, "search", Identifier.NewIdentifier());
             ResultLimitInformation info = new ResultLimitInformation("meas", "Meas", 1,
-                new DisplayAttributes("Power", UnitsType.dBm, MetricPrefix.None, RoundMode.RoundHalfUp, 2),
+                new DisplayAttributes("Power", UnitsType.dBm, MetricPrefix.None, RoundMode.Significant, 2),
                 ScalarLimitType.Upper, -200, 100, 0);
             ScalarResultCell result = new ScalarResultCell(db, "power", info);
             ScalarLimitCheckOperationCell check = new ScalarLimitCheckOperationCell(db, "check");
@@ -46,8 +46,8 @@ namespace Stinger.Tests.Limits
             SearchSystemCell search = new SearchSystemCell(db, "search", Identifier.NewIdentifier());
             ResultLimitInformation info = new ResultLimitInformation("meas", "Meas", 2,
                 new DisplayAttributes("Spectrum", UnitsType.dBm), ArrayLimitType.Mask, -200, 100, 0,
-                new ArrayResultDomain(DomainAxis.X, "x", UnitsType.Hz, 0, 99, MetricPrefix.None, RoundMode.RoundHalfUp, 3, ReferencePosition.Value),
-                new ArrayResultDomain(DomainAxis.Y, "y", UnitsType.dBm, -200, 100, MetricPrefix.None, RoundMode.RoundHalfUp, 2, ReferencePosition.Value));
+                new ArrayResultDomain(DomainAxis.X, "x", UnitsType.Hz, 0, 99, MetricPrefix.None, RoundMode.Significant, 3, ReferencePosition.Value),
+                new ArrayResultDomain(DomainAxis.Y, "y", UnitsType.dBm, -200, 100, MetricPrefix.None, RoundMode.Significant, 2, ReferencePosition.Value));
             ImplicitXWaveform empty = new ImplicitXWaveform(100, false);
             empty.SetYUnits(UnitsType.dBm);
             WaveformCell trace = new WaveformCell(db, "trace", empty, MarkerX.Frequency, null, info);

@@ -85,7 +85,7 @@ namespace Stinger.Tests.Measurements
                 using (rig.Db.BeginTransaction())
                 {
                     rig.Chain.MeasurementBandwidth.Value = 20e6;
-                    specan.Parameters.Traces.Trace1.Detection.Value = TraceDetection.Peak;
+                    specan.Parameters.Traces.Trace1.Detection.Value = TraceDetection.PositivePeak;
                     specan.Parameters.Traces.Trace2.Enable.Value = true;
                     specan.Parameters.Traces.Trace2.Detection.Value = TraceDetection.NegativePeak;
                     specan.Parameters.Traces.Trace4.Enable.Value = true;

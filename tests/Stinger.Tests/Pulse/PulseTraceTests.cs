@@ -58,8 +58,8 @@ namespace Stinger.Tests.Pulse
                 EnumCell<PulseResultType> resultType = (EnumCell<PulseResultType>)rig.Pulse.ResultType;
                 IQArray train = PulseTrainSignal.Make(4);
                 foreach (var expected in new[] {
-                    Tuple.Create(PulseResultType.FreqDev, UnitsType.Hertz),
-                    Tuple.Create(PulseResultType.PhaseDev, UnitsType.Degrees),
+                    Tuple.Create(PulseResultType.FreqDev, UnitsType.Hz),
+                    Tuple.Create(PulseResultType.PhaseDev, UnitsType.deg),
                     Tuple.Create(PulseResultType.Width, UnitsType.dBm) })
                 {
                     using (rig.Db.BeginTransaction())

@@ -91,31 +91,40 @@ namespace Stinger.Tests.Remote
             ILancerAnalysisParameters ap = (ILancerAnalysisParameters)running.System.Analyses
                 .GetAnalysisInstance(running.System.AnalysisChains.ActiveAnalysis).SystemParameters;
             AnalysisPowerUnits previous = ap.PowerUnits.Value;
-            string keyword = previous == AnalysisPowerUnits.dBV ? "DBM" : "DBV";
             // As the PI client does once it has connected to the system.
             CABase.Instance.SetSystem(running.System);
-            IntPtr text = Marshal.StringToHGlobalAnsi(keyword);
             try
             {
-                using (Command set = new Command())
-                using (Command query = new Command())
+                // dBV, then back to dBm, the default, which the query answers as well.
+                foreach (string keyword in new[] { "DBV", "DBM" })
                 {
-                    EnumDTO* value = (EnumDTO*)Marshal.AllocHGlobal(sizeof(EnumDTO));
-                    ScpiCore.ConstructEnumDTO(value, null, (sbyte*)text);
-                    ScpiCore.AddDto(set.Input, (DTO*)value, set.Status);
-                    set.Set(67);
-                    Assert.Equal(0, set.Status->f_2060);
-                    Assert.Equal(keyword == "DBV" ? AnalysisPowerUnits.dBV : AnalysisPowerUnits.dBm, ap.PowerUnits.Value);
+                    IntPtr text = Marshal.StringToHGlobalAnsi(keyword);
+                    try
+                    {
+                        using (Command set = new Command())
+                        using (Command query = new Command())
+                        {
+                            EnumDTO* value = (EnumDTO*)Marshal.AllocHGlobal(sizeof(EnumDTO));
+                            ScpiCore.ConstructEnumDTO(value, null, (sbyte*)text);
+                            ScpiCore.AddDto(set.Input, (DTO*)value, set.Status);
+                            set.Set(67);
+                            Assert.Equal(0, set.Status->f_2060);
+                            Assert.Equal(keyword == "DBV" ? AnalysisPowerUnits.dBV : AnalysisPowerUnits.dBm, ap.PowerUnits.Value);
 
-                    query.Query(68);
-                    Assert.Equal(1, query.Output->f_8196);
-                    Assert.Equal(keyword, new string(((EnumDTO*)ScpiCore.GetDtoAt(query.Output, 0))->f_16));
-                    Assert.Equal(1, query.Status->f_2048);
+                            query.Query(68);
+                            Assert.Equal(1, query.Output->f_8196);
+                            Assert.Equal(keyword, new string(((EnumDTO*)ScpiCore.GetDtoAt(query.Output, 0))->f_16));
+                            Assert.Equal(1, query.Status->f_2048);
+                        }
+                    }
+                    finally
+                    {
+                        Marshal.FreeHGlobal(text);
+                    }
                 }
             }
             finally
             {
-                Marshal.FreeHGlobal(text);
                 CABase.Instance.SetSystem(null);
                 ap.PowerUnits.Value = previous;
             }

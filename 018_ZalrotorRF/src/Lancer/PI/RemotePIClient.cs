@@ -292,7 +292,7 @@ namespace Zalrotor.RF.Lancer.PI
             }
             catch ( Exception e )
             {
-                new Error( e.Message, Severity.Error, String.Empty );
+                new Error( e.Message, Severity.High, String.Empty );
             }
         }
 
@@ -309,7 +309,7 @@ namespace Zalrotor.RF.Lancer.PI
             }
             catch ( Exception e )
             {
-                new Error( e.Message, Severity.Error, String.Empty );
+                new Error( e.Message, Severity.High, String.Empty );
             }
         }
 

@@ -36,7 +36,7 @@ namespace Zalrotor.RF.Lancer
             {
                 base.CreateChildren();
 
-                m_defaultAction = new EnumCell<SaveAction>(ISDB, "defaultAction", SaveAction.Screen, SaveAction.Screen);
+                m_defaultAction = new EnumCell<SaveAction>(ISDB, "defaultAction", SaveAction.ExportScreenDump, SaveAction.ExportScreenDump);
                 // The save preferences are not defaultable and belong to the Program save subset.
                 m_defaultAction.Defaultable = false;
                 m_defaultAction.SaveSubsetMembership = SaveSubset.Program;
@@ -68,12 +68,12 @@ namespace Zalrotor.RF.Lancer
                 m_gsfFolder.SaveSubsetMembership = SaveSubset.Program;
                 AddChild(m_gsfFolder);
 
-                m_defaultFormat = new EnumCell<ImageFileFormat>(ISDB, "defaultFormat", ImageFileFormat.BMP, ImageFileFormat.BMP);
+                m_defaultFormat = new EnumCell<ImageFileFormat>(ISDB, "defaultFormat", ImageFileFormat.Bmp, ImageFileFormat.Bmp);
                 m_defaultFormat.Defaultable = false;
                 m_defaultFormat.SaveSubsetMembership = SaveSubset.Program;
                 AddChild(m_defaultFormat);
 
-                m_icolor = new EnumCell<IntensityColor>(ISDB, "intensityColor", IntensityColor.Color, IntensityColor.Color);
+                m_icolor = new EnumCell<IntensityColor>(ISDB, "intensityColor", IntensityColor.Temperature, IntensityColor.Temperature);
                 AddChild(m_icolor);
 
                 // The cell name differs from the field and property names, and it is the name
@@ -85,7 +85,7 @@ namespace Zalrotor.RF.Lancer
 
                 // Color Scheme setting.
                 m_scheme = new EnumCell<ColorSchemeSelection>(ISDB, "colorScheme", 
-                    ColorSchemeSelection.Zalrotor, ColorSchemeSelection.Zalrotor);
+                    ColorSchemeSelection.Classic, ColorSchemeSelection.Classic);
                 // The color scheme is not defaultable. Unlike the save settings, it is not
                 // assigned to the Program save subset.
                 m_scheme.Defaultable = false;

@@ -52,7 +52,7 @@ namespace Zalrotor.RF.Lancer
             // The headline text is fixed, and the caller's detail goes into additionalMessage. The
             // error is logged at ERROR level with no help link.
             message				= "Server failed";
-            errorLevel			= Severity.ERROR;
+            errorLevel			= Severity.High;
             logError			= true;
             additionalMessage	= msg;
             helpLink            = string.Empty;

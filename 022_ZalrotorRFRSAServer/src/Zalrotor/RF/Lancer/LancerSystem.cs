@@ -748,7 +748,7 @@ namespace Zalrotor.RF.Lancer
             if (!m_initialRestoreCompleted) return;
 
             // Only TIQ Format supports including setup
-            if (includeSetup && format != DataFormat.Native)
+            if (includeSetup && format != DataFormat.Internal)
                 throw new ArgumentException("Only DataFormat.Internal supports including setup");
 
             if (!this.CreateDirectory(fileName)) return;
@@ -814,7 +814,7 @@ namespace Zalrotor.RF.Lancer
         private bool SetupRestoreSupported(DataFormat format, string fileName)
         {
             // Only the native TIQ file format supports restore of setup
-            if (format != DataFormat.Native)
+            if (format != DataFormat.Internal)
                 return false; // Format does not support setup recall
 
             // Only the TIQ files can be restored, no export or other files. 
@@ -1279,7 +1279,7 @@ namespace Zalrotor.RF.Lancer
             }
             else
             {
-                new Error("Internal error", Severity.Error).Fire(null);
+                new Error("Internal error", Severity.High).Fire(null);
             }
             return success;
         }
@@ -1296,7 +1296,7 @@ namespace Zalrotor.RF.Lancer
             }
             else
             {
-                new Error("Internal error", Severity.Error).Fire(null);
+                new Error("Internal error", Severity.High).Fire(null);
             }
             if (!success)
             {
@@ -1316,7 +1316,7 @@ namespace Zalrotor.RF.Lancer
             }
             else
             {
-                new Error("Internal error", Severity.Error).Fire(null);
+                new Error("Internal error", Severity.High).Fire(null);
             }
             return success;
         }

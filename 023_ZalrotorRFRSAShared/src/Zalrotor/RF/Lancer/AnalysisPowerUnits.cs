@@ -31,10 +31,6 @@ namespace Zalrotor.RF.Lancer
 		FFTCounts,
 		dBm1DIV50,
 		dBm10DIV50,
-		dBmPerMHz,
-		// Other names that callers use for the values above.
-		Dbm = dBm,
-		[ValueDescription("dBuV/m")]
-		dBuVPerM = dBuVPerMeter,
+		dBmPerMHz
     }
 }

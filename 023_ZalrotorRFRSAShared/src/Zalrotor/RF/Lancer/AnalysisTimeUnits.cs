@@ -12,8 +12,5 @@ namespace Zalrotor.RF.Lancer
 		Symbols,
 		// Values that no member above stands for.
 		Samples,
-		// Other names that callers use for the values above.
-		Symbol = Symbols,
-		Sample = Samples,
 	}
 }

@@ -16,14 +16,6 @@ namespace Zalrotor.RF.Lancer
 		Dark,
 		[ValueDescriptionAttribute("Blizzard")]
 		Light,
-		Classic,
-		// Other names that callers use for the values above.
-		Zalrotor = Classic,
-		DefaultScheme = Classic,
-		[ValueDescription("Thunderstorm")]
-		Secondary = Dark,
-		[ValueDescription("Thunderstorm")]
-		ColorScheme = Dark,
-		BlackWhite = Light,		
+		Classic		
 	}
 }

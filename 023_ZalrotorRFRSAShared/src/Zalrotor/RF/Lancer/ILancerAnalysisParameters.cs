@@ -138,15 +138,6 @@ namespace Zalrotor.RF.Lancer
         // Values that no member above stands for.
         Measurement,
         Display,
-        // Other names that callers use for the values above.
-        UseAnalysisTime = Common,
-        SameAsAnalysis = Common,
-        Analysis = Common,
-        Auto = Common,
-        Custom = Independent,
-        FixedTime = Independent,
-        Fixed = Independent,
-        Off = Independent,
     }
     #endregion
     #region TimingReference
@@ -165,29 +156,12 @@ namespace Zalrotor.RF.Lancer
         Auto,
         TriggerPosition,
         StartOfRecord,
-        // Other names that callers use for the values above.
-        [ValueDescription("Acquisition Start")]
-        Start = AcquisitionStart,
-        [ValueDescription("Acquisition Start")]
-        Beginning = AcquisitionStart,
-        [ValueDescription("Acquisition Start")]
-        Acquisition = AcquisitionStart,
-        [ValueDescription("Acquisition Start")]
-        StartOfAcquisition = AcquisitionStart,
-        [ValueDescription("Trigger")]
-        Trigger = TriggerPoint,
-        [ValueDescription("Trigger")]
-        TriggerTime = TriggerPoint,
-        // Values that no member above stands for.
         MostRecent,
         PeriodicTimer,
         TriggerFrameStart,
         TriggerToPre,
         PreToTrigger,
-        TriggerToPost,
-        // Other names that callers use for the values above.
-        [ValueDescription("Trigger")]
-        Center = TriggerPoint,
+        TriggerToPost
     }
     #endregion
     #endregion

@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             AddChild(m_acqControl);
 
             m_acqLength = new NumericCell(ISDB, "acqLen");
-            m_acqLength.SetDisplayAttributes(DisplayAttributes.GetDefault(String.Empty, UnitsType.Second));
+            m_acqLength.SetDisplayAttributes(DisplayAttributes.GetDefault(String.Empty, UnitsType.s));
             m_acqLength.InitIncrementPolicy(IncrementPolicySet.Normal, IncrPolicy.ProportionalToValue);
             m_acqLength.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, 0.1m);
             m_acqLength.SetMinimum(0.0);
@@ -69,7 +69,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             AddChild(m_acqLength);
 
             m_acqSamples = new NumericCell(ISDB, "acqSamp");
-            m_acqSamples.SetDisplayAttributes(new DisplayAttributes("Acquisition Samples", UnitsType.None, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_acqSamples.SetDisplayAttributes(new DisplayAttributes("Acquisition Samples", UnitsType.None, MetricPrefix.None, RoundMode.Significant, 3));
             m_acqSamples.IntegerMode = true;
             m_acqSamples.InitIncrementPolicy(IncrementPolicySet.Normal, IncrPolicy.Standard122);
             m_acqSamples.InitFixedIncrementPolicy(IncrementPolicySet.Fine, 1);
@@ -79,7 +79,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             AddChild(m_acqSamples);
 
             m_acqSpan = new NumericCell(ISDB, "acqSpan");
-            m_acqSpan.SetNumericDisplayAttributes(UnitsType.Frequency, MetricPrefix.None, RoundMode.Truncate, 2);
+            m_acqSpan.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.None, RoundMode.Decimal, 2);
             m_acqSpan.SaveSubsetMembership |= SaveSubset.Cal;
             m_acqSpan.InitIncrementPolicy(IncrementPolicySet.Normal, IncrPolicy.ProportionalToValue);
             m_acqSpan.InitProportionalIncrementPolicy(IncrementPolicySet.Fine, 0.1m);
@@ -93,7 +93,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_samplingRate = new NumericCell(ISDB, "sf");
             m_samplingRate.Savable = false;
             m_samplingRate.Defaultable = false;
-            m_samplingRate.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SampleRate, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_samplingRate.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SamplesPerSecord, MetricPrefix.None, RoundMode.Significant, 3));
             m_samplingRate.UpdateFunction = UpdateSamplingRate;
             m_samplingRate.NotifyParent = false;
             AddChild(m_samplingRate);
@@ -101,7 +101,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_samplingInterval = new NumericCell(ISDB, "si");
             m_samplingInterval.Savable = false;
             m_samplingInterval.Defaultable = false;
-            m_samplingInterval.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SampleInterval, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_samplingInterval.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SecordsPerSample, MetricPrefix.None, RoundMode.Significant, 3));
             m_samplingInterval.UpdateFunction=UpdateSamplingInterval;
             m_samplingInterval.NotifyParent = false;
             AddChild(m_samplingInterval);
@@ -109,7 +109,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_memoryCapacitySeconds = new NumericCell(ISDB, "memCapSec");
             m_memoryCapacitySeconds.Savable = false;
             m_memoryCapacitySeconds.Defaultable = false;
-            m_memoryCapacitySeconds.SetDisplayAttributes(DisplayAttributes.GetDefault(string.Empty, UnitsType.Second));
+            m_memoryCapacitySeconds.SetDisplayAttributes(DisplayAttributes.GetDefault(string.Empty, UnitsType.s));
             m_memoryCapacitySeconds.UpdateFunction = UpdateMemoryCapacitySeconds;
             m_memoryCapacitySeconds.NotifyParent = false;
             AddChild(m_memoryCapacitySeconds);
@@ -117,7 +117,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_memoryCapacitySamples = new NumericCell(ISDB, "memCapSamp");
             m_memoryCapacitySamples.Savable = false;
             m_memoryCapacitySamples.Defaultable = false;
-            m_memoryCapacitySamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_memoryCapacitySamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Significant, 3));
             m_memoryCapacitySamples.UpdateFunction = UpdateMemoryCapacitySamples;
             m_memoryCapacitySamples.NotifyParent = false;
             AddChild(m_memoryCapacitySamples);
@@ -125,7 +125,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_memoryUsedPercent = new NumericCell(ISDB, "memUsedPercent");
             m_memoryUsedPercent.Savable = false;
             m_memoryUsedPercent.Defaultable = false;
-            m_memoryUsedPercent.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Percent, MetricPrefix.Auto, RoundMode.Truncate, 1));
+            m_memoryUsedPercent.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Percent, MetricPrefix.Auto, RoundMode.Decimal, 1));
             m_memoryUsedPercent.UpdateFunction = UpdateMemoryUsedPercent;
             m_memoryUsedPercent.NotifyParent = false;
             AddChild(m_memoryUsedPercent);
@@ -133,7 +133,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_memoryUsedSamples = new NumericCell(ISDB, "memUsedSamp");
             m_memoryUsedSamples.Savable = false;
             m_memoryUsedSamples.Defaultable = false;
-            m_memoryUsedSamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_memoryUsedSamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Significant, 3));
             m_memoryUsedSamples.UpdateFunction = UpdateMemoryUsedSamples;
             m_memoryUsedSamples.NotifyParent = false;
             AddChild(m_memoryUsedSamples);
@@ -142,7 +142,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_digitizerMemoryCapacitySamples = new NumericCell(ISDB, "digCapSamp");
             m_digitizerMemoryCapacitySamples.Savable = false;
             m_digitizerMemoryCapacitySamples.Defaultable = false;
-            m_digitizerMemoryCapacitySamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Nearest, 3));
+            m_digitizerMemoryCapacitySamples.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.None, MetricPrefix.None, RoundMode.Significant, 3));
             m_digitizerMemoryCapacitySamples.NotifyParent = false;
             AddChild(m_digitizerMemoryCapacitySamples);
 
@@ -153,7 +153,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_transferProgress.Defaultable = false;
             m_transferProgress.Touchable = false;
             m_transferProgress.NotifyParent = false;
-            m_transferProgress.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Percent, MetricPrefix.Auto, RoundMode.Truncate, 0));
+            m_transferProgress.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.Percent, MetricPrefix.Auto, RoundMode.Decimal, 0));
             AddChild(m_transferProgress);
 
             m_acqState = new EnumCell<AcquisitionState>(ISDB, "as", AcquisitionState.Stopped);
@@ -196,7 +196,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_digitizerSF = new ScalarResultCell(ISDB, "digSF");
             m_digitizerSF.Savable = false;
             m_digitizerSF.Defaultable = false;
-            m_digitizerSF.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SampleRate, MetricPrefix.None, RoundMode.Truncate, 3));
+            m_digitizerSF.SetDisplayAttributes(new DisplayAttributes(String.Empty, UnitsType.SamplesPerSecord, MetricPrefix.None, RoundMode.Decimal, 3));
             m_digitizerSF.NotifyParent = false;
             AddChild(m_digitizerSF);
 
@@ -210,7 +210,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             m_digitizerMinLF = new ScalarResultCell(ISDB, "digMinLF");
             m_digitizerMinLF.Savable = false;
             m_digitizerMinLF.Defaultable = false;
-            m_digitizerMinLF.SetDisplayAttributes(DisplayAttributes.GetDefault(String.Empty, UnitsType.Frequency));
+            m_digitizerMinLF.SetDisplayAttributes(DisplayAttributes.GetDefault(String.Empty, UnitsType.Hz));
             m_digitizerMinLF.NotifyParent = false;
             AddChild(m_digitizerMinLF);
         }

@@ -46,7 +46,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             this.AddChild(mode);
 
             // Status starts as NotInUse and is exposed only through a read-only interface.
-            status = new EnumCell<AudioDemodulationStatus>(ISDB, "status", Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.NotInUse, Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.NotInUse);
+            status = new EnumCell<AudioDemodulationStatus>(ISDB, "status", Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled, Zalrotor.RF.Lancer.Sources.AudioDemodulationStatus.Disabled);
             this.AddChild(status);
 
             // Demodulation starts disabled, and bandwidth, offset and gain all start at zero.

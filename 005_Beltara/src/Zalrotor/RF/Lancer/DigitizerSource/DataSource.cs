@@ -1989,32 +1989,32 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			dataSetsHeader.NumberSamples = (int)settings.AcquisitionSamples;
 			dataSetsHeader.SampleType = DataSamplesType.IQ;
 			dataSetsHeader.NumberFormat = DataNumberFormat.Int32;
-			dataSetsHeader.Endian = DataNumberEndian.LittleEndian;
+			dataSetsHeader.Endian = DataNumberEndian.Little;
 			dataSetsHeader.Scaling = record.ScalingFactor;
 			dataSetsHeader.Timestamp = record.Timestamp.Time;
 			dataSetsHeader.ProductSpecificIdentifer = RSASystem.System.ProductNomenclature;
 			decimal timestampInSeconds = record.Timestamp.Seconds;
 			IRSASystemInternal system = RSASystem.System as IRSASystemInternal;
-			dataSetsHeader.AddProductSpecificElement("Source", ((IAcquisitionSource)m_parent).Info.SourceType, Units.TEXT);
-			dataSetsHeader.AddProductSpecificElement("SerialNumber", RSASystem.System.SerialNumber, Units.TEXT);
-			dataSetsHeader.AddProductSpecificElement("FirmwareVersion", "1.3.576", Units.TEXT);
-			dataSetsHeader.AddProductSpecificElement("OptionKey", system.OptionKey, Units.TEXT);
-			dataSetsHeader.AddProductSpecificElement("Frequency", settings.CenterFrequency, Units.Hertz);
-			dataSetsHeader.AddProductSpecificElement("AcquisitionBandwidth", settings.Span, Units.Hertz);
-			dataSetsHeader.AddProductSpecificElement("MaxBoardSpan", settings.MaxBoardSpan, Units.Hertz);
-			dataSetsHeader.AddProductSpecificElement("MaxBoardSamplingFrequency", settings.MaxBoardSamplingFrequency, Units.Hertz);
-			dataSetsHeader.AddProductSpecificElement("MaxSpan", settings.Span, Units.Hertz); //Replaced by Span
-			dataSetsHeader.AddProductSpecificElement("HighResolutionMode", false, Units.TEXT);
+			dataSetsHeader.AddProductSpecificElement("Source", ((IAcquisitionSource)m_parent).Info.SourceType, Units.None);
+			dataSetsHeader.AddProductSpecificElement("SerialNumber", RSASystem.System.SerialNumber, Units.None);
+			dataSetsHeader.AddProductSpecificElement("FirmwareVersion", "1.3.576", Units.None);
+			dataSetsHeader.AddProductSpecificElement("OptionKey", system.OptionKey, Units.None);
+			dataSetsHeader.AddProductSpecificElement("Frequency", settings.CenterFrequency, Units.Hz);
+			dataSetsHeader.AddProductSpecificElement("AcquisitionBandwidth", settings.Span, Units.Hz);
+			dataSetsHeader.AddProductSpecificElement("MaxBoardSpan", settings.MaxBoardSpan, Units.Hz);
+			dataSetsHeader.AddProductSpecificElement("MaxBoardSamplingFrequency", settings.MaxBoardSamplingFrequency, Units.Hz);
+			dataSetsHeader.AddProductSpecificElement("MaxSpan", settings.Span, Units.Hz); //Replaced by Span
+			dataSetsHeader.AddProductSpecificElement("HighResolutionMode", false, Units.None);
 			dataSetsHeader.AddProductSpecificElement("PreAcquisitionLength", settings.PreAcquisitionSamples / settings.SamplingFrequency, Units.Seconds);
 			dataSetsHeader.AddProductSpecificElement("PostAcquisitionLength", settings.PostAcquisitionSamples / settings.SamplingFrequency, Units.Seconds);
 			//always 0 in UFP
 			dataSetsHeader.AddProductSpecificElement("RFAttenuation", 0, Units.dB);
-			dataSetsHeader.AddProductSpecificElement("DitherOn", false, Units.TEXT);
-			dataSetsHeader.AddProductSpecificElement("Preamp", false, Units.TEXT);
+			dataSetsHeader.AddProductSpecificElement("DitherOn", false, Units.None);
+			dataSetsHeader.AddProductSpecificElement("Preamp", false, Units.None);
 			dataSetsHeader.AddProductSpecificElement("ReferenceLevel", settings.ReferenceLevel, Units.dBm);
 			//always 0 in UFP
 			dataSetsHeader.AddProductSpecificElement("TriggerOutputOffset", 0, Units.Seconds);
-			dataSetsHeader.AddProductSpecificElement("Status", (decimal)system.UniqueId, Units.TEXT);
+			dataSetsHeader.AddProductSpecificElement("Status", (decimal)system.UniqueId, Units.None);
 			
 			return timestampInSeconds;
 		}

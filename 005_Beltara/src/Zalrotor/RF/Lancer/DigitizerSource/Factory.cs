@@ -434,7 +434,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             bool useVSAFileWriter = false;
             switch (format)
             {
-                case DataFormat.bitfields:
+                case DataFormat.Export:
                     {
                         string ext = Path.GetExtension(fileName);
                         if (ext.ToUpper() == ".CSV")
@@ -447,9 +447,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         }
                         break;
                     }
-                case DataFormat.Tiq:
+                case DataFormat.Legacy:
                     throw new InvalidOperationException("iqt file save not supported");
-                case DataFormat.Wav:
+                case DataFormat.Internal:
                     break;
             }
 
@@ -529,7 +529,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void InternalRestoreData(string fileName, string setupFileName, DataFormat format, params SourceRecordsetRange[] sources)
         {
-            if (format != DataFormat.Wav)
+            if (format != DataFormat.Internal)
             {
                 throw new ArgumentException("The " + format + " file format is not supported");
             }

@@ -123,7 +123,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             // Span starts at the full usable band and can never go below minSpan.
             this.span = new NumericCell(this.ISDB, "span", maxCF_Hz, maxCF_Hz);
-            this.span.SetDisplayAttributes(DisplayAttributes.GetDefault("span", UnitsType.Frequency));
+            this.span.SetDisplayAttributes(DisplayAttributes.GetDefault("span", UnitsType.Hz));
             this.span.InitRange(minSpan, maxCF_Hz);
             this.span.Savable = false;
             this.span.Defaultable = false;
@@ -204,7 +204,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
             this.bandwidth = new NumericCell(this.ISDB, "bw", 0, 0);
             this.bandwidth.SetDisplayAttributes(
-                DisplayAttributes.GetDefault("External Bandwidth", UnitsType.Frequency));
+                DisplayAttributes.GetDefault("External Bandwidth", UnitsType.Hz));
             this.bandwidth.SaveSubsetMembership = SaveSubset.SGLAN;
             this.bandwidth.Defaultable = false;
 
@@ -222,7 +222,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             this.samplingFrequency.SaveSubsetMembership = SaveSubset.SGLAN;
             this.samplingFrequency.SetDisplayAttributes(
                 DisplayAttributes.GetDefault("External Sampling Frequency",
-                UnitsType.Frequency));
+                UnitsType.Hz));
             this.samplingFrequency.Defaultable = false;
             this.AddChild(this.samplingFrequency);
 
@@ -790,7 +790,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // With a center start reference only positions from 1 to 99 percent are accepted; for
             // example 0 or 100 raises the error. A null sysParams skips the check.
             if (this.sysParams != null &&
-                (this.sysParams.AnalysisTiming.StartReference.Value == TimingReference.Center &&
+                (this.sysParams.AnalysisTiming.StartReference.Value == TimingReference.TriggerPoint &&
                 (this.triggerPosn < 1 || this.triggerPosn > 99)))
             {
                 // Reports through the error system instead of throwing, so the position itself

@@ -126,18 +126,13 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		BPSK = 5,
 		DQPSK = 3,
 		D8PSK = 2,
-	    QPSK = 0,
-		MSK = MSK_HP,
-		PiOverFourDQPSK = PIOverFourDQPSK,
-		QPSK_4 = QPSK
+	    QPSK = 0
 	}
 
 	public enum GPBurstMode
 	{
 		On = 0,
-		Off = 1,
-		Normal = On,
-		IGNORE = Off
+		Off = 1
 	}
 
 	/// <summary>
@@ -153,20 +148,13 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		IS95TXEQ_MEA = 7,
 		IS95TX_MEA = 6,
 		IS95Ref = 8,
-		Optimum = 9,
-		NONE = None,
-		RootCosFIR = RootRaisedCosine,
-		RootCosIIR = RootRaisedCosine
+		Optimum = 9
 	}
 	
 	public enum GPFrequencyErrorType
 	{
 		Auto = 0,
-		Manual = 1,
-		Error = 2,
-		Estimated = Auto,
-		DataAided = Auto,
-		Normal = Auto
+		Manual = 1
 	}
 	
 	public enum GPEVMNormalization
@@ -174,8 +162,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 		[ValueDescriptionAttribute("Max Symbol Magnitude")]
 		MaxSymbolMagnitude = 0,
 		[ValueDescriptionAttribute("RMS Symbol Magnitude")]
-		RMSSymbolMagnitude = 1,
-		ReferenceLevel = RMSSymbolMagnitude
+		RMSSymbolMagnitude = 1
 	}
 
 

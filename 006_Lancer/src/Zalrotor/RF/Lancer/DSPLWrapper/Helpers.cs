@@ -514,16 +514,16 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                     for (int i = 0; i < DSPL.VecReal32_Count(pointsIn); ++i)
                     {
                         decimal dmTemp0 = AmplitudeConverter.convert((decimal)DSPL.VecReal32_Item(pointsIn, i),
-                            UnitsType.Dbm, UnitsType.Watt);
+                            UnitsType.dBm, UnitsType.W);
                         decimal dmTemp1 = AmplitudeConverter.convert((decimal)spectrumOut[i],
-                            UnitsType.Dbm, UnitsType.Watt);
+                            UnitsType.dBm, UnitsType.W);
                         decimal dmTemp2 = (decimal)numPassedIn;
                         // Decimal arithmetic is used for the weighted sum before converting back
                         // to dBm.
                         decimal dmTemp3 = (decimal)(numPassedIn - 1) * dmTemp1;
                         decimal dmTemp4 = dmTemp0 + dmTemp3;
                         decimal dmTemp5 = dmTemp4 / dmTemp2;
-                        float floatTemp0 = (float)AmplitudeConverter.convert(dmTemp5, UnitsType.Watt, UnitsType.Dbm);
+                        float floatTemp0 = (float)AmplitudeConverter.convert(dmTemp5, UnitsType.W, UnitsType.dBm);
 
                         spectrumOut[i] = floatTemp0;
                     }

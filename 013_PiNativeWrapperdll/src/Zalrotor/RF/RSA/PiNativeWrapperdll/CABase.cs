@@ -553,7 +553,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
             {
                 traceParams.Active.Value = true;
                 errString = GetFileName(MeasurementViewParser.MeasurementIdentifier(measId),
-                    fileName, status, SaveAction.Save);
+                    fileName, status, SaveAction.SaveSetup);
                 if (errString == null)
                 {
                     return;

@@ -11,9 +11,6 @@ namespace Zalrotor.RF.Lancer.Sources
     {
         AM,
         FM,
-        // Other names that callers use for the values above.
-        ShortLatencyAm = AM,
-        ShortLatencyFm = FM,
     }
 
     /// <summary>
@@ -27,7 +24,6 @@ namespace Zalrotor.RF.Lancer.Sources
         /// reason needs its own Disabled* entry.
         /// </summary>
         Disabled,
-        NotInUse = Disabled,
         DisabledConfigError,
         DisabledIFOutOfAcqBW,
         DisabledPowerTriggerInUse,

@@ -16,11 +16,6 @@ namespace Zalrotor.RF.Lancer.Sources
         DoNotCare,
         On,
         Off,
-        // Other names that callers use for the values above.
-        Auto = DoNotCare,
-        DisableDitherControl = DoNotCare,
-        Enable = On,
-        Manual = Off,
     }
 
     /// <summary>

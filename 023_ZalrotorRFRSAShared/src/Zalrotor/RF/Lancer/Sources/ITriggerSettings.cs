@@ -32,11 +32,6 @@ namespace Zalrotor.RF.Lancer.Sources
         BeltaraLink,
         // Values that no member above stands for.
         None,
-        // Other names that callers use for the values above.
-        [ValueDescription("Trig In (front)")]
-        TriggerPort = ExternalIn1,
-        [ValueDescription("Trig In (front)")]
-        External = ExternalIn1,
     }
 
     /// <summary>
@@ -51,9 +46,6 @@ namespace Zalrotor.RF.Lancer.Sources
         FrequencyMask,
         // Values that no member above stands for.
         Internal,
-        // Other names that callers use for the values above.
-        [ValueDescription("Power")]
-        IQPowerLevel = Power,
     }
 
     /// <summary>

@@ -8,8 +8,6 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
     {
         None,
         [ValueDescription("Root-raised Cosine")]
-        RootRaisedCosine,
-        Rectangular = None,
-        Rrc = RootRaisedCosine
+        RootRaisedCosine
     }
 }

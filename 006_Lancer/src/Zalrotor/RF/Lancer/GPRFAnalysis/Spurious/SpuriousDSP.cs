@@ -397,7 +397,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             type = (DspLibrary.WindowType) 1;
             switch (filter)
             {
-                case Filter.Gaussian:
+                case Filter.RBW:
                 {
                     type = DspLibrary.WindowType.GAUSSIAN;
                     break;

@@ -25,9 +25,6 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 		[ValueDescription("CISPR +Pk")]
 		CISPRPeak = 8,
         RMS = 4,
-        Positive = PlusPeak,
-        Peak = CISPRPeak,
-        RMS100 = CISPRAvg,
     }
 
     public enum Filter
@@ -36,9 +33,6 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         RBW,
         [ValueDescription("-6dB RBW (MIL)")]
         MIL6dB,
-		CISPR,
-        Gaussian = RBW,
-        GaussianIF = RBW,
-        FFT = MIL6dB
+		CISPR
     }
 }
