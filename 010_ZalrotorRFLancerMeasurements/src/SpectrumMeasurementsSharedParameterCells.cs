@@ -505,10 +505,10 @@ namespace Zalrotor.RF.Lancer.Measurements
             // measurement frequency in step whichever one is edited.
             LinkCell freqServerToClient = new LinkCell(ISDB, "LinkSpectrumCFtoMeasurementFrequency",
                 m_freqCells.CenterCell, AnalysisParameters.MeasurementFrequency as NumericCell,
-                (LinkCell.TrackWhat)(LinkCell.TrackWhat.IncrementalInfo | LinkCell.TrackWhat.UnitsInfo));
+                (LinkCell.TrackWhat)(LinkCell.TrackWhat.Value | LinkCell.TrackWhat.IncrementalInfo | LinkCell.TrackWhat.UnitsInfo));
             LinkCell freqClientToServer = new LinkCell(ISDB, "LinkMeasurementFrequencyToSpectrumCF",
                 AnalysisParameters.MeasurementFrequency as NumericCell, m_freqCells.CenterCell,
-                (LinkCell.TrackWhat)(LinkCell.TrackWhat.IncrementalInfo | LinkCell.TrackWhat.UnitsInfo));
+                (LinkCell.TrackWhat)(LinkCell.TrackWhat.Value | LinkCell.TrackWhat.IncrementalInfo | LinkCell.TrackWhat.UnitsInfo));
             AddChild(freqServerToClient);
             AddChild(freqClientToServer);
 

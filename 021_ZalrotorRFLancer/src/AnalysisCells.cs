@@ -11,7 +11,7 @@ namespace Zalrotor.RF.Lancer
     /// <summary>
     /// A collection of cells that are common to all Lancer analyses.
     /// </summary>
-    public class AnalysisCells : CompositeCell, ILancerAnalysisParameters, IReAnalyze
+    public class AnalysisCells : CompositeCell, ILancerAnalysisParameters, IReAnalyze, IAnalysisParametersInternal
     {
         #region Constructors
 

@@ -1397,13 +1397,13 @@ namespace Zalrotor.RF.Lancer
         }
 
         /// <summary>
-        /// Only live acquisitions count. The pre- and post-acquisition parts are taken off so the
+        /// Only events that carry a new record count. The pre- and post-acquisition parts are taken off so the
         /// lengths describe the usable record.
         /// </summary>
         private void OnDataReady(object sender, EventArgs e)
         {
             SrcDataReadyEventArgs drea = e as SrcDataReadyEventArgs;
-            if (drea != null && (drea.ReasonForEvent & DataReadyReason.LiveAcquisition) == DataReadyReason.LiveAcquisition)
+            if (drea != null && (drea.ReasonForEvent & DataReadyReason.NewRecord) == DataReadyReason.NewRecord)
             {
                 double recordLength = drea.RecordLength - drea.PreAcquisitionLength - drea.PostAcquisitionLength;
 

@@ -169,14 +169,6 @@ namespace Zalrotor.RF.RSA.Shared
       /// </summary>
       NewRecord = 1,
       RecordSetComplete = 2,
-      // Values that no member above stands for.
-      LiveAcquisition = 4,
-      Init = 8,
-      Completed = 16,
-      // Other names that callers use for the values above.
-      RecordReady = NewRecord,
-      RecordSetReady = RecordSetComplete,
-      RecordSetEnd = RecordSetComplete,
    }
 
    /// <summary>

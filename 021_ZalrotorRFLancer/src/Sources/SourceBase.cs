@@ -233,7 +233,7 @@ namespace Zalrotor.RF.Lancer.Sources
                 clientList.FireDataReady(args);
                 // record the fact that we fired this recordset ready event
                 // this assumes that the client list was successfully notified
-                if ((reason & DataReadyReason.RecordSetReady) != 0)
+                if ((reason & DataReadyReason.RecordSetComplete) != 0)
                 {
                     recordSet.RecordSetReadyFired = true;
                 }
@@ -1286,7 +1286,7 @@ namespace Zalrotor.RF.Lancer.Sources
                 return false;
             }
 
-            dataReadyReason = DataReadyReason.RecordReady;
+            dataReadyReason = DataReadyReason.NewRecord;
 
             sourceRecordSet = recordSets.InternalGetLatestRecordSet();
             if (sourceRecordSet == null)
@@ -1312,7 +1312,7 @@ namespace Zalrotor.RF.Lancer.Sources
             // the set fire only RecordReady.
             if (sourceRecordSet.Completed)
             {
-                dataReadyReason |= DataReadyReason.RecordSetReady;
+                dataReadyReason |= DataReadyReason.RecordSetComplete;
             }
 
             return true;
@@ -1402,7 +1402,7 @@ namespace Zalrotor.RF.Lancer.Sources
                     if (!recordSet.RecordSetReadyFired)
                     {
                         // the analysis is not listening as the record ready event did not include so it never know it recordset is ready
-                        FireDataReady(recordSet, -1, null, DataReadyReason.RecordSetReady);
+                        FireDataReady(recordSet, -1, null, DataReadyReason.RecordSetComplete);
                     }
                 }
             }

@@ -1587,6 +1587,8 @@ namespace Zalrotor.RF.RSA.RTL {
         private void ConnectMeasurementToDataStream(AnalysisDataStateMachine dataMachine,
           IMeasurementInternal measurement)
         {
+            // The measurement finds the machine's time context through its data stream index.
+            measurement.DataStreamIndex = dataMachine.Index;
             dataMachine.AddMeasurement(measurement);
         }
 

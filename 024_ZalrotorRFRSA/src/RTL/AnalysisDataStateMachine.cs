@@ -1192,11 +1192,11 @@ namespace Zalrotor.RF.RSA.RTL
                 // data-ready event. With no pending event, nothing is processed.
                 if (m_dataReadyArgs != null)
                 {
-                    if ((m_dataReadyArgs.ReasonForEvent & DataReadyReason.RecordReady) != 0)
+                    if ((m_dataReadyArgs.ReasonForEvent & DataReadyReason.NewRecord) != 0)
                     {
                         recordReady = true;
                     }
-                    if ((m_dataReadyArgs.ReasonForEvent & DataReadyReason.RecordSetReady) != 0)
+                    if ((m_dataReadyArgs.ReasonForEvent & DataReadyReason.RecordSetComplete) != 0)
                     {
                         recordSetReady = true;
                     }
@@ -1741,8 +1741,8 @@ namespace Zalrotor.RF.RSA.RTL
                 // multi-acquisition.
                 m_dataSource.DoSettingsVersionCheck = false;
 
-                if(((args.ReasonForEvent & DataReadyReason.RecordReady) != 0) ||
-                    ((args.ReasonForEvent & DataReadyReason.RecordSetReady) != 0))
+                if(((args.ReasonForEvent & DataReadyReason.NewRecord) != 0) ||
+                    ((args.ReasonForEvent & DataReadyReason.RecordSetComplete) != 0))
                 {
                     // Records that data was handed over, so that SourceFinishedWithData releases
                     // it exactly once.
@@ -1753,7 +1753,7 @@ namespace Zalrotor.RF.RSA.RTL
                 // information along if there is no reanalysis happening
                 // this is so the reanalysis selection can know which record was acquired last
                 // If analyze all is subsequently selected, this will be the index of the start record
-                if ((args.ReasonForEvent & DataReadyReason.RecordReady) != 0)
+                if ((args.ReasonForEvent & DataReadyReason.NewRecord) != 0)
                 {
                     m_dataSource.SetCurrentInformation(args.RecordSetId, args.RecordId);
                     // Keeps the end of the reanalysis range at the newest acquired record set. The
@@ -1769,7 +1769,7 @@ namespace Zalrotor.RF.RSA.RTL
             {
                 // A stale record is handed back to the source at once so the source is not held
                 // waiting. A stale set-only event is simply dropped.
-                if ((args.ReasonForEvent & DataReadyReason.RecordReady) != 0)
+                if ((args.ReasonForEvent & DataReadyReason.NewRecord) != 0)
                 {
                     // Tell the source that we aren't using this crappy data
                     m_dataSource.DataSource.FinishedWithData(m_analysis.ID);

@@ -289,6 +289,9 @@ namespace Zalrotor.RF.RSA.RTL
             m_singleShotDelegate = new BoolNotifyDelegate(OnSingleShotNotify);
             m_systemRunStopDelegate = new BoolNotifyDelegate(OnControlRunStop);
 
+            // Initialized, so runnable; a derived machine may add conditions of its own.
+            RunnableFlag = true;
+
             return (AnState)DataAnState.Stopped;
         }
 

@@ -62,7 +62,6 @@ namespace Stinger.Tests.Start
             data = new Data(control);
             Assert.True(control.Start());
             Assert.True(data.Start());
-            data.RunnableFlag = true;
             control.AddDataMachine(data);
             control.ReadyForSetupFlag = true;
             return control;

@@ -1495,7 +1495,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 				}
 				if (@record.Completed)
 				{
-					FireDataReady(iqDataSet, m_settingsVersion, @record, DataReadyReason.Init | DataReadyReason.Completed);
+					FireDataReady(iqDataSet, m_settingsVersion, @record, DataReadyReason.NewRecord | DataReadyReason.RecordSetComplete);
 				}
 			}
 			finally
@@ -1626,7 +1626,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 				m_finishedWithData = false;
 				this.m_eventObject.FireDataReady(args);
 
-				if ((reason & DataReadyReason.RecordSetEnd) != 0)
+				if ((reason & DataReadyReason.RecordSetComplete) != 0)
 				{
 					recordSet.RecordSetReadyFired = true;
 				}
@@ -2146,7 +2146,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			}
 			if (@record.Completed)
 			{
-				FireDataReady(recall, -1, @record, DataReadyReason.Init | DataReadyReason.Completed); //Init to ensure analysis initializes after start
+				FireDataReady(recall, -1, @record, DataReadyReason.NewRecord | DataReadyReason.RecordSetComplete); //NewRecord to ensure analysis initializes after start
 				// Recalled I/Q files have no digitizer data, so the digitizer rate and length
 				// readouts are invalidated.
 				m_parent.Settings.AcquisitionSettings.DigitizerDataSampleRate.Invalidate();
