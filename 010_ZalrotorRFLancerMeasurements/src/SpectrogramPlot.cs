@@ -87,6 +87,17 @@ namespace Zalrotor.RF.Lancer.Measurements
             return m_spectrogramRenderer.MapDisplayLineToSpectrogramLine(line);
         }
 
+        /// <summary>
+        /// The renderer keeps one strip of pixels per line that fits the plot's height, inside a
+        /// border of 2 pixels; a plot with no room inside that border keeps the strips it has.
+        /// </summary>
+        protected override void OnResize(EventArgs e)
+        {
+            if (ClientSize.Width > 4 && ClientSize.Height > 4)
+                m_spectrogramRenderer.ResizeBitmap(ClientSize.Width, ClientSize.Height);
+            base.OnResize(e);
+        }
+
         private void HorizontalChanged(object sender, EventArgs e)
         {
             if (m_parameters == null)
