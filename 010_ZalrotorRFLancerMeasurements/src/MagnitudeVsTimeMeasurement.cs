@@ -365,7 +365,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 		protected override void ProcessResult(double sampleRate, FloatArray resultArray, IQArray data, int start, int length, AcquisitionTimeSpan timeSpan)
 		{
-			m_dsplMeasAVT.Apply(m_mode, resultArray, data, PowerUnit.Watts);
+			m_dsplMeasAVT.Apply(m_mode, resultArray, data, PowerUnit.PowerUnitIndBm);
 		}
 
 		protected override bool SendResultToISDB(FloatArray resultArray, AcquisitionTimeSpan timeSpan, double stopTime, decimal triggerPosition)

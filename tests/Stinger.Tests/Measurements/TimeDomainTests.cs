@@ -114,11 +114,6 @@ namespace Stinger.Tests.Measurements
             return new IQArray(iq);
         }
 
-        static double dBm(double watts)
-        {
-            return 10 * Math.Log10(watts * 1000);
-        }
-
         [Fact]
         public void BurstsOnAndOffLevelsAndTiming()
         {
@@ -128,13 +123,13 @@ namespace Stinger.Tests.Measurements
                 Length(rig, 100e-6);
                 rig.Run((MeasurementBase)mag, Burst);
 
-                // the trace and scalars hold watts (their base units)
-                Assert.Equal(-50.0, dBm(At(mag.Results.Trace1, 0.1).yMaximum), 0.5);
-                Assert.Equal(-10.0, dBm(At(mag.Results.Trace1, 0.5).yMaximum), 0.5);
-                Assert.Equal(-50.0, dBm(At(mag.Results.Trace1, 0.9).yMaximum), 0.5);
-                Assert.Equal(-10.0, dBm(mag.Results.Max.Value), 0.5);
+                // the trace and scalars hold dBm (their base units)
+                Assert.Equal(-50.0, At(mag.Results.Trace1, 0.1).yMaximum, 0.5);
+                Assert.Equal(-10.0, At(mag.Results.Trace1, 0.5).yMaximum, 0.5);
+                Assert.Equal(-50.0, At(mag.Results.Trace1, 0.9).yMaximum, 0.5);
+                Assert.Equal(-10.0, mag.Results.Max.Value, 0.5);
                 Assert.InRange(mag.Results.MaxLocation.Value, 30e-6, 70e-6);
-                Assert.Equal(-50.0, dBm(mag.Results.Min.Value), 1.0);
+                Assert.Equal(-50.0, mag.Results.Min.Value, 1.0);
             }
         }
 
