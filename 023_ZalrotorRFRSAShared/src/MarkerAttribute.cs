@@ -11,26 +11,27 @@ namespace Zalrotor.RF.RSA.Shared {
         MarkerY,
         MarkerDeltaY,
         // Values that no member above stands for.
-        MarkerXValue,
-        ActualValue,
-        DomainValue,
-        Position,
-        DeltaPosition,
-        Translated,
-        Anchored,
-        Delta,
-        Value,
         None,
-        // Other names that callers use for the values above.
+        // Other names that callers use for the values above: a marker passes the attribute it
+        // is asked for on to its trace, so each name is the same value as the one it stands for.
         XValue = MarkerX,
         X = MarkerX,
+        MarkerXValue = MarkerX,
+        Position = MarkerX,
+        Translated = MarkerX,
         YValue = MarkerY,
         Y = MarkerY,
+        Value = MarkerY,
+        ActualValue = MarkerY,
         DeltaXValue = MarkerDeltaX,
         XDelta = MarkerDeltaX,
         DeltaX = MarkerDeltaX,
+        DeltaPosition = MarkerDeltaX,
+        Anchored = MarkerDeltaX,
         DeltaYValue = MarkerDeltaY,
         YDelta = MarkerDeltaY,
+        Delta = MarkerDeltaY,
+        DomainValue = MarkerDeltaY,
         // Other names that callers use for the values above.
         Current = MarkerX,
     }

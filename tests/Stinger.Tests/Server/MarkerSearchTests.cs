@@ -1,4 +1,9 @@
+using System.Drawing;
+using System.Globalization;
+using Stinger.Tests.Measurements;
 using Xunit;
+using Zalrotor.RF.Lancer.PluginsShared;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -66,6 +71,51 @@ namespace Stinger.Tests.Server
             Assert.True(search.PeakSearch(Spectrum(), out x));
             Assert.Equal(20, x, 6);
             Assert.False(search.NextPeak(MarkerNextPeakMode.Lower, Spectrum(), 20, out x));
+        }
+
+        /// <summary>
+        /// A marker on the spectrum measurement's trace 1, as the analysis adds the measurement to
+        /// its markers: the plot paints its readout while the trace is still empty, and after a
+        /// tone's record the marker goes to the peak and reads the tone's level.
+        /// </summary>
+        [Fact]
+        public void AMarkerReadoutIsPaintedOnAnEmptyTraceAndReadsThePeaksLevel()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                MeasurementBase specan = rig.Add<MeasurementBase>("specan");
+                IMarkers markers = rig.Chain.Markers;
+                IMeasurementMarkerParameter marker;
+                using (rig.Db.BeginTransaction())
+                {
+                    rig.Chain.MeasurementBandwidth.Value = 20e6;
+                    markers.AddMeasurement("specan", specan.Traces);
+                    markers.EnableNextMarker();
+                    marker = markers.ActiveMarker.GetMeasurementMarker("specan");
+                    marker.TraceConnection = TraceSelection.Trace1;
+                }
+
+                Rectangle r = new Rectangle(0, 0, 400, 300);
+                CoordinateTransform ct = new CoordinateTransform();
+                ct.Update(r, 1.49e9, -100, 1.51e9, 0);
+                using (Bitmap bitmap = new Bitmap(r.Width, r.Height))
+                using (Graphics g = Graphics.FromImage(bitmap))
+                using (MarkerRenderer renderer = new MarkerRenderer(marker, MarkerX.Frequency, null))
+                {
+                    renderer.Draw(g, ct, r);
+                }
+
+                rig.Run(specan, SpectrumTests.Tone(1.5015e9, 0.1));
+                using (rig.Db.BeginTransaction())
+                {
+                    Assert.Equal(SetVal.Changed, marker.SetXValues(SearchMode.Peak));
+                }
+                string[] level = marker.ToStrings(MarkerAttribute.Value);
+                Assert.Equal("dBm", level[1]);
+                Assert.Equal(-10.0, double.Parse(level[0], CultureInfo.InvariantCulture), 1.0);
+                Assert.Equal(1.5015e9, marker.X[MarkerX.Frequency].XValue, 100e3);
+                Assert.NotNull(marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.Translated));
+            }
         }
     }
 }
