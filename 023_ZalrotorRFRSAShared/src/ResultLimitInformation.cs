@@ -26,7 +26,7 @@ namespace Zalrotor.RF.RSA.Shared
 		private double m_minimumLimit = double.MinValue;
 		private double m_maximumLimit = double.MaxValue;
 		private double m_defaultLimit;
-		private bool m_searchSource;
+		private bool m_searchSource = true;
 
 		/// <summary>
 		/// A scalar result; a limit may make any comparison.
@@ -98,6 +98,34 @@ namespace Zalrotor.RF.RSA.Shared
 			m_maximumLimit = info.m_maximumLimit;
 			m_defaultLimit = info.m_defaultLimit;
 			m_searchSource = info.m_searchSource;
+		}
+
+		/// <summary>
+		/// Two descriptions are equal when they describe the same result of the same measurement:
+		/// a search node keeps a copy of its source and compares it with the sources offered.
+		/// </summary>
+		public static bool operator ==(ResultLimitInformation a, ResultLimitInformation b)
+		{
+			if (ReferenceEquals(a, b))
+				return true;
+			if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+				return false;
+			return a.m_measurementId == b.m_measurementId && a.m_id == b.m_id;
+		}
+
+		public static bool operator !=(ResultLimitInformation a, ResultLimitInformation b)
+		{
+			return !(a == b);
+		}
+
+		public override bool Equals(object obj)
+		{
+			return this == (obj as ResultLimitInformation);
+		}
+
+		public override int GetHashCode()
+		{
+			return (m_measurementId ?? string.Empty).GetHashCode() ^ m_id;
 		}
 
 		public string MeasurementId

@@ -111,10 +111,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void UpdateSearchSystem( Cell _cell )
         {
-            // Sources are rebuilt only after the chain preprocesses or consumes results, and only
-            // while a search exists. Sources are refreshed before the subscriptions are remade.
+            // Sources are rebuilt when the chain has added or removed a measurement view (its
+            // MeasurementViewAdded and MeasurementViewRemoved reasons), and only while a search
+            // exists. Sources are refreshed before the subscriptions are remade.
             if ( ISDB.CellChangeReasonIncludes( m_chainCell,
-                ChangeReason.PreProcess | ChangeReason.ResultsConsumed ) &&
+                ChangeReason.Change4 | ChangeReason.Change5 ) &&
                 m_searchSystem.CurrentSearch != null )
             {
                 RefreshSearchSources();
