@@ -21,6 +21,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         private Zalrotor.RF.Lancer.PluginsShared.ScalarResultListView scalarResultListView1;
 
         private ICCDFParameters parameters;
+        private CCDFControlPanel ccdfControlPanel;
 
         protected override void Dispose( bool disposing )
         {
@@ -98,6 +99,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             this.Controls.Add(this.splitter1);
             this.Controls.Add(this.panelResults);
             this.Name = "CCDFView";
+            this.Text = "CCDF";
             this.Size = new System.Drawing.Size(386, 195);
             this.Controls.SetChildIndex(this.panelResults, 0);
             this.Controls.SetChildIndex(this.splitter1, 0);
@@ -150,6 +152,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             {
                 parameters = value;
                 this.ccdfPlot1.Parameters = value;
+                ccdfControlPanel = new CCDFControlPanel(value);
             }
         }
 
@@ -179,6 +182,18 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             {
                 this.ccdfPlot1.ResultsToSynchronize = value;
                 this.scalarResultListView1.ResultsToSynchronize = value;
+            }
+        }
+
+        /// <summary>
+        /// Returns the top-level meas control panel for integration
+        /// with RSA platform
+        /// </summary>
+        public override ControlPanel MeasurementControlPanel
+        {
+            get
+            {
+                return ccdfControlPanel;
             }
         }
 

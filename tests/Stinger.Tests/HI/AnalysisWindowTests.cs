@@ -89,6 +89,28 @@ namespace Stinger.Tests.HI
 
                 Assert.NotNull(Open<AmplitudeControlPanel>(window, "Amplitude"));
                 Assert.NotNull(Open<HWSetupControlPanel>(window, "Config In/Out"));
+
+                // A measurement view's Settings: the CCDF view's panel holds its traces' control,
+                // whose trace list makes the picked trace the active one.
+                system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView("ccdf|0", false);
+                RSAView ccdf = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    OnWindowThread(window, delegate
+                    {
+                        foreach (Form child in window.MdiChildren)
+                            if (child.GetType().Name == "CCDFView")
+                                ccdf = (RSAView)child;
+                    });
+                    return ccdf != null;
+                }, 60), "no CCDF view");
+                OnWindowThread(window, delegate { ccdf.Activate(); });
+                ControlPanel settings = Open<ControlPanel>(window, "Settings");
+                Assert.Equal("CCDF", ccdf.Text);
+                Assert.Equal("CCDF", settings.PanelName);
+                OnWindowThread(window, delegate { ((ComboBox)Find(settings, "comboBoxSelectedTrace")).SelectedIndex = 2; });
+                Assert.True(ccdf.Traces.Traces[2].Active.Value);
+                Assert.False(ccdf.Traces.Traces[0].Active.Value);
             }
         }
     }
