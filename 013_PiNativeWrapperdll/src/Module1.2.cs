@@ -465,7 +465,7 @@ internal unsafe partial class Module1
 
     internal static unsafe void loadSetup(CPSrun* __unnamed000, DTOListSrun* inputlist, DriverSrun* __unnamed002, HeaderSrun* __unnamed003, ParseStatusSrun* status)
     {
-        Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.Instance.Recall(inputFileName(inputlist), Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetup, status);
+        Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.Instance.Recall(inputFileName(inputlist), Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetup | Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetupActiveWindow, status);
     }
 
     internal static unsafe void loadGenericTrace(CPSrun* __unnamed000, DTOListSrun* inputlist, DriverSrun* __unnamed002, HeaderSrun* __unnamed003, ParseStatusSrun* status)
@@ -499,7 +499,7 @@ internal unsafe partial class Module1
 
     internal static unsafe void saveSetup(CPSrun* __unnamed000, DTOListSrun* inputlist, DriverSrun* __unnamed002, HeaderSrun* __unnamed003, ParseStatusSrun* status)
     {
-        Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.Instance.Save(inputFileName(inputlist), Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetup, status);
+        Zalrotor.RF.RSA.PiNativeWrapperdll.CABase.Instance.Save(inputFileName(inputlist), Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetup | Zalrotor.RF.RSA.Shared.SaveSubset.SavedSetupActiveWindow, status);
     }
 
     internal static unsafe void saveGenericTrace(CPSrun* __unnamed000, DTOListSrun* inputlist, DriverSrun* __unnamed002, HeaderSrun* __unnamed003, ParseStatusSrun* status)

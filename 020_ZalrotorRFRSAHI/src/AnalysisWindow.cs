@@ -388,7 +388,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				try
 				{
-					system.Restore(dlg.FileName, SaveSubset.SavedSetup, idChain);
+					system.Restore(dlg.FileName, SaveSubset.SavedSetup | SaveSubset.SavedSetupActiveWindow, idChain);
 				}
 				catch (Exception ex)
 				{
@@ -406,7 +406,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				try
 				{
-					system.Save(dlg.FileName, SaveSubset.SavedSetup, idChain);
+					system.Save(dlg.FileName, SaveSubset.SavedSetup | SaveSubset.SavedSetupActiveWindow, idChain);
 				}
 				catch (Exception ex)
 				{

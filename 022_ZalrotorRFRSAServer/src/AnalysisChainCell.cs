@@ -945,7 +945,7 @@ namespace Zalrotor.RF.RSA.Server
 
             m_typeOfSave = SaveType.Initial;
 
-            SaveSubsetMembership = SaveSubset.InformationSection | SaveSubset.InformationHeader | SaveSubset.Data;
+            SaveSubsetMembership = SaveSubset.All;
             ConstraintPriority = priority;
 
             if(sourceToConnect != null)

@@ -746,6 +746,18 @@ namespace Zalrotor.RF.RSA.Server
               }
             }
           }
+          // No identifier matches (identifiers are new in each session): try the type.
+          if (planalysis == null && useId)
+          {
+            foreach (Plugin plugin in pluginsLeftToRestore)
+            {
+              if (plugin.Analysis.Info.AnalysisType == type)
+              {
+                planalysis = plugin;
+                break;
+              }
+            }
+          }
           // Restore the plugin at hand.  This restores everything; so read no more than necessary.
           if (planalysis != null)
           {
@@ -1235,9 +1247,9 @@ namespace Zalrotor.RF.RSA.Server
 			{
 				Zalrotor.RF.RSA.Shared.ExportResultsTransform transform = null;
 				XmlTextReader export = null;
-				// Only a CSV trace and an ASCII setup get the global part; any other pairing
+				// Only CSV results and an ASCII setup get the global part; any other pairing
 				// exports the measurement data alone.
-				if (what == Zalrotor.RF.RSA.Shared.ExportWhat.Trace && format == Zalrotor.RF.RSA.Shared.ExportFormat.CSV)
+				if (what == Zalrotor.RF.RSA.Shared.ExportWhat.Results && format == Zalrotor.RF.RSA.Shared.ExportFormat.CSV)
 				{
 					export = new XmlTextReader(xmlStream);
 					transform = new Zalrotor.RF.RSA.Shared.ExportResultsCSV(export, true);
@@ -1344,7 +1356,7 @@ namespace Zalrotor.RF.RSA.Server
 			}
 			if (fs != null)
 			{
-				// The title line comes first; a trace then has the global data before the
+				// The title line comes first; the results then have the global data before the
 				// measurement data, and a setup has a blank line, the measurement data and then
 				// the global data.
 				if (title != null)
@@ -1355,7 +1367,7 @@ namespace Zalrotor.RF.RSA.Server
         byte[] newLine;
 				switch (what)
 				{
-					case Zalrotor.RF.RSA.Shared.ExportWhat.Trace:
+					case Zalrotor.RF.RSA.Shared.ExportWhat.Results:
 						if (globalStuff != null)
 						{
 							fs.Write(globalStuff, 0, globalStuff.Length);

@@ -262,8 +262,6 @@ namespace Zalrotor.RF.RSA.Shared
    {
       Results,
       Setup,
-      // Values that no member above stands for.
-      Trace,
    }
 
    /// <summary>

@@ -4,6 +4,7 @@ using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.Shared;
 using Stinger.Tests.Start;
+using Stinger.Tests.Setups;
 
 namespace Stinger.Tests.Server
 {
@@ -15,21 +16,22 @@ namespace Stinger.Tests.Server
     public class PersistTests
     {
         [Fact]
-        public void ASetupPersistedOnExitIsRestoredAtTheNextStart()
+        public void TheValuesAtExitAreTheValuesAtTheNextStart()
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             try
             {
                 using (RunningSystem running = new RunningSystem(persistFile))
                 {
-                    Assert.NotEqual(IntensityColor.Magenta, running.System.GlobalHIParameters.IntensityColorGradient.Value);
-                    running.System.GlobalHIParameters.IntensityColorGradient.Value = IntensityColor.Magenta;
+                    SetupFileTests.Set(running.System, 321.5e6, 15e6, 50e3);
+                    // A preference of the application setup only, apart from the analyses' setup.
+                    running.System.GlobalHIParameters.GeneratedSaveFilenameBase.Value = "RUN";
                 }
-                Assert.True(File.Exists(persistFile));
 
                 using (RunningSystem running = new RunningSystem(persistFile))
                 {
-                    Assert.Equal(IntensityColor.Magenta, running.System.GlobalHIParameters.IntensityColorGradient.Value);
+                    Assert.Equal("321500000 15000000 50000", SetupFileTests.Values(running.System));
+                    Assert.Equal("RUN", running.System.GlobalHIParameters.GeneratedSaveFilenameBase.Value);
                 }
             }
             finally
