@@ -228,8 +228,6 @@ namespace Zalrotor.RF.RSA.Shared
    {
       Results,
       Setup,
-      // Values that no member above stands for.
-      Trace,
    }
 
    /// <summary>
