@@ -7,62 +7,11 @@ using Zalrotor.RF.RSA.Shared;
 namespace Stinger.Tests.Measurements
 {
     /// <summary>
-    /// The spectrum measurement as the analysis joins it (MeasurementsRig): a tone at the RF input,
-    /// the traces read from the measurement's result cells.
+    /// The spectrum measurement as the analysis joins it (MeasurementsRig): noise at the RF input,
+    /// the detectors' traces read from the measurement's result cells.
     /// </summary>
     public class SpectrumTests
     {
-        /// <summary>A complex tone of amplitude a volts at the absolute frequency f.</summary>
-        internal static MeasurementsRig.Signal Tone(double f, double a)
-        {
-            return (center, fs, n) =>
-            {
-                IQ[] iq = new IQ[n];
-                for (int i = 0; i < n; i++)
-                {
-                    double ph = 2 * Math.PI * (f - center) * i / fs;
-                    iq[i] = new IQ { I = (float)(a * Math.Cos(ph)), Q = (float)(a * Math.Sin(ph)) };
-                }
-                return new IQArray(iq);
-            };
-        }
-
-        static WaveformPoint Peak(IWaveformResult trace)
-        {
-            IWaveform w = trace.GetValue();
-            Assert.True(w.Count > 100, "points " + w.Count + " result count " + trace.Count);
-            WaveformPoint peak = w[0];
-            for (int i = 1; i < w.Count; i++)
-            {
-                if (w[i].yMaximum > peak.yMaximum) peak = w[i];
-            }
-            return peak;
-        }
-
-        [Fact]
-        public void PeakIsAtTheTonesFrequencyAndPower()
-        {
-            using (MeasurementsRig rig = new MeasurementsRig())
-            {
-                ISpectrumAnalyzerMeasurement specan = (ISpectrumAnalyzerMeasurement)rig.Add<MeasurementBase>("specan");
-                using (rig.Db.BeginTransaction())
-                {
-                    rig.Chain.MeasurementBandwidth.Value = 20e6;
-                }
-                Assert.Equal(ProcessDataResult.DataChanged, rig.Run((MeasurementBase)specan, Tone(1.5015e9, 0.1)));
-
-                // the analysis' 1.5 GHz centre, the 20 MHz span set on it (acquired at 25 MS/s);
-                // 0.1 V into 50 ohm: -10 dBm within the window's scalloping, at 1.5015 GHz within
-                // the RBW
-                WaveformPoint peak = Peak(specan.Results.Trace1);
-                Assert.Equal(20e6, specan.Parameters.StopFrequency.Value - specan.Parameters.StartFrequency.Value);
-                Assert.Equal(25e6, rig.Source.Settings.Span.Value * 1.25);
-                double rbw = specan.Results.ActualResolutionBandwidth.Value;
-                Assert.Equal(1.5015e9, peak.x, rbw);
-                Assert.Equal(-10.0, peak.yMaximum, 1.0);
-            }
-        }
-
         /// <summary>Complex Gaussian noise, 1 mV rms per component (fixed seed).</summary>
         static IQArray Noise(double center, double fs, int n)
         {

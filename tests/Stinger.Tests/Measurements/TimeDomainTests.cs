@@ -48,60 +48,6 @@ namespace Stinger.Tests.Measurements
             }
         }
 
-        [Fact]
-        public void FrequencyOfChirpRisesAtItsSlope()
-        {
-            using (MeasurementsRig rig = new MeasurementsRig())
-            {
-                ISignalVsTimeMeasurement fvt = (ISignalVsTimeMeasurement)rig.Add<MeasurementBase>("frequencyVsTime");
-                Length(rig, 100e-6);
-                rig.Run((MeasurementBase)fvt, Chirp(-2e6, 4e9));
-
-                // 4 GHz/s: 4 kHz per microsecond, from -2 MHz
-                IWaveformResult trace = fvt.Results.ResultTrace;
-                WaveformPoint a = At(trace, 0.25), b = At(trace, 0.75);
-                Assert.Equal(50e-6, b.x - a.x, 1e-6);
-                Assert.Equal(-2e6 + 4e9 * a.x, a.yMaximum, 20e3);
-                Assert.Equal(4e9, (b.yMaximum - a.yMaximum) / (b.x - a.x), 0.02e9);
-            }
-        }
-
-        [Fact]
-        public void PhaseOfToneTurnsAtItsFrequency()
-        {
-            using (MeasurementsRig rig = new MeasurementsRig())
-            {
-                IPhaseVsTimeMeasurement pvt = (IPhaseVsTimeMeasurement)rig.Add<MeasurementBase>("phaseVsTime");
-                Length(rig, 100e-6);
-                rig.Run((MeasurementBase)pvt, Chirp(1e3, 0));
-
-                // 1 kHz: 0.36 degrees per microsecond
-                WaveformPoint a = At(pvt.Results.ResultTrace, 0.25), b = At(pvt.Results.ResultTrace, 0.75);
-                Assert.Equal(50e-6, b.x - a.x, 1e-6);
-                Assert.Equal(0.36e6, (b.yMaximum - a.yMaximum) / (b.x - a.x), 0.01e6);
-            }
-        }
-
-        [Fact]
-        public void IAndQFollowTheTone()
-        {
-            using (MeasurementsRig rig = new MeasurementsRig())
-            {
-                IIQVsTimeMeasurement iqvt = (IIQVsTimeMeasurement)rig.Add<MeasurementBase>("iqVsTime");
-                Length(rig, 100e-6);
-                rig.Run((MeasurementBase)iqvt, Chirp(10e3, 0));
-
-                // 0.1 V at 10 kHz from phase 0 at the record's start
-                foreach (double fraction in new[] { 0.1, 0.4, 0.8 })
-                {
-                    WaveformPoint i = At(iqvt.Results.ITrace, fraction), q = At(iqvt.Results.QTrace, fraction);
-                    Assert.Equal(i.x, q.x);
-                    Assert.Equal(0.1 * Math.Cos(2 * Math.PI * 10e3 * i.x), i.yMaximum, 0.002);
-                    Assert.Equal(0.1 * Math.Sin(2 * Math.PI * 10e3 * i.x), q.yMaximum, 0.002);
-                }
-            }
-        }
-
         /// <summary>A 0.1 V carrier (-10 dBm) on from 30 to 70 us, 0.001 V (-50 dBm) outside.</summary>
         static IQArray Burst(double center, double fs, int n)
         {
@@ -130,21 +76,6 @@ namespace Stinger.Tests.Measurements
                 Assert.Equal(-10.0, mag.Results.Max.Value, 0.5);
                 Assert.InRange(mag.Results.MaxLocation.Value, 30e-6, 70e-6);
                 Assert.Equal(-50.0, mag.Results.Min.Value, 1.0);
-            }
-        }
-
-        [Fact]
-        public void TimeOverviewShowsTheBurstsPower()
-        {
-            using (MeasurementsRig rig = new MeasurementsRig())
-            {
-                ITimeOverviewMeasurement overview = (ITimeOverviewMeasurement)rig.Add<MeasurementBase>("timeoverview");
-                Length(rig, 100e-6);
-                rig.Run((MeasurementBase)overview, Burst);
-
-                Assert.Equal(-50.0, At(overview.Results.PowerTrace, 0.1).yMaximum, 0.5);
-                Assert.Equal(-10.0, At(overview.Results.PowerTrace, 0.5).yMaximum, 0.5);
-                Assert.Equal(-50.0, At(overview.Results.PowerTrace, 0.9).yMaximum, 0.5);
             }
         }
 

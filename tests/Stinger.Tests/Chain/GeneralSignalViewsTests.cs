@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Stinger.Tests.Start;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Stinger.Tests.Chain
+{
+    /// <summary>
+    /// The running system's analysis chain with the scope stand-in playing a tone: the views of
+    /// the "General Signal Viewing" category are added as the remote interface adds them, and
+    /// their results are read from the measurements.
+    /// </summary>
+    [Collection("Scope")]
+    public class GeneralSignalViewsTests
+    {
+        const double SampleRate = 100e6;
+        const double Tone = 21e6;
+        const double ToneLevel = -10.0;     // 0.1 V into 50 ohm
+
+        static readonly string[] Views = { "spectrogram", "magVsTime", "frequencyVsTime", "phaseVsTime", "iqVsTime", "timeoverview", "frequencyoverview" };
+
+        static void Wait(string what, Func<bool> condition, Func<string> state)
+        {
+            string last = "";
+            if (!RunningSystem.WaitFor(delegate
+            {
+                try
+                {
+                    return condition();
+                }
+                catch (Exception e)
+                {
+                    last = e.Message;
+                    return false;
+                }
+            }, 30))
+                Assert.True(false, what + ": " + state() + " " + last);
+        }
+
+        /// <summary>
+        /// A property path of a measurement: the plug-in manager loads the measurements from the
+        /// plug-in folder, apart from the copy this test assembly references, so their own
+        /// interfaces are read by name; what they give is of the core's types.
+        /// </summary>
+        static object Read(object o, string path)
+        {
+            foreach (string name in path.Split('.'))
+            {
+                PropertyInfo property = null;
+                foreach (Type type in new[] { o.GetType() }.Concat(o.GetType().GetInterfaces()))
+                {
+                    property = type.GetProperties().FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
+                    if (property != null)
+                        break;
+                }
+                FieldInfo field = property == null ? o.GetType().GetField(name) : null;
+                Assert.True(property != null || field != null, o.GetType().Name + " has no " + name);
+                o = property != null ? property.GetValue(o, null) : field.GetValue(o);
+            }
+            return o;
+        }
+
+        static object Call(object o, string method, params object[] args)
+        {
+            return o.GetType().GetMethod(method).Invoke(o, args);
+        }
+
+        static IWaveform Trace(object measurement, string path)
+        {
+            return Trace((IWaveformResult)Read(measurement, path));
+        }
+
+        static double Scalar(object measurement, string path)
+        {
+            return ((IScalarResult)Read(measurement, path)).Value;
+        }
+
+        static IWaveform Trace(IWaveformResult result)
+        {
+            IWaveform w = result.GetValue();
+            return w != null && w.Count > 10 ? w : null;
+        }
+
+        static WaveformPoint Peak(IWaveform w)
+        {
+            WaveformPoint peak = w[0];
+            for (int i = 1; i < w.Count; i++)
+                if (w[i].yMaximum > peak.yMaximum)
+                    peak = w[i];
+            return peak;
+        }
+
+        static string Describe(object measurement, string path)
+        {
+            IWaveformResult result = (IWaveformResult)Read(measurement, path);
+            IWaveform w = result.GetValue();
+            if (w == null || w.Count == 0)
+                return "no trace";
+            WaveformPoint peak = Peak(w);
+            return w.Count + " points " + w[0].x + ".." + w[w.Count - 1].x + ", peak " + peak.yMaximum + " at " + peak.x;
+        }
+
+        /// <summary>The spectrum's peak is the tone, over the span around the center frequency.</summary>
+        static bool SpectrumShowsTone(IMeasurement specan, double cf, double span)
+        {
+            IWaveform w = Trace(specan, "Results.Trace1");
+            if (w == null || Math.Abs(w[0].x - (cf - span / 2)) > span / 100 || Math.Abs(w[w.Count - 1].x - (cf + span / 2)) > span / 100)
+                return false;
+            WaveformPoint peak = Peak(w);
+            double rbw = ((INumericParameter)Read(specan, "Parameters.ResolutionBandwidth")).Value;
+            return Math.Abs(peak.x - Tone) <= rbw && Math.Abs(peak.yMaximum - ToneLevel) <= 1.5;
+        }
+
+        [Fact]
+        public void TheViewsShowTheTonePlayedByTheScope()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
+            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE",
+                RunningSystem.WriteTone(Path.Combine(dir, "tone.wfm"), SampleRate, Tone, 100000));
+            try
+            {
+                using (RunningSystem running = new RunningSystem(Path.Combine(dir, "persist.xml")))
+                {
+                    Identifier analysisId = running.System.Analyses.InstantiatedAnalyses[0];
+                    IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(analysisId);
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                    Func<string, IMeasurement> measurement = id => running.System.Analyses.GetMeasurement(analysisId, id);
+
+                    Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    parameters.MeasurementFrequency.Value = 20e6;
+                    parameters.MeasurementBandwidth.Value = 10e6;
+                    foreach (string view in Views)
+                        Assert.Equal(SetVal.OK, chain.RequestAddMeasurementView(view + "|0", false));
+                    Wait("views in the chain", () => Array.TrueForAll(Views, id => measurement(id) != null),
+                        () => string.Join(",", chain.MeasurementViews));
+
+                    IMeasurement specan = measurement("specan");
+                    Wait("spectrum", () => SpectrumShowsTone(specan, 20e6, 10e6), () => Describe(specan, "Results.Trace1"));
+
+                    IMeasurement spectrogram = measurement("spectrogram");
+                    Wait("spectrogram's newest line", delegate
+                    {
+                        object line = Call(Read(spectrogram, "Results.Trace"), "GetLine", 0L);
+                        PropertyInfo value = line.GetType().GetProperty("Item");
+                        int count = (int)Read(line, "Count"), peak = 0;
+                        for (int k = 1; k < count; k++)
+                            if ((float)value.GetValue(line, new object[] { k }) > (float)value.GetValue(line, new object[] { peak }))
+                                peak = k;
+                        return Math.Abs((double)Call(line, "XValue", peak) - Tone) < 200e3 &&
+                            Math.Abs((float)value.GetValue(line, new object[] { peak }) - ToneLevel) <= 1.5;
+                    }, () => Read(spectrogram, "Results.Trace.RangeOfLines.First") + ".." + Read(spectrogram, "Results.Trace.RangeOfLines.Last"));
+
+                    IMeasurement magnitude = measurement("magVsTime");
+                    Wait("amplitude vs time", () => Trace(magnitude, "Results.Trace1") != null && Math.Abs(Scalar(magnitude, "Results.Average") - ToneLevel) < 0.5,
+                        () => Describe(magnitude, "Results.Trace1") + ", average " + Scalar(magnitude, "Results.Average"));
+
+                    // the tone is 1 MHz above the center: the frequency stays there, the phase turns 360 degrees a microsecond
+                    IMeasurement frequency = measurement("frequencyVsTime");
+                    Wait("frequency vs time", () => Trace(frequency, "Results.ResultTrace") != null &&
+                        Math.Abs(Scalar(frequency, "Results.Max") - 1e6) < 20e3 && Math.Abs(Scalar(frequency, "Results.Min") - 1e6) < 20e3,
+                        () => Describe(frequency, "Results.ResultTrace"));
+
+                    IMeasurement phase = measurement("phaseVsTime");
+                    Wait("phase vs time", delegate
+                    {
+                        IWaveform w = Trace(phase, "Results.ResultTrace");
+                        double turn = 0;
+                        for (int i = 1; i < w.Count; i++)
+                            turn += Math.IEEERemainder(w[i].yMaximum - w[i - 1].yMaximum, 360);
+                        return Math.Abs(turn / (w[w.Count - 1].x - w[0].x) - 360e6) < 5e6;
+                    }, () => Describe(phase, "Results.ResultTrace"));
+
+                    IMeasurement iq = measurement("iqVsTime");
+                    Wait("I and Q vs time", () => Math.Abs(Peak(Trace(iq, "Results.ITrace")).yMaximum - 0.1) < 0.005 &&
+                        Math.Abs(Peak(Trace(iq, "Results.QTrace")).yMaximum - 0.1) < 0.005,
+                        () => Describe(iq, "Results.ITrace") + " / " + Describe(iq, "Results.QTrace"));
+
+                    IMeasurement timeOverview = measurement("timeoverview");
+                    Wait("time overview", delegate
+                    {
+                        IWaveform w = Trace(timeOverview, "Results.PowerTrace");
+                        for (int i = 0; i < w.Count; i++)
+                            if (Math.Abs(w[i].yMaximum - ToneLevel) > 0.5)
+                                return false;
+                        return true;
+                    }, () => Describe(timeOverview, "Results.PowerTrace"));
+
+                    // the frequency overview reads the record and sets its time ranges
+                    IMeasurement frequencyOverview = measurement("frequencyoverview");
+                    Wait("frequency overview", () => (long)Read(frequencyOverview, "Results.AnalysisTimeRange.Range") > 0,
+                        () => Read(frequencyOverview, "Results.AnalysisTimeRange.First") + ".." + Read(frequencyOverview, "Results.AnalysisTimeRange.Last"));
+
+                    // another setting: the tone is now 4 MHz below the center
+                    parameters.MeasurementFrequency.Value = 25e6;
+                    parameters.MeasurementBandwidth.Value = 20e6;
+                    Wait("spectrum at 25 MHz", () => SpectrumShowsTone(specan, 25e6, 20e6), () => Describe(specan, "Results.Trace1"));
+                    Wait("frequency vs time at 25 MHz", () => Math.Abs(Scalar(frequency, "Results.Max") + 4e6) < 20e3,
+                        () => Describe(frequency, "Results.ResultTrace"));
+
+                    // a span the source can't give is limited, and the chain goes on (a fatal error
+                    // would stop the analysis)
+                    parameters.MeasurementBandwidth.Value = -5e6;
+                    double limited = parameters.MeasurementBandwidth.Value;
+                    Assert.InRange(limited, 1.0, 20e6);
+                    Wait("spectrum at the limited span", delegate
+                    {
+                        IWaveform w = Trace(specan, "Results.Trace1");
+                        return Math.Abs(w[w.Count - 1].x - w[0].x - limited) < limited / 100;
+                    }, () => Describe(specan, "Results.Trace1"));
+                    Assert.True(analysis.SystemParameters.Run.Value);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
