@@ -278,7 +278,8 @@ internal class SteppedSpectrumEngine
         Records rec;
         if (!m_records.TryGetValue(key, out rec))
         {
-            throw new DspLibrary.Error(DspLibrary.ErrorInputParameters, "No spectrum detected for this trace");
+            // nothing was detected for this trace since its last result: an empty result
+            return new double[0];
         }
         m_records.Remove(key);
         return rec.Values;

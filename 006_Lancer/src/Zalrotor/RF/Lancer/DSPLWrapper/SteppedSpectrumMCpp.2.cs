@@ -124,10 +124,15 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
 		/// <summary>
 		/// The trace's combined result over all its records; the next record starts a new result.
+		/// The spectrum measurement finalizes even when no chunk of the record could be read: with
+		/// no step planned yet there is nothing to finalize, and spectrumOut is left as it is.
 		/// </summary>
 		public unsafe void FinalizeSpectrumSegmentWithDetector(int index, int traceIndex, FloatArray spectrumOut, DetectorType detector)
 		{
-			CheckBuffers();
+			if (pSS == null || m_vecReal32_2 == null)
+			{
+				return;
+			}
 			try
 			{
 				DspLibrary.SteppedSpectrum.FinalizeTrace(pSS, index, traceIndex, (DspLibrary.DetectorType) detector, m_vecReal32_2);
