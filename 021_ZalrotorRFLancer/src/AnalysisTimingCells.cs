@@ -1397,8 +1397,8 @@ namespace Zalrotor.RF.Lancer
         }
 
         /// <summary>
-        /// Only events that carry a new record count. The pre- and post-acquisition parts are taken off so the
-        /// lengths describe the usable record.
+        /// Only events that carry a new record count. The pre- and post-acquisition parts are taken
+        /// off so the lengths describe the usable record.
         /// </summary>
         private void OnDataReady(object sender, EventArgs e)
         {
