@@ -12,6 +12,21 @@ namespace Stinger.Tests.Measurements
     /// </summary>
     public class SpectrumTests
     {
+        /// <summary>A complex tone of amplitude a volts at the absolute frequency f.</summary>
+        internal static MeasurementsRig.Signal Tone(double f, double a)
+        {
+            return (center, fs, n) =>
+            {
+                IQ[] iq = new IQ[n];
+                for (int i = 0; i < n; i++)
+                {
+                    double ph = 2 * Math.PI * (f - center) * i / fs;
+                    iq[i] = new IQ { I = (float)(a * Math.Cos(ph)), Q = (float)(a * Math.Sin(ph)) };
+                }
+                return new IQArray(iq);
+            };
+        }
+
         /// <summary>Complex Gaussian noise, 1 mV rms per component (fixed seed).</summary>
         static IQArray Noise(double center, double fs, int n)
         {
