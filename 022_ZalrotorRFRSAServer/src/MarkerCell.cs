@@ -1207,9 +1207,10 @@ namespace Zalrotor.RF.RSA.Server
             // The reference is wired per view by looking up the reference cell's marker for the
             // same view; if that view is missing there, the marker gets a null reference.
             SetReferenceMeasurementMarker(m_referenceCell, measMarker, measurementViewIdentifier);
-            // A new measurement marker takes any cached selection for its view, or None, which
-            // also records a None entry.
-            measMarker.TraceConnection = GetOrAddTraceSelection(measurementViewIdentifier).Trace;
+            // A new measurement marker takes any cached selection for its view; with none (None,
+            // which is also recorded) it takes its default trace, as MakeDefaultCurrent gives it.
+            TraceSelection trace = GetOrAddTraceSelection(measurementViewIdentifier).Trace;
+            measMarker.TraceConnection = (trace == TraceSelection.None) ? TraceSelection.Trace1 : trace;
             measMarker.ForceTraceConnection = false;
             return measMarker;
         }
@@ -1761,6 +1762,7 @@ namespace Zalrotor.RF.RSA.Server
         {
             // Create the selection for the measurement.
             MeasurementTraceSelection tsel = new MeasurementTraceSelection(measurementIdentifier, traceSelection);
+            m_measurementTraces[measurementIdentifier] = tsel;
             // Apply it to the measurement marker
             MeasurementMarker mm = GetMeasurementMarkerInternal(measurementIdentifier);
             if (mm != null)

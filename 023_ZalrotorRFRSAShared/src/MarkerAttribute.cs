@@ -10,8 +10,6 @@ namespace Zalrotor.RF.RSA.Shared {
         MarkerDeltaX,
         MarkerY,
         MarkerDeltaY,
-        // Values that no member above stands for.
-        None,
         // Other names that callers use for the values above: a marker passes the attribute it
         // is asked for on to its trace, so each name is the same value as the one it stands for.
         XValue = MarkerX,
@@ -32,7 +30,9 @@ namespace Zalrotor.RF.RSA.Shared {
         YDelta = MarkerDeltaY,
         Delta = MarkerDeltaY,
         DomainValue = MarkerDeltaY,
-        // Other names that callers use for the values above.
+        // Other names that callers use for the values above: the demod readouts ask a marker's
+        // time position as Current (symbol table) and as None (constellation), its plain X.
         Current = MarkerX,
+        None = MarkerX,
     }
 }

@@ -6,11 +6,12 @@ namespace Zalrotor.RF.RSA.Shared {
         MeasurementFrequency,
         AnalysisWindow,
         Value,
-        // Values that no member above stands for.
-        Left,
+        // A value that no member above stands for.
         Right,
-        // Other names that callers use for the values above.
+        // Other names that callers use for the values above: the frequency traces' relative
+        // masks (Left) are placed at the measurement frequency, as the default mask expects.
         Center = MeasurementFrequency,
+        Left = MeasurementFrequency,
         HighRef = Value,
     }
 }

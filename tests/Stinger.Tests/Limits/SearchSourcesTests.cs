@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Stinger.Tests.Start;
 using Xunit;
@@ -9,17 +10,22 @@ namespace Stinger.Tests.Limits
 {
     /// <summary>
     /// The search system of the running analysis (Setup > Search): its sources are the results
-    /// of the analysis' measurements, offered once the chain has added their views.
+    /// of the analysis' measurements, offered once the chain has added their views; its limits
+    /// and the markers act on the spectrum of the tone the scope plays.
     /// </summary>
     [Collection("Scope")]
     public class SearchSourcesTests
     {
-        [Fact]
-        public void TheSpectrumsTracesAreSearchSourcesAndTheDefaultSearchUsesOne()
+        const double Tone = 101e6;
+
+        /// <summary>
+        /// Runs test on the running analysis, set to the frequency of the 0.1 V tone (-10 dBm) the
+        /// scope plays.
+        /// </summary>
+        static void OnTheTone(Action<IAnalysis> test)
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            // The analysis runs on the tone the scope plays.
-            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 100e6, 21e6, 100000);
+            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, Tone, 2000000);
             string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
             Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
             try
@@ -28,14 +34,9 @@ namespace Stinger.Tests.Limits
                 {
                     LancerSystem system = running.System;
                     IAnalysis analysis = system.Analyses.GetAnalysisInstance(system.Analyses.InstantiatedAnalyses[0]);
-                    ISearchSystem search = ((ILancerAnalysisParameters)analysis.SystemParameters).SearchSystem;
-                    Assert.True(RunningSystem.WaitFor(() => analysis.SystemParameters.Run.Value && search.Sources != null && search.Sources.Length > 0, 60), "no search sources");
-
-                    ResultLimitInformation trace1 = Array.Find(search.Sources, s => s.MeasurementId == "specan" && s.Name == "Trace 1");
-                    Assert.NotNull(trace1);
-                    Assert.NotEmpty(search.GetOperations(trace1));
-                    // The default search node keeps its own copy of the source it searches in.
-                    Assert.Contains(search.CurrentSearch.Nodes[0].Source, search.Sources);
+                    Assert.True(RunningSystem.WaitFor(() => analysis.SystemParameters.Run.Value, 60), "the analysis does not run");
+                    ((ILancerAnalysisParameters)analysis.SystemParameters).MeasurementFrequency.Value = Tone;
+                    test(analysis);
                 }
             }
             finally
@@ -44,6 +45,84 @@ namespace Stinger.Tests.Limits
                 File.Delete(persistFile);
                 File.Delete(toneFile);
             }
+        }
+
+        static ISearchSystem SearchSystem(IAnalysis analysis)
+        {
+            ISearchSystem search = ((ILancerAnalysisParameters)analysis.SystemParameters).SearchSystem;
+            Assert.True(RunningSystem.WaitFor(() => search.Sources != null && search.Sources.Length > 0, 60), "no search sources");
+            return search;
+        }
+
+        [Fact]
+        public void TheSpectrumsTracesAreSearchSourcesAndTheDefaultSearchUsesOne()
+        {
+            OnTheTone(delegate(IAnalysis analysis)
+            {
+                ISearchSystem search = SearchSystem(analysis);
+                ResultLimitInformation trace1 = Array.Find(search.Sources, s => s.MeasurementId == "specan" && s.Name == "Trace 1");
+                Assert.NotNull(trace1);
+                Assert.NotEmpty(search.GetOperations(trace1));
+                // The default search node keeps its own copy of the source it searches in.
+                Assert.Contains(search.CurrentSearch.Nodes[0].Source, search.Sources);
+            });
+        }
+
+        /// <summary>
+        /// "Search for: is outside mask" on the spectrum's trace 1 with a mask relative to the
+        /// measurement frequency: a limit line under the tone finds it (fail), one above it finds
+        /// nothing (pass).
+        /// </summary>
+        [Fact]
+        public void AMaskUnderTheToneFailsAndAMaskAboveItPasses()
+        {
+            OnTheTone(delegate(IAnalysis analysis)
+            {
+                ISearchSystem search = SearchSystem(analysis);
+                ISearchNode node = search.CurrentSearch.Nodes[0];
+                node.SearchOperation = Array.Find(search.GetOperations(node.Source), o => ((IMaskSearchOperation)o).LimitComparison == ArrayLimitComparison.OutsideMask);
+                ILimitMask mask = (ILimitMask)node.SearchOperation.LimitObject.LimitValue;
+                search.SearchEnabled.Value = true;
+
+                SetLimitLine(mask, -20);
+                Assert.True(RunningSystem.WaitFor(() => search.CurrentSearch.LatestSearchResults.Length == 1, 30), "the tone above the mask is not found");
+                ISearchContext match = search.CurrentSearch.LatestSearchResults[0].Matches[0];
+                Assert.InRange(Tone, match.Begin - 200e3, match.End + 200e3);
+
+                SetLimitLine(mask, 0);
+                Assert.True(RunningSystem.WaitFor(() => search.CurrentSearch.LatestSearchResults.Length == 0, 30), "the tone under the mask is found");
+            });
+        }
+
+        /// <summary>An upper limit line at level, 10 MHz either side of the measurement frequency.</summary>
+        static void SetLimitLine(ILimitMask mask, double level)
+        {
+            mask.SetSegments(false, true, UnitsType.Hz, UnitsType.dBm, new LimitMaskSegment[] {
+                new LimitMaskSegment(UnitsType.Hz, UnitsType.dBm, WhichLimit.Upper,
+                    new Triplet[] { new Triplet(-10e6, level, 0), new Triplet(10e6, level, 0) }) });
+        }
+
+        /// <summary>A marker on the spectrum goes to the tone's peak and reads its frequency and level.</summary>
+        [Fact]
+        public void AMarkerGoesToTheTonesPeak()
+        {
+            OnTheTone(delegate(IAnalysis analysis)
+            {
+                IMarkers markers = analysis.SystemParameters.Markers;
+                markers.EnableNextMarker();
+                IMeasurementMarkerParameter marker = markers.ActiveMarker.GetMeasurementMarker("specan");
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    marker.SetXValues(SearchMode.Peak);
+                    return marker.YValue > -20 && marker.YValue < 0;
+                }, 60), "the marker reads " + marker.YValue);
+
+                Assert.Equal(Tone, marker.X[MarkerX.Frequency].XValue, 200e3);
+                string[] level = marker.ToStrings(MarkerAttribute.Value);
+                Assert.Equal(-10.0, double.Parse(level[0], CultureInfo.InvariantCulture), 1.0);
+                Assert.Equal("dBm", level[1]);
+                Assert.Equal("MHz", marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.Translated)[1]);
+            });
         }
     }
 }

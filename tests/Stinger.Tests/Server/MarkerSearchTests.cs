@@ -1,5 +1,6 @@
 using System.Drawing;
-using System.Globalization;
+using System.IO;
+using System.Xml;
 using Stinger.Tests.Measurements;
 using Xunit;
 using Zalrotor.RF.Lancer.PluginsShared;
@@ -74,12 +75,12 @@ namespace Stinger.Tests.Server
         }
 
         /// <summary>
-        /// A marker on the spectrum measurement's trace 1, as the analysis adds the measurement to
-        /// its markers: the plot paints its readout while the trace is still empty, and after a
-        /// tone's record the marker goes to the peak and reads the tone's level.
+        /// A marker on the spectrum measurement, as the analysis adds the measurement to its
+        /// markers: it takes its default trace (trace 1), and the plot paints its readout while
+        /// that trace is still empty.
         /// </summary>
         [Fact]
-        public void AMarkerReadoutIsPaintedOnAnEmptyTraceAndReadsThePeaksLevel()
+        public void AMarkerReadoutIsPaintedOnAnEmptyTrace()
         {
             using (MeasurementsRig rig = new MeasurementsRig())
             {
@@ -88,12 +89,11 @@ namespace Stinger.Tests.Server
                 IMeasurementMarkerParameter marker;
                 using (rig.Db.BeginTransaction())
                 {
-                    rig.Chain.MeasurementBandwidth.Value = 20e6;
                     markers.AddMeasurement("specan", specan.Traces);
                     markers.EnableNextMarker();
                     marker = markers.ActiveMarker.GetMeasurementMarker("specan");
-                    marker.TraceConnection = TraceSelection.Trace1;
                 }
+                Assert.Equal(TraceSelection.Trace1, marker.TraceConnection);
 
                 Rectangle r = new Rectangle(0, 0, 400, 300);
                 CoordinateTransform ct = new CoordinateTransform();
@@ -104,18 +104,58 @@ namespace Stinger.Tests.Server
                 {
                     renderer.Draw(g, ct, r);
                 }
-
-                rig.Run(specan, SpectrumTests.Tone(1.5015e9, 0.1));
-                using (rig.Db.BeginTransaction())
-                {
-                    Assert.Equal(SetVal.Changed, marker.SetXValues(SearchMode.Peak));
-                }
-                string[] level = marker.ToStrings(MarkerAttribute.Value);
-                Assert.Equal("dBm", level[1]);
-                Assert.Equal(-10.0, double.Parse(level[0], CultureInfo.InvariantCulture), 1.0);
-                Assert.Equal(1.5015e9, marker.X[MarkerX.Frequency].XValue, 100e3);
-                Assert.NotNull(marker.X[MarkerX.Frequency].ToStrings(MarkerAttribute.Translated));
             }
+        }
+
+        /// <summary>
+        /// A setup restores the markers before the chain adds a measurement they were saved with:
+        /// the marker takes the trace saved for it once the measurement is added.
+        /// </summary>
+        [Fact]
+        public void AMarkersSavedTraceIsTakenByAMeasurementAddedAfterTheRestore()
+        {
+            StringWriter text = new StringWriter();
+            InstrumentStateDatabase saved = CellTests.NewDatabase();
+            MarkersCell savedMarkers = Markers(saved, true);
+            savedMarkers.GetMarker(1).GetMeasurementMarker("spectrum").TraceConnection = TraceSelection.Trace2;
+            using (XmlTextWriter writer = new XmlTextWriter(text))
+            {
+                new CellArchive().SaveCells(writer, saved.RootCollection, SaveSubset.SavedSetup);
+            }
+
+            InstrumentStateDatabase db = CellTests.NewDatabase();
+            MarkersCell markers = Markers(db, false);
+            using (db.BeginTransaction())
+            {
+                XmlTextReader reader = new XmlTextReader(new StringReader(text.ToString()));
+                Assert.True(new CellArchive().RestoreCell(reader, db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup));
+            }
+            markers.AddMeasurement("spectrum", Traces(db));
+            Assert.Equal(TraceSelection.Trace2, markers.GetMarker(1).GetMeasurementMarker("spectrum").TraceConnection);
+        }
+
+        /// <summary>The markers of a database, with the measurement "spectrum" if measurement.</summary>
+        static MarkersCell Markers(InstrumentStateDatabase db, bool measurement)
+        {
+            MarkersCell markers = new MarkersCell(db, new IXDomainDescription[] { MarkerX.Frequency });
+            db.RootCollection.AddChild(markers);
+            if (measurement)
+                markers.AddMeasurement("spectrum", Traces(db));
+            return markers;
+        }
+
+        /// <summary>Trace 1 and trace 2 of a spectrum.</summary>
+        static IMarkerTrace[] Traces(InstrumentStateDatabase db)
+        {
+            IMarkerTrace[] traces = new IMarkerTrace[2];
+            for (int i = 0; i < 2; i++)
+            {
+                ImplicitXWaveform empty = new ImplicitXWaveform(100, false);
+                empty.SetYUnits(UnitsType.dBm);
+                SavableTraceCells settings = new SavableTraceCells(db, "trace" + (i + 1), "Trace " + (i + 1), i == 0 ? TraceSelection.Trace1 : TraceSelection.Trace2, "", "", true, true);
+                traces[i] = new WaveformCell(db, "trace" + (i + 1), empty, MarkerX.Frequency, settings);
+            }
+            return traces;
         }
     }
 }
