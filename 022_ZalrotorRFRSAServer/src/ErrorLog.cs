@@ -82,7 +82,7 @@ namespace Zalrotor.RF.RSA.Server
 
             EventLogEntryType eventLogEntryType = EventLogEntryType.Information;
 
-            // Mapping: ClientInfoNoError becomes Information, Warning stays Warning, and every
+            // Mapping: Informational becomes Information, Warning stays Warning, and every
             // other severity becomes Error.
             if (e.ErrorLevel == Severity.Informational)
             {

@@ -27,7 +27,7 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// Wraps a plain message so it can be logged at ClientInfoNoError severity, which maps to
+        /// Wraps a plain message so it can be logged at Informational severity, which maps to
         /// an Information entry.
         /// </summary>
         private class ErrorForLogging : Shared.Error

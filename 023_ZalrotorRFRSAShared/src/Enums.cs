@@ -39,15 +39,6 @@ namespace Zalrotor.RF.RSA.Shared
       InsideMask,
       [ValueDescription("is outside mask")]
       OutsideMask,
-      // Other names that callers use for the values above.
-      [ValueDescription("is inside mask")]
-      WaveformIsInside = InsideMask,
-      [ValueDescription("is inside mask")]
-      LessThan = InsideMask,
-      [ValueDescription("is outside mask")]
-      WaveformIsOutside = OutsideMask,
-      [ValueDescription("is outside mask")]
-      GreaterThan = OutsideMask,
    }
 
    /// <summary>

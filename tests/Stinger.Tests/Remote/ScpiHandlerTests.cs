@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Xunit;
@@ -54,6 +55,45 @@ namespace Stinger.Tests.Remote
                 T* p = (T*)Marshal.AllocHGlobal(sizeof(T));
                 *p = default(T);
                 return p;
+            }
+
+            public void Add(double value)
+            {
+                NrfDTO* dto = (NrfDTO*)Marshal.AllocHGlobal(sizeof(NrfDTO));
+                ScpiCore.ConstructNrfDTO(dto, value, NumericOutputTypesSrun.NR3);
+                ScpiCore.AddDto(Input, (DTO*)dto, Status);
+            }
+
+            public void Add(bool value)
+            {
+                BoolDTO* dto = (BoolDTO*)Marshal.AllocHGlobal(sizeof(BoolDTO));
+                ScpiCore.ConstructBoolDTO(dto, value ? BoolSrun.True : BoolSrun.False);
+                ScpiCore.AddDto(Input, (DTO*)dto, Status);
+            }
+
+            /// <summary>A character data keyword (asKeyword) or a string.</summary>
+            public void Add(string text, bool asKeyword)
+            {
+                IntPtr ansi = Marshal.StringToHGlobalAnsi(text);
+                if (asKeyword)
+                {
+                    EnumDTO* dto = (EnumDTO*)Marshal.AllocHGlobal(sizeof(EnumDTO));
+                    ScpiCore.ConstructEnumDTO(dto, null, (sbyte*)ansi);
+                    ScpiCore.AddDto(Input, (DTO*)dto, Status);
+                }
+                else
+                {
+                    StringBufDTO* dto = (StringBufDTO*)Marshal.AllocHGlobal(sizeof(StringBufDTO));
+                    ScpiCore.ConstructStringBufDTO(dto, (sbyte*)ansi, text.Length, BoolSrun.False, BoolSrun.True);
+                    ScpiCore.AddDto(Input, (DTO*)dto, Status);
+                }
+                Marshal.FreeHGlobal(ansi);
+            }
+
+            /// <summary>The keyword of the first output.</summary>
+            public string OutputKeyword
+            {
+                get { return new string(((EnumDTO*)ScpiCore.GetDtoAt(Output, 0))->f_16); }
             }
 
             /// <summary>Runs a set wrapper (cp, list, driver, header, status).</summary>
@@ -127,6 +167,109 @@ namespace Stinger.Tests.Remote
             {
                 CABase.Instance.SetSystem(null);
                 ap.PowerUnits.Value = previous;
+            }
+        }
+
+        [Fact]
+        public void FrequencySetTwiceToOneValueIsAcceptedBothTimesAndReadBack()
+        {
+            ILancerAnalysisParameters ap = (ILancerAnalysisParameters)running.System.Analyses
+                .GetAnalysisInstance(running.System.AnalysisChains.ActiveAnalysis).SystemParameters;
+            double previous = ap.MeasurementFrequency.Value;
+            CABase.Instance.SetSystem(running.System);
+            try
+            {
+                // A value equal to the one set changes nothing, and is no error either.
+                for (int i = 0; i < 2; i++)
+                {
+                    using (Command set = new Command())
+                    {
+                        set.Add(100e6);
+                        set.Set(69);
+                        Assert.Equal(0, set.Status->f_2060);
+                    }
+                }
+                using (Command query = new Command())
+                {
+                    query.Query(70);
+                    Assert.Equal(100e6, ((NrfDTO*)ScpiCore.GetDtoAt(query.Output, 0))->f_24);
+                }
+            }
+            finally
+            {
+                CABase.Instance.SetSystem(null);
+                ap.MeasurementFrequency.Value = previous;
+            }
+        }
+
+        [Fact]
+        public void TheSearchOfATraceTakesTheMaskOperationsAndAnswersWithThem()
+        {
+            CABase.Instance.SetSystem(running.System);
+            try
+            {
+                using (Command on = new Command())
+                {
+                    on.Add(true);
+                    on.Set(21);
+                    Assert.Equal(0, on.Status->f_2060);
+                }
+                // The search's first feed is a trace: outside and inside the mask are its operations.
+                foreach (string operation in new[] { "OMASk", "IMASk" })
+                {
+                    using (Command set = new Command())
+                    using (Command query = new Command())
+                    {
+                        set.Add(operation, true);
+                        set.Set(33);
+                        Assert.Equal(0, set.Status->f_2060);
+                        query.Query(34);
+                        Assert.Equal(operation.Substring(0, 4), query.OutputKeyword);
+                    }
+                }
+            }
+            finally
+            {
+                using (Command off = new Command())
+                {
+                    off.Add(false);
+                    off.Set(21);
+                }
+                CABase.Instance.SetSystem(null);
+            }
+        }
+
+        /// <summary>Runs what the handlers hand to the PI client's thread on the caller's.</summary>
+        private sealed class CallingThreadClient : IOverlappedCmdWaitTarget, IPIClient
+        {
+            public void StartWait(IOverlappedCommand olc) { olc.StartWait(); }
+            public void EndWait(IOverlappedCommand olc) { olc.AbortWait(); }
+            public object Invoke(Delegate d, object[] args) { return d.DynamicInvoke(args); }
+            public void BlindInvoke(Delegate d, object[] args) { d.DynamicInvoke(args); }
+            public int ID { get { return 0; } }
+        }
+
+        [Fact]
+        public void ResultsExportedThroughTheirWrapperAreWrittenAsTheFileExtensionSays()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "results" + Guid.NewGuid().ToString("N") + ".csv");
+            CABase.Instance.SetSystem(running.System);
+            CABase.Instance.SetClient(new CallingThreadClient());
+            try
+            {
+                using (Command export = new Command())
+                {
+                    export.Add(file, false);
+                    export.Set(52);
+                    Assert.Equal(0, export.Status->f_2060);
+                }
+                // The selected measurement's title line, then its settings and results as CSV.
+                Assert.Contains("[Global Parameters]", File.ReadAllLines(file));
+            }
+            finally
+            {
+                CABase.Instance.SetSystem(null);
+                File.Delete(file);
             }
         }
 

@@ -722,10 +722,12 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
         public unsafe void Export(string fileName, SaveSubset what, ParseStatusSrun* status)
         {
             SaveAction action = (what == SaveSubset.SelectedResults) ? SaveAction.ExportResults : SaveAction.ExportSetup;
+            // The exporter writes CSV or TXT only; nothing reads DetermineFromFileExtension.
+            ExportFormat format = (string.Compare(Path.GetExtension(fileName), ".txt", true) == 0) ? ExportFormat.TXT : ExportFormat.CSV;
             if (GetFileName(null, fileName, status, action, true) != null)
             {
                 SaveRecallResult(ClientInvoke(new ExportDelegate(this.ExportInternal),
-                    new object[] { fileName, what, ExportFormat.DetermineFromFileExtension }), status);
+                    new object[] { fileName, what, format }), status);
             }
         }
 
