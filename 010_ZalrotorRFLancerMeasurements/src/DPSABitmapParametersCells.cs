@@ -91,8 +91,8 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             string ret = base.GetDerivedSettingsDescription();
 
-            // Any bitmap with its own data source is described simply as "On".
-            if (TraceContent.Value != TraceDataSource.SameAsTrace1)
+            // Any bitmap not recalled from a file is described simply as "On".
+            if (TraceContent.Value != TraceDataSource.File)
             {
                 ret = "On";
             }

@@ -89,9 +89,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             string ret = base.GetDerivedSettingsDescription();
 
-            // The function name is shown only when the trace has its own data and that processing
+            // The function name is shown only when the trace is not recalled from a file and that processing
             // has finished; otherwise the base text stays.
-            if ((TraceContent.Value != TraceDataSource.SameAsTrace1) && TraceProcessingCompleted(m_multiTraceProcessing.Value))
+            if ((TraceContent.Value != TraceDataSource.File) && TraceProcessingCompleted(m_multiTraceProcessing.Value))
             {
                 ret = AttributedEnum.ToString(m_multiTraceProcessing.Value);
             }

@@ -558,10 +558,10 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             bool isSave = false;
 
-            // Only the Save source disables the vertical controls; any other content value, live
+            // Only a trace recalled from a file disables the vertical controls; any other content value, live
             // or otherwise, re-enables them, so a new source that should also lock them needs
             // adding here.
-            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.Saved)
+            if (this.parameters.Traces.Trace.TraceContent.Value == TraceDataSource.File)
             {
                 isSave = true;
             }

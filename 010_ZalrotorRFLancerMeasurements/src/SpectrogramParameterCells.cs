@@ -852,9 +852,9 @@ namespace Zalrotor.RF.Lancer.Measurements
             if (ISDB.ParameterChangeReasonIncludes(
                 m_traceCells.Trace.TraceContent, ChangeReason.NewValue))
             {
-                // Recalled math traces are derived data, so the cell that owns this update
-                // function is locked while the trace shows math content and unlocked otherwise.
-                _cell.ReadOnly = m_traceCells.Trace.TraceContent.Value == TraceDataSource.Math;
+                // The cell that owns this update function is locked while the trace shows data
+                // recalled from a file and unlocked otherwise.
+                _cell.ReadOnly = m_traceCells.Trace.TraceContent.Value == TraceDataSource.File;
             }
         }
 

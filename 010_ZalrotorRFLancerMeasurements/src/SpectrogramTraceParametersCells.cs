@@ -111,9 +111,9 @@ namespace Zalrotor.RF.Lancer.Measurements
     protected override string GetDerivedSettingsDescription()
     {
       string settingsDescription = base.GetDerivedSettingsDescription();
-      // With no trace content the base description is kept; otherwise it is replaced by detector
+      // A trace recalled from a file keeps the base description; otherwise it is replaced by detector
       // and function, for example "Peak Average".
-      if (this.TraceContent.Value != TraceDataSource.TraceSourceNone)
+      if (this.TraceContent.Value != TraceDataSource.File)
         settingsDescription = AttributedEnum.ToString(m_detectionExternal.Value) + " " + AttributedEnum.ToString(m_processing.Value);
       return settingsDescription;
     }

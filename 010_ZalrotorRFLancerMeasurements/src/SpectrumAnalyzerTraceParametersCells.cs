@@ -62,7 +62,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             string ret = base.GetDerivedSettingsDescription();
 
-            if ((TraceContent.Value != TraceDataSource.SameAsTrace1) && TraceProcessingCompleted(m_multiTraceProcessing.Value))
+            if ((TraceContent.Value != TraceDataSource.File) && TraceProcessingCompleted(m_multiTraceProcessing.Value))
             {
                 ret = AttributedEnum.ToString(m_multiTraceProcessing.Value);
             }

@@ -71,7 +71,7 @@ namespace Zalrotor.RF.RSA.Shared
 			{
 				if (!File.Exists(fileName))
 					throw new FileNotFoundException("No such file", fileName);
-				m_reader = new XmlTextReader(fileName);
+				m_reader = new Server.RSAXmlTextReader(fileName);
 				m_reader.WhitespaceHandling = WhitespaceHandling.None;
 				m_reader.XmlResolver = null;
 				m_reader.MoveToContent();

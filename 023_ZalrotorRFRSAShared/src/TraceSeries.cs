@@ -21,13 +21,7 @@ namespace Zalrotor.RF.RSA.Shared
         /// <summary>
         /// Data from a file
         /// </summary>
-        File,
-        // Values that no member above stands for.
-        Saved,
-        New,
-        SameAsTrace1,
-        Math,
-        TraceSourceNone
+        File
     }
 
     /// <summary>

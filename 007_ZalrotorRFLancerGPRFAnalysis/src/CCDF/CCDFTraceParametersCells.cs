@@ -57,8 +57,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         {
             string s = base.GetDerivedSettingsDescription();
 
-            // Traces saved for display only keep the base description unchanged.
-            if (this.TraceContent.Value != TraceDataSource.Saved)
+            // Traces recalled from a file keep the base description unchanged.
+            if (this.TraceContent.Value != TraceDataSource.File)
             {
                 if (this.Trace == TraceSelection.Trace1)
                 {

@@ -37,9 +37,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         protected override bool ChildShouldPersist(Cell child, SaveSubset saveWhat)
         {
-            // A saved-results save keeps only the active waveform trace; with none active, no
+            // A trace save keeps only the active waveform trace; with none active, no
             // child is saved.
-            if(((saveWhat & SaveSubset.SavedResults) & SaveSubset.SavedResults) != 0)
+            if(((saveWhat & SaveSubset.SelectedTrace) & SaveSubset.SelectedTrace) != 0)
             {
                 return child == SelectedTrace;
             }
@@ -68,9 +68,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         protected override Zalrotor.RF.RSA.Server.Cell FindChildForRestore(string cellType, string cellName, SaveSubset restoreWhat)
         {
-            if(((restoreWhat & SaveSubset.SavedResults) & SaveSubset.SavedResults) != 0)
+            if(((restoreWhat & SaveSubset.SelectedTrace) & SaveSubset.SelectedTrace) != 0)
             {
-                // A saved-results restore always targets the active trace, whatever the saved
+                // A trace restore always targets the active trace, whatever the saved
                 // name; it may be null.
                 return SelectedTrace;
             }
@@ -99,7 +99,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             ChildrenInheritSaveSubsetMembership = true;
 
             //we are on in these save subsets
-            SaveSubsetMembership = SaveSubset.Configuration | SaveSubset.Measurements
+            SaveSubsetMembership = SaveSubset.Configuration | StateArea.Measurements
                 | SaveSubset.Markers;
 
             // Children and their dependencies are created in one transaction so they take effect

@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             /// <summary>
             /// Runs the base restore first so the value read from the archive can be checked. A
-            /// stored File value becomes Current, which makes UpdateDoRestore reload the file
+            /// stored File value becomes RestoreFromFile, which makes UpdateDoRestore reload the file
             /// rather than trust cached contents.
             /// </summary>
             public override void Restore(CellArchive archive, SaveSubset restoreWhat)
@@ -44,7 +44,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 // prevent setting TraceContent to Current when restored in Trace file.
                 if (Value == TraceDataSource.File)
-                    Value = TraceDataSource.CurrentAcquisition;
+                    Value = TraceDataSource.RestoreFromFile;
             }
         }
 
@@ -200,7 +200,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             // Only a restore of the filename cell can change the source here. An empty name falls
             // back to Default. A non-empty name typed directly by the client while the source is
-            // File is turned into Current, so the file is loaded below.
+            // File is turned into RestoreFromFile, so the file is loaded below.
             if (this.ISDB.CellChangeReasonIncludes(this.m_sourceFilename, ChangeReason.Restored))
             {
                 if (this.m_sourceFilename.Value == string.Empty)
@@ -217,14 +217,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     {
                         // if client has provided a filename and a data source of file then
                         // pretend they want to restore it as current even though they haven't told us so.
-                        this.m_traceContent.Value = TraceDataSource.CurrentAcquisition;
+                        this.m_traceContent.Value = TraceDataSource.RestoreFromFile;
                     }
                 }
             }
 
             // forced restore of file into current trace. Since TraceContent cell manages the content then cell owning the content must ask Traces to do this.
             if (this.ISDB.CellChangeReasonIncludes(_cell, ChangeReason.Restored) && 
-                (this.m_traceContent.Value == TraceDataSource.CurrentAcquisition) && 
+                (this.m_traceContent.Value == TraceDataSource.RestoreFromFile) && 
                 (this.m_sourceFilename.Value != string.Empty))
             {
                 // perform restore but since the data is coming from file the trace content stays Current.

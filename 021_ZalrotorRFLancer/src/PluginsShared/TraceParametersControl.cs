@@ -304,14 +304,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             {
                 return;
             }
-			// New and Current both show as unchecked; only Saved checks the box.
+			// RestoreFromFile and CurrentAcquisition both show as unchecked; only File checks the box.
 			switch (this.savableParameters.TraceContent.Value)
 			{
-				case TraceDataSource.New:
+				case TraceDataSource.RestoreFromFile:
 				case TraceDataSource.CurrentAcquisition:
 					checkBoxSavedTrace.Checked = false;
 					break;
-				case TraceDataSource.Saved:
+				case TraceDataSource.File:
 					checkBoxSavedTrace.Checked = true;
 					break;
 			}
@@ -336,7 +336,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 return;
             }
 			if (checkBoxSavedTrace.Checked)
-				this.savableParameters.TraceContent.Value = TraceDataSource.Saved;
+				this.savableParameters.TraceContent.Value = TraceDataSource.File;
 			else
 				this.savableParameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
 		}
@@ -404,7 +404,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			if (FileNames.GeneratedSaveFilenameEnable)
 			{
 				// Set before GenerateSaveFilename so the generated name matches a save.
-				FileNames.DefaultSaveAction = SaveAction.SaveSetup;
+				FileNames.DefaultSaveAction = SaveAction.SaveTrace;
 				string filename = FileNames.GenerateSaveFilename();
 				FileInfo fi = new FileInfo(filename);
 				// Only the name part goes into the dialog; the folder comes from InitialDirectory.
@@ -418,7 +418,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			DialogResult result = dlg.ShowDialog();
 			if (result == DialogResult.OK)
 			{
-                RSASystem.System.Save(dlg.FileName, SaveSubset.AnalysisData, RSASystem.System.Analyses.ActiveAnalysis);
+                RSASystem.System.Save(dlg.FileName, SaveSubset.SelectedTrace, RSASystem.System.Analyses.ActiveAnalysis);
 			}
 		}
 
@@ -431,8 +431,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			if (checkBoxSavedTrace.Checked)
 			{
 				// Changing to saved trace
-				if (this.savableParameters.TraceContent.Value != TraceDataSource.Saved)
-					this.savableParameters.TraceContent.Value = TraceDataSource.New;
+				if (this.savableParameters.TraceContent.Value != TraceDataSource.File)
+					this.savableParameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
 			}
 			else
 			{

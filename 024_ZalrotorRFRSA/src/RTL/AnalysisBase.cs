@@ -408,9 +408,9 @@ namespace Zalrotor.RF.RSA.RTL
 			System.Xml.XmlWriter writer,
 			SaveSubset saveWhat)
 		{
-            // A primary-measurement save is handed to that measurement. If it is not bound,
+            // A primary-measurement or trace save is handed to that measurement. If it is not bound,
             // nothing is written and the cell tree is not saved either.
-            if (((saveWhat & SaveSubset.PriMeasCurrentApp) != 0) ||
+            if (((saveWhat & (SaveSubset.PriMeasCurrentApp | SaveSubset.SelectedTrace)) != 0) ||
                 ((saveWhat & SaveSubset.PriMeasAll) != 0))
             {
                 IMeasurementInternal cm =
@@ -461,9 +461,9 @@ namespace Zalrotor.RF.RSA.RTL
 			System.Xml.XmlReader reader,
 			SaveSubset restoreWhat)
 		{
-            // Only PriMeasCurrentApp goes to the primary measurement here. PriMeasAll falls
+            // Only PriMeasCurrentApp and a trace go to the primary measurement here. PriMeasAll falls
             // through to the cell restore, unlike in Save.
-            if ((restoreWhat & SaveSubset.PriMeasCurrentApp) != 0)
+            if ((restoreWhat & (SaveSubset.PriMeasCurrentApp | SaveSubset.SelectedTrace)) != 0)
 			{
 				IMeasurementInternal cm = GetMeasurement( MeasurementViewParser.MeasurementIdentifier( m_chain.RequestedPrimaryMeasurementView ) );
 			    if (cm != null)

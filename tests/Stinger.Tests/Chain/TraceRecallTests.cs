@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Stinger.Tests.Start;
+using Xunit;
+using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.Shared;
+
+namespace Stinger.Tests.Chain
+{
+    /// <summary>
+    /// A spectrum trace saved to a file and recalled into another trace of the running analysis,
+    /// as the remote trace save and recall do, while the scope stand-in plays a tone.
+    /// </summary>
+    [Collection("Scope")]
+    public class TraceRecallTests
+    {
+        const double Tone = 101e6;
+
+        /// <summary>
+        /// A property path of the spectrum measurement, read by name: the plug-in manager loads
+        /// the measurements from the plug-in folder, apart from the copy this assembly references.
+        /// </summary>
+        static object Read(object o, string path)
+        {
+            foreach (string name in path.Split('.'))
+            {
+                PropertyInfo property = null;
+                foreach (Type type in new[] { o.GetType() }.Concat(o.GetType().GetInterfaces()))
+                {
+                    property = type.GetProperties().FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
+                    if (property != null)
+                        break;
+                }
+                Assert.True(property != null, o.GetType().Name + " has no " + name);
+                o = property.GetValue(o, null);
+            }
+            return o;
+        }
+
+        static WaveformPoint[] Points(IWaveformResult trace)
+        {
+            IWaveform w = trace.GetValue();
+            WaveformPoint[] points = new WaveformPoint[w == null ? 0 : w.Count];
+            for (int i = 0; i < points.Length; i++)
+                points[i] = w[i];
+            return points;
+        }
+
+        static bool Same(WaveformPoint[] a, WaveformPoint[] b)
+        {
+            if (a.Length == 0 || a.Length != b.Length)
+                return false;
+            for (int i = 0; i < a.Length; i++)
+                if (Math.Abs(a[i].x - b[i].x) > 1e-3 || Math.Abs(a[i].yMaximum - b[i].yMaximum) > 1e-9)
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Trace 1 saved at 101 MHz and recalled into trace 2 after the frequency moved: trace 2
+        /// holds the saved points, its peak the tone's, while trace 1 follows the new frequency; a
+        /// delta marker on trace 2 reads its difference to the reference marker on the peak. Set
+        /// back to the current acquisition, trace 2 follows it again.
+        /// </summary>
+        [Fact]
+        public void ATraceRecalledIntoTrace2HoldsTheSavedPeakForDeltaMarkersUntilItIsSetBackToTheAcquisition()
+        {
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            string traceFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Specan");
+            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, Tone, 2000000);
+            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
+            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
+            try
+            {
+                using (RunningSystem running = new RunningSystem(persistFile))
+                {
+                    LancerSystem system = running.System;
+                    IAnalysis analysis = system.Analyses.GetAnalysisInstance(system.Analyses.InstantiatedAnalyses[0]);
+                    Assert.True(RunningSystem.WaitFor(() => analysis.SystemParameters.Run.Value, 60), "the analysis does not run");
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    parameters.MeasurementFrequency.Value = Tone;
+
+                    object spectrum = system.Analyses.GetMeasurement(analysis.ID, "specan");
+                    IWaveformResult trace1 = (IWaveformResult)Read(spectrum, "Results.Trace1");
+                    IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
+                    ISavableTraceParameters trace1Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace1");
+                    IProcessedTraceParameters trace2Parameters = (IProcessedTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
+                    Assert.True(RunningSystem.WaitFor(() => Points(trace1).Length > 0 && Points(trace1)[0].x < Tone - 50e6, 60), "trace 1 does not show the tone");
+
+                    trace1Parameters.FreezeInView.Value = true;
+                    WaveformPoint[] saved = Points(trace1);
+                    system.Save(traceFile, SaveSubset.SelectedTrace, analysis.ID);
+                    trace1Parameters.FreezeInView.Value = false;
+
+                    parameters.MeasurementFrequency.Value = 150e6;
+                    Assert.True(RunningSystem.WaitFor(() => Points(trace1)[0].x > saved[0].x + 40e6, 60), "trace 1 does not follow the frequency");
+
+                    trace2Parameters.Enable.Value = true;
+                    // Its max hold has no count to complete, so it follows every acquisition once live again.
+                    trace2Parameters.EnableCountedTraceProcessing.Value = false;
+                    trace2Parameters.Active.Value = true;
+                    system.Restore(traceFile, SaveSubset.SelectedTrace, analysis.ID);
+                    Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
+                    Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
+                    // The acquisitions go on: trace 1 is computed anew, trace 2 keeps the file's points.
+                    TimeStamp recalledAt = trace1.TimeSpan.TimeReference;
+                    Assert.True(RunningSystem.WaitFor(() => !Equals(trace1.TimeSpan.TimeReference, recalledAt) && trace1.Status == ResultStatus.Valid, 30), "trace 1 stopped");
+                    Assert.True(Same(saved, Points(trace2)), "trace 2 lost the saved points");
+
+                    IMarkers markers = analysis.SystemParameters.Markers;
+                    markers.Mode.Value = MarkerMode.Delta;
+                    markers.EnableNextMarker();
+                    markers.EnableNextMarker();
+                    IMeasurementMarkerParameter reference = markers.ReferenceMarker.GetMeasurementMarker("specan");
+                    IMeasurementMarkerParameter delta = markers.GetMarker(1).GetMeasurementMarker("specan");
+                    reference.TraceConnection = TraceSelection.Trace2;
+                    delta.TraceConnection = TraceSelection.Trace2;
+                    reference.SetXValues(SearchMode.Peak);
+                    Assert.Equal(Tone, reference.X[MarkerX.Frequency].XValue, 200e3);
+                    Assert.InRange(reference.YValue, -11, -9);
+                    delta.X[MarkerX.Frequency].SetValue(Tone + 20e6);
+                    Assert.Equal(20e6, delta.X[MarkerX.Frequency].DeltaXValue, 200e3);
+                    Assert.True(delta.YValue < -40, "the delta marker reads " + delta.YValue);
+                    Assert.Equal(delta.YValue - reference.YValue, delta.DeltaYValue, 3);
+
+                    trace2Parameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
+                    Assert.True(RunningSystem.WaitFor(() => Points(trace2).Length > 0 && Points(trace2)[0].x > saved[0].x + 40e6, 60), "trace 2 does not follow the acquisition again");
+                    Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
+                File.Delete(persistFile);
+                File.Delete(traceFile);
+                File.Delete(toneFile);
+            }
+        }
+    }
+}
