@@ -595,6 +595,8 @@ namespace Zalrotor.Data
 				hdReader.XmlResolver = null;
 				//this has to be set, the default keeps the whitespace
 				hdReader.WhitespaceHandling = WhitespaceHandling.None;
+				// The setup's root element goes inside Setup; its XML declaration may only open a document.
+				hdReader.MoveToContent();
 				writer.WriteNode(hdReader, true);
 				hdReader.Close();
 			}

@@ -301,11 +301,12 @@ namespace Stinger.Tests.Digitizer
         }
 
         /// <summary>
-        /// The formats the source offers: data with setup (.tiq, DataFormat.Internal), export as
-        /// CSV or MAT (DataFormat.Export); recall of .tiq and of scope waveforms (.wfm).
+        /// The formats of the source's factory that the chain test of acquisition files
+        /// (Setups/AcquisitionFileTests: .tiq with and without setup, CSV) leaves: export as MAT,
+        /// and recall of a scope waveform (.wfm), down-converted as an acquisition.
         /// </summary>
         [Fact]
-        public void AnAcquisitionIsSavedInTheFactorysFormatsAndRecalled()
+        public void AnAcquisitionExportsAsMatAndAScopeWaveformIsRecalledAsAnAcquisition()
         {
             object previousSchemaLocation;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(SchemaKey))
@@ -328,25 +329,16 @@ namespace Stinger.Tests.Digitizer
                     Assert.True(SpinWait.SpinUntil(() => !rig.Source.Running, 20000), "the run did not stop");
                     SourceRecordsetRange latest = new SourceRecordsetRange(rig.Source.ID);
 
-                    string tiq = Path.Combine(dir, "acq." + RSA6100DataFile.FileExtension);
-                    string csv = Path.Combine(dir, "acq.csv");
                     string mat = Path.Combine(dir, "acq.mat");
-                    rig.Sources.SaveData(tiq, null, DataFormat.Internal, latest);
-                    rig.Sources.SaveData(csv, null, DataFormat.Export, latest);
                     rig.Sources.SaveData(mat, null, DataFormat.Export, latest);
                     Assert.True(new FileInfo(mat).Length > 0);
-                    Assert.True(File.ReadAllLines(csv).Length > 100);
 
-                    // Recalled, the file's IQ is the record the analysis is handed; so is a
-                    // scope waveform, down-converted as an acquisition.
-                    foreach (string file in new[] { tiq, wfm })
-                    {
-                        int before = rig.Count;
-                        rig.Sources.RestoreData(file, null, DataFormat.Internal, latest);
-                        Assert.True(SpinWait.SpinUntil(() => rig.Count > before, 20000), "no recalled record from " + file);
-                        AssertTone(rig.Frequency(rig.Ready[before].RecordSetId));
-                        rig.Data.FinishedWithData(rig.Analysis.ID);
-                    }
+                    // Recalled, the waveform is the record the analysis is handed.
+                    int before = rig.Count;
+                    rig.Sources.RestoreData(wfm, null, DataFormat.Internal, latest);
+                    Assert.True(SpinWait.SpinUntil(() => rig.Count > before, 20000), "no recalled record");
+                    AssertTone(rig.Frequency(rig.Ready[before].RecordSetId));
+                    rig.Data.FinishedWithData(rig.Analysis.ID);
                 }
             }
             finally

@@ -19,10 +19,17 @@ namespace Stinger.Tests.Server
         public void TheValuesAtExitAreTheValuesAtTheNextStart()
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            // The scope plays a tone: without a signal file it has no sampling rate, and the
+            // source's limits of CF and span collapse.
+            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, 101e6, 100000);
+            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
+            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
             try
             {
                 using (RunningSystem running = new RunningSystem(persistFile))
                 {
+                    // As a user, once the spectrum shows.
+                    Assert.True(RunningSystem.WaitFor(() => SetupFileTests.SpectrumTrace(running.System) != null, 60), "no spectrum: " + SetupFileTests.State(running.System));
                     SetupFileTests.Set(running.System, 321.5e6, 15e6, 50e3);
                     // A preference of the application setup only, apart from the analyses' setup.
                     running.System.GlobalHIParameters.GeneratedSaveFilenameBase.Value = "RUN";
@@ -36,7 +43,9 @@ namespace Stinger.Tests.Server
             }
             finally
             {
+                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
                 File.Delete(persistFile);
+                File.Delete(toneFile);
             }
         }
     }

@@ -34,6 +34,25 @@ namespace Stinger.Tests.Setups
             return parameters.GetType().GetInterface("ISpectrumAnalyzerParameters").GetProperty(parameter).GetValue(parameters, null);
         }
 
+        /// <summary>The spectrum view's trace, null until it has one.</summary>
+        internal static IWaveform SpectrumTrace(LancerSystem system)
+        {
+            object specan = system.Analyses.GetMeasurement(system.AnalysisChains.ActiveAnalysis, "specan");
+            if (specan == null)
+                return null;
+            object results = specan.GetType().GetInterface("ISpectrumAnalyzerMeasurement").GetProperty("Results").GetValue(specan, null);
+            IWaveform trace = ((IWaveformResult)results.GetType().GetInterface("ISpectrumAnalyzerResults").GetProperty("Trace1").GetValue(results, null)).GetValue();
+            return trace != null && trace.Count > 0 ? trace : null;
+        }
+
+        /// <summary>What the chain shows, for a failure's message.</summary>
+        internal static string State(LancerSystem system)
+        {
+            IWaveform trace = SpectrumTrace(system);
+            return Values(system) + ", run " + Analysis(system).Run.Value + ", " + system.AnalysisChains.AnalysisIdentifiers.Length + " chain(s), spectrum " +
+                (trace == null ? "empty" : trace.Count + " points " + trace[0].x + ".." + trace[trace.Count - 1].x);
+        }
+
         internal static void Set(LancerSystem system, double cf, double span, double rbw)
         {
             Analysis(system).MeasurementFrequency.Value = cf;

@@ -761,7 +761,9 @@ namespace Zalrotor.RF.Lancer
                 // Persist uses the same file, so a persist save running at the same time would
                 // overwrite it.
                 tempNameForSetup = this.TempSaveFile;
-                bool subsystemSavesSucceeded = this.SaveOther(tempNameForSetup, SaveSubset.InstrumentSetup);
+                // The setup as the File menu saves it: the active analysis', recalled into the
+                // active chain in any session.
+                bool subsystemSavesSucceeded = this.SaveOther(tempNameForSetup, SaveSubset.SavedSetup | SaveSubset.SavedSetupActiveWindow);
                 if (!subsystemSavesSucceeded)
                 {
                     tempNameForSetup = null;
@@ -879,12 +881,13 @@ namespace Zalrotor.RF.Lancer
 
                     // The embedded setup is pulled out into the shared temporary file so it can go
                     // through the normal RestoreOther path.
-                    df.ExtractSetupToFile(this.TempSaveFile);
+                    if (!df.ExtractSetupToFile(this.TempSaveFile))
+                        throw new ApplicationException("Recall of data found no setup in " + fileName);
                     df.Close();
                     df = null;
 
                     // At least ensure that we can parse the standard IData objects...
-                    bool instAcqSetupRestored = RestoreOther(this.TempSaveFile, SaveSubset.AcqData | SaveSubset.InstrumentSetup, false, false);
+                    bool instAcqSetupRestored = RestoreOther(this.TempSaveFile, SaveSubset.AcqData | SaveSubset.SavedSetup | SaveSubset.SavedSetupActiveWindow, false, false);
                     // A setup that cannot be parsed ends the method before any data is touched.
                     // The finally block still clears suspension.
                     if (!instAcqSetupRestored) return;
@@ -1501,7 +1504,8 @@ namespace Zalrotor.RF.Lancer
                 IAnalysis analysis = Analyses.GetAnalysisInstance(analysisId);
                 if (analysis != null)
                 {
-                    analysis.SystemParameters.ReAnalyze(ReanalysisSelection.SystemParameters);
+                    // The recalled records are the latest of the selected data source.
+                    analysis.SystemParameters.ReAnalyze(ReanalysisSelection.ComputeSelectedDataSource);
                 }
             }
         }
