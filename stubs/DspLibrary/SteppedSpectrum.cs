@@ -1,7 +1,7 @@
 // Stand-in for the maker's native DSP library (DspLibrary / DSPL): the stepped spectrum engine.
 // A span wider than one acquisition is cut into steps; each step's IQ record is windowed and
-// transformed (one FFT per record length, records of a longer chunk averaged), and its bins are
-// reduced to trace points by a detector. Records of several views or CISPR pieces are combined per
+// transformed (one FFT per record length, zero-padded to the trace's point spacing, records of a
+// longer chunk averaged), and its bins are reduced to trace points by a detector. Records of several views or CISPR pieces are combined per
 // trace until the trace is finalized.
 using System;
 using System.Collections.Generic;
@@ -204,29 +204,38 @@ internal class SteppedSpectrumEngine
             throw new DspLibrary.Error(DspLibrary.ErrorInputDataTooShort, "Input data too short");
         }
         double[] w = DspMath.Window(m_window, n);
+        // each record is zero-padded until the bins are no wider than the trace points, so every
+        // point reads the spectrum at its own frequency
+        int nfft = n;
+        while (nfft * m_pointSpacing < m_fs)
+        {
+            nfft *= 2;
+        }
+        double[] wp = new double[nfft];
+        Array.Copy(w, wp, n);
         // a chunk longer than one record is cut into records whose power spectra are averaged
         int records = iq.Length / n;
-        double[] sum = new double[n];
-        Complex[] rec = new Complex[n];
+        double[] sum = new double[nfft];
+        Complex[] rec = new Complex[nfft];
         for (int r = 0; r < records; r++)
         {
             Array.Copy(iq, r * n, rec, 0, n);
-            double[] p = DspMath.PowerSpectrum(rec, w);
-            for (int k = 0; k < n; k++)
+            double[] p = DspMath.PowerSpectrum(rec, wp);
+            for (int k = 0; k < nfft; k++)
             {
                 sum[k] += p[k] / records;
             }
         }
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            sum = VideoFilter(sum, (int)Math.Ceiling(m_rbw / m_vbw));
+            sum = VideoFilter(sum, (int)Math.Ceiling(m_rbw / m_vbw) * (nfft / n));
         }
         m_bins = sum;
-        m_binWidth = m_fs / n;
+        m_binWidth = m_fs / nfft;
         m_viewStep = step;
         m_view = view;
-        m_noiseBandwidth = DspMath.NoiseBandwidthBins(w) * m_binWidth;
-        rbwProduced = DspMath.Bandwidth3dBBins(m_window) * m_binWidth;
+        m_noiseBandwidth = DspMath.NoiseBandwidthBins(w) * m_fs / n;
+        rbwProduced = DspMath.Bandwidth3dBBins(m_window) * m_fs / n;
     }
 
     /// <summary>Moving average of the bins (in power) over the ratio of RBW to VBW.</summary>

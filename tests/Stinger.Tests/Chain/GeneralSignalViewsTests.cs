@@ -104,15 +104,18 @@ namespace Stinger.Tests.Chain
             return w.Count + " points " + w[0].x + ".." + w[w.Count - 1].x + ", peak " + peak.yMaximum + " at " + peak.x;
         }
 
-        /// <summary>The spectrum's peak is the tone, over the span around the center frequency.</summary>
+        /// <summary>
+        /// The spectrum's peak is the tone, at the trace point nearest its frequency and at its level,
+        /// over the span around the center frequency.
+        /// </summary>
         static bool SpectrumShowsTone(IMeasurement specan, double cf, double span)
         {
             IWaveform w = Trace(specan, "Results.Trace1");
             if (w == null || Math.Abs(w[0].x - (cf - span / 2)) > span / 100 || Math.Abs(w[w.Count - 1].x - (cf + span / 2)) > span / 100)
                 return false;
             WaveformPoint peak = Peak(w);
-            double rbw = ((INumericParameter)Read(specan, "Parameters.ResolutionBandwidth")).Value;
-            return Math.Abs(peak.x - Tone) <= rbw && Math.Abs(peak.yMaximum - ToneLevel) <= 1.5;
+            double spacing = (w[w.Count - 1].x - w[0].x) / (w.Count - 1);
+            return Math.Abs(peak.x - Tone) <= spacing / 2 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
         }
 
         [Fact]
