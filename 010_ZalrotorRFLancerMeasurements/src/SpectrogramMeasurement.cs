@@ -11,7 +11,9 @@ namespace Zalrotor.RF.Lancer.Measurements
     /// <summary>
     /// Spectrogram: each record's analysis window becomes one or more spectrum lines (through
     /// UnbackedSpectrogramLines, with the spectrum settings the spectrum implementation shared by
-    /// the analysis works out), and every new line is inserted into the spectrogram trace.
+    /// the analysis works out), and every new line is inserted into the spectrogram trace; the
+    /// selected line goes to the spectrum's spectrogram trace, and the analysis' markers read the
+    /// lines.
     /// </summary>
     internal class SpectrogramMeasurement : MeasurementFacade,
         ISpectrogramMeasurement,
@@ -21,6 +23,8 @@ namespace Zalrotor.RF.Lancer.Measurements
         private SpectrogramCells m_cells;
         private SteppedSpectrumMCpp m_lineDSP;
         private UnbackedSpectrogramLines m_lines;
+        private SpectrumTrace m_selectedLineTrace = new SpectrumTrace();
+        private FloatArray m_selectedLineSpectrum = new FloatArray();
 
         private static string s_measurementId = "spectrogram";
 
@@ -89,6 +93,27 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_lines.TraceProcessingParameter = Parameters.Traces.Trace.Processing;
             m_lines.AddLineCompressionTimeParameter = Parameters.Traces.Trace.UpdateTime;
             m_lines.OverlapEnableParameter = Parameters.OverlapEnable;
+
+            // The selected line is shown as the spectrum's spectrogram trace.
+            m_selectedLineTrace.Result = m_measImpl.SharedCells.SpecanResultCells.SelectedSpectrogramTrace;
+        }
+
+        /// <summary>
+        /// The markers reach the trace's lines, and read the line number they are on, once the
+        /// measurement's markers exist.
+        /// </summary>
+        public override void CreationComplete()
+        {
+            ((SpectrogramWaveformCell)m_cells.ResultCells.Trace).Markers = Analysis.SystemParameters.Markers;
+            foreach (IMarkerParameter markerParameter in Analysis.SystemParameters.Markers.Markers)
+            {
+                IMeasurementMarkerParameter measurementMarker = markerParameter.GetMeasurementMarker(s_measurementId);
+                if (measurementMarker != null && !measurementMarker.Reference)
+                {
+                    measurementMarker.Extension = new SpectrogramMeasurementMarkerExtension(Results);
+                }
+            }
+            base.CreationComplete();
         }
 
         public override void Setup()
@@ -160,6 +185,20 @@ namespace Zalrotor.RF.Lancer.Measurements
                         trace.InsertLine(line);
                     }
                 }
+            }
+
+            // The line the inserted lines made the selected one is the trace's selected line and
+            // the spectrum's spectrogram trace.
+            long selected = trace.SelectedLineNumber;
+            SpectrogramLine selectedLine = trace.GetLine(selected);
+            trace.SetSelectedLine(selected, selectedLine);
+            trace.OutstandingSelectedLineNumberChangedRequest = false;
+            if (selectedLine != null && selectedLine.Valid)
+            {
+                m_selectedLineSpectrum.Count = selectedLine.Count;
+                selectedLine.GetSpectrum(m_selectedLineSpectrum, UnitsType.dBm);
+                m_selectedLineTrace.Reset(selectedLine.Count, selectedLine.XStart, selectedLine.XStart + selectedLine.XRange);
+                m_selectedLineTrace.AddSpectrum(m_selectedLineSpectrum, 0, timeSpan);
             }
 
             return ProcessDataResult.DataChanged;

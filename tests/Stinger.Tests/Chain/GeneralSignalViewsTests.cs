@@ -159,6 +159,19 @@ namespace Stinger.Tests.Chain
                         return Math.Abs((double)Call(line, "XValue", peak) - Tone) < 200e3 &&
                             Math.Abs((float)value.GetValue(line, new object[] { peak }) - ToneLevel) <= 1.5;
                     }, () => Read(spectrogram, "Results.Trace.RangeOfLines.First") + ".." + Read(spectrogram, "Results.Trace.RangeOfLines.Last"));
+                    Wait("spectrogram's selected line", delegate
+                    {
+                        WaveformPoint peak = Peak(Trace(spectrogram, "Results.SelectedLineResult"));
+                        return Math.Abs(peak.x - Tone) < 200e3 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
+                    }, () => Describe(spectrogram, "Results.SelectedLineResult"));
+                    IMarkers markers = analysis.SystemParameters.Markers;
+                    markers.EnableNextMarker();
+                    IMeasurementMarkerParameter marker = markers.ActiveMarker.GetMeasurementMarker("spectrogram");
+                    Wait("a marker on the spectrogram's peak", delegate
+                    {
+                        marker.SetXValues(SearchMode.Peak);
+                        return Math.Abs(marker.X[MarkerX.Frequency].XValue - Tone) < 200e3 && Math.Abs(marker.YValue - ToneLevel) <= 0.5;
+                    }, () => marker.X[MarkerX.Frequency].XValue + " Hz, " + marker.YValue);
 
                     IMeasurement magnitude = measurement("magVsTime");
                     Wait("amplitude vs time", () => Trace(magnitude, "Results.Trace1") != null && Math.Abs(Scalar(magnitude, "Results.Average") - ToneLevel) < 0.5,
