@@ -244,6 +244,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
                 helper.Add(settings.CenterFrequency, "RangeChanged", SourceFrequency_RangeChanged, true);
                 helper.Add(settings.Span, "RangeChanged", SourceFrequency_RangeChanged, true);
+                helper.Initialize();
 
                 ILancerAnalysisParameters sysParams = Analysis.SystemParameters as ILancerAnalysisParameters;
                 // The violation mask follows the analysis power units. It may be null.

@@ -1062,15 +1062,20 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// A view that is already present can be re-added only while a removal for it is pending. A
-        /// view that is absent is queued once. When there is neither a current primary nor a
-        /// pending one, a primary is picked, even if this request was refused.
+        /// A view that the analysis type does not offer is refused. A view that is already present
+        /// can be re-added only while a removal for it is pending. A view that is absent is queued
+        /// once. When there is neither a current primary nor a pending one, a primary is picked,
+        /// even if this request was refused.
         /// </summary>
         SetVal InternalRequestAddMeasurementView(MeasurementAddRemoveRequest request)
         {
             SetVal retVal = SetVal.NotAvailableInState;
 
-            if (m_measurements.Contains(request.MeasurementView))
+            if (GetMeasViewInformation(MeasurementViewParser.MeasurementIdentifier(request.MeasurementView)) == null)
+            {
+                // nothing is queued: the analysis has no measurement to make for it
+            }
+            else if (m_measurements.Contains(request.MeasurementView))
             {
                 if (IsMeasurementInList(request.MeasurementView,m_measViewsToBeRemoved))
                 {

@@ -113,7 +113,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 InternalSetValue(m_isCenter ? (start + stop) / 2 : stop - start);
             }
 
-            if (!m_isCenter && m_rangeMaxTrackCenterRange && m_center != null && m_center != this)
+            if (!m_isCenter && m_rangeMaxTrackCenterRange && m_center != null && m_center != this &&
+                ISDB.CellChangeReasonIncludes(m_center, ChangeReason.RangeChanged))
             {
                 decimal centerMin, centerMax;
                 m_center.GetRangeDecimal(out centerMin, out centerMax);

@@ -137,14 +137,22 @@ namespace Stinger.Tests.Chain
                     Func<string, IMeasurement> measurement = id => running.System.Analyses.GetMeasurement(analysisId, id);
 
                     Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    // the default span (200 MHz) is more than the 100 MS/s digitizer gives: the
+                    // spectrum's span is limited with the analysis' span
+                    IMeasurement specan = measurement("specan");
+                    INumericParameter specanSpan = (INumericParameter)Read(specan, "Parameters.Span");
+                    Wait("spectrum span limited", () => specanSpan.Value == parameters.MeasurementBandwidth.Value && specanSpan.Value <= SampleRate / 2.5,
+                        () => specanSpan.Value + " against " + parameters.MeasurementBandwidth.Value);
                     parameters.MeasurementFrequency.Value = 20e6;
                     parameters.MeasurementBandwidth.Value = 10e6;
                     foreach (string view in Views)
                         Assert.Equal(SetVal.OK, chain.RequestAddMeasurementView(view + "|0", false));
+                    // a view the analysis does not offer is refused and stays out of the chain
+                    Assert.NotEqual(SetVal.OK, chain.RequestAddMeasurementView("nosuchview|0", false));
                     Wait("views in the chain", () => Array.TrueForAll(Views, id => measurement(id) != null),
                         () => string.Join(",", chain.MeasurementViews));
+                    Assert.DoesNotContain("nosuchview|0", chain.MeasurementViews);
 
-                    IMeasurement specan = measurement("specan");
                     Wait("spectrum", () => SpectrumShowsTone(specan, 20e6, 10e6), () => Describe(specan, "Results.Trace1"));
 
                     IMeasurement spectrogram = measurement("spectrogram");
