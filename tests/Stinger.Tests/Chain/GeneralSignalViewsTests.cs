@@ -104,15 +104,18 @@ namespace Stinger.Tests.Chain
             return w.Count + " points " + w[0].x + ".." + w[w.Count - 1].x + ", peak " + peak.yMaximum + " at " + peak.x;
         }
 
-        /// <summary>The spectrum's peak is the tone, over the span around the center frequency.</summary>
+        /// <summary>
+        /// The spectrum's peak is the tone, at the trace point nearest its frequency and at its level,
+        /// over the span around the center frequency.
+        /// </summary>
         static bool SpectrumShowsTone(IMeasurement specan, double cf, double span)
         {
             IWaveform w = Trace(specan, "Results.Trace1");
             if (w == null || Math.Abs(w[0].x - (cf - span / 2)) > span / 100 || Math.Abs(w[w.Count - 1].x - (cf + span / 2)) > span / 100)
                 return false;
             WaveformPoint peak = Peak(w);
-            double rbw = ((INumericParameter)Read(specan, "Parameters.ResolutionBandwidth")).Value;
-            return Math.Abs(peak.x - Tone) <= rbw && Math.Abs(peak.yMaximum - ToneLevel) <= 1.5;
+            double spacing = (w[w.Count - 1].x - w[0].x) / (w.Count - 1);
+            return Math.Abs(peak.x - Tone) <= spacing / 2 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
         }
 
         [Fact]
@@ -134,14 +137,22 @@ namespace Stinger.Tests.Chain
                     Func<string, IMeasurement> measurement = id => running.System.Analyses.GetMeasurement(analysisId, id);
 
                     Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    // the default span (200 MHz) is more than the 100 MS/s digitizer gives: the
+                    // spectrum's span is limited with the analysis' span
+                    IMeasurement specan = measurement("specan");
+                    INumericParameter specanSpan = (INumericParameter)Read(specan, "Parameters.Span");
+                    Wait("spectrum span limited", () => specanSpan.Value == parameters.MeasurementBandwidth.Value && specanSpan.Value <= SampleRate / 2.5,
+                        () => specanSpan.Value + " against " + parameters.MeasurementBandwidth.Value);
                     parameters.MeasurementFrequency.Value = 20e6;
                     parameters.MeasurementBandwidth.Value = 10e6;
                     foreach (string view in Views)
                         Assert.Equal(SetVal.OK, chain.RequestAddMeasurementView(view + "|0", false));
+                    // a view the analysis does not offer is refused and stays out of the chain
+                    Assert.NotEqual(SetVal.OK, chain.RequestAddMeasurementView("nosuchview|0", false));
                     Wait("views in the chain", () => Array.TrueForAll(Views, id => measurement(id) != null),
                         () => string.Join(",", chain.MeasurementViews));
+                    Assert.DoesNotContain("nosuchview|0", chain.MeasurementViews);
 
-                    IMeasurement specan = measurement("specan");
                     Wait("spectrum", () => SpectrumShowsTone(specan, 20e6, 10e6), () => Describe(specan, "Results.Trace1"));
 
                     IMeasurement spectrogram = measurement("spectrogram");
@@ -156,6 +167,19 @@ namespace Stinger.Tests.Chain
                         return Math.Abs((double)Call(line, "XValue", peak) - Tone) < 200e3 &&
                             Math.Abs((float)value.GetValue(line, new object[] { peak }) - ToneLevel) <= 1.5;
                     }, () => Read(spectrogram, "Results.Trace.RangeOfLines.First") + ".." + Read(spectrogram, "Results.Trace.RangeOfLines.Last"));
+                    Wait("spectrogram's selected line", delegate
+                    {
+                        WaveformPoint peak = Peak(Trace(spectrogram, "Results.SelectedLineResult"));
+                        return Math.Abs(peak.x - Tone) < 200e3 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
+                    }, () => Describe(spectrogram, "Results.SelectedLineResult"));
+                    IMarkers markers = analysis.SystemParameters.Markers;
+                    markers.EnableNextMarker();
+                    IMeasurementMarkerParameter marker = markers.ActiveMarker.GetMeasurementMarker("spectrogram");
+                    Wait("a marker on the spectrogram's peak", delegate
+                    {
+                        marker.SetXValues(SearchMode.Peak);
+                        return Math.Abs(marker.X[MarkerX.Frequency].XValue - Tone) < 200e3 && Math.Abs(marker.YValue - ToneLevel) <= 0.5;
+                    }, () => marker.X[MarkerX.Frequency].XValue + " Hz, " + marker.YValue);
 
                     IMeasurement magnitude = measurement("magVsTime");
                     Wait("amplitude vs time", () => Trace(magnitude, "Results.Trace1") != null && Math.Abs(Scalar(magnitude, "Results.Average") - ToneLevel) < 0.5,
