@@ -133,15 +133,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
       AddChild( m_pointsPerSymbol);
 
       m_peak = new ScalarResultCell( ISDB, "peak");
-      m_peak.SetDisplayAttributes( new DisplayAttributes( "Peak EVM", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 3));
+      m_peak.SetDisplayAttributes( new DisplayAttributes( "Peak EVM", UnitsType.Percent, MetricPrefix.Auto, RoundMode.Significant, 3));
       AddChild( m_peak);
 
-      m_peakLocation = new ScalarResultCell( ISDB, "peakLoc", UnitsType.Samples);
+      m_peakLocation = new ScalarResultCell( ISDB, "peakLoc", UnitsType.s);
       m_peakLocation.SetDisplayAttributes( new DisplayAttributes( "Peak Location"));
       AddChild( m_peakLocation);
 
       m_rms = new ScalarResultCell( ISDB, "rms");
-      m_rms.SetDisplayAttributes( new DisplayAttributes( "RMS EVM", UnitsType.dB, MetricPrefix.Auto, RoundMode.Significant, 3));
+      m_rms.SetDisplayAttributes( new DisplayAttributes( "RMS EVM", UnitsType.Percent, MetricPrefix.Auto, RoundMode.Significant, 3));
       AddChild( m_rms);
 
       newTrace = new ImplicitXWaveform( 0, false);

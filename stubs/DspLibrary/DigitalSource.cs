@@ -1,5 +1,5 @@
 // Stand-in for the maker's native DSP library (DspLibrary / DSPL): re-tuning of an IQ record to a
-// narrower band (frequency shift, low-pass FIR, integer decimation) and the real-to-IQ digital down
+// narrower band (frequency shift, low-pass FIR, decimation by powers of two) and the real-to-IQ digital down
 // converter for digitizer data (mix, low-pass, decimate, streamed across calls).
 using System;
 using System.Collections.Generic;
@@ -209,7 +209,13 @@ internal class Retuner
         }
         m_outCenter = center;
         m_outSpan = span;
-        m_decimation = Math.Max(1, (int)Math.Floor(m_inRate / (span * DspMath.SpanFactor)));
+        // decimation in stages of two, so that a band re-tuned from a wider acquisition comes at
+        // the rate an acquisition of that band alone gives
+        m_decimation = 1;
+        while (m_inRate / (2 * m_decimation) >= span * DspMath.SpanFactor * (1 - 1e-9))
+        {
+            m_decimation *= 2;
+        }
         if (span >= m_inSpan && center == m_inCenter && m_decimation == 1)
         {
             m_filter = new double[] { 1.0 };

@@ -1,8 +1,9 @@
 // Stand-in for the maker's native DSP library (DspLibrary / DSPL): the general purpose digital
 // demodulator behind 006's GPDemodulation. Plain textbook form: symbol timing by the smallest error
-// over fractional offsets, carrier frequency by the M-th power law (or the user's value), carrier
-// phase by the M-th power, nearest-point symbol decisions, then a least-squares fit of the complex
-// gain and the origin (IQ) offset, refined by a linear fit of the residual phase. Results: EVM,
+// over fractional offsets (band-limited interpolation between samples), carrier frequency by the
+// M-th power law (or the user's value), carrier phase by the M-th power, nearest-point symbol
+// decisions, then a least-squares fit of the complex gain and the origin (IQ) offset, refined by a
+// linear fit of the residual phase. Results: EVM,
 // magnitude and phase error (per symbol and per result point), rho, MER, IQ imbalance, decoded
 // symbols (Gray labels, differential where the modulation is) and the sync word position.
 // Modulation codes are the library's: 0 QPSK, 1 8PSK, 2 D8PSK, 3 DQPSK, 4 pi/4 DQPSK, 5 BPSK,
@@ -442,10 +443,11 @@ internal unsafe class GPDemodEngine
         }
     }
 
+    /// <summary>The signal between samples: band-limited (Hann-windowed sinc) interpolation.</summary>
     private static Complex Sample(Complex[] x, double t)
     {
+        const int half = 8;
         int i = (int)Math.Floor(t);
-        double frac = t - i;
         if (i < 0)
         {
             return x[0];
@@ -454,7 +456,18 @@ internal unsafe class GPDemodEngine
         {
             return x[x.Length - 1];
         }
-        return x[i] * (1 - frac) + x[i + 1] * frac;
+        if (t == i)
+        {
+            return x[i];
+        }
+        Complex sum = Complex.Zero;
+        for (int j = Math.Max(0, i - half + 1); j <= Math.Min(x.Length - 1, i + half); j++)
+        {
+            double d = t - j;
+            double sinc = Math.Abs(d) < 1e-12 ? 1.0 : Math.Sin(Math.PI * d) / (Math.PI * d);
+            sum += x[j] * (sinc * (0.5 + 0.5 * Math.Cos(Math.PI * d / half)));
+        }
+        return sum;
     }
 
     public int Analyze(DspLibrary.GPDemodSetup setup, Complex[] iq, short[] syncWord, DspLibrary.GPDemodResults* results)
@@ -517,17 +530,24 @@ internal unsafe class GPDemodEngine
 
         Constellation c = Build(setup.Modulation, setup.Differential != 0);
 
-        // symbol timing: the fractional offset whose symbols fit the constellation best
+        // symbol timing: the fractional offset whose symbols fit the constellation best, searched
+        // over the symbol and then again, finer, around the best offset
         int offsets = Math.Max(1, Math.Min(16, (int)Math.Ceiling(sps * 4)));
         Fit best = null;
-        double bestTau = 0;
-        for (int m = 0; m < offsets; m++)
+        double bestTau = 0, coarseTau = 0;
+        for (int m = 0; m < 2 * offsets; m++)
         {
             if (Aborted)
             {
                 return DspLibrary.GPDemodAbort;
             }
-            double tau = burstStart + m * sps / offsets;
+            double step = sps / offsets;
+            coarseTau = m == offsets ? bestTau : coarseTau;
+            double tau = m < offsets ? burstStart + m * step : coarseTau + ((m - offsets + 0.5) / offsets - 0.5) * step;
+            if (tau < burstStart)
+            {
+                continue;
+            }
             Complex[] s = new Complex[symbols];
             for (int k = 0; k < symbols; k++)
             {

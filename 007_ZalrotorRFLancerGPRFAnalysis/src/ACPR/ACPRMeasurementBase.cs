@@ -813,8 +813,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                     if (hasValidRefPower)
                     {
                         // Non-reference powers become ratios to the reference, while reference
-                        // channels keep their absolute power. Both are stored with the dBc unit.
-                        // For example, 1e-6 W against a 1e-3 W reference gives 1e-3.
+                        // channels keep their absolute power. For example, 1e-6 W against a 1e-3 W
+                        // reference gives 1e-3, which its result shows as -30 dB.
                         power /= powerWatts;
                     }
                 }
@@ -824,7 +824,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 {
                     if (hasValidRefPower)
                     {
-                        result.SetValue(power, timeSpan, UnitsType.dBc);
+                        result.SetValue(power, timeSpan, channel.isReference ? UnitsType.W : UnitsType.None);
                     }
                     else
                     {

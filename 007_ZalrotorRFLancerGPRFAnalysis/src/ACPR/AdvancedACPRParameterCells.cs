@@ -127,7 +127,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
         // setup a link to always track the single bw 
         LinkCell bwLink = new LinkCell(ISDB, "bwLink-" + Guid.NewGuid(), adjChannel.Bandwidth,
-          availableBW, LinkCell.TrackWhat.Both);
+          availableBW, LinkCell.TrackWhat.Maximum);
 
         bwLinksAdjacents.Add(adjChannel, bwLink);
         AddChild(bwLink);
@@ -206,7 +206,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
       mainBandwidth.UpdateFunction = UpdateMainBandwidth;
       AddChild(mainBandwidth);
       bwLinkMain = new LinkCell(ISDB, "bwLink", mainBandwidth,
-        availableBW, LinkCell.TrackWhat.Both);
+        availableBW, LinkCell.TrackWhat.Maximum);
       AddChild(bwLinkMain);
 
       mainSpacing = new NumericCell(ISDB, "mainSpacing", 

@@ -63,8 +63,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             bandwidth.UpdateFunction = delegate(Cell _this) { UpdateChannelBandwidth(); };
             AddChild(bandwidth);
 
-            // The bandwidth cell follows availableBW in both value and state through this link.
-            bwLink = new LinkCell(ISDB, "bwLink", bandwidth, availableBW, LinkCell.TrackWhat.ValueAndState);
+            // The bandwidth cell's maximum follows availableBW's through this link.
+            bwLink = new LinkCell(ISDB, "bwLink", bandwidth, availableBW, LinkCell.TrackWhat.Maximum);
             AddChild(bwLink);
 
             spacing = new NumericCell(ISDB, "spacing", 5.0e6m, 5.0e6m);

@@ -479,8 +479,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         peakToAvgratio = measuredResult;
       }
 
-      // Each variable is filled from the enum one decade lower, e.g. the 10% result uses the 1%
-      // point. This mapping has to be kept consistent with the Tabular fields below.
+      // Each variable is filled from the enum member whose name counts its decades below 100%,
+      // e.g. the 10% result from At1Percent. This mapping has to be kept consistent with the Tabular fields below.
       measuredResult = ccdfResultsBlk.SixFactoryPointIndB(CCDFSixFactoryPointInPercent.CCDFSixFactoryPointAt1Percent);
       if (measuredResult != -999.0f)
       {

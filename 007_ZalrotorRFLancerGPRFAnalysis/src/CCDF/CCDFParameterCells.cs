@@ -137,6 +137,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
             m_measTime.MakeDependentOn(m_totalTime);
             m_readoutTotalTime.MakeDependentOn(m_totalTime);
             m_readoutTotalTime.MakeDependentOn(m_measTimeMethod);
+            // the measurement bandwidth ranges as the analysis' measurement bandwidth does
+            SetupRangeDependency(m_measBW, AnalysisParameters.MeasurementBandwidth);
 
             AddParameterForSettingsChange(m_measBW);
             AddParameterForSettingsChange(m_measTimeMethod);

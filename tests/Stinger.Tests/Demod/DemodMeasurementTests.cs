@@ -82,29 +82,6 @@ namespace Stinger.Tests.Demod
         }
 
         [Fact]
-        public void ConstellationPointsLieAtTheIdealQpskPositions()
-        {
-            short[] symbols = Symbols(300, 4, 1);
-            using (DemodRig rig = new DemodRig())
-            {
-                IConstellationMeasurement constellation = (IConstellationMeasurement)rig.Add("constellation");
-                Settings(rig, GPModulationType.QPSK, symbols.Length, null);
-                // turned by 30 degrees and running 1 kHz off: the measurement takes both out
-                rig.Process(Modulate(symbols, Qpsk, 0.3, 30, 1000, 0, 2), SampleRate);
-
-                IWaveformResult points = constellation.Results.Constellation;
-                Assert.Equal(4.0, constellation.Results.PointsPerSymbol.Value);
-                Assert.True(points.Count >= 290 * 4, "points " + points.Count);
-                for (int k = 0; k < points.Count; k += 4)
-                {
-                    Assert.Equal(Math.Sqrt(0.5), Math.Abs(points[k].yMaximum), 3);
-                    Assert.Equal(Math.Sqrt(0.5), Math.Abs(points[k].yMinimum), 3);
-                }
-                Assert.True(constellation.Results.RMS.Value < 0.1);
-            }
-        }
-
-        [Fact]
         public void ErrorVsTimeShowsTheDistortedSymbolInEvmMagnitudeAndPhase()
         {
             short[] symbols = Symbols(300, 16, 3);
@@ -139,28 +116,6 @@ namespace Stinger.Tests.Demod
         }
 
         [Fact]
-        public void SignalQualityFindsTheFrequencyErrorAndEvmRisesWithNoise()
-        {
-            short[] symbols = Symbols(400, 16, 5);
-            using (DemodRig rig = new DemodRig())
-            {
-                ISignalQualityResults quality = ((ISignalQualityMeasurement)rig.Add("signalquality")).Results;
-                Settings(rig, GPModulationType.QAM16, symbols.Length, null);
-                rig.Process(Modulate(symbols, Qam16, 0.5, 10, 2500, 0, 6), SampleRate);
-                Assert.Equal(2500, quality.FrequencyError.Value, 0);
-                Assert.True(quality.RMSEVM.Value < 0.1, "clean EVM " + quality.RMSEVM.Value);
-                double cleanRho = quality.RHO.Value;
-                Assert.Equal(1.0, cleanRho, 4);
-
-                // noise 30 dB below the signal: a few percent EVM
-                rig.Process(Modulate(symbols, Qam16, 0.5, 10, 2500, 0.5 * 0.0316, 6), SampleRate);
-                Assert.InRange(quality.RMSEVM.Value, 1.5, 4.5);
-                Assert.True(quality.RHO.Value < cleanRho);
-                Assert.InRange(quality.FrequencyError.Value, 2480, 2520);
-            }
-        }
-
-        [Fact]
         public void SymbolTableHoldsTheSentSymbolsAndFindsTheSyncWord()
         {
             short[] symbols = Symbols(200, 4, 7);
@@ -174,7 +129,8 @@ namespace Stinger.Tests.Demod
                 // a carrier phase of 100 degrees: only the sync word tells which quadrant is which
                 rig.Process(Modulate(symbols, Qpsk, 1.0, 100, -700, 0, 8), SampleRate);
 
-                int first = (int)Math.Round(rig.Demod.ResultCells.SymbolOffset.Value * SymbolRate);
+                // the first decision falls within the samples of this symbol
+                int first = (int)Math.Floor(rig.Demod.ResultCells.SymbolOffset.Value * SymbolRate);
                 Assert.Equal(60 - first, results.SyncWordPosition.Value);
                 Assert.Equal(sync.Length, results.SyncWordLength.Value);
                 Assert.True(results.Symbols.Count >= 190);

@@ -157,13 +157,11 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 				if (value != m_running)
 				{
 					m_running = value;
-					if (!m_running)
-					{
-						// Clearing Run is a graceful stop: the current data is acknowledged and
-						// not aborted.
-						m_stop = true;
-						m_abort = false;
-					}
+					// Clearing Run is a graceful stop: the current data is acknowledged and not
+					// aborted. Setting it drops the stop requests made before it; one made after it
+					// is kept, and stops the run as soon as the machine has left the stopped state.
+					m_stop = !m_running;
+					m_abort = false;
 					ScheduleRerunStateMachine();
 				}
 			}
@@ -410,9 +408,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 		private void OnExitStoppedState()
 		{
-			m_stop = false;
-			m_abort = false;
-
 			MeasOnExitState((AnState)State.Stopped);
 		}
 

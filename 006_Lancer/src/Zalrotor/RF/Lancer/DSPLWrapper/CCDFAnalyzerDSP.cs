@@ -8,9 +8,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
     {
         /// <summary>
         /// Probabilities, in percent, of the six factory-selected points, in the order of
-        /// CCDFSixFactoryPointInPercent.
+        /// CCDFSixFactoryPointInPercent (the measurement's 10 % to 0.0001 % results).
         /// </summary>
-        private static readonly float[] s_sixFactoryPointsInPercent = { 1.0f, 0.1f, 0.01f, 0.001f, 0.0001f, 0.00001f };
+        private static readonly float[] s_sixFactoryPointsInPercent = { 10.0f, 1.0f, 0.1f, 0.01f, 0.001f, 0.0001f };
 
         /// <summary>
         /// Copies the last CCDF into results: average power and its probability, peak-to-average

@@ -1,8 +1,9 @@
 namespace Zalrotor.RF.Lancer.DSPLWrapper
 {
     /// <summary>
-    /// The six probabilities at which the CCDF is read out, from 1 % down to 0.00001 %; each value
-    /// is the index of its point in the results' factory-selected points.
+    /// The six probabilities at which the CCDF is read out, from 10 % down to 0.0001 % (the member
+    /// names count the decades below 100 %); each value is the index of its point in the results'
+    /// factory-selected points.
     /// </summary>
     public enum CCDFSixFactoryPointInPercent
     {
