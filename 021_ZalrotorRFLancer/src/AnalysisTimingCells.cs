@@ -52,7 +52,7 @@ namespace Zalrotor.RF.Lancer
             /// <summary>
             /// Returns the largest value among measurements that are not overviews and either are
             /// the primary or need a single acquisition. The spectrum measurement only counts in
-            /// Measurement mode or when no other non-overview measurement is present. Returns 0 for
+            /// Common mode or when no other non-overview measurement is present. Returns 0 for
             /// an empty list.
             /// </summary>
             private double GetMeasurementProperty(IMeasurementInternal spectrumMeasurement, IMeasurementInternal primaryMeasurement,
@@ -69,8 +69,8 @@ namespace Zalrotor.RF.Lancer
                 else
                 {
                     // This flag indicates if we need the Spectrum Measurement
-                    bool needOverviewMeas = (specanTimeMode == SpectrumAnalysisTimeMode.Measurement);
-                    // Outside Measurement mode, the spectrum measurement still counts when it is
+                    bool needOverviewMeas = (specanTimeMode == SpectrumAnalysisTimeMode.Common);
+                    // Outside Common mode, the spectrum measurement still counts when it is
                     // the only measurement being shown.
                     if (!needOverviewMeas)
                     {
@@ -319,7 +319,7 @@ namespace Zalrotor.RF.Lancer
             AddChild(m_spectrumLengthActual);
 
             m_spectrumMode = new EnumCell<SpectrumAnalysisTimeMode>(ISDB, "specanMode", 
-                SpectrumAnalysisTimeMode.Display, SpectrumAnalysisTimeMode.Display);
+                SpectrumAnalysisTimeMode.Independent, SpectrumAnalysisTimeMode.Independent);
             AddChild(m_spectrumMode);
 
             m_startReference = new EnumCell<TimingReference>(ISDB, "anStartRef", TimingReference.AcquisitionStart, TimingReference.AcquisitionStart);
@@ -999,12 +999,12 @@ namespace Zalrotor.RF.Lancer
 
         /// <summary>
         /// Recomputes the precharge as the largest minimum analysis offset of the measurements.
-        /// Measurement mode is passed so the spectrum measurement always counts here, whatever the
+        /// Common mode is passed so the spectrum measurement always counts here, whatever the
         /// display mode.
         /// </summary>
         private void SetMinimumAnalysisOffset()
         {
-            double newPreCharge = m_measurements.GetPrecharge(m_spectrumMeasurement, m_primaryMeasurement, SpectrumAnalysisTimeMode.Measurement);
+            double newPreCharge = m_measurements.GetPrecharge(m_spectrumMeasurement, m_primaryMeasurement, SpectrumAnalysisTimeMode.Common);
             using (ISDB.BeginImplicitTransaction())
             {
                 // Ranges are only recomputed when the precharge really changed and a record has
@@ -1070,11 +1070,11 @@ namespace Zalrotor.RF.Lancer
 
         /// <summary>
         /// Copies the spectrum measurement's length into the spectrum request only in auto, outside
-        /// Measurement mode and when a spectrum measurement is chosen.
+        /// Common mode and when a spectrum measurement is chosen.
         /// </summary>
         private void SetSpectrumRequestedAnalysisLength()
         {
-            if (m_spectrumLengthRequested.Auto && m_spectrumMode.Value != SpectrumAnalysisTimeMode.Measurement
+            if (m_spectrumLengthRequested.Auto && m_spectrumMode.Value != SpectrumAnalysisTimeMode.Common
                 && m_spectrumMeasurement != null)
             {
                 using (ISDB.BeginImplicitTransaction())
@@ -1207,10 +1207,10 @@ namespace Zalrotor.RF.Lancer
             double analysisAcqLength = ComputeAnalysisAcqLength();
             double specanAcqLen = 0.0;
 
-            // The spectrum length only widens the acquisition in Display mode, and then only if a
+            // The spectrum length only widens the acquisition in Independent mode, and then only if a
             // spectrum measurement shares the acquisition with a single-acquisition primary or is
             // itself the primary.
-            if (m_spectrumMode.Value == SpectrumAnalysisTimeMode.Display)
+            if (m_spectrumMode.Value == SpectrumAnalysisTimeMode.Independent)
             {
                 bool adjSpectrumLength = m_primaryMeasurement != null
                     && m_spectrumMeasurement != null

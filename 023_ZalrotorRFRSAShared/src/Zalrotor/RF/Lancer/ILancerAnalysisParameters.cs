@@ -134,10 +134,7 @@ namespace Zalrotor.RF.Lancer
         /// Common is 0 and therefore the default.
         /// </summary>
         Common,
-        Independent,
-        // Values that no member above stands for.
-        Measurement,
-        Display,
+        Independent
     }
     #endregion
     #region TimingReference
