@@ -233,6 +233,10 @@ namespace Stinger.Tests.HI
                     typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { EventArgs.Empty });
                 });
                 Assert.True(RunningSystem.WaitFor(() => running.System.Analyses.ActiveAnalysis == chain, 20), "analysis not active");
+                // Stopped, so that the played tone's spectrum does not replace the block put into trace 1.
+                IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(chain);
+                analysis.SystemParameters.Run.Value = false;
+                Assert.True(RunningSystem.WaitFor(() => !analysis.SystemParameters.Run.Value, 20), "analysis does not stop");
 
                 Exception failure = null;
                 window.Invoke((MethodInvoker)delegate

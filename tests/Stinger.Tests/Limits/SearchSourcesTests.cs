@@ -16,7 +16,7 @@ namespace Stinger.Tests.Limits
     [Collection("Scope")]
     public class SearchSourcesTests
     {
-        const double Tone = 101e6;
+        const double Tone = RunningSystem.Tone;
 
         /// <summary>
         /// Runs test on the running analysis, set to the frequency of the 0.1 V tone (-10 dBm) the
@@ -25,9 +25,6 @@ namespace Stinger.Tests.Limits
         static void OnTheTone(Action<IAnalysis> test)
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, Tone, 2000000);
-            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
-            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
             try
             {
                 using (RunningSystem running = new RunningSystem(persistFile))
@@ -41,9 +38,7 @@ namespace Stinger.Tests.Limits
             }
             finally
             {
-                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
                 File.Delete(persistFile);
-                File.Delete(toneFile);
             }
         }
 

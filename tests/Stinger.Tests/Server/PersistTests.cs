@@ -19,11 +19,6 @@ namespace Stinger.Tests.Server
         public void TheValuesAtExitAreTheValuesAtTheNextStart()
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            // The scope plays a tone: without a signal file it has no sampling rate, and the
-            // source's limits of CF and span collapse.
-            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, 101e6, 100000);
-            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
-            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
             try
             {
                 using (RunningSystem running = new RunningSystem(persistFile))
@@ -43,9 +38,7 @@ namespace Stinger.Tests.Server
             }
             finally
             {
-                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
                 File.Delete(persistFile);
-                File.Delete(toneFile);
             }
         }
     }

@@ -17,10 +17,6 @@ namespace Stinger.Tests.Start
         public void TheSystemComesUpWithOneChainWhoseCommonAnalysisRuns()
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            // The scope plays a tone: without a signal file it has no sampling rate to run on.
-            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 100e6, 21e6, 100000);
-            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
-            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
             try
             {
                 using (RunningSystem running = new RunningSystem(persistFile))
@@ -43,9 +39,7 @@ namespace Stinger.Tests.Start
             }
             finally
             {
-                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
                 File.Delete(persistFile);
-                File.Delete(toneFile);
             }
         }
     }
