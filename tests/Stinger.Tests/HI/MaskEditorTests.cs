@@ -233,10 +233,20 @@ namespace Stinger.Tests.HI
                     typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { EventArgs.Empty });
                 });
                 Assert.True(RunningSystem.WaitFor(() => running.System.Analyses.ActiveAnalysis == chain, 20), "analysis not active");
-                // Stopped, so that the played tone's spectrum does not replace the block put into trace 1.
-                IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(chain);
-                analysis.SystemParameters.Run.Value = false;
-                Assert.True(RunningSystem.WaitFor(() => !analysis.SystemParameters.Run.Value, 20), "analysis does not stop");
+                // Stopped, so that the played tone's spectrum does not replace the block put into
+                // trace 1: a result still in flight may yet come, so the block goes in once trace 1 is quiet.
+                IProvideMaskReferenceWaveforms spectrum =
+                    (IProvideMaskReferenceWaveforms)running.System.Analyses.GetMeasurement(chain, "specan");
+                IWaveformResult trace1 = Array.Find(spectrum.Waveforms, w => w.Parameters.Trace == TraceSelection.Trace1);
+                int changes = 0, seen;
+                trace1.ValueChanged += delegate { changes++; };
+                running.System.Analyses.GetAnalysisInstance(chain).SystemParameters.Run.Value = false;
+                do
+                {
+                    seen = changes;
+                    System.Threading.Thread.Sleep(1500);
+                }
+                while (seen != changes);
 
                 Exception failure = null;
                 window.Invoke((MethodInvoker)delegate
@@ -246,9 +256,6 @@ namespace Stinger.Tests.HI
                         ILancerAnalysisParameters parameters = window.GetAnalysisParameters();
                         double center = parameters.MeasurementFrequency.Value;
                         // Trace 1 of the spectrum measurement, shown in the window, holds the block.
-                        IProvideMaskReferenceWaveforms spectrum =
-                            (IProvideMaskReferenceWaveforms)running.System.Analyses.GetMeasurement(chain, "specan");
-                        IWaveformResult trace1 = Array.Find(spectrum.Waveforms, w => w.Parameters.Trace == TraceSelection.Trace1);
                         Assert.Equal(SetVal.Accepted, ((WaveformCell)trace1).SetValue(Block(center), AcquisitionTimeSpan.InvalidTimeSpan));
 
                         InstrumentStateDatabase db = new InstrumentStateDatabase("maskEditor");
