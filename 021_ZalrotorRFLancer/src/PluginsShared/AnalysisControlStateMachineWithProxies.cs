@@ -222,9 +222,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             if (m_systemParameters != null)
             {
-                // Read in linear units although named dBm; the same value is written straight to
-                // the source.
-                double rfRefLvlDBm = m_systemParameters.RFReferenceLevel.GetValue(UnitsType.W);
+                // The source's reference level, and the link back from it, are in dBm.
+                double rfRefLvlDBm = m_systemParameters.RFReferenceLevel.GetValue(UnitsType.dBm);
                 double freq = m_systemParameters.MeasurementFrequency.Value;
 
                 if (m_rfSSProxyManager != null)

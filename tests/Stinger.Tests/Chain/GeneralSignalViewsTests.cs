@@ -221,10 +221,12 @@ namespace Stinger.Tests.Chain
                     Wait("frequency overview", () => (long)Read(frequencyOverview, "Results.AnalysisTimeRange.Range") > 0,
                         () => Read(frequencyOverview, "Results.AnalysisTimeRange.First") + ".." + Read(frequencyOverview, "Results.AnalysisTimeRange.Last"));
 
-                    // another setting: the tone is now 4 MHz below the center
+                    // another setting: the tone is now 4 MHz below the center, the reference level 7 dB lower
                     parameters.MeasurementFrequency.Value = 25e6;
                     parameters.MeasurementBandwidth.Value = 20e6;
+                    parameters.RFReferenceLevel.Value = -7;
                     Wait("spectrum at 25 MHz", () => SpectrumShowsTone(specan, 25e6, 20e6), () => Describe(specan, "Results.Trace1"));
+                    Assert.Equal(-7, parameters.RFReferenceLevel.Value);
                     Wait("frequency vs time at 25 MHz", () => Math.Abs(Scalar(frequency, "Results.Max") + 4e6) < 20e3,
                         () => Describe(frequency, "Results.ResultTrace"));
 
