@@ -20,6 +20,12 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		private const int StartTimeoutMilliseconds = 30000;
 
+		/// <summary>
+		/// Held while a message loop's quit target is made: under Mono two threads that make
+		/// their forms at once, as the system's threads do when it shuts down, can deadlock.
+		/// </summary>
+		public static readonly object QuitTargetLock = new object();
+
 		private Thread m_thread;
 		private ClientContext m_context;
 		private ManualResetEvent m_started = new ManualResetEvent(false);
@@ -212,9 +218,12 @@ namespace Zalrotor.RF.RSA.Shared
 			{
 				// Mono posts the quit to the loop's main form, and without one to the first
 				// thread that made a window, so the loop gets a form of this thread.
-				Form quitTarget = new Form();
-				IntPtr handle = quitTarget.Handle;
-				m_loopContext.MainForm = quitTarget;
+				lock (QuitTargetLock)
+				{
+					Form quitTarget = new Form();
+					IntPtr handle = quitTarget.Handle;
+					m_loopContext.MainForm = quitTarget;
+				}
 				Application.ExitThread();
 			}
 		}

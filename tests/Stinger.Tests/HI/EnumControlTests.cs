@@ -12,6 +12,8 @@ namespace Stinger.Tests.HI
         [Fact]
         public void ListShowsTheRangeAndTheChoiceSetsTheParameter()
         {
+            // As on the program's GUI threads: the control's notices go to this thread's client.
+            ClientContext.Initialize();
             InstrumentStateDatabase db = new InstrumentStateDatabase("enumControl");
             db.Initialize();
             EnumCell<MarkerMode> cell = new EnumCell<MarkerMode>(db, "mode", MarkerMode.Absolute, MarkerMode.Absolute);

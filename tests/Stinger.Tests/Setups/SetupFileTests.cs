@@ -92,6 +92,12 @@ namespace Stinger.Tests.Setups
                     LancerSystem system = running.System;
                     Assert.NotEqual(saved, system.AnalysisChains.ActiveAnalysis);
                     Set(system, 77e6, 1e6, 10e3);
+                    // As a user, who sees the spectrum at those values before recalling.
+                    Assert.True(RunningSystem.WaitFor(delegate
+                    {
+                        IWaveform trace = SpectrumTrace(system);
+                        return trace != null && Math.Abs(trace[0].x + trace[trace.Count - 1].x - 2 * 77e6) < 1e5;
+                    }, 60), "not at 77 MHz: " + State(system));
                     system.Restore(setup, MenuSetup, system.AnalysisChains.ActiveAnalysis);
                     Assert.Equal("123400000 20000000 100000", Values(system));
                 }
