@@ -71,6 +71,9 @@ namespace Stinger.Tests.Remote
                 Thread.Sleep(500);
                 RemoteService.Started("server");
                 Assert.Equal(RemotePIClient.ClientState.Connected, client.WaitWhile(RemotePIClient.ClientState.Waiting));
+                // The system looks for a client's shutdown signal every half second (ShutdownSequencer.Wait);
+                // one that leaves before it has been found is waited for a minute.
+                Thread.Sleep(2000);
                 Assert.True(client.Stop());
                 // The system serves its clients: the last one to leave shuts it down.
                 Assert.True(served.Stopped(60000));
