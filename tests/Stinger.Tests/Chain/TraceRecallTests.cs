@@ -117,8 +117,12 @@ namespace Stinger.Tests.Chain
                     IMeasurementMarkerParameter delta = markers.GetMarker(1).GetMeasurementMarker("specan");
                     reference.TraceConnection = TraceSelection.Trace2;
                     delta.TraceConnection = TraceSelection.Trace2;
-                    reference.SetXValues(SearchMode.Peak);
-                    Assert.Equal(Tone, reference.X[MarkerX.Frequency].XValue, 200e3);
+                    // As a user who presses Peak once the marker shows on trace 2.
+                    Assert.True(RunningSystem.WaitFor(delegate
+                    {
+                        reference.SetXValues(SearchMode.Peak);
+                        return Math.Abs(reference.X[MarkerX.Frequency].XValue - Tone) < 200e3;
+                    }, 10), "the reference marker's peak is at " + reference.X[MarkerX.Frequency].XValue);
                     Assert.InRange(reference.YValue, -11, -9);
                     delta.X[MarkerX.Frequency].SetValue(Tone + 20e6);
                     Assert.Equal(20e6, delta.X[MarkerX.Frequency].DeltaXValue, 200e3);
