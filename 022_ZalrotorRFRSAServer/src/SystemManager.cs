@@ -178,15 +178,7 @@ namespace Zalrotor.RF.RSA.Server
 
 		private void ExitLoop()
 		{
-			// Mono posts the quit to the loop's main form, and without one to the first
-			// thread that made a window, so the loop gets a form of this thread.
-			lock (ThreadStateMachine.QuitTargetLock)
-			{
-				Form quitTarget = new Form();
-				IntPtr handle = quitTarget.Handle;
-				m_loopContext.MainForm = quitTarget;
-			}
-			Application.ExitThread();
+			ThreadStateMachine.ExitMessageLoop(m_loopContext);
 		}
 
 		private delegate void ShutdownHandler();

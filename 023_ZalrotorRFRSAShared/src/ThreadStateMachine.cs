@@ -20,11 +20,7 @@ namespace Zalrotor.RF.RSA.Shared
 		/// </summary>
 		private const int StartTimeoutMilliseconds = 30000;
 
-		/// <summary>
-		/// Held while a message loop's quit target is made: under Mono two threads that make
-		/// their forms at once, as the system's threads do when it shuts down, can deadlock.
-		/// </summary>
-		public static readonly object QuitTargetLock = new object();
+		private static readonly object s_quitTargetLock = new object();
 
 		private Thread m_thread;
 		private ClientContext m_context;
@@ -216,16 +212,25 @@ namespace Zalrotor.RF.RSA.Shared
 			}
 			finally
 			{
-				// Mono posts the quit to the loop's main form, and without one to the first
-				// thread that made a window, so the loop gets a form of this thread.
-				lock (QuitTargetLock)
-				{
-					Form quitTarget = new Form();
-					IntPtr handle = quitTarget.Handle;
-					m_loopContext.MainForm = quitTarget;
-				}
-				Application.ExitThread();
+				ExitMessageLoop(m_loopContext);
 			}
+		}
+
+		/// <summary>
+		/// Ends the calling thread's message loop, run with loopContext. Mono posts the quit to
+		/// the loop's main form, and without one to the first thread that made a window, so the
+		/// loop gets a form of this thread. Under Mono two threads that make their forms at once,
+		/// as the system's threads do when it shuts down, can deadlock: they make them one at a time.
+		/// </summary>
+		public static void ExitMessageLoop(ApplicationContext loopContext)
+		{
+			lock (s_quitTargetLock)
+			{
+				Form quitTarget = new Form();
+				IntPtr handle = quitTarget.Handle;
+				loopContext.MainForm = quitTarget;
+			}
+			Application.ExitThread();
 		}
 	}
 }

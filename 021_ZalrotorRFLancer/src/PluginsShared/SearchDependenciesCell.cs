@@ -573,16 +573,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void OnExit( object sender, EventArgs e )
         {
-            // ExitThread ends only this thread's message loop, which lets ThreadProc unsubscribe
-            // and run CloseThread. Mono posts the quit to the loop's main form, and without one
-            // to the first thread that made a window, so the loop gets a form of this thread.
-            lock (ThreadStateMachine.QuitTargetLock)
-            {
-                Form quitTarget = new Form();
-                IntPtr handle = quitTarget.Handle;
-                m_loopContext.MainForm = quitTarget;
-            }
-            Application.ExitThread();
+            // Ends only this thread's message loop, which lets ThreadProc unsubscribe and run
+            // CloseThread.
+            ThreadStateMachine.ExitMessageLoop(m_loopContext);
         }
 
         /// <summary>

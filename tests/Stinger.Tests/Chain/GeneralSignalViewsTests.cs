@@ -46,7 +46,7 @@ namespace Stinger.Tests.Chain
         /// plug-in folder, apart from the copy this test assembly references, so their own
         /// interfaces are read by name; what they give is of the core's types.
         /// </summary>
-        static object Read(object o, string path)
+        internal static object Read(object o, string path)
         {
             foreach (string name in path.Split('.'))
             {
@@ -64,7 +64,7 @@ namespace Stinger.Tests.Chain
             return o;
         }
 
-        static object Call(object o, string method, params object[] args)
+        internal static object Call(object o, string method, params object[] args)
         {
             return o.GetType().GetMethod(method).Invoke(o, args);
         }

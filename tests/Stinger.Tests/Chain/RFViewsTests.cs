@@ -7,6 +7,7 @@ using Stinger.Tests.Start;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.Shared;
+using static Stinger.Tests.Chain.GeneralSignalViewsTests;
 
 namespace Stinger.Tests.Chain
 {
@@ -108,28 +109,6 @@ namespace Stinger.Tests.Chain
             {
                 return e.Message;
             }
-        }
-
-        /// <summary>
-        /// A property path of a measurement or its settings. The plug-in manager loads the plug-ins
-        /// from their folder, apart from the copies this test assembly references, so their own
-        /// interfaces are read by name; what they give is of the core's types.
-        /// </summary>
-        static object Read(object o, string path)
-        {
-            foreach (string name in path.Split('.'))
-            {
-                PropertyInfo property = new[] { o.GetType() }.Concat(o.GetType().GetInterfaces())
-                    .SelectMany(t => t.GetProperties()).FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
-                Assert.True(property != null, o.GetType().Name + " has no " + name);
-                o = property.GetValue(o, null);
-            }
-            return o;
-        }
-
-        static object Call(object o, string method, params object[] args)
-        {
-            return o.GetType().GetMethod(method).Invoke(o, args);
         }
 
         static double Value(object o, string path)

@@ -1,11 +1,10 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using Stinger.Tests.Start;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.Shared;
+using static Stinger.Tests.Chain.GeneralSignalViewsTests;
 
 namespace Stinger.Tests.Chain
 {
@@ -17,27 +16,6 @@ namespace Stinger.Tests.Chain
     public class TraceRecallTests
     {
         const double Tone = 101e6;
-
-        /// <summary>
-        /// A property path of the spectrum measurement, read by name: the plug-in manager loads
-        /// the measurements from the plug-in folder, apart from the copy this assembly references.
-        /// </summary>
-        static object Read(object o, string path)
-        {
-            foreach (string name in path.Split('.'))
-            {
-                PropertyInfo property = null;
-                foreach (Type type in new[] { o.GetType() }.Concat(o.GetType().GetInterfaces()))
-                {
-                    property = type.GetProperties().FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
-                    if (property != null)
-                        break;
-                }
-                Assert.True(property != null, o.GetType().Name + " has no " + name);
-                o = property.GetValue(o, null);
-            }
-            return o;
-        }
 
         static WaveformPoint[] Points(IWaveformResult trace)
         {

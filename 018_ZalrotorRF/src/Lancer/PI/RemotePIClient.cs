@@ -106,16 +106,8 @@ namespace Zalrotor.RF.Lancer.PI
 
 		private void ExitClientLoop()
 		{
-			// ExitThread ends only the client thread's message loop. Mono posts the quit to the
-			// loop's main form, and without one to the first thread that made a window, so the
-			// loop gets a form of this thread.
-			lock (ThreadStateMachine.QuitTargetLock)
-			{
-				Form quitTarget = new Form();
-				IntPtr handle = quitTarget.Handle;
-				m_loopContext.MainForm = quitTarget;
-			}
-			Application.ExitThread();
+			// Ends only the client thread's message loop.
+			ThreadStateMachine.ExitMessageLoop(m_loopContext);
 		}
 
 		#region State Management

@@ -133,16 +133,8 @@ namespace Zalrotor.RF.Lancer.RTL
 
         private void TimeToShutdown()
         {
-            // ExitThread ends only this thread's message loop, which lets ClientThread fall
-            // through to cleanup. Mono posts the quit to the loop's main form, and without one
-            // to the first thread that made a window, so the loop gets a form of this thread.
-            lock (ThreadStateMachine.QuitTargetLock)
-            {
-                Form quitTarget = new Form();
-                IntPtr handle = quitTarget.Handle;
-                m_loopContext.MainForm = quitTarget;
-            }
-            Application.ExitThread();
+            // Ends only this thread's message loop, which lets ClientThread fall through to cleanup.
+            ThreadStateMachine.ExitMessageLoop(m_loopContext);
         }
 
         private void ConnectNotificationHandler()
