@@ -1,8 +1,8 @@
 // Stand-in for the maker's native DSP library (DspLibrary / DSPL): the CCDF engine. The IQ is
-// low-pass filtered to the measurement bandwidth (when narrower than the span), the filter's
-// charge samples are dropped, and each sample's power goes into a histogram of 0.01 dB bins that
-// accumulates until reset. The curve is the percentage of samples whose power lies more than x dB
-// above the average power.
+// band-limited to +-bandwidth/2 at the sample rate given (when the bandwidth is below it), the
+// filter's charge samples are dropped, and each sample's power goes into a histogram of 0.01 dB bins
+// that accumulates until reset. The curve is the percentage of samples whose power lies at least
+// x dB above the average power, from 0 dB up to the peak-to-average ratio, where it ends at 0 %.
 using System;
 using System.Numerics;
 
@@ -88,8 +88,8 @@ internal class CcdfEngine
         {
             throw new DspLibrary.Error(DspLibrary.ErrorInputParameters, "CCDF bandwidth out of range");
         }
-        // a measurement bandwidth narrower than the acquired span is cut out by a low-pass filter
-        m_filter = bandwidth < span * 0.99 ? DspMath.LowPass(bandwidth / 2, bandwidth * 0.1, sampleRate) : null;
+        // the measurement bandwidth is cut out of what the sample rate holds by a low-pass filter
+        m_filter = bandwidth < sampleRate ? DspMath.LowPass(bandwidth / 2, bandwidth * 0.1, sampleRate) : null;
         Reset();
         return m_filter == null ? 0 : m_filter.Length - 1;
     }
@@ -157,10 +157,10 @@ internal class CcdfEngine
         double peakToAverage = 10.0 * Math.Log10(m_peakWatts / average);
         int first = Bin(averagedBm);
 
-        // counts above each bin, from the top down
-        int points = (int)Math.Floor(peakToAverage / BinWidthdB) + 2;
-        DspLibrary.VecReal32_Zero(xData, points);
-        DspLibrary.VecReal32_Zero(yData, points);
+        // counts in and above each bin, from the top down
+        int points = Math.Max(1, (int)Math.Ceiling(peakToAverage / BinWidthdB));
+        DspLibrary.VecReal32_Zero(xData, points + 1);
+        DspLibrary.VecReal32_Zero(yData, points + 1);
         long above = 0;
         long[] aboveBin = new long[m_histogram.Length + 1];
         for (int b = m_histogram.Length - 1; b >= 0; b--)
@@ -170,13 +170,16 @@ internal class CcdfEngine
         }
         for (int i = 0; i < points; i++)
         {
-            int b = first + i + 1;
+            int b = first + i;
             long n = b < aboveBin.Length ? aboveBin[b] : 0;
             xData->m_data[i] = (float)(i * BinWidthdB);
             yData->m_data[i] = (float)(100.0 * n / m_count);
         }
+        // no sample lies above the peak
+        xData->m_data[points] = (float)peakToAverage;
+        yData->m_data[points] = 0;
         results->AveragePower = (float)averagedBm;
-        results->AveragePowerProbability = (float)(100.0 * aboveBin[first + 1] / m_count);
+        results->AveragePowerProbability = yData->m_data[0];
         results->PeakToAverageRatio = (float)peakToAverage;
     }
 }

@@ -19,6 +19,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         private GraticuleRenderer rendererGraticule = new GraticuleRenderer();
         private StatusRenderer rendererStatus = new StatusRenderer();
 
+        private IsdbNotifyHelper helper = new IsdbNotifyHelper();
+        private IACPRParameters parameters;
+
         public ACPRPlot()
         {
             InitializeComponent();
@@ -38,6 +41,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
                 {
                     components.Dispose();
                 }
+                helper.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -54,6 +58,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         {
             set
             {
+                parameters = value;
                 rendererGraticule.GraphParameters = value.Graph;
                 GraphParameters = value.Graph;
                 rendererChannels.Parameters = value;
@@ -63,6 +68,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 
                 VerticalWindow = value.VerticalAxisWindow;
                 HorizontalWindow = value.HorizontalAxisWindow;
+
+                helper.Add(value.FrequencyOffset, "ValueChanged", FrequencyAxis_ValueChanged, true);
+                helper.Add(value.FrequencyScale, "ValueChanged", FrequencyAxis_ValueChanged, true);
+                helper.Add(value.TopOfGraph, "ValueChanged", VerticalAxis_ValueChanged, true);
+                helper.Add(value.BottomOfGraph, "ValueChanged", VerticalAxis_ValueChanged, true);
+                helper.Initialize();
             }
         }
 
@@ -95,5 +106,26 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
         {
             get { return MarkerX.Frequency; }
         }
+
+        #region Notification Handlers
+        /// <summary>
+        /// The frequency axis is the scale centred on the offset.
+        /// </summary>
+        private void FrequencyAxis_ValueChanged(object sender, EventArgs e)
+        {
+            XMin = parameters.FrequencyOffset.Value - parameters.FrequencyScale.Value / 2;
+            XMax = parameters.FrequencyOffset.Value + parameters.FrequencyScale.Value / 2;
+            UpdateTransform();
+            Invalidate();
+        }
+
+        private void VerticalAxis_ValueChanged(object sender, EventArgs e)
+        {
+            YMax = parameters.TopOfGraph.Value;
+            YMin = parameters.BottomOfGraph.Value;
+            UpdateTransform();
+            Invalidate();
+        }
+        #endregion
     }
 }

@@ -123,7 +123,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             this.tecDBPerDiv.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((System.Byte)(0)));
             this.tecDBPerDiv.KnobIcon = true;
             this.tecDBPerDiv.LabelText = "dB/div:";
-            this.tecDBPerDiv.Location = new System.Drawing.Point(0, 224);
+            this.tecDBPerDiv.Location = new System.Drawing.Point(0, 204);
             this.tecDBPerDiv.Name = "tecDBPerDiv";
             this.tecDBPerDiv.Size = new System.Drawing.Size(72, 38);
             this.tecDBPerDiv.TabIndex = 1;

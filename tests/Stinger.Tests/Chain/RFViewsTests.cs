@@ -249,6 +249,24 @@ namespace Stinger.Tests.Chain
                     Math.Abs(Value(obw, "Results.OBW.LeftFrequency") - (Carrier - 0.528e6)) < 0.06e6 && Math.Abs(Value(obw, "Results.OBW.ReferencePower") + 10) < 0.5,
                     () => Value(obw, "Results.OBW.Bandwidth") + " from " + Value(obw, "Results.OBW.LeftFrequency") + ", " + Value(obw, "Results.OBW.ReferencePower") + " dBm");
 
+                // the ACPR view's plot takes its coordinate range from the measurement's scale: it
+                // holds the spectrum trace, at this setting and the next
+                Action plotHoldsTrace = delegate
+                {
+                    using (Zalrotor.RF.RSA.HI.Plot plot = (Zalrotor.RF.RSA.HI.Plot)Activator.CreateInstance(acpr.GetType().Assembly.GetType("Zalrotor.RF.Lancer.GPRFAnalysis.ACPR.ACPRPlot")))
+                    {
+                        plot.GetType().GetProperty("Parameters").SetValue(plot, Read(acpr, "Parameters"), null);
+                        plot.GetType().GetProperty("Results").SetValue(plot, Read(acpr, "Results"), null);
+                        IWaveform trace = ((IWaveformResult)Read(acpr, "Results.SpectrumTrace")).GetValue();
+                        double first, last;
+                        trace.GetXRange(out first, out last);
+                        double peak = Enumerable.Range(0, trace.Count).Max(k => trace[k].yMaximum);
+                        Assert.True(plot.XMin <= first + 1 && last - 1 <= plot.XMax && plot.YMin < peak && peak < plot.YMax,
+                            "plot " + plot.XMin + ".." + plot.XMax + " Hz, " + plot.YMin + ".." + plot.YMax + " dBm; trace " + first + ".." + last + " Hz, peak " + peak + " dBm");
+                    }
+                };
+                plotHoldsTrace();
+
                 // another setting: 1 MHz channels 1 MHz apart, averaged over 50 spectra (a few dozen
                 // symbols' spectrum scatters by some dB); 97.8 % of the carrier's power lies in the
                 // main channel, 1.1 % in each channel beside it
@@ -259,6 +277,7 @@ namespace Stinger.Tests.Chain
                 Wait("ACPR at 1 MHz", () => Math.Abs(Value(acpr, "Results.ReferencePower") + 10.1) < 0.5 &&
                     Math.Abs(power(acpr, "UA1") + 19.6) < 1 && Math.Abs(power(acpr, "LA1") + 19.6) < 1,
                     () => Value(acpr, "Results.ReferencePower") + " dBm, " + power(acpr, "LA1") + " / " + power(acpr, "UA1") + " dB");
+                plotHoldsTrace();
                 // a channel wider than the acquisition is refused: the bandwidth stops at what the
                 // acquisition holds
                 INumericParameter bandwidth = Setting(acpr, "Parameters.ChannelBandwidth");
@@ -268,6 +287,10 @@ namespace Stinger.Tests.Chain
 
                 Setting(obw, "Parameters.PercentPower").Value = 150;
                 Assert.Equal(99.9, Setting(obw, "Parameters.PercentPower").Value);
+                // a 500 kHz measurement bandwidth holds the flat middle of the carrier's spectrum,
+                // 55 % of its power
+                Setting(ccdf, "Parameters.MeasurementBandwidth").Value = 0.5e6;
+                Wait("CCDF at 500 kHz", () => Math.Abs(Value(ccdf, "Results.AveragePower") - (-10 + dB(0.548))) < 0.4, () => Value(ccdf, "Results.AveragePower") + " dBm");
                 Setting(ccdf, "Parameters.MeasurementBandwidth").Value = -1;
                 Assert.InRange(Setting(ccdf, "Parameters.MeasurementBandwidth").Value, 1.0, 10e6);
                 Setting(ccdf, "Parameters.MeasurementBandwidth").Value = 10e6;

@@ -38,12 +38,12 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
             Helper.CopyFloat(m_vectorTwo, results.yData);
 
             // The curve falls as dB rises; each factory point is read between the two curve points
-            // whose probabilities enclose it.
+            // whose probabilities enclose it, else it is -999, the results' "no value".
             results.tabularResults.Count = s_sixFactoryPointsInPercent.Length;
             for (int p = 0; p < s_sixFactoryPointsInPercent.Length; p++)
             {
                 float percent = s_sixFactoryPointsInPercent[p];
-                float dB = Module1.NotANumber;
+                float dB = -999.0f;
                 for (int i = 1; i < results.yData.Count; i++)
                 {
                     float y0 = results.yData[i - 1], y1 = results.yData[i];
