@@ -32,6 +32,11 @@ namespace Zalrotor.RF.RSA.HI
 		private ApplyDelegate applyDelegate;
 
 		/// <summary>
+		/// The value of the cell being edited, shown again when the entry is refused.
+		/// </summary>
+		private object editedValue;
+
+		/// <summary>
 		/// Grid columns ahead of the values: segment number and limit.
 		/// </summary>
 		private const int valueColumnOffset = 2;
@@ -90,6 +95,8 @@ namespace Zalrotor.RF.RSA.HI
 			this.grid.RowHeadersVisible = false;
 			this.grid.Size = new System.Drawing.Size(360, 240);
 			this.grid.TabIndex = 1;
+			this.grid.CellBeginEdit += new System.Windows.Forms.DataGridViewCellCancelEventHandler(this.grid_CellBeginEdit);
+			this.grid.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.grid_CellEndEdit);
 			// 
 			// checkBoxAbsolute
 			// 
@@ -212,7 +219,8 @@ namespace Zalrotor.RF.RSA.HI
 
 		/// <summary>
 		/// The table as edited: the rows grouped into segments by segment number and limit, in
-		/// the order they first appear. Rows with a value that does not parse are left out.
+		/// the order they first appear. Null when a row has a value that does not parse or a segment
+		/// has fewer or more points than the table information allows: such a table is not applied.
 		/// </summary>
 		public Table Table
 		{
@@ -233,7 +241,7 @@ namespace Zalrotor.RF.RSA.HI
 					Triplet point;
 					if (!int.TryParse(CellText(row, 0), out number) || !ReadPoint(row, out point))
 					{
-						continue;
+						return null;
 					}
 					WhichLimit limit = (CellText(row, 1) == WhichLimit.Lower.ToString()) ? WhichLimit.Lower : WhichLimit.Upper;
 
@@ -253,6 +261,10 @@ namespace Zalrotor.RF.RSA.HI
 				ISegment[] result = new ISegment[segments.Count];
 				for (int i = 0; i < segments.Count; i++)
 				{
+					if (points[i].Count < metaData.MinNumberPoints || points[i].Count > metaData.MaxNumberPoints)
+					{
+						return null;
+					}
 					segments[i].Points = points[i].ToArray();
 					result[i] = segments[i];
 				}
@@ -353,6 +365,41 @@ namespace Zalrotor.RF.RSA.HI
 			return true;
 		}
 
+		private void grid_CellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
+		{
+			editedValue = grid[e.ColumnIndex, e.RowIndex].Value;
+		}
+
+		/// <summary>
+		/// Enters the typed entry: one that does not parse is refused and the cell shows its value
+		/// again; a value outside its column's range is limited to the range. The first column's
+		/// range is absolute or relative as the table is; the others are absolute.
+		/// </summary>
+		private void grid_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+		{
+			DataGridViewCell cell = grid[e.ColumnIndex, e.RowIndex];
+			int number;
+			double value;
+			if (e.ColumnIndex == 0 && !int.TryParse(CellText(cell.OwningRow, 0), out number))
+			{
+				cell.Value = editedValue;
+			}
+			else if (e.ColumnIndex >= valueColumnOffset)
+			{
+				if (!double.TryParse(CellText(cell.OwningRow, e.ColumnIndex), NumberStyles.Float, CultureInfo.CurrentCulture, out value))
+				{
+					cell.Value = editedValue;
+					return;
+				}
+				IValueInformation info = ValueInformation[e.ColumnIndex - valueColumnOffset];
+				if (info != null)
+				{
+					info.Absolute = (e.ColumnIndex > valueColumnOffset) || checkBoxAbsolute.Checked;
+					cell.Value = Math.Max(info.Minimum, Math.Min(info.Maximum, value)).ToString("G", CultureInfo.CurrentCulture);
+				}
+			}
+		}
+
 		#endregion
 
 		#region Buttons
@@ -371,9 +418,10 @@ namespace Zalrotor.RF.RSA.HI
 		private void buttonSave_Click(object sender, EventArgs e)
 		{
 			SaveFileDialog dlg = new SaveFileDialog();
-			if (dlg.ShowDialog(this) == DialogResult.OK)
+			Table table = Table;
+			if (table != null && dlg.ShowDialog(this) == DialogResult.OK)
 			{
-				saveDelegate(dlg.FileName, metaData, Table);
+				saveDelegate(dlg.FileName, metaData, table);
 			}
 		}
 
@@ -384,14 +432,23 @@ namespace Zalrotor.RF.RSA.HI
 
 		private void buttonApply_Click(object sender, EventArgs e)
 		{
-			applyDelegate(Table);
+			Table table = Table;
+			if (table != null)
+			{
+				applyDelegate(table);
+			}
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
+			Table table = Table;
+			if (table == null)
+			{
+				return;
+			}
 			if (applyDelegate != null)
 			{
-				applyDelegate(Table);
+				applyDelegate(table);
 			}
 			DialogResult = DialogResult.OK;
 		}

@@ -15,7 +15,7 @@ namespace Stinger.Tests.HI
     [Collection("Scope")]
     public class AnalysisWindowTests
     {
-        static AnalysisWindow FindWindow()
+        internal static AnalysisWindow FindWindow()
         {
             foreach (Form form in Application.OpenForms)
                 if (form is AnalysisWindow && form.Visible)
@@ -27,7 +27,7 @@ namespace Stinger.Tests.HI
         /// Clicks the Setup menu command on the window's thread and hands back the control panel
         /// it shows.
         /// </summary>
-        static T Open<T>(AnalysisWindow window, string command) where T : ControlPanel
+        internal static T Open<T>(AnalysisWindow window, string command) where T : ControlPanel
         {
             T panel = null;
             window.Invoke((MethodInvoker)delegate

@@ -1,9 +1,12 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Windows.Forms;
+using Stinger.Tests.HI;
 using Stinger.Tests.Start;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Stinger.Tests.Limits
@@ -66,7 +69,8 @@ namespace Stinger.Tests.Limits
         /// <summary>
         /// "Search for: is outside mask" on the spectrum's trace 1 with a mask relative to the
         /// measurement frequency: a limit line under the tone finds it (fail), one above it finds
-        /// nothing (pass).
+        /// nothing (pass). In "Edit limits...", a level typed as "abc" is refused in its cell and the
+        /// limit stays; levels typed as 0 dBm apply.
         /// </summary>
         [Fact]
         public void AMaskUnderTheToneFailsAndAMaskAboveItPasses()
@@ -84,9 +88,42 @@ namespace Stinger.Tests.Limits
                 ISearchContext match = search.CurrentSearch.LatestSearchResults[0].Matches[0];
                 Assert.InRange(Tone, match.Begin - 200e3, match.End + 200e3);
 
-                SetLimitLine(mask, 0);
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                ControlPanel panel = AnalysisWindowTests.Open<ControlPanel>(window, "Search");
+                window.BeginInvoke((MethodInvoker)delegate { ((Button)panel.Controls.Find("buttonEditLimits", true)[0]).PerformClick(); });
+                Form editor = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    foreach (Form form in Application.OpenForms)
+                        if (form.Text == "Mask Editor")
+                            editor = form;
+                    return editor != null;
+                }, 20), "no mask editor");
+                DataGridView grid = (DataGridView)editor.Controls.Find("grid", true)[0];
+                // Wide enough to show every column: under Mono a grid that scrolls may wait for ever.
+                window.Invoke((MethodInvoker)delegate { editor.Width += 100; TypeLevels(editor, grid, "abc"); });
+                Assert.Equal("-20", grid[3, 0].Value);
+                Assert.Equal(2, mask.GetUpperSegments(false)[0].Points.Count);
+                Assert.Single(search.CurrentSearch.LatestSearchResults);
+
+                window.Invoke((MethodInvoker)delegate { TypeLevels(editor, grid, "0", "0"); });
                 Assert.True(RunningSystem.WaitFor(() => search.CurrentSearch.LatestSearchResults.Length == 0, 30), "the tone under the mask is found");
+                window.Invoke((MethodInvoker)delegate { editor.CancelButton.PerformClick(); });
             });
+        }
+
+        /// <summary>Types the levels into the editor's rows, as a user does, and presses Apply.</summary>
+        static void TypeLevels(Form editor, DataGridView grid, params string[] levels)
+        {
+            for (int row = 0; row < levels.Length; row++)
+            {
+                grid.CurrentCell = grid[3, row];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = levels[row];
+                grid.EndEdit();
+            }
+            ((Button)editor.Controls.Find("buttonApply", true)[0]).PerformClick();
         }
 
         /// <summary>An upper limit line at level, 10 MHz either side of the measurement frequency.</summary>
