@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_phaseReference.InitIncrementProportion(IncrementPolicySet.SetType_Relative,.001m);
 			m_phaseReference.ProportionIncrementCell = AnalysisParameters.AnalysisTiming.LengthActual as NumericCell;
 			m_phaseReference.SetDisplayAttributes(new DisplayAttributes("PhaseRef", "Phase Reference", 
-				UnitsType.deg, MetricPrefix.None,RoundMode.Significant, 3));
+				UnitsType.s, MetricPrefix.Auto,RoundMode.Significant, 3));
 			// These two dependencies are what make UpdatePhaseReference run when the analysis
 			// window moves.
 			m_phaseReference.MakeDependentOn(AnalysisParameters.AnalysisTiming.LengthActual);
@@ -139,8 +139,8 @@ namespace Zalrotor.RF.Lancer.Measurements
 		{
 			// The range spans the analysis window in absolute time. For example, offset 2 and
 			// length 10 give a range of 2 to 12.
-			decimal rangeMin = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.deg);
-			decimal rangeMax = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.deg) + rangeMin;
+			decimal rangeMin = AnalysisParameters.AnalysisTiming.Offset.GetValueDecimal(UnitsType.s);
+			decimal rangeMax = AnalysisParameters.AnalysisTiming.LengthActual.GetValueDecimal(UnitsType.s) + rangeMin;
 
 			m_phaseReference.SetRangeDecimal(rangeMin, rangeMax);
 		}

@@ -9,7 +9,7 @@ namespace Zalrotor.RF.RSA.HI
 {
 	/// <summary>
 	/// The main window of an analysis chain: the measurement views of the chain, a menu, and a
-	/// control panel area on the right that shows one control panel at a time. The menu
+	/// control panel area at the foot that shows one control panel at a time. The menu
 	/// shortcuts are the keys the front panel sends (Ctrl+O open, Ctrl+S save, Ctrl+Q frequency,
 	/// Ctrl+L amplitude, Ctrl+M, Ctrl+N and Ctrl+W the measurement settings).
 	/// </summary>
@@ -217,9 +217,12 @@ namespace Zalrotor.RF.RSA.HI
 			// 
 			// panelControlPanels
 			// 
-			this.panelControlPanels.Dock = System.Windows.Forms.DockStyle.Right;
+			// The measurements' settings are strips of tabs 616 wide and 168 high, below the
+			// panel's name and above its buttons, so the area spans the window's foot with room
+			// for a tab's content drawn in a larger font.
+			this.panelControlPanels.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.panelControlPanels.Name = "panelControlPanels";
-			this.panelControlPanels.Size = new System.Drawing.Size(240, 546);
+			this.panelControlPanels.Size = new System.Drawing.Size(792, 300);
 			this.panelControlPanels.TabIndex = 1;
 			this.panelControlPanels.Visible = false;
 			// 

@@ -76,9 +76,14 @@ namespace Zalrotor.RF.RSA.Server
         Change19 = (1 << 23),
 
         /// <summary>
-        /// Bit 24 is the highest reason defined here.
+        /// Bit 24; Restored below takes bit 25.
         /// </summary>
         Incremented = (1 << 24),
+
+        /// <summary>
+        /// A value set while a setup is restored from an archive; it comes with ValueChanged.
+        /// </summary>
+        Restored = (1 << 25),
 
         // Names the callers use for a change of value.
         Value = ValueChanged,
@@ -115,7 +120,6 @@ namespace Zalrotor.RF.RSA.Server
         Acquisition = ValueChanged,
         Appeared = ValueChanged,
         Preset = ValueChanged,
-        Restored = ValueChanged,
         STATE_RECALLED = ValueChanged,
         ValueIncludesUnits = ValueChanged,
         ScaleManager = ValueChanged,
@@ -558,11 +562,12 @@ namespace Zalrotor.RF.RSA.Server
         }
 
         /// <summary>
-        /// True while the database restores (or defaults) a setup into its cells.
+        /// True while the database restores a setup into its cells from an archive; defaulting
+        /// (a preset, a new view) is not a setup restore.
         /// </summary>
         protected bool RestoringSetup
         {
-            get { return ISDB.RestoreInProgress != SaveSubset.None; }
+            get { return ISDB.RestoreInProgress != SaveSubset.None && !ISDB.Defaulting; }
         }
 
         /// <summary>
@@ -631,6 +636,12 @@ namespace Zalrotor.RF.RSA.Server
             if (!ISDB.RecordChanges)
             {
                 return;
+            }
+
+            // A value a setup restore sets is a restored value too.
+            if (RestoringSetup && (reason & ChangeReason.ValueChanged) != 0)
+            {
+                reason |= ChangeReason.Restored;
             }
 
             using (ISDB.BeginImplicitTransaction())

@@ -198,10 +198,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         void UpdateDoRestore(Cell _cell)
         {
-            // Only a restore of the filename cell can change the source here. An empty name falls
-            // back to Default. A non-empty name typed directly by the client while the source is
-            // File is turned into RestoreFromFile, so the file is loaded below.
-            if (this.ISDB.CellChangeReasonIncludes(this.m_sourceFilename, ChangeReason.Restored))
+            // A new filename, restored or typed by the client, can change the source here. An
+            // empty name falls back to the acquisition. A non-empty name typed directly by the
+            // client while the source is File is turned into RestoreFromFile, so the file is
+            // loaded below.
+            if (this.ISDB.CellChangeReasonIncludes(this.m_sourceFilename, ChangeReason.ValueChanged))
             {
                 if (this.m_sourceFilename.Value == string.Empty)
                 {
@@ -223,25 +224,28 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
 
             // forced restore of file into current trace. Since TraceContent cell manages the content then cell owning the content must ask Traces to do this.
-            if (this.ISDB.CellChangeReasonIncludes(_cell, ChangeReason.Restored) && 
-                (this.m_traceContent.Value == TraceDataSource.RestoreFromFile) && 
-                (this.m_sourceFilename.Value != string.Empty))
+            if (this.ISDB.CellChangeReasonIncludes(_cell, ChangeReason.ValueChanged) && 
+                (this.m_traceContent.Value == TraceDataSource.RestoreFromFile))
             {
-                // perform restore but since the data is coming from file the trace content stays Current.
-                DoTraceRestore();
-
-                // update trace content now that contents are from file.
-                this.m_traceContent.Value = TraceDataSource.File;
+                // update trace content now that contents are from file; without a file named, or
+                // with one that holds no trace, it stays with the acquisition.
+                if ((this.m_sourceFilename.Value != string.Empty) && DoTraceRestore())
+                    this.m_traceContent.Value = TraceDataSource.File;
+                else
+                    this.m_traceContent.Value = TraceDataSource.CurrentAcquisition;
             }
         }
 
-        void DoTraceRestore()
+        /// <summary>
+        /// True when the file held this trace's root and the trace was restored from it.
+        /// </summary>
+        bool DoTraceRestore()
         {
             // A file restore is keyed by the root's name, so without a root there is nothing to
             // match the archive against and the method does nothing.
             Cell root = FindRootAncestor();
             if (root == null)
-                return;
+                return false;
 
             // to bootstrap restoring made active and this will be restore when trace content gets set to restore.
             ISDB.BeginSubtransaction();
@@ -256,6 +260,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // don't write into the cells but cache the updates
             PersistDocument doc = null;
+            bool restored = false;
             try
             {
                 doc = new PersistDocument();
@@ -263,16 +268,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 {
                     FindSpec spec = new FindSpec(FindSpec.PathSeparator, root.Name);
                     // Only the Trace save subset is restored, starting at the root's path. Other
-                    // settings under the root keep their current values.
-                    this.m_cellArchive.RestoreCell(doc.Reader, root, spec, SaveSubset.Trace);
+                    // settings under the root keep their current values. The file holds the
+                    // system's cells before the analysis', each in a cells section of its own.
+                    while (!restored && doc.Reader.ReadToFollowing("Internal"))
+                        restored = this.m_cellArchive.RestoreCell(doc.Reader, root, spec, SaveSubset.Trace);
                 }
-                else
-                {
-                    // When the file fails to open, or opening throws, the TraceFileOpenFailed
-                    // error is fired and not thrown on. The caller still sets the source to File
-                    // afterwards.
+                // When the file fails to open, opening throws, or no section holds the trace, the
+                // TraceFileOpenFailed error is fired and not thrown on.
+                if (!restored)
                     new Error((Exception)null, InstrumentErrorCode.TraceFileOpenFailed).Fire();
-                }
             }
             catch (Exception ex)
             {
@@ -284,6 +288,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // throws, doc is still null here.
                 doc.Close();
             }
+            return restored;
         }
 
         #endregion

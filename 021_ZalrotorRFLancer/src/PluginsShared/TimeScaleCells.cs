@@ -72,8 +72,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         this.m_scaleCells.ScaleCell.InitializeAuto( true, true );
                         this.AddChild( this.m_scaleCells );
                         // Symbol units are only offered when units, symbol rate and offset result
-                        // were all supplied. Otherwise the axis stays fixed in nanoseconds with
-                        // three digits.
+                        // were all supplied. Otherwise the axis stays in seconds with three
+                        // digits, its prefix following the value as the symbol adaptor's does.
                         if ( this.m_unitsCell != null && this.m_symbolRateCell != null && this.m_timeOffsetCell != null )
                         {
                                 TimeDynamicUnitsCellAdaptor offsetAdaptor = new TimeDynamicUnitsCellAdaptor( this.ISDB, this.m_unitsCell,
@@ -90,9 +90,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                         else
                         {
                                 this.m_scaleCells.OffsetCell.SetDisplayAttributes( new RSA.Shared.DisplayAttributes( string.Empty,
-                                        "Offset", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.n, RSA.Shared.RoundMode.Significant, 3 ) );
+                                        "Offset", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.Auto, RSA.Shared.RoundMode.Significant, 3 ) );
                                 this.m_scaleCells.ScaleCell.SetDisplayAttributes( new RSA.Shared.DisplayAttributes( string.Empty,
-                                        "Scale", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.n, RSA.Shared.RoundMode.Significant, 3 ) );
+                                        "Scale", RSA.Shared.UnitsType.s, RSA.Shared.MetricPrefix.Auto, RSA.Shared.RoundMode.Significant, 3 ) );
                         }
                         // The axis window reads StartCell, ScaleCell and ResetScaleCell, so it
                         // must be created after m_scaleCells exists.

@@ -136,7 +136,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             decimal defaultOffset = m_constraint == OffsetMode.Mid
                 ? Clamp(0, m_minOffset, m_maxOffset) : Clamp(0, m_minBottom, m_maxBottom);
             m_cells = new OffsetScaleCells(ISDB, "vScaleCells", defaultScale, defaultOffset, m_constraint, m_numDigits);
-            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.None, RoundMode.Significant, 4);
+            m_cells.SetNumericDisplayAttributes(m_units, m_units, MetricPrefix.Auto, RoundMode.Significant, 4);
             m_cells.ScaleCell.SetRangeDecimal(m_minScale, m_maxScale);
             m_cells.BeginningOfGraphCell.SetRangeDecimal(m_minBottom, m_maxBottom);
             m_cells.EndOfGraphCell.SetRangeDecimal(Math.Min(m_minTop, m_maxTop), Math.Max(m_minTop, m_maxTop));

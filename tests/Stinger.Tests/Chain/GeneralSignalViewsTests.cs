@@ -190,6 +190,12 @@ namespace Stinger.Tests.Chain
                     Wait("frequency vs time", () => Trace(frequency, "Results.ResultTrace") != null &&
                         Math.Abs(Scalar(frequency, "Results.Max") - 1e6) < 20e3 && Math.Abs(Scalar(frequency, "Results.Min") - 1e6) < 20e3,
                         () => Describe(frequency, "Results.ResultTrace"));
+                    // a new view scales to its trace without Autoscale pressed
+                    INumericParameter top = (INumericParameter)Read(frequency, "Parameters.TopOfGraph");
+                    INumericParameter bottom = (INumericParameter)Read(frequency, "Parameters.BottomOfGraph");
+                    Wait("frequency vs time's scale holds its trace", () => bottom.Value <= Scalar(frequency, "Results.Max") &&
+                        top.Value >= Scalar(frequency, "Results.Min") && top.Value - bottom.Value < 1e6,
+                        () => bottom.Value + ".." + top.Value);
 
                     IMeasurement phase = measurement("phaseVsTime");
                     Wait("phase vs time", delegate

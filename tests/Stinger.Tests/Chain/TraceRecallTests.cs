@@ -120,5 +120,62 @@ namespace Stinger.Tests.Chain
                 File.Delete(toneFile);
             }
         }
+
+        /// <summary>
+        /// Trace 1 saved as "Save Trace As..." saves it and recalled into trace 2 as the Traces
+        /// tab's controls set trace 2's parameters: the file's name typed, then "Show recalled
+        /// trace" ticked. The name of a file that does not exist is refused: trace 2 stays with
+        /// the acquisition.
+        /// </summary>
+        [Fact]
+        public void ATraceRecalledAsTheTracesTabSetsTheTraceParametersHoldsTheSavedPoints()
+        {
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            string traceFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Specan");
+            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, Tone, 2000000);
+            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
+            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
+            try
+            {
+                using (RunningSystem running = new RunningSystem(persistFile))
+                {
+                    LancerSystem system = running.System;
+                    IAnalysis analysis = system.Analyses.GetAnalysisInstance(system.Analyses.InstantiatedAnalyses[0]);
+                    Assert.True(RunningSystem.WaitFor(() => analysis.SystemParameters.Run.Value, 60), "the analysis does not run");
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    parameters.MeasurementFrequency.Value = Tone;
+
+                    object spectrum = system.Analyses.GetMeasurement(analysis.ID, "specan");
+                    IWaveformResult trace1 = (IWaveformResult)Read(spectrum, "Results.Trace1");
+                    IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
+                    ISavableTraceParameters trace1Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace1");
+                    ISavableTraceParameters trace2Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
+                    Assert.True(RunningSystem.WaitFor(() => Points(trace1).Length > 0 && Points(trace1)[0].x < Tone - 50e6, 60), "trace 1 does not show the tone");
+
+                    trace1Parameters.FreezeInView.Value = true;
+                    WaveformPoint[] saved = Points(trace1);
+                    system.Save(traceFile, SaveSubset.SelectedTrace, system.Analyses.ActiveAnalysis);
+                    trace1Parameters.FreezeInView.Value = false;
+                    parameters.MeasurementFrequency.Value = 150e6;
+                    Assert.True(RunningSystem.WaitFor(() => Points(trace1)[0].x > saved[0].x + 40e6, 60), "trace 1 does not follow the frequency");
+
+                    trace2Parameters.SourceFilename.Value = traceFile + ".missing";
+                    trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
+                    Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
+
+                    trace2Parameters.SourceFilename.Value = traceFile;
+                    trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
+                    Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
+                    Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
+                File.Delete(persistFile);
+                File.Delete(traceFile);
+                File.Delete(toneFile);
+            }
+        }
     }
 }
