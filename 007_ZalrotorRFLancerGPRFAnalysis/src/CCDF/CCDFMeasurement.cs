@@ -90,13 +90,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
       m_anLengthForTotalTime = 20.0e-3;
       m_minimumAnalysisSample = 20;
 
-      // Create the output waveform objects
+      // Create the output waveform objects. Their Y holds the DSP's probabilities in percent
+      // (CCDFResultsBlk.yData); the result traces convert them to dB for the plot.
       m_waveform = new ExplicitXWaveform(0, false);
       m_waveform.XUnitsInternal = UnitsType.Percent;
-      m_waveform.YUnitsInternal = UnitsType.dB;
+      m_waveform.YUnitsInternal = UnitsType.Percent;
       m_waveformGaussian = new ExplicitXWaveform(0, false);
       m_waveformGaussian.XUnitsInternal = UnitsType.Percent;
-      m_waveformGaussian.YUnitsInternal = UnitsType.dB;
+      m_waveformGaussian.YUnitsInternal = UnitsType.Percent;
     }
 
     /// <summary>

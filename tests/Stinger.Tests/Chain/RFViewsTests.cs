@@ -135,14 +135,15 @@ namespace Stinger.Tests.Chain
             return measurement.GetType().Assembly.GetType(factory).GetMethod(method).Invoke(null, new object[] { analysis });
         }
 
-        /// <summary>dB above the average power where the curve of percent against dB falls to the percent.</summary>
+        /// <summary>dB above the average power where the curve (its probability in dB against dB) falls to the percent.</summary>
         static double At(IWaveformResult curve, double percent)
         {
+            double level = dB(percent / 100);
             for (int i = 1; i < curve.Count; i++)
             {
                 WaveformPoint a = curve[i - 1], b = curve[i];
-                if (a.yMaximum >= percent && b.yMaximum <= percent && a.yMaximum != b.yMaximum)
-                    return a.x + (b.x - a.x) * (a.yMaximum - percent) / (a.yMaximum - b.yMaximum);
+                if (a.yMaximum >= level && b.yMaximum <= level && a.yMaximum != b.yMaximum)
+                    return a.x + (b.x - a.x) * (a.yMaximum - level) / (a.yMaximum - b.yMaximum);
             }
             return double.NaN;
         }
@@ -243,6 +244,14 @@ namespace Stinger.Tests.Chain
                 // trace 3 is the CCDF of Gaussian noise
                 IWaveformResult gaussian = (IWaveformResult)Read(ccdf, "Results.Trace3");
                 Assert.Equal(dB(Math.Log(10)), At(gaussian, 10), 1);
+                // the CCDF plot's fixed range (0..20 dB, 100 % .. 0.0001 % as 0..-60 dB) holds the curve it draws
+                using (Zalrotor.RF.RSA.HI.Plot plot = (Zalrotor.RF.RSA.HI.Plot)Activator.CreateInstance(ccdf.GetType().Assembly.GetType("Zalrotor.RF.Lancer.GPRFAnalysis.CCDF.CCDFPlot")))
+                {
+                    plot.GetType().GetProperty("Parameters").SetValue(plot, Read(ccdf, "Parameters"), null);
+                    IWaveform curve = ((IWaveformResult)Read(ccdf, "Results.Trace1")).GetValue();
+                    Assert.True(Enumerable.Range(0, curve.Count).All(k => plot.XMin <= curve[k].x && curve[k].x <= plot.XMax && plot.YMin <= curve[k].yMaximum && curve[k].yMaximum <= plot.YMax),
+                        "plot " + plot.YMin + ".." + plot.YMax + "; curve " + Describe((IWaveformResult)Read(ccdf, "Results.Trace1")));
+                }
 
                 // 99 % of a raised-cosine spectrum (roll-off 0.35) lies within 1.055 times the symbol rate
                 Wait("OBW", () => Math.Abs(Value(obw, "Results.OBW.Bandwidth") - 1.055e6) < 0.08e6 &&
