@@ -1,5 +1,6 @@
 // Stand-in for the maker's native DSP library (DspLibrary / DSPL): the general purpose digital
-// demodulator behind 006's GPDemodulation. Plain textbook form: symbol timing by the smallest error
+// demodulator behind 006's GPDemodulation. Plain textbook form: the measurement filter on the
+// received record and the reference filter on the ideal symbols, symbol timing by the smallest error
 // over fractional offsets (band-limited interpolation between samples), carrier frequency by the
 // M-th power law (or the user's value), carrier phase by the M-th power, nearest-point symbol
 // decisions, then a least-squares fit of the complex gain and the origin (IQ) offset, refined by a
@@ -7,7 +8,12 @@
 // magnitude and phase error (per symbol and per result point), rho, MER, IQ imbalance, decoded
 // symbols (Gray labels, differential where the modulation is) and the sync word position.
 // Modulation codes are the library's: 0 QPSK, 1 8PSK, 2 D8PSK, 3 DQPSK, 4 pi/4 DQPSK, 5 BPSK,
-// 7..11 16/32/64/128/256QAM, 12 MSK. Filters other than the channel filter are not applied.
+// 7..11 16/32/64/128/256QAM, 12 MSK. Filter codes: 0 none, 1 root raised cosine, 2 raised cosine
+// (roll-off: the filter parameter), 3 Gaussian (BT: the filter parameter), 4 rectangular (one
+// symbol), 6 and 7 the IS-95 measurement filters, matched to the IS-95 transmit filter (taken as
+// flat to 590 kHz and a cosine down to 740 kHz at 1.2288 Mchip/s; it has no phase equalizer to
+// undo, so 7 is 6), 8 the IS-95 reference (transmit filter then matched filter, as RC is RRC twice),
+// 9 optimum: the filter matched to the reference, the root of its response (RRC for RC).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,8 +104,8 @@ public unsafe partial class DspLibrary
             {
                 return 0;
             }
-            // a shaping filter spans 8 symbols, half of it before the symbol
-            return (int)Math.Ceiling(4.0 / (samplingInterval * symbolRate));
+            // a shaping filter spans 16 symbols, half of it before the symbol
+            return (int)Math.Ceiling(8.0 / (samplingInterval * symbolRate));
         }
 
         public static int MaximumWindowLength(double samplingInterval, double symbolRate, int minimumStart)
@@ -130,6 +136,9 @@ internal unsafe class GPDemodEngine
 {
     public volatile bool Aborted;
     private DspLibrary.GPDemodSetup m_setup;
+    private double[] m_reference;       // the reference filter's impulse response, null for none
+    private int m_grid;                 // its points per symbol
+    private const int ReferenceSpan = 16;   // symbols it spans
     private Complex[] m_lastIq = new Complex[0];
 
     /// <summary>The constellation of a modulation: its points (RMS 1, MSK on the axes), labels and symmetry.</summary>
@@ -314,7 +323,39 @@ internal unsafe class GPDemodEngine
         public Complex Origin;
         public int[] Index;
         public Complex[] Derotated;     // symbols with the frequency error removed
+        public Complex[] Ideal;         // the decided points through the reference filter
         public double ErrorPower;
+    }
+
+    private void SetIdeal(Constellation c, Fit f)
+    {
+        f.Ideal = new Complex[f.Index.Length];
+        for (int k = 0; k < f.Ideal.Length; k++)
+        {
+            f.Ideal[k] = Ideal(c, f.Index, k);
+        }
+    }
+
+    /// <summary>The ideal signal t symbols from the first: the decided points through the reference
+    /// filter, or, with none, the points joined by straight lines.</summary>
+    private Complex Ideal(Constellation c, int[] index, double t)
+    {
+        int k = Math.Min(index.Length - 1, (int)Math.Floor(t));
+        if (m_reference == null)
+        {
+            double frac = t - k;
+            return k + 1 < index.Length ? c.Points[index[k]] * (1 - frac) + c.Points[index[k + 1]] * frac : c.Points[index[k]];
+        }
+        Complex sum = Complex.Zero;
+        for (int m = Math.Max(0, k - ReferenceSpan / 2); m <= Math.Min(index.Length - 1, k + ReferenceSpan / 2); m++)
+        {
+            int i = m_reference.Length / 2 + (int)Math.Round((t - m) * m_grid);
+            if (i >= 0 && i < m_reference.Length)
+            {
+                sum += c.Points[index[m]] * m_reference[i];
+            }
+        }
+        return sum;
     }
 
     private static Complex Rotation(double frequency, double t)
@@ -387,14 +428,15 @@ internal unsafe class GPDemodEngine
             {
                 f.Index[k] = Nearest(c, f.Gain == Complex.Zero ? Complex.Zero : (f.Derotated[k] - f.Origin) / f.Gain);
             }
-            SolveGainAndOrigin(c, f);
+            SetIdeal(c, f);
+            SolveGainAndOrigin(f);
             if (m_setup.FrequencyErrorMode != 1 && pass < 2)
             {
                 // the residual phase grows linearly with a remaining frequency error
                 double sumK = 0, sumP = 0, sumKK = 0, sumKP = 0;
                 for (int k = 0; k < n; k++)
                 {
-                    Complex r = (f.Derotated[k] - f.Origin) * Complex.Conjugate(f.Gain * c.Points[f.Index[k]]);
+                    Complex r = (f.Derotated[k] - f.Origin) * Complex.Conjugate(f.Gain * f.Ideal[k]);
                     double phase = Math.Atan2(r.Imaginary, r.Real);
                     sumK += k;
                     sumP += phase;
@@ -412,14 +454,14 @@ internal unsafe class GPDemodEngine
     }
 
     /// <summary>Least squares of derotated = gain·ideal + origin.</summary>
-    private static void SolveGainAndOrigin(Constellation c, Fit f)
+    private static void SolveGainAndOrigin(Fit f)
     {
         int n = f.Derotated.Length;
         Complex a = Complex.Zero, r = Complex.Zero, x = Complex.Zero;
         double p = 0;
         for (int k = 0; k < n; k++)
         {
-            Complex ideal = c.Points[f.Index[k]];
+            Complex ideal = f.Ideal[k];
             a += ideal;
             p += ideal.Magnitude * ideal.Magnitude;
             r += f.Derotated[k];
@@ -439,7 +481,7 @@ internal unsafe class GPDemodEngine
         f.ErrorPower = 0;
         for (int k = 0; k < n; k++)
         {
-            f.ErrorPower += (f.Derotated[k] - f.Origin - f.Gain * c.Points[f.Index[k]]).Magnitude;
+            f.ErrorPower += (f.Derotated[k] - f.Origin - f.Gain * f.Ideal[k]).Magnitude;
         }
     }
 
@@ -488,16 +530,25 @@ internal unsafe class GPDemodEngine
         int start = Math.Max(0, Math.Min(setup.AnalysisStart, iq.Length));
         int length = Math.Min(setup.AnalysisLength > 0 ? setup.AnalysisLength : iq.Length - start, iq.Length - start);
 
-        Complex[] x = new Complex[length];
-        for (int i = 0; i < length; i++)
+        // the filters on the whole record, so that the samples around the analysis window settle
+        // them, and the symbols near its edges are read between samples on both sides
+        Complex[] all = new Complex[iq.Length];
+        for (int i = 0; i < iq.Length; i++)
         {
-            Complex v = iq[start + i];
-            x[i] = setup.SwapIQ != 0 ? new Complex(v.Imaginary, v.Real) : v;
+            all[i] = setup.SwapIQ != 0 ? new Complex(iq[i].Imaginary, iq[i].Real) : iq[i];
+        }
+        if (setup.MeasurementFilter != 0)
+        {
+            all = Filter(all, setup.MeasurementFilter, setup.FilterParameter, setup.ReferenceFilter, sps);
         }
         if (setup.ChannelFilter != 0 && setup.ChannelBandwidth > 0 && setup.ChannelBandwidth * setup.SamplingInterval < 1.0)
         {
-            x = LowPass(x, setup.ChannelBandwidth, setup.SamplingInterval);
+            all = LowPass(all, setup.ChannelBandwidth, setup.SamplingInterval);
         }
+        Complex[] x = new Complex[length];
+        Array.Copy(all, start, x, 0, length);
+        m_grid = 32 * Math.Max(1, setup.PointsPerSymbol);
+        m_reference = setup.ReferenceFilter == 0 ? null : Impulse(setup.ReferenceFilter, setup.FilterParameter, m_grid);
 
         // burst detection: the analysis starts where the power first rises above the threshold
         int burstStart = 0;
@@ -551,7 +602,7 @@ internal unsafe class GPDemodEngine
             Complex[] s = new Complex[symbols];
             for (int k = 0; k < symbols; k++)
             {
-                s[k] = Sample(x, tau + k * sps);
+                s[k] = Sample(all, start + tau + k * sps);
             }
             Fit f = FitSymbols(c, s, symbolTime);
             if (best == null || f.ErrorPower < best.ErrorPower - 1e-9 * Math.Max(1e-30, best.ErrorPower))
@@ -587,16 +638,17 @@ internal unsafe class GPDemodEngine
                     syncAngle = 360.0 * q / c.Rotations;
                     best.Index = rotated;
                     decoded = candidate;
-                    SolveGainAndOrigin(c, best);
+                    SetIdeal(c, best);
+                    SolveGainAndOrigin(best);
                 }
             }
         }
 
-        WriteResults(c, best, x, bestTau, sps, symbols, decoded, syncPosition, syncAngle, start, results);
+        WriteResults(c, best, all, start + bestTau, sps, symbols, decoded, syncPosition, syncAngle, results);
         return DspLibrary.GPDemodSuccess;
     }
 
-    private void WriteResults(Constellation c, Fit f, Complex[] x, double tau, double sps, int symbols, short[] decoded, int syncPosition, double syncAngle, int start, DspLibrary.GPDemodResults* r)
+    private void WriteResults(Constellation c, Fit f, Complex[] x, double tau, double sps, int symbols, short[] decoded, int syncPosition, double syncAngle, DspLibrary.GPDemodResults* r)
     {
         double symbolTime = 1.0 / m_setup.SymbolRate;
         Complex unitGain = f.Gain / f.Gain.Magnitude;
@@ -616,7 +668,7 @@ internal unsafe class GPDemodEngine
         double gI = 0, gQ = 0, refI = 0, refQ = 0, crossQ = 0;
         for (int k = 0; k < symbols; k++)
         {
-            Complex ideal = c.Points[f.Index[k]];
+            Complex ideal = f.Ideal[k];
             Complex z = (f.Derotated[k] - f.Origin) / f.Gain;
             double e = (z - ideal).Magnitude / norm * 100;
             double mag = (z.Magnitude - ideal.Magnitude) / norm * 100;
@@ -660,7 +712,7 @@ internal unsafe class GPDemodEngine
         r->m_modulationErrorRatioInDB = (float)(10 * Math.Log10(sumRef / errorPower));
         r->m_loStartAt = syncPosition;
         r->m_syncAngle = (float)syncAngle;
-        r->m_sampleTimeOffsetAtResult = (start + tau) * m_setup.SamplingInterval;
+        r->m_sampleTimeOffsetAtResult = tau * m_setup.SamplingInterval;
 
         // traces at the result points: the measured signal with the offsets removed (in input units,
         // turned to the reference phase), the reference, and the errors between them
@@ -674,9 +726,7 @@ internal unsafe class GPDemodEngine
         for (int j = 0; j < points; j++)
         {
             double symbol = (double)j / pps;
-            int k = Math.Min(symbols - 1, (int)Math.Floor(symbol));
-            double frac = symbol - k;
-            Complex ideal = k + 1 < symbols ? c.Points[f.Index[k]] * (1 - frac) + c.Points[f.Index[k + 1]] * frac : c.Points[f.Index[k]];
+            Complex ideal = Ideal(c, f.Index, symbol);
             Complex z = (Sample(x, tau + symbol * sps) * Rotation(f.Frequency, symbol * symbolTime) - f.Origin) / f.Gain;
             measured[j] = z * f.Gain.Magnitude;
             reference[j] = ideal * f.Gain.Magnitude;
@@ -704,6 +754,74 @@ internal unsafe class GPDemodEngine
         }
         Complex d = z * Complex.Conjugate(ideal);
         return Math.Atan2(d.Imaginary, d.Real) * 180 / Math.PI;
+    }
+
+    /// <summary>The response of a filter (codes as at the top) at f symbol rates, zero phase;
+    /// reference is the reference filter, which the optimum filter is matched to.</summary>
+    private static double Response(int filter, double f, double parameter, int reference)
+    {
+        f = Math.Abs(f);
+        switch (filter)
+        {
+            case 1:
+                return Math.Sqrt(Response(2, f, parameter, 0));
+            case 2:
+                double alpha = Math.Max(1e-6, parameter);
+                return f <= (1 - alpha) / 2 ? 1.0 : f >= (1 + alpha) / 2 ? 0.0 : 0.5 * (1 + Math.Cos(Math.PI / alpha * (f - (1 - alpha) / 2)));
+            case 3:
+                return Math.Exp(-Math.Log(2) / 2 * (f / parameter) * (f / parameter));
+            case 4:
+                return f == 0 ? 1.0 : Math.Sin(Math.PI * f) / (Math.PI * f);
+            case 6:
+            case 7:
+                const double pass = 590e3 / 1.2288e6, stop = 740e3 / 1.2288e6;
+                return f <= pass ? 1.0 : f >= stop ? 0.0 : 0.5 * (1 + Math.Cos(Math.PI * (f - pass) / (stop - pass)));
+            case 8:
+                return Math.Pow(Response(6, f, parameter, 0), 2);
+            case 9:
+                return reference == 9 ? 1.0 : Math.Sqrt(Math.Abs(Response(reference, f, parameter, 0)));
+            default:
+                return 1.0;
+        }
+    }
+
+    /// <summary>x through a filter, by the FFT of the record padded with zeros (sps samples a symbol).</summary>
+    private static Complex[] Filter(Complex[] x, int filter, double parameter, int reference, double sps)
+    {
+        int size = 1024;
+        while (size < x.Length + ReferenceSpan * sps)
+        {
+            size *= 2;
+        }
+        Complex[] y = new Complex[size];
+        Array.Copy(x, y, x.Length);
+        Fourier.Forward(y, FourierOptions.Matlab);
+        for (int i = 0; i < size; i++)
+        {
+            y[i] *= Response(filter, (i < size / 2 ? i : i - size) * sps / size, parameter, reference);
+        }
+        Fourier.Inverse(y, FourierOptions.Matlab);
+        Array.Resize(ref y, x.Length);
+        return y;
+    }
+
+    /// <summary>A filter's impulse response to one symbol, at grid points a symbol over ReferenceSpan
+    /// symbols, its peak in the middle (1 for a raised cosine).</summary>
+    private static double[] Impulse(int filter, double parameter, int grid)
+    {
+        int n = ReferenceSpan * grid;
+        Complex[] h = new Complex[n];
+        for (int i = 0; i < n; i++)
+        {
+            h[i] = Response(filter, (i < n / 2 ? i : i - n) / (double)ReferenceSpan, parameter, 0);
+        }
+        Fourier.Inverse(h, FourierOptions.Matlab);
+        double[] r = new double[n];
+        for (int i = 0; i < n; i++)
+        {
+            r[(i + n / 2) % n] = h[i].Real * grid;
+        }
+        return r;
     }
 
     private static Complex[] LowPass(Complex[] x, double bandwidth, double samplingInterval)

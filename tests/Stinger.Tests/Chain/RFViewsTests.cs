@@ -167,9 +167,9 @@ namespace Stinger.Tests.Chain
         /// A QPSK carrier at 20 MHz, 1 Msym/s, raised-cosine shaped (roll-off 0.35), sampled at
         /// 100 MS/s, -10 dBm: its symbols repeat, so the scope's playback wraps without a seam.
         /// envelope gets the power of each sample relative to the average. A symbol may be sent
-        /// 10 % too strong.
+        /// 10 % too strong, the pulses may be root raised-cosine, and sent gets the symbols.
         /// </summary>
-        static double[] Qpsk(int symbols, out double[] envelope, int strong = -1)
+        static double[] Qpsk(int symbols, out double[] envelope, int strong = -1, bool root = false, int[] sent = null)
         {
             int perSymbol = (int)(SampleRate / SymbolRate);
             Random r = new Random(7);
@@ -177,6 +177,8 @@ namespace Stinger.Tests.Chain
             for (int k = 0; k < symbols; k++)
             {
                 int b = r.Next(4);
+                if (sent != null)
+                    sent[k] = b;
                 si[k] = ((b & 1) == 0 ? 1 : -1) * (k == strong ? 1.1 : 1);
                 sq[k] = ((b & 2) == 0 ? 1 : -1) * (k == strong ? 1.1 : 1);
             }
@@ -188,7 +190,9 @@ namespace Stinger.Tests.Chain
                 for (int k = m / perSymbol - 16; k <= m / perSymbol + 16; k++)
                 {
                     double t = (double)m / perSymbol - k, h;
-                    if (Math.Abs(t) < 1e-12)
+                    if (root)
+                        h = RootRaisedCosine(t);
+                    else if (Math.Abs(t) < 1e-12)
                         h = 1;
                     else if (Math.Abs(Math.Abs(2 * Rolloff * t) - 1) < 1e-9)
                         h = Math.PI / 4 * Math.Sin(Math.PI * t) / (Math.PI * t);
@@ -211,6 +215,17 @@ namespace Stinger.Tests.Chain
                 envelope[m] = (i[m] * i[m] + q[m] * q[m]) / (power / n);
             }
             return x;
+        }
+
+        /// <summary>The root raised-cosine pulse t symbols from its middle.</summary>
+        static double RootRaisedCosine(double t)
+        {
+            double a = Rolloff;
+            if (Math.Abs(t) < 1e-12)
+                return 1 - a + 4 * a / Math.PI;
+            if (Math.Abs(Math.Abs(4 * a * t) - 1) < 1e-9)
+                return a / Math.Sqrt(2) * ((1 + 2 / Math.PI) * Math.Sin(Math.PI / (4 * a)) + (1 - 2 / Math.PI) * Math.Cos(Math.PI / (4 * a)));
+            return (Math.Sin(Math.PI * t * (1 - a)) + 4 * a * t * Math.Cos(Math.PI * t * (1 + a))) / (Math.PI * t * (1 - 16 * a * a * t * t));
         }
 
         [Fact]
@@ -377,8 +392,9 @@ namespace Stinger.Tests.Chain
         public void DemodViewsDemodulateTheQpskCarrier()
         {
             double[] envelope;
-            // one symbol 10 % too strong
-            using (Chain chain = new Chain("qpsk.wfm", Qpsk(1500, out envelope, 700), SampleRate))
+            int[] sent = new int[1500];
+            // root raised-cosine pulses, one symbol 10 % too strong
+            using (Chain chain = new Chain("qpsk.wfm", Qpsk(1500, out envelope, 700, true, sent), SampleRate))
             {
                 string[] views = { "constellation", "evmVsTime", "magnitudeErrorVsTime", "phaseErrorVsTime", "signalquality" };
                 chain.Add(Carrier, views);
@@ -389,6 +405,7 @@ namespace Stinger.Tests.Chain
                 Wait("first results", () => Value(quality, "Results.RMSEVM") < 1000, () => "EVM " + Value(quality, "Results.RMSEVM"));
                 Setting(demod, "SymbolRate").Value = SymbolRate;
                 Choose(demod, "ModulationType", "QPSK");
+                Choose(demod, "MeasurementFilter", "RootRaisedCosine");
                 Setting(demod, "FilterParameter").Value = Rolloff;
 
                 // the symbols lie on the four QPSK points: EVM, magnitude and phase errors near
@@ -419,6 +436,31 @@ namespace Stinger.Tests.Chain
                 chain.Parameters.MeasurementFrequency.Value = Carrier + 10e3;
                 Wait("frequency error", () => Math.Abs(Value(quality, "Results.FrequencyError") + 10e3) < 50 && Value(quality, "Results.RMSEVM") < 1,
                     () => "EVM " + Value(quality, "Results.RMSEVM") + " %, " + Value(quality, "Results.FrequencyError") + " Hz");
+
+                // the symbol table, opened once the settings are made, begins with the file's symbols
+                // from where the analysis begins, turned by the quarter turns the carrier phase leaves
+                // open (labels 0, 1, 3, 2 go round)
+                chain.Add(Carrier + 10e3, "symboltable");
+                int[] position = { 0, 1, 3, 2 };
+                IWaveformResult table = null;
+                Func<int, int, int> quarters = (first, k) => (position[(int)table[k].yMaximum] - position[sent[(first + k) % sent.Length]] + 4) % 4;
+                Wait("symbol table", delegate
+                {
+                    table = (IWaveformResult)Read(chain["symboltable"], "Results.Symbols");
+                    for (int first = 0; first < sent.Length; first++)
+                    {
+                        int k = 1;
+                        while (k < 32 && quarters(first, k) == quarters(first, 0))
+                            k++;
+                        if (k == 32)
+                            return true;
+                    }
+                    return false;
+                }, () => string.Join(" ", Enumerable.Range(0, Math.Min(16, table.Count)).Select(k => table[k].yMaximum)));
+
+                // without the measurement filter the pulses overlap at the symbols
+                Choose(demod, "MeasurementFilter", "None");
+                Wait("no measurement filter", () => Value(quality, "Results.RMSEVM") > 5, () => "EVM " + Value(quality, "Results.RMSEVM") + " %");
 
                 // a roll-off above 1 is refused: it stops at 1
                 Setting(demod, "FilterParameter").Value = 5;
