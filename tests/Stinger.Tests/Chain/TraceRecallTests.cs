@@ -37,13 +37,11 @@ namespace Stinger.Tests.Chain
         }
 
         /// <summary>
-        /// Trace 1 saved at 101 MHz and recalled into trace 2 after the frequency moved: trace 2
-        /// holds the saved points, its peak the tone's, while trace 1 follows the new frequency; a
-        /// delta marker on trace 2 reads its difference to the reference marker on the peak. Set
-        /// back to the current acquisition, trace 2 follows it again.
+        /// Runs the system on the tone, saves trace 1 at the tone's frequency as the remote trace
+        /// save does, moves the frequency on, and hands the job the spectrum, the saved points and
+        /// the file.
         /// </summary>
-        [Fact]
-        public void ATraceRecalledIntoTrace2HoldsTheSavedPeakForDeltaMarkersUntilItIsSetBackToTheAcquisition()
+        static void WithSavedTrace(Action<LancerSystem, IAnalysis, object, WaveformPoint[], string> job)
         {
             string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
             string traceFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Specan");
@@ -62,9 +60,7 @@ namespace Stinger.Tests.Chain
 
                     object spectrum = system.Analyses.GetMeasurement(analysis.ID, "specan");
                     IWaveformResult trace1 = (IWaveformResult)Read(spectrum, "Results.Trace1");
-                    IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
                     ISavableTraceParameters trace1Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace1");
-                    IProcessedTraceParameters trace2Parameters = (IProcessedTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
                     Assert.True(RunningSystem.WaitFor(() => Points(trace1).Length > 0 && Points(trace1)[0].x < Tone - 50e6, 60), "trace 1 does not show the tone");
 
                     trace1Parameters.FreezeInView.Value = true;
@@ -74,42 +70,7 @@ namespace Stinger.Tests.Chain
 
                     parameters.MeasurementFrequency.Value = 150e6;
                     Assert.True(RunningSystem.WaitFor(() => Points(trace1)[0].x > saved[0].x + 40e6, 60), "trace 1 does not follow the frequency");
-
-                    trace2Parameters.Enable.Value = true;
-                    // Its max hold has no count to complete, so it follows every acquisition once live again.
-                    trace2Parameters.EnableCountedTraceProcessing.Value = false;
-                    trace2Parameters.Active.Value = true;
-                    system.Restore(traceFile, SaveSubset.SelectedTrace, analysis.ID);
-                    Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
-                    Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
-                    // The acquisitions go on: trace 1 is computed anew, trace 2 keeps the file's points.
-                    TimeStamp recalledAt = trace1.TimeSpan.TimeReference;
-                    Assert.True(RunningSystem.WaitFor(() => !Equals(trace1.TimeSpan.TimeReference, recalledAt) && trace1.Status == ResultStatus.Valid, 30), "trace 1 stopped");
-                    Assert.True(Same(saved, Points(trace2)), "trace 2 lost the saved points");
-
-                    IMarkers markers = analysis.SystemParameters.Markers;
-                    markers.Mode.Value = MarkerMode.Delta;
-                    markers.EnableNextMarker();
-                    markers.EnableNextMarker();
-                    IMeasurementMarkerParameter reference = markers.ReferenceMarker.GetMeasurementMarker("specan");
-                    IMeasurementMarkerParameter delta = markers.GetMarker(1).GetMeasurementMarker("specan");
-                    reference.TraceConnection = TraceSelection.Trace2;
-                    delta.TraceConnection = TraceSelection.Trace2;
-                    // As a user who presses Peak once the marker shows on trace 2.
-                    Assert.True(RunningSystem.WaitFor(delegate
-                    {
-                        reference.SetXValues(SearchMode.Peak);
-                        return Math.Abs(reference.X[MarkerX.Frequency].XValue - Tone) < 200e3;
-                    }, 10), "the reference marker's peak is at " + reference.X[MarkerX.Frequency].XValue);
-                    Assert.InRange(reference.YValue, -11, -9);
-                    delta.X[MarkerX.Frequency].SetValue(Tone + 20e6);
-                    Assert.Equal(20e6, delta.X[MarkerX.Frequency].DeltaXValue, 200e3);
-                    Assert.True(delta.YValue < -40, "the delta marker reads " + delta.YValue);
-                    Assert.Equal(delta.YValue - reference.YValue, delta.DeltaYValue, 3);
-
-                    trace2Parameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
-                    Assert.True(RunningSystem.WaitFor(() => Points(trace2).Length > 0 && Points(trace2)[0].x > saved[0].x + 40e6, 60), "trace 2 does not follow the acquisition again");
-                    Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
+                    job(system, analysis, spectrum, saved, traceFile);
                 }
             }
             finally
@@ -122,6 +83,58 @@ namespace Stinger.Tests.Chain
         }
 
         /// <summary>
+        /// Trace 1 saved at 101 MHz and recalled into trace 2 after the frequency moved: trace 2
+        /// holds the saved points, its peak the tone's, while trace 1 follows the new frequency; a
+        /// delta marker on trace 2 reads its difference to the reference marker on the peak. Set
+        /// back to the current acquisition, trace 2 follows it again.
+        /// </summary>
+        [Fact]
+        public void ATraceRecalledIntoTrace2HoldsTheSavedPeakForDeltaMarkersUntilItIsSetBackToTheAcquisition()
+        {
+            WithSavedTrace(delegate (LancerSystem system, IAnalysis analysis, object spectrum, WaveformPoint[] saved, string traceFile)
+            {
+                IWaveformResult trace1 = (IWaveformResult)Read(spectrum, "Results.Trace1");
+                IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
+                IProcessedTraceParameters trace2Parameters = (IProcessedTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
+                trace2Parameters.Enable.Value = true;
+                // Its max hold has no count to complete, so it follows every acquisition once live again.
+                trace2Parameters.EnableCountedTraceProcessing.Value = false;
+                trace2Parameters.Active.Value = true;
+                system.Restore(traceFile, SaveSubset.SelectedTrace, analysis.ID);
+                Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
+                Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
+                // The acquisitions go on: trace 1 is computed anew, trace 2 keeps the file's points.
+                TimeStamp recalledAt = trace1.TimeSpan.TimeReference;
+                Assert.True(RunningSystem.WaitFor(() => !Equals(trace1.TimeSpan.TimeReference, recalledAt) && trace1.Status == ResultStatus.Valid, 30), "trace 1 stopped");
+                Assert.True(Same(saved, Points(trace2)), "trace 2 lost the saved points");
+
+                IMarkers markers = analysis.SystemParameters.Markers;
+                markers.Mode.Value = MarkerMode.Delta;
+                markers.EnableNextMarker();
+                markers.EnableNextMarker();
+                IMeasurementMarkerParameter reference = markers.ReferenceMarker.GetMeasurementMarker("specan");
+                IMeasurementMarkerParameter delta = markers.GetMarker(1).GetMeasurementMarker("specan");
+                reference.TraceConnection = TraceSelection.Trace2;
+                delta.TraceConnection = TraceSelection.Trace2;
+                // As a user who presses Peak once the marker shows on trace 2.
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    reference.SetXValues(SearchMode.Peak);
+                    return Math.Abs(reference.X[MarkerX.Frequency].XValue - Tone) < 200e3;
+                }, 10), "the reference marker's peak is at " + reference.X[MarkerX.Frequency].XValue);
+                Assert.InRange(reference.YValue, -11, -9);
+                delta.X[MarkerX.Frequency].SetValue(Tone + 20e6);
+                Assert.Equal(20e6, delta.X[MarkerX.Frequency].DeltaXValue, 200e3);
+                Assert.True(delta.YValue < -40, "the delta marker reads " + delta.YValue);
+                Assert.Equal(delta.YValue - reference.YValue, delta.DeltaYValue, 3);
+
+                trace2Parameters.TraceContent.Value = TraceDataSource.CurrentAcquisition;
+                Assert.True(RunningSystem.WaitFor(() => Points(trace2).Length > 0 && Points(trace2)[0].x > saved[0].x + 40e6, 60), "trace 2 does not follow the acquisition again");
+                Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
+            });
+        }
+
+        /// <summary>
         /// Trace 1 saved as "Save Trace As..." saves it and recalled into trace 2 as the Traces
         /// tab's controls set trace 2's parameters: the file's name typed, then "Show recalled
         /// trace" ticked. The name of a file that does not exist is refused: trace 2 stays with
@@ -130,52 +143,19 @@ namespace Stinger.Tests.Chain
         [Fact]
         public void ATraceRecalledAsTheTracesTabSetsTheTraceParametersHoldsTheSavedPoints()
         {
-            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            string traceFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".Specan");
-            string toneFile = RunningSystem.WriteTone(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wfm"), 1e9, Tone, 2000000);
-            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
-            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", toneFile);
-            try
+            WithSavedTrace(delegate (LancerSystem system, IAnalysis analysis, object spectrum, WaveformPoint[] saved, string traceFile)
             {
-                using (RunningSystem running = new RunningSystem(persistFile))
-                {
-                    LancerSystem system = running.System;
-                    IAnalysis analysis = system.Analyses.GetAnalysisInstance(system.Analyses.InstantiatedAnalyses[0]);
-                    Assert.True(RunningSystem.WaitFor(() => analysis.SystemParameters.Run.Value, 60), "the analysis does not run");
-                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
-                    parameters.MeasurementFrequency.Value = Tone;
+                IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
+                ISavableTraceParameters trace2Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
+                trace2Parameters.SourceFilename.Value = traceFile + ".missing";
+                trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
+                Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
 
-                    object spectrum = system.Analyses.GetMeasurement(analysis.ID, "specan");
-                    IWaveformResult trace1 = (IWaveformResult)Read(spectrum, "Results.Trace1");
-                    IWaveformResult trace2 = (IWaveformResult)Read(spectrum, "Results.Trace2");
-                    ISavableTraceParameters trace1Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace1");
-                    ISavableTraceParameters trace2Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace2");
-                    Assert.True(RunningSystem.WaitFor(() => Points(trace1).Length > 0 && Points(trace1)[0].x < Tone - 50e6, 60), "trace 1 does not show the tone");
-
-                    trace1Parameters.FreezeInView.Value = true;
-                    WaveformPoint[] saved = Points(trace1);
-                    system.Save(traceFile, SaveSubset.SelectedTrace, system.Analyses.ActiveAnalysis);
-                    trace1Parameters.FreezeInView.Value = false;
-                    parameters.MeasurementFrequency.Value = 150e6;
-                    Assert.True(RunningSystem.WaitFor(() => Points(trace1)[0].x > saved[0].x + 40e6, 60), "trace 1 does not follow the frequency");
-
-                    trace2Parameters.SourceFilename.Value = traceFile + ".missing";
-                    trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
-                    Assert.Equal(TraceDataSource.CurrentAcquisition, trace2Parameters.TraceContent.Value);
-
-                    trace2Parameters.SourceFilename.Value = traceFile;
-                    trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
-                    Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
-                    Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
-                }
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
-                File.Delete(persistFile);
-                File.Delete(traceFile);
-                File.Delete(toneFile);
-            }
+                trace2Parameters.SourceFilename.Value = traceFile;
+                trace2Parameters.TraceContent.Value = TraceDataSource.RestoreFromFile;
+                Assert.Equal(TraceDataSource.File, trace2Parameters.TraceContent.Value);
+                Assert.True(Same(saved, Points(trace2)), "trace 2 does not hold the saved points");
+            });
         }
     }
 }
