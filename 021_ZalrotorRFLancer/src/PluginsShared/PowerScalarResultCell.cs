@@ -31,6 +31,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         {
             m_powerUnits = unitsParameter;
             InitializeDynamicUnits(new AmplitudeConverter());
+            // A cell made once the database runs (a channel added later) gets no dependencies,
+            // so it starts in the current units here.
+            SetDisplayAttributes(CurrentFormat());
         }
 
         /// <summary>
@@ -58,15 +61,22 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void ChangeUnits()
         {
-            var powerUnits = m_powerUnits.Value;
+            var formatAttribs = CurrentFormat();
+            SetUnits(formatAttribs.BaseUnits);
+            SetDisplayAttributes(formatAttribs);
+        }
+
+        /// <summary>
+        /// The units and format of the current power-unit setting.
+        /// </summary>
+        private DisplayAttributes CurrentFormat()
+        {
             UnitsType u;
             MetricPrefix p;
             RoundMode r;
             int n;
-            PowerUnitsFormatHelper.GetFormatParameters(powerUnits, out u, out p, out r, out n);
-            SetUnits(u);
-            var formatAttribs = new DisplayAttributes(LongName, u, p, r, n);
-            SetDisplayAttributes(formatAttribs);
+            PowerUnitsFormatHelper.GetFormatParameters(m_powerUnits.Value, out u, out p, out r, out n);
+            return new DisplayAttributes(LongName, u, p, r, n);
         }
 
         private IEnumParameter<AnalysisPowerUnits> m_powerUnits;

@@ -242,12 +242,12 @@ namespace Stinger.Tests.Chain
             {
                 chain.Add(Carrier, "acpr", "mcpr", "ccdf", "obw");
                 IMeasurement acpr = chain["acpr"], mcpr = chain["mcpr"], ccdf = chain["ccdf"], obw = chain["obw"];
-                // a channel's power: in W for the reference channels (the main ones), in dB below
-                // them for the others
+                // a channel's power: in the analysis's power units (dBm) for the reference channels
+                // (the main ones), in dB below them for the others
                 Func<IMeasurement, string, double> power = (m, channel) => ((IScalarResult)Call(Read(m, "Results"), "GetChannelPower", channel)).Value;
 
                 // the 3.84 MHz main channel holds the carrier; the channels 5 MHz off are empty
-                Wait("ACPR", () => Math.Abs(Value(acpr, "Results.ReferencePower") + 10) < 0.5 && Math.Abs(dB(power(acpr, "M") / 1e-3) + 10) < 0.5 &&
+                Wait("ACPR", () => Math.Abs(Value(acpr, "Results.ReferencePower") + 10) < 0.5 && Math.Abs(power(acpr, "M") + 10) < 0.5 &&
                     power(acpr, "UA1") < -50 && power(acpr, "LA1") < -50,
                     () => Value(acpr, "Results.ReferencePower") + " dBm, " + power(acpr, "LA1") + " / " + power(acpr, "UA1"));
 
@@ -322,8 +322,8 @@ namespace Stinger.Tests.Chain
                 // another setting: 22.5 MHz, so that the second of the four MCPR carriers is the QPSK
                 // carrier, and the OBW finds it 2.5 MHz below the center, 99.9 % of it within 1.17 MHz
                 chain.Parameters.MeasurementFrequency.Value = 22.5e6;
-                Wait("MCPR", () => Math.Abs(dB(power(mcpr, "M2") / 1e-3) + 10) < 0.5 && Math.Abs(Value(mcpr, "Results.ReferencePower") + 10) < 0.5 &&
-                    new[] { "M1", "M3", "M4" }.All(c => dB(power(mcpr, c) / 1e-3) < -50) && power(mcpr, "LA1") < -40 && power(mcpr, "UA1") < -40,
+                Wait("MCPR", () => Math.Abs(power(mcpr, "M2") + 10) < 0.5 && Math.Abs(Value(mcpr, "Results.ReferencePower") + 10) < 0.5 &&
+                    new[] { "M1", "M3", "M4" }.All(c => power(mcpr, c) < -50) && power(mcpr, "LA1") < -40 && power(mcpr, "UA1") < -40,
                     () => "reference " + Value(mcpr, "Results.ReferencePower") + " dBm; M1..M4 " + string.Join(" ", new[] { "M1", "M2", "M3", "M4" }.Select(c => power(mcpr, c))));
                 Wait("OBW at 22.5 MHz", () => Math.Abs(Value(obw, "Results.FrequencyError") + 2.5e6) < 0.06e6 &&
                     Math.Abs(Value(obw, "Results.OBW.Bandwidth") - 1.17e6) < 0.08e6,
