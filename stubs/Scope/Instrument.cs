@@ -72,7 +72,9 @@ namespace Beltara.Scope
 					m_samples = new double[v.Count];
 					for (long i = 0; i < v.Count; i++)
 						m_samples[i] = v[i];
-					m_samplingRate = 1.0 / v.Horizontal.Spacing;
+					// The rate to nine significant digits: 1 / spacing lands a step off the rate the time
+					// stamps were written at (1 / 1e-9 is just below 1e9), and the records keep 1 / rate.
+					m_samplingRate = double.Parse((1.0 / v.Horizontal.Spacing).ToString("G9", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 					m_triggerPercent = Math.Max(0, Math.Min(100, 100.0 * v.Horizontal.ZeroIndex / v.Count));
 					if (!String.IsNullOrEmpty(v.Vertical.Units))
 						m_verticalUnits = v.Vertical.Units;

@@ -108,14 +108,14 @@ namespace Stinger.Tests.Chain
         /// The spectrum's peak is the tone, at the trace point nearest its frequency and at its level,
         /// over the span around the center frequency.
         /// </summary>
-        static bool SpectrumShowsTone(IMeasurement specan, double cf, double span)
+        static bool SpectrumShowsTone(IMeasurement specan, double cf, double span, double tone = Tone)
         {
             IWaveform w = Trace(specan, "Results.Trace1");
             if (w == null || Math.Abs(w[0].x - (cf - span / 2)) > span / 100 || Math.Abs(w[w.Count - 1].x - (cf + span / 2)) > span / 100)
                 return false;
             WaveformPoint peak = Peak(w);
             double spacing = (w[w.Count - 1].x - w[0].x) / (w.Count - 1);
-            return Math.Abs(peak.x - Tone) <= spacing / 2 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
+            return Math.Abs(peak.x - tone) <= spacing / 2 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
         }
 
         [Fact]
@@ -247,6 +247,40 @@ namespace Stinger.Tests.Chain
                         return Math.Abs(w[w.Count - 1].x - w[0].x - limited) < limited / 100;
                     }, () => Describe(specan, "Results.Trace1"));
                     Assert.True(analysis.SystemParameters.Run.Value);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE", previousWaveform);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// At 1 GS/s a span of 25 MHz, the rate decimated by 32 over 1.25, is taken as typed at
+        /// 101 MHz: the CF stays and the spectrum spans CF +- 12.5 MHz with the tone at its level.
+        /// </summary>
+        [Fact]
+        public void ASpanAtTheEdgeOfADecimatedRateIsTakenAsTyped()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string previousWaveform = Environment.GetEnvironmentVariable("SCOPE_WAVEFORM_FILE");
+            Environment.SetEnvironmentVariable("SCOPE_WAVEFORM_FILE",
+                RunningSystem.WriteTone(Path.Combine(dir, "tone.wfm"), 1e9, RunningSystem.Tone, 100000));
+            try
+            {
+                using (RunningSystem running = new RunningSystem(Path.Combine(dir, "persist.xml")))
+                {
+                    IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(running.System.Analyses.InstantiatedAnalyses[0]);
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
+                    Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    parameters.MeasurementFrequency.Value = RunningSystem.Tone;
+                    parameters.MeasurementBandwidth.Value = 25e6;
+                    Wait("spectrum at 25 MHz", () => SpectrumShowsTone(specan, RunningSystem.Tone, 25e6, RunningSystem.Tone), () => Describe(specan, "Results.Trace1"));
+                    Assert.Equal(RunningSystem.Tone, parameters.MeasurementFrequency.Value);
+                    Assert.Equal(25e6, parameters.MeasurementBandwidth.Value);
                 }
             }
             finally
