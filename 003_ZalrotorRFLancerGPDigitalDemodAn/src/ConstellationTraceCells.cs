@@ -26,6 +26,15 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             AddChild(m_drawing);
         }
 
+        public override void CreateDependencies()
+        {
+            base.CreateDependencies();
+
+            // The renderer draws the connecting vectors while the trace is enabled.
+            ((Cell)Enable).MakeDependentOn(m_drawing);
+            ((Cell)Enable).UpdateFunction = delegate { Enable.Value = m_drawing.Value == ConstellationTraceDrawing.Vectors; };
+        }
+
         public IEnumParameter<ConstellationTraceDrawing> ConstellationDrawing
         {
             get { return m_drawing; }

@@ -179,6 +179,12 @@ namespace Zalrotor.RF.RSA.Server
 
             m_reader.MoveToContent();
 
+            // What the previous component left unread is passed over, up to the components.
+            while (m_reader.Depth > m_readerRootDepth + 1)
+            {
+                m_reader.Skip();
+            }
+
             // At root depth, this reads into the components element the first time; its end tag
             // means there are no more components.
             if (m_reader.Depth == m_readerRootDepth)

@@ -597,7 +597,7 @@ internal unsafe class GPDemodEngine
             double tau = m < offsets ? burstStart + m * step : coarseTau + ((m - offsets + 0.5) / offsets - 0.5) * step;
             if (tau < burstStart)
             {
-                continue;
+                tau += sps;
             }
             Complex[] s = new Complex[symbols];
             for (int k = 0; k < symbols; k++)

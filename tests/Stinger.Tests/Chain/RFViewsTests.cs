@@ -67,6 +67,15 @@ namespace Stinger.Tests.Chain
                 Wait("views in the chain", () => views.All(id => this[id] != null), () => string.Join(",", Views.MeasurementViews));
             }
 
+            /// <summary>Saves the setup as the File menu does, makes the change, then recalls the setup.</summary>
+            public void Recall(Action change)
+            {
+                SaveSubset setup = SaveSubset.SavedSetup | SaveSubset.SavedSetupActiveWindow;
+                running.System.Save(Path.Combine(dir, "views.Setup"), setup, running.System.AnalysisChains.ActiveAnalysis);
+                change();
+                running.System.Restore(Path.Combine(dir, "views.Setup"), setup, running.System.AnalysisChains.ActiveAnalysis);
+            }
+
             public void Dispose()
             {
                 try
@@ -219,7 +228,7 @@ namespace Stinger.Tests.Chain
         }
 
         /// <summary>The root raised-cosine pulse t symbols from its middle.</summary>
-        static double RootRaisedCosine(double t)
+        internal static double RootRaisedCosine(double t)
         {
             double a = Rolloff;
             if (Math.Abs(t) < 1e-12)
@@ -463,6 +472,19 @@ namespace Stinger.Tests.Chain
                 Wait("signal quality", () => Value(quality, "Results.RMSEVM") < 1 && Math.Abs(Value(quality, "Results.FrequencyError")) < 50 &&
                     Value(quality, "Results.RHO") > 0.999,
                     () => "EVM " + Value(quality, "Results.RMSEVM") + " %, " + Value(quality, "Results.FrequencyError") + " Hz, rho " + Value(quality, "Results.RHO"));
+
+                // drawn as points, the constellation's trace (what its renderer connects the points
+                // with) is off; vectors turn it on, and a setup recall brings the points back
+                Func<ITraceParameters> trace = () => (ITraceParameters)Read(chain["constellation"], "Parameters.TraceSettings.ConstellationTrace");
+                Choose(trace(), "ConstellationDrawing", "Points");
+                Assert.False(trace().Enable.Value);
+                chain.Recall(delegate
+                {
+                    Choose(trace(), "ConstellationDrawing", "Vectors");
+                    Assert.True(trace().Enable.Value);
+                });
+                Assert.Equal("Points", Read(trace(), "ConstellationDrawing.Value").ToString());
+                Assert.False(trace().Enable.Value);
 
                 // another setting: tuned 10 kHz above the carrier, which is then 10 kHz low
                 chain.Parameters.MeasurementFrequency.Value = Carrier + 10e3;

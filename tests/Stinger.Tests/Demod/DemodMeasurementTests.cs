@@ -142,6 +142,43 @@ namespace Stinger.Tests.Demod
         }
 
         [Fact]
+        public void EvmStaysSmallWhereverTheRecordCutsTheSymbols()
+        {
+            // root raised-cosine QPSK (roll-off 0.35) at 3.125 samples a symbol, as the analysis
+            // hands the 1 Msym/s carrier on; records cut at 25 start offsets put the first symbol
+            // at every 1/25 of a symbol from the first sample, one of them just before it
+            const double perSymbol = 3.125;
+            short[] symbols = Symbols(300, 4, 11);
+            IQ[] signal = new IQ[(int)(symbols.Length * perSymbol)];
+            for (int n = 0; n < signal.Length; n++)
+            {
+                double i = 0, q = 0;
+                for (int k = Math.Max(0, (int)(n / perSymbol) - 16); k < Math.Min(symbols.Length, n / perSymbol + 16); k++)
+                {
+                    double h = Chain.RFViewsTests.RootRaisedCosine(n / perSymbol - k - 0.5);
+                    i += Qpsk(symbols[k])[0] * h;
+                    q += Qpsk(symbols[k])[1] * h;
+                }
+                signal[n] = new IQ { I = (float)i, Q = (float)q };
+            }
+            using (DemodRig rig = new DemodRig())
+            {
+                ISignalQualityResults quality = ((ISignalQualityMeasurement)rig.Add("signalquality")).Results;
+                Settings(rig, GPModulationType.QPSK, 200, null);
+                rig.Demod.MeasurementFilter.Value = GPFilterType.RootRaisedCosine;
+                rig.Demod.ReferenceFilter.Value = GPFilterType.RaisedCosine;
+                rig.Demod.FilterParameter.Value = 0.35;
+                for (int offset = 0; offset < 25; offset++)
+                {
+                    IQ[] record = new IQ[(int)(200 * perSymbol)];
+                    Array.Copy(signal, 150 + offset, record, 0, record.Length);
+                    rig.Process(new IQArray(record), SymbolRate * perSymbol);
+                    Assert.True(quality.RMSEVM.Value < 1, "EVM " + quality.RMSEVM.Value + " % at offset " + offset);
+                }
+            }
+        }
+
+        [Fact]
         public void AMissingSyncWordIsAnAnalysisFailure()
         {
             short[] symbols = Symbols(200, 4, 9);
