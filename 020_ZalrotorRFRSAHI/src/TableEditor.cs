@@ -411,7 +411,10 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				Table table;
 				loadDelegate(dlg.FileName, metaData, out table);
-				ShowTable(table);
+				if (table != null)
+				{
+					ShowTable(table);
+				}
 			}
 		}
 

@@ -71,7 +71,7 @@ namespace Stinger.Tests.HI
         /// Answers the next file dialog with the given file name, as a user types it and presses
         /// the dialog's Save or Open button.
         /// </summary>
-        static Timer AnswerFileDialog(string fileName)
+        internal static Timer AnswerFileDialog(string fileName)
         {
             Timer timer = new Timer();
             timer.Interval = 200;

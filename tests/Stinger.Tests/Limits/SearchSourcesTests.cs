@@ -70,7 +70,8 @@ namespace Stinger.Tests.Limits
         /// "Search for: is outside mask" on the spectrum's trace 1 with a mask relative to the
         /// measurement frequency: a limit line under the tone finds it (fail), one above it finds
         /// nothing (pass). In "Edit limits...", a level typed as "abc" is refused in its cell and the
-        /// limit stays; levels typed as 0 dBm apply.
+        /// limit stays, as it does after Open on a file that is not a limit table; levels typed as
+        /// 0 dBm apply.
         /// </summary>
         [Fact]
         public void AMaskUnderTheToneFailsAndAMaskAboveItPasses()
@@ -101,8 +102,18 @@ namespace Stinger.Tests.Limits
                     return editor != null;
                 }, 20), "no mask editor");
                 DataGridView grid = (DataGridView)editor.Controls.Find("grid", true)[0];
-                // Wide enough to show every column: under Mono a grid that scrolls may wait for ever.
-                window.Invoke((MethodInvoker)delegate { editor.Width += 100; TypeLevels(editor, grid, "abc"); });
+                string text = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+                File.WriteAllText(text, "not a limit table\n");
+                window.Invoke((MethodInvoker)delegate
+                {
+                    // Wide enough to show every column: under Mono a grid that scrolls may wait for ever.
+                    editor.Width += 100;
+                    TypeLevels(editor, grid, "abc");
+                    using (MaskEditorTests.AnswerFileDialog(text))
+                        ((Button)editor.Controls.Find("buttonOpen", true)[0]).PerformClick();
+                    ((Button)editor.Controls.Find("buttonApply", true)[0]).PerformClick();
+                });
+                File.Delete(text);
                 Assert.Equal("-20", grid[3, 0].Value);
                 Assert.Equal(2, mask.GetUpperSegments(false)[0].Points.Count);
                 Assert.Single(search.CurrentSearch.LatestSearchResults);
