@@ -108,7 +108,7 @@ namespace Stinger.Tests.Chain
         /// The spectrum's peak is the tone, at the trace point nearest its frequency and at its level,
         /// over the span around the center frequency.
         /// </summary>
-        static bool SpectrumShowsTone(IMeasurement specan, double cf, double span, double tone = Tone)
+        internal static bool SpectrumShowsTone(IMeasurement specan, double cf, double span, double tone = Tone)
         {
             IWaveform w = Trace(specan, "Results.Trace1");
             if (w == null || Math.Abs(w[0].x - (cf - span / 2)) > span / 100 || Math.Abs(w[w.Count - 1].x - (cf + span / 2)) > span / 100)

@@ -26,16 +26,6 @@ namespace Stinger.Tests.Chain
             return points;
         }
 
-        /// <summary>The frequency of the trace's highest point; NaN for an empty trace.</summary>
-        static double PeakFrequency(WaveformPoint[] points)
-        {
-            int peak = 0;
-            for (int i = 1; i < points.Length; i++)
-                if (points[i].yMaximum > points[peak].yMaximum)
-                    peak = i;
-            return points.Length == 0 ? double.NaN : points[peak].x;
-        }
-
         static bool Same(WaveformPoint[] a, WaveformPoint[] b)
         {
             if (a.Length == 0 || a.Length != b.Length)
@@ -73,7 +63,7 @@ namespace Stinger.Tests.Chain
                     ISavableTraceParameters trace1Parameters = (ISavableTraceParameters)Read(spectrum, "Parameters.Traces.Trace1");
                     // The first record after the start may still be the default frequency's, shown on
                     // the new frequencies by the pending trace reset: the test waits for the tone itself.
-                    Assert.True(RunningSystem.WaitFor(() => Math.Abs(PeakFrequency(Points(trace1)) - Tone) < 1e6 && Points(trace1)[0].x < Tone - 50e6, 60), "trace 1 does not show the tone");
+                    Assert.True(RunningSystem.WaitFor(() => SpectrumShowsTone((IMeasurement)spectrum, Tone, 200e6, Tone), 60), "trace 1 does not show the tone");
 
                     trace1Parameters.FreezeInView.Value = true;
                     WaveformPoint[] saved = Points(trace1);
