@@ -686,7 +686,7 @@ internal unsafe class GPDemodEngine
             gQ += z.Imaginary * ideal.Imaginary;
             refI += ideal.Real * ideal.Real;
             refQ += ideal.Imaginary * ideal.Imaginary;
-            crossQ += z.Imaginary * ideal.Real;
+            crossQ += (z.Imaginary - ideal.Imaginary) * ideal.Real + (z.Real - ideal.Real) * ideal.Imaginary;
         }
         double errorPower = sumE / 10000 * norm * norm;
 

@@ -179,6 +179,24 @@ namespace Stinger.Tests.Demod
         }
 
         [Fact]
+        public void QuadratureErrorReadsZeroOnACleanSignalAndTheSkewOfTheQBranch()
+        {
+            short[] symbols = Symbols(300, 4, 5);
+            double skew = 2 * Math.PI / 180;
+            using (DemodRig rig = new DemodRig())
+            {
+                ISignalQualityResults quality = ((ISignalQualityMeasurement)rig.Add("signalquality")).Results;
+                Settings(rig, GPModulationType.QPSK, symbols.Length, null);
+                rig.Process(Modulate(symbols, Qpsk, 1.0, 30, 0, 0, 5), SampleRate);
+                Assert.InRange(quality.QuadratureError.Value, -0.05, 0.05);
+
+                // the Q branch turned by 2 degrees toward I
+                rig.Process(Modulate(symbols, s => new[] { Qpsk(s)[0] + Qpsk(s)[1] * Math.Sin(skew), Qpsk(s)[1] * Math.Cos(skew) }, 1.0, 30, 0, 0, 5), SampleRate);
+                Assert.InRange(quality.QuadratureError.Value, 1.8, 2.2);
+            }
+        }
+
+        [Fact]
         public void AMissingSyncWordIsAnAnalysisFailure()
         {
             short[] symbols = Symbols(200, 4, 9);
