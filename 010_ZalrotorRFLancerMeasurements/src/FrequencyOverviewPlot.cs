@@ -14,6 +14,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private Container components = null;
         private StatusRenderer m_statusRenderer = new StatusRenderer();
         private FrequencyOverviewTimeWindowRenderer m_timeWindowRenderer = new FrequencyOverviewTimeWindowRenderer();
+        private GraticuleRenderer m_graticuleRenderer = new GraticuleRenderer();
 
         public FrequencyOverviewPlot()
         {
@@ -21,6 +22,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             InitializeComponent();
 
             this.AddRenderer(m_timeWindowRenderer);
+            this.AddRenderer(m_graticuleRenderer);
             this.AddRenderer(m_statusRenderer);
         }
 
@@ -44,6 +46,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 if (value != null)
                 {
                     m_timeWindowRenderer.Parameters = value;
+                    m_graticuleRenderer.GraphParameters = value.Graph;
                     GraphParameters = value.Graph;
                 }
                 Invalidate();

@@ -16,6 +16,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private Container components = null;
         private StatusRenderer m_statusRenderer = new StatusRenderer();
         private TraceSearchRenderer m_searchRenderer = new TraceSearchRenderer();
+        private GraticuleRenderer m_graticuleRenderer = new GraticuleRenderer();
         private IsdbNotifyHelper m_scaleNotifyHelper = new IsdbNotifyHelper();
         private ISpectrumAnalyzerParameters m_parameters;
 
@@ -25,6 +26,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             InitializeComponent();
 
             this.AddRenderer(m_searchRenderer);
+            this.AddRenderer(m_graticuleRenderer);
             this.AddRenderer(m_statusRenderer);
         }
 
@@ -57,6 +59,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             {
                 m_parameters = value;
                 ReferenceLevel = value.ReferenceLevel;
+                m_graticuleRenderer.GraphParameters = value.Graph;
+                GraphParameters = value.Graph;
 
                 m_scaleNotifyHelper.RemoveAll();
                 m_scaleNotifyHelper.Add(value.TopOfGraph, VerticalChanged, false);

@@ -17,6 +17,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private Container components = null;
         private StatusRenderer m_statusRenderer = new StatusRenderer();
         private TimeOverviewTimeWindowRenderer m_timeWindowRenderer = new TimeOverviewTimeWindowRenderer();
+        private GraticuleRenderer m_graticuleRenderer = new GraticuleRenderer();
         private IsdbNotifyHelper m_scaleNotifyHelper = new IsdbNotifyHelper();
         private ITimeOverviewParameters m_parameters;
 
@@ -26,6 +27,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             InitializeComponent();
 
             this.AddRenderer(m_timeWindowRenderer);
+            this.AddRenderer(m_graticuleRenderer);
             this.AddRenderer(m_statusRenderer);
         }
 
@@ -57,6 +59,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                     return;
                 m_timeWindowRenderer.Parameters = value;
                 ReferenceLevel = value.ReferenceLevel;
+                m_graticuleRenderer.GraphParameters = value.Graph;
                 GraphParameters = value.Graph;
 
                 m_scaleNotifyHelper.Add(value.TopOfGraph, VerticalChanged, false);

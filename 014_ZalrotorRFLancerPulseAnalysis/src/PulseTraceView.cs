@@ -87,6 +87,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.parameters = traceMeasurement.Parameters;
             this.timePlot1.SetMeasurementId(measurement.Type.MeasurementIdentifier);
             this.timePlot1.Parameters = traceMeasurement.Parameters;
+            this.timePlot1.GraphParameters = traceMeasurement.Parameters.Graph;
             this.timePlot1.Results = traceMeasurement.Results;
             this.timePlot1.CreateTraceRenderers(new TimePlot.TraceInformation(
                 traceMeasurement.Parameters.Traces.Trace, traceMeasurement.Results.Trace, Color.Yellow));

@@ -89,6 +89,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.results = statisticsMeasurement.Results;
             this.statisticsPlot1.SetMeasurementId(measurement.Type.MeasurementIdentifier);
             this.statisticsPlot1.Parameters = statisticsMeasurement.Parameters;
+            this.statisticsPlot1.GraphParameters = statisticsMeasurement.Parameters.Graph;
             this.statisticsPlot1.Results = statisticsMeasurement.Results;
 
             // The trend and the FFT are two traces; the plot shows the one of the plot type.

@@ -36,6 +36,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private Container components = null;
         private string m_measurementId = null;
         private StatusRenderer m_statusRenderer = new StatusRenderer();
+        private GraticuleRenderer m_graticuleRenderer = new GraticuleRenderer();
         private IsdbNotifyHelper m_scaleNotifyHelper = new IsdbNotifyHelper();
         private INumericParameter m_bottomOfGraph;
         private INumericParameter m_topOfGraph;
@@ -48,6 +49,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // This call is required by the Windows.Forms Designer.
             InitializeComponent();
 
+            this.AddRenderer(m_graticuleRenderer);
             this.AddRenderer(m_statusRenderer);
         }
 
@@ -65,6 +67,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         public IFilteredStatusConditions StatusConditions
         {
             set { m_statusRenderer.StatusConditions = value; }
+        }
+
+        public override IGraphParameters GraphParameters
+        {
+            set
+            {
+                m_graticuleRenderer.GraphParameters = value;
+                base.GraphParameters = value;
+            }
         }
         #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
@@ -152,6 +153,54 @@ namespace Stinger.Tests.HI
                     });
                     return cf == "250 MHz";
                 }, 30), "CF reads '" + cf + "'");
+            }
+        }
+
+        /// <summary>
+        /// The spectrum plot draws its graticule in the palette's graticule colour while the
+        /// spectrum's Prefs box "Show graticule" is checked, and none while it is unchecked.
+        /// </summary>
+        [Fact]
+        public void SpectrumPlotsGraticuleFollowsShowGraticule()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Form view = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrumView"); });
+                    return view != null;
+                }, 30), "no spectrum view");
+                OnWindowThread(window, delegate { view.Activate(); });
+                CheckBox showGraticule = (CheckBox)Find(Open<ControlPanel>(window, "Settings"), "pcbShowGraticule");
+                Color graticule = PlotPaletteManager.GetPalette(running.System.GlobalHIParameters.ColorScheme.Value).Graticule;
+                Plot plot = (Plot)Find(view, "spectrumPlot");
+                int pixels = 0;
+                Func<int> graticulePixels = delegate
+                {
+                    OnWindowThread(window, delegate
+                    {
+                        using (Bitmap b = new Bitmap(plot.Width, plot.Height))
+                        {
+                            plot.DrawToBitmap(b, new Rectangle(0, 0, b.Width, b.Height));
+                            pixels = 0;
+                            for (int x = 0; x < b.Width; x++)
+                                for (int y = 0; y < b.Height; y++)
+                                    if (b.GetPixel(x, y).ToArgb() == graticule.ToArgb())
+                                        pixels++;
+                        }
+                    });
+                    return pixels;
+                };
+
+                // at least the nine vertical division lines
+                Assert.True(RunningSystem.WaitFor(() => graticulePixels() > 9 * plot.Height, 30), pixels + " graticule pixels");
+                OnWindowThread(window, delegate { showGraticule.Checked = false; });
+                Assert.True(RunningSystem.WaitFor(() => graticulePixels() == 0, 30), pixels + " graticule pixels unchecked");
+                OnWindowThread(window, delegate { showGraticule.Checked = true; });
+                Assert.True(RunningSystem.WaitFor(() => graticulePixels() > 9 * plot.Height, 30), pixels + " graticule pixels checked again");
             }
         }
     }
