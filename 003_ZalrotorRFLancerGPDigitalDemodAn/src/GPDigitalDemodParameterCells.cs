@@ -199,7 +199,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          AddChild(BurstMode);
 
          BurstThreshold = new NumericCell(ISDB, "burstTh", (decimal) -20, (decimal) -20);
-         BurstThreshold.SetDisplayAttributes("burstTh", "Burst Threshold", UnitsType.W);
+         BurstThreshold.SetDisplayAttributes("burstTh", "Burst Threshold", UnitsType.dBm);
          BurstThreshold.SaveSubsetMembership |= SaveSubset.UserSettings;
          // Threshold range is -100 to -10, default -20.
          BurstThreshold.InitRange(-100, -10);
@@ -567,9 +567,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
          {
             switch (m_timeUnits.Value)
             {
-               case AnalysisTimeUnits.Samples:
-                  // Sample units are expressed in seconds; other unit values leave the base units
-                  // unchanged.
+               case AnalysisTimeUnits.Seconds:
+                  // Other unit values leave the base units unchanged.
                   cell.BaseUnits = UnitsType.s;
                   break;
 

@@ -38,7 +38,7 @@ public unsafe partial class DspLibrary
         public int AnalysisLength;
         public int Symbols;
         public int BurstMode;               // 0 detect bursts, 1 off
-        public float BurstThreshold;        // dB below the peak power
+        public float BurstThreshold;        // absolute power in dBm
         public int MeasurementFilter;
         public int ReferenceFilter;
         public float FilterParameter;
@@ -550,23 +550,18 @@ internal unsafe class GPDemodEngine
         m_grid = 32 * Math.Max(1, setup.PointsPerSymbol);
         m_reference = setup.ReferenceFilter == 0 ? null : Impulse(setup.ReferenceFilter, setup.FilterParameter, m_grid);
 
-        // burst detection: the analysis starts where the power first rises above the threshold
+        // burst detection: the analysis starts where the sample power (dBm, 50 ohm) first rises
+        // above the threshold
         int burstStart = 0;
         int burstEnd = length;
         if (setup.BurstMode == 0 && length > 0)
         {
-            double peak = 0;
-            foreach (Complex v in x)
-            {
-                peak = Math.Max(peak, v.Magnitude * v.Magnitude);
-            }
-            double threshold = peak * Math.Pow(10.0, -Math.Abs(setup.BurstThreshold) / 10.0);
-            burstStart = Array.FindIndex(x, v => v.Magnitude * v.Magnitude >= threshold && peak > 0);
+            burstStart = Array.FindIndex(x, v => DspMath.WattsTodBm(DspMath.PowerW(v.Real, v.Imaginary)) >= setup.BurstThreshold);
             if (burstStart < 0)
             {
                 return DspLibrary.GPDemodBurstNotDetected;
             }
-            burstEnd = Array.FindLastIndex(x, v => v.Magnitude * v.Magnitude >= threshold) + 1;
+            burstEnd = Array.FindLastIndex(x, v => DspMath.WattsTodBm(DspMath.PowerW(v.Real, v.Imaginary)) >= setup.BurstThreshold) + 1;
         }
 
         int symbols = (int)Math.Floor((burstEnd - burstStart - 1) / sps);

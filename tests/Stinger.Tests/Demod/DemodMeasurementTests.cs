@@ -210,5 +210,20 @@ namespace Stinger.Tests.Demod
                 Assert.Contains(conditions, c => c.Message.Contains("Synch Word not found"));
             }
         }
+
+        [Fact]
+        public void ChoosingSecondsPutsTheAnalysisLengthInSeconds()
+        {
+            using (DemodRig rig = new DemodRig())
+            {
+                Settings(rig, GPModulationType.QPSK, 500, null);
+                Assert.Equal(500.0, rig.Demod.AnalysisLengthRequested.Value, 6);
+                using (rig.Db.BeginTransaction())
+                {
+                    rig.Demod.TimeUnits.Value = Zalrotor.RF.Lancer.AnalysisTimeUnits.Seconds;
+                }
+                Assert.Equal(500 / SymbolRate, rig.Demod.AnalysisLengthRequested.Value, 9);
+            }
+        }
     }
 }

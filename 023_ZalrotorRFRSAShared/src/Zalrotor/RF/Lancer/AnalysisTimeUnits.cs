@@ -9,8 +9,6 @@ namespace Zalrotor.RF.Lancer
 		/// Seconds is 0, so an unset field reads as Seconds.
 		/// </summary>
 		Seconds,
-		Symbols,
-		// Values that no member above stands for.
-		Samples,
+		Symbols
 	}
 }
