@@ -121,11 +121,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // 
             // pcbAutoFreqPhaseMeasurementTime
             // 
-            this.pcbAutoFreqPhaseMeasurementTime.Location = new System.Drawing.Point(312, 30);
+            this.pcbAutoFreqPhaseMeasurementTime.Location = new System.Drawing.Point(312, 12);
             this.pcbAutoFreqPhaseMeasurementTime.Name = "pcbAutoFreqPhaseMeasurementTime";
-            this.pcbAutoFreqPhaseMeasurementTime.Size = new System.Drawing.Size(130, 22);
+            this.pcbAutoFreqPhaseMeasurementTime.Size = new System.Drawing.Size(130, 40);
             this.pcbAutoFreqPhaseMeasurementTime.TabIndex = 4;
-            this.pcbAutoFreqPhaseMeasurementTime.Text = "Auto Freq & Phase Time";
+            this.pcbAutoFreqPhaseMeasurementTime.Text = "Auto Freq && Phase Time";
             // 
             // labelNecFreqPhaseMeasurementTimeStart
             // 

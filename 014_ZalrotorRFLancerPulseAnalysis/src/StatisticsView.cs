@@ -17,6 +17,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
     {
         private System.ComponentModel.IContainer components;
         private StatisticsFftPlot statisticsPlot1;
+        private PulseStatisticsPlotTypeControl plotTypeControl1;
         private StatisticsControlPanel controlPanel;
         private IStatisticsParameters parameters;
         private IStatisticsResults results;
@@ -48,23 +49,34 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             this.components = new System.ComponentModel.Container();
             this.statisticsPlot1 = new StatisticsFftPlot();
+            this.plotTypeControl1 = new PulseStatisticsPlotTypeControl();
             this.SuspendLayout();
             // 
             // statisticsPlot1
             // 
             this.statisticsPlot1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.statisticsPlot1.Location = new System.Drawing.Point(0, 0);
+            this.statisticsPlot1.Location = new System.Drawing.Point(0, 21);
             this.statisticsPlot1.Name = "statisticsPlot1";
-            this.statisticsPlot1.Size = new System.Drawing.Size(386, 195);
+            this.statisticsPlot1.Size = new System.Drawing.Size(386, 174);
             this.statisticsPlot1.TabIndex = 0;
             this.statisticsPlot1.Text = "statisticsPlot1";
+            // 
+            // plotTypeControl1
+            // 
+            this.plotTypeControl1.Dock = System.Windows.Forms.DockStyle.Top;
+            this.plotTypeControl1.Location = new System.Drawing.Point(0, 0);
+            this.plotTypeControl1.Name = "plotTypeControl1";
+            this.plotTypeControl1.Size = new System.Drawing.Size(386, 21);
+            this.plotTypeControl1.TabIndex = 1;
             // 
             // StatisticsView
             // 
             this.Controls.Add(this.statisticsPlot1);
+            this.Controls.Add(this.plotTypeControl1);
             this.Name = "StatisticsView";
             this.Size = new System.Drawing.Size(386, 195);
             this.Text = "Pulse Statistics";
+            this.Controls.SetChildIndex(this.plotTypeControl1, 0);
             this.Controls.SetChildIndex(this.statisticsPlot1, 0);
             this.ResumeLayout(false);
         }
@@ -91,6 +103,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             this.statisticsPlot1.Parameters = statisticsMeasurement.Parameters;
             this.statisticsPlot1.GraphParameters = statisticsMeasurement.Parameters.Graph;
             this.statisticsPlot1.Results = statisticsMeasurement.Results;
+            this.plotTypeControl1.Parameter = statisticsMeasurement.Parameters.PlotType;
 
             // The trend and the FFT are two traces; the plot shows the one of the plot type.
             notifyHelper.Add(statisticsMeasurement.Parameters.PlotType, new EventHandler(PlotTypeChanged), true);

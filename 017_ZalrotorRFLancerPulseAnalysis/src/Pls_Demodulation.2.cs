@@ -187,16 +187,18 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_analysisFinished = true;
         }
 
-        /// <summary>The power of every sample of the last fragment, one row per sample.</summary>
+        /// <summary>The power of every sample of the last fragment in dBm, the pulse trace's units, one row per sample.</summary>
         public unsafe void GetIntensityVector(FloatArray intensity, UIntArray indexes)
         {
             float[] v = m_pDemod == null ? new float[0] : DSPL.PulseTrain.Intensity(m_pDemod);
-            intensity.CopyFrom(v);
+            float[] dBm = new float[v.Length];
             uint[] idx = new uint[v.Length];
             for (int i = 0; i < idx.Length; i++)
             {
+                dBm[i] = (float)AmplitudeConverter.convert(RSAMath.SafeConvert(v[i]), UnitsType.W, UnitsType.dBm);
                 idx[i] = (uint)i;
             }
+            intensity.CopyFrom(dBm);
             indexes.CopyFrom(idx);
         }
 

@@ -401,7 +401,7 @@ namespace Stinger.Tests.Chain
 
                 // the default analysis length holds two pulses, each 10 us wide and 50 us from the
                 // next (20 % duty), -10 dBm at its peak; the statistics trend them, the trace shows
-                // the first one, flat at 0.1 mW between its edges
+                // the first one, flat at -10 dBm between its edges
                 Wait("two pulses", () => measured(2), state);
                 Wait("statistics", () => ((IWaveformResult)Read(statistics, "Results.Trace")).Count == 2, () => "" + ((IWaveformResult)Read(statistics, "Results.Trace")).Count);
                 Wait("trace", delegate
@@ -410,7 +410,7 @@ namespace Stinger.Tests.Chain
                     double start, stop;
                     w.GetXRange(out start, out stop);
                     double middle = w.GetClosestPoint((start + stop) / 2).yMaximum;
-                    return stop - start > PulseWidth && stop - start < 2 * PulseWidth && Math.Abs(middle - 1e-4) < 0.05e-4;
+                    return stop - start > PulseWidth && stop - start < 2 * PulseWidth && Math.Abs(middle + 10) < 0.2;
                 }, () => ((IWaveformResult)Read(trace, "Results.Trace")).Count + " points");
 
                 // another setting: 500 us hold ten pulses

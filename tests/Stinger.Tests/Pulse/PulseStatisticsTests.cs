@@ -1,7 +1,12 @@
 using System;
+using System.Windows.Forms;
 using Xunit;
+using Stinger.Tests.Chain;
+using Stinger.Tests.HI;
+using Stinger.Tests.Start;
 using Zalrotor.RF.Lancer.PluginsShared;
 using Zalrotor.RF.Lancer.PulseAnalysis;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
 
@@ -9,8 +14,10 @@ namespace Stinger.Tests.Pulse
 {
     /// <summary>
     /// Pulse statistics as the analysis joins them (PulseRig): a train whose pulse widths
-    /// alternate, the width's trend over the pulses and its spectrum.
+    /// alternate, the width's trend over the pulses and its spectrum; the view's choice of the two
+    /// in the running program.
     /// </summary>
+    [Collection("Scope")]
     public class PulseStatisticsTests
     {
         [Fact]
@@ -53,6 +60,35 @@ namespace Stinger.Tests.Pulse
                 }
                 Assert.Equal(0.5 / PulseTrainSignal.Period, fft[peak].x, 0);
                 Assert.Equal(100e-9, fft[peak].yMaximum, 9);
+            }
+        }
+
+        /// <summary>
+        /// In the running program the statistics view offers Trend and FFT; the user's pick is the
+        /// statistics' plot type.
+        /// </summary>
+        [Fact]
+        public void ThePlotTypeChosenInTheViewSetsPlotType()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                Identifier analysis = running.System.AnalysisChains.AnalysisIdentifiers[0];
+                running.System.AnalysisChains.GetAnalysisChain(analysis).RequestAddMeasurementView("pulsestatistics|0", false);
+                Form view = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    window.Invoke((MethodInvoker)delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "StatisticsView"); });
+                    return view != null;
+                }, 60), "no statistics view");
+                window.Invoke((MethodInvoker)delegate
+                {
+                    ComboBox plotType = (ComboBox)view.Controls.Find("plotTypeControl1", true)[0];
+                    plotType.SelectedIndex = plotType.FindStringExact("FFT");
+                });
+                IMeasurement statistics = running.System.Analyses.GetMeasurement(analysis, "pulsestatistics");
+                Assert.Equal("FFT", ((IEnumParameterBase)GeneralSignalViewsTests.Read(statistics, "Parameters.PlotType")).ValueString);
             }
         }
     }

@@ -41,8 +41,8 @@ namespace Stinger.Tests.Pulse
                     double t = w[i].x;
                     if (t > rise + 100e-9 && t < rise + 900e-9)
                     {
-                        // the flat top, away from the filtered edges: 10 mW
-                        Assert.Equal(0.01, w[i].yMaximum, 3);
+                        // the flat top, away from the filtered edges: 10 mW, traced in dBm
+                        Assert.Equal(10.0, w[i].yMaximum, 1);
                     }
                 }
             }
