@@ -14,5 +14,16 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             : base(db, name, 0m, 1000000000000m, 0.000000000001m, 1000000000000m, UnitsType.None, 12)
         {
         }
+
+        /// <summary>The statistics cells hand on the trend and the spectrum; the FFT scales from the spectrum.</summary>
+        public new IWaveformResult[] Results
+        {
+            set { base.Results = new IWaveformResult[] { value[1] }; }
+        }
+
+        public new ITraceParameters[] ResultParameters
+        {
+            set { base.ResultParameters = new ITraceParameters[] { value[1] }; }
+        }
     }
 }
