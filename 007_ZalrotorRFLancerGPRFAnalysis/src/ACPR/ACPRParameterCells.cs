@@ -322,8 +322,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
 			this.rbw.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
 			this.rbw.SetDisplayAttributes(new DisplayAttributes(
 				"Res BW",
-				UnitsType.None,
-				MetricPrefix.None,
+				UnitsType.Hz,
+				MetricPrefix.Auto,
 				RoundMode.Significant,
 				3));
 			this.rbw.SaveSubsetMembership |= SaveSubset.Tab;
@@ -342,8 +342,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             this.vbw = new NumericCell(this.ISDB, "vidBW", 0, 0);
             vbw.SetDisplayAttributes(new DisplayAttributes(
             "Video Bandwidth",
-            UnitsType.None,
-            MetricPrefix.None,
+            UnitsType.Hz,
+            MetricPrefix.Auto,
             RoundMode.None,
             0));
 
@@ -398,8 +398,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.ACPR
             this.chipRate.SetIncrementProportion(IncrementPolicySet.Fine, 0.01);
             this.chipRate.SetDisplayAttributes(new DisplayAttributes(
                 "Chip Rate",
-                UnitsType.None,
-                MetricPrefix.None,
+                UnitsType.Hz,
+                MetricPrefix.Auto,
                 RoundMode.None,
                 0));
 			this.chipRate.SaveSubsetMembership |= SaveSubset.Tab;

@@ -71,11 +71,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             ISpurii spurs = results.SpurCollection;
             filling = true;
             base.Rows.Clear();
-            for (int i = 0; i < spurs.Count; i++)
+            for (int i = 1; i <= spurs.Count; i++)
             {
                 ISpurious spur = spurs[i];
                 base.Rows.Add(
-                    (i + 1).ToString(),
+                    i.ToString(),
                     spur.Range,
                     spur.Frequency.ToString(),
                     spur.PeakAbsoluteAmplitude.ToString(),

@@ -81,9 +81,9 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             base.Dispose( disposing );
         }
 
-        protected override void OnResize(EventArgs e)
+        protected override void OnLayout(LayoutEventArgs e)
         {
-            base.OnResize(e);
+            base.OnLayout(e);
             PositionControls();
         }
 

@@ -379,6 +379,67 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void SpuriousTableListsTheSpursFoundAndARowPicksItsSpur()
+        {
+            // tones at 21 MHz (-10 dBm) and 24 MHz (-40 dBm), sampled at 100 MS/s
+            double[] tones = new double[200000];
+            for (int i = 0; i < tones.Length; i++)
+                tones[i] = 0.1 * Math.Cos(2 * Math.PI * 21e6 * i / SampleRate) + 0.1 * Math.Pow(10, -1.5) * Math.Cos(2 * Math.PI * 24e6 * i / SampleRate);
+            using (Chain chain = new Chain("tones.wfm", tones, SampleRate))
+            {
+                chain.Add(Carrier, "spurious");
+                IMeasurement spurious = chain["spurious"];
+                object range = Call(Read(spurious, "Parameters.Ranges"), "GetRange", "A");
+                Setting(range, "StartFrequency").Value = 15e6;
+                Setting(range, "StopFrequency").Value = 25e6;
+                Setting(range, "SpurAbsoluteThreshold").Value = -70;
+                Setting(range, "AbsoluteLimitStart").Value = -50;
+                Setting(range, "AbsoluteLimitStop").Value = -50;
+                Wait("two spurs", () => (int)Read(spurious, "Results.SpurCollection.Count") == 2, () => Read(spurious, "Results.SpurCollection.Count") + " spurs");
+
+                // the view's table, as the view sets it up: a row a spur, from spur 1
+                using (System.Windows.Forms.DataGridView table = (System.Windows.Forms.DataGridView)Activator.CreateInstance(spurious.GetType().Assembly.GetType("Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.SpuriiGrid")))
+                {
+                    Call(table, "Initialize");
+                    table.GetType().GetProperty("Parameters").SetValue(table, Read(spurious, "Parameters"), null);
+                    table.GetType().GetProperty("Results").SetValue(table, Read(spurious, "Results"), null);
+                    Assert.Equal(2, table.Rows.Count);
+                    string[] first = table.Rows[0].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray();
+                    string[] second = table.Rows[1].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray();
+                    Assert.Equal(new[] { "1", "A" }, first.Take(2));
+                    Assert.InRange(double.Parse(first[2].Split(' ')[0]), 21e6 - 25e3, 21e6 + 25e3);
+                    Assert.Equal(-10.0, double.Parse(first[3].Split(' ')[0]), 0);
+                    Assert.Equal("Fail", first[7]);
+                    Assert.InRange(double.Parse(second[2].Split(' ')[0]), 24e6 - 25e3, 24e6 + 25e3);
+                    Assert.Equal(-40.0, double.Parse(second[3].Split(' ')[0]), 0);
+
+                    // a row picked makes its spur the selected one
+                    table.Rows[1].Selected = true;
+                    Assert.Equal(2, Setting(spurious, "Parameters.SpurNumber").Value);
+                }
+            }
+        }
+
+        [Fact]
+        public void AcprChipRateTypedInMegahertzIsTaken()
+        {
+            double[] tone = new double[200000];
+            for (int i = 0; i < tone.Length; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * 21e6 * i / SampleRate);
+            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            {
+                chain.Add(Carrier, "acpr");
+                // the text is read as the panel's entry box reads it, in the setting's units
+                INumericParameter chipRate = Setting(chain["acpr"], "Parameters.ChipRate");
+                Zalrotor.RF.RSA.HI.ParameterParser parser = new Zalrotor.RF.RSA.HI.ParameterParser();
+                parser.SetUnits(chipRate.BaseUnits);
+                chipRate.Value = parser.ParseValue("1 MHz");
+                Assert.Equal(1e6, chipRate.Value);
+                Assert.Throws<FormatException>(() => parser.ParseValue("abc"));
+            }
+        }
+
+        [Fact]
         public void PulseViewsMeasureThePulsedCarrier()
         {
             // the 20 MHz carrier at 0.1 V (-10 dBm) on for 10 us every 50 us, 20 periods
