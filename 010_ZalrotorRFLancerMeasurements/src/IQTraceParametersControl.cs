@@ -48,7 +48,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // 
             // radioButtonI
             // 
-            this.radioButtonI.AutoSize = true;
+            this.radioButtonI.Size = new System.Drawing.Size(36, 20);
             this.radioButtonI.Location = new System.Drawing.Point(8, 4);
             this.radioButtonI.Name = "radioButtonI";
             this.radioButtonI.Text = "I";
@@ -56,7 +56,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // 
             // radioButtonQ
             // 
-            this.radioButtonQ.AutoSize = true;
+            this.radioButtonQ.Size = new System.Drawing.Size(36, 20);
             this.radioButtonQ.Location = new System.Drawing.Point(48, 4);
             this.radioButtonQ.Name = "radioButtonQ";
             this.radioButtonQ.Text = "Q";

@@ -4,10 +4,10 @@ using Zalrotor.RF.Lancer.PluginsShared;
 namespace Zalrotor.RF.Lancer.Measurements
 {
     /// <summary>
-    /// Display settings of the spectrogram: the graph settings, the maximum trace points with the
-    /// decimation indicator (DecimatableDisplayUserControl) and the number of spectrum trace points.
+    /// Display settings of the spectrogram: the graph settings of DisplayUserControl and the number
+    /// of spectrum trace points.
     /// </summary>
-    public class SpectrogramDisplayControl : DecimatableDisplayUserControl
+    public class SpectrogramDisplayControl : DisplayUserControl
     {
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.Label labelTracePoints;
@@ -56,7 +56,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // labelTracePoints
             // 
             this.labelTracePoints.AutoSize = true;
-            this.labelTracePoints.Location = new System.Drawing.Point(207, 51);
+            this.labelTracePoints.Location = new System.Drawing.Point(207, 23);
             this.labelTracePoints.Name = "labelTracePoints";
             this.labelTracePoints.Size = new System.Drawing.Size(78, 14);
             this.labelTracePoints.TabIndex = 7;
@@ -67,7 +67,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.tracePointsControl.AbbreviatedNames = false;
             this.tracePointsControl.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.tracePointsControl.FormattingEnabled = true;
-            this.tracePointsControl.Location = new System.Drawing.Point(316, 47);
+            this.tracePointsControl.Location = new System.Drawing.Point(316, 19);
             this.tracePointsControl.Name = "tracePointsControl";
             this.tracePointsControl.Size = new System.Drawing.Size(115, 22);
             this.tracePointsControl.TabIndex = 8;

@@ -161,7 +161,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // 
             // checkCISPR
             // 
-            this.checkCISPR.Location = new System.Drawing.Point(8, 128);
+            this.checkCISPR.Location = new System.Drawing.Point(310, 8);
             this.checkCISPR.Name = "checkCISPR";
             this.checkCISPR.Size = new System.Drawing.Size(200, 22);
             this.checkCISPR.TabIndex = 5;
@@ -169,7 +169,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // 
             // checkVBW
             // 
-            this.checkVBW.Location = new System.Drawing.Point(8, 156);
+            this.checkVBW.Location = new System.Drawing.Point(310, 38);
             this.checkVBW.Name = "checkVBW";
             this.checkVBW.Size = new System.Drawing.Size(96, 22);
             this.checkVBW.TabIndex = 6;
@@ -177,7 +177,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             // 
             // entryVBW
             // 
-            this.entryVBW.Location = new System.Drawing.Point(110, 156);
+            this.entryVBW.Location = new System.Drawing.Point(412, 38);
             this.entryVBW.Name = "entryVBW";
             this.entryVBW.Size = new System.Drawing.Size(110, 22);
             this.entryVBW.TabIndex = 7;
@@ -199,7 +199,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             this.Controls.Add(this.checkVBW);
             this.Controls.Add(this.entryVBW);
             this.Name = "SpectrumBWControl";
-            this.Size = new System.Drawing.Size(300, 186);
+            this.Size = new System.Drawing.Size(608, 140);
             this.ResumeLayout(false);
             this.PerformLayout();
 

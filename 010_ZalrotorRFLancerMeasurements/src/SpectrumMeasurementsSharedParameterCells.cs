@@ -299,7 +299,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.AbsoluteUnitsUpdateFunction, IncrPolicy.Multiplicative);
             m_rbwExternal.InitIncrementPolicy(IncrementPolicySet.DialControl, IncrPolicy.ThreeSteps236dB);
             m_rbwExternal.InitIncrementSize(IncrementPolicySet.DialControl, .01m);
-            m_rbwExternal.SetDisplayAttributes(new DisplayAttributes("Res BW", "Resolution Bandwidth"));
+            m_rbwExternal.SetDisplayAttributes(new DisplayAttributes("Res BW", "Resolution Bandwidth", UnitsType.Hz));
             m_rbwExternal.UpdateFunction = UpdateResolutionBandwidthExternal;
             AddChild(m_rbwExternal);
 
@@ -435,7 +435,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             m_vbw = new NumericCell(ISDB, "vidBW", -1, -1);
             m_vbw.SaveSubsetMembership |= SaveSubset.SavedWithinMeasurements;
-            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth"));
+            m_vbw.SetDisplayAttributes(new DisplayAttributes("Video Bandwidth", UnitsType.Hz));
             m_vbw.InitIncrementPolicy(IncrementPolicySet.AbsoluteUnitsUpdateFunction, IncrPolicy.Multiplicative);
             m_vbw.InitProportionalIncrementPolicy(IncrementPolicySet.DialControl, 0.01m);
             m_vbw.UpdateFunction = UpdateVideoBandwidth;

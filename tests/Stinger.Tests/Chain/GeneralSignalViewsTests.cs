@@ -289,5 +289,34 @@ namespace Stinger.Tests.Chain
                 Directory.Delete(dir, true);
             }
         }
+
+        /// <summary>
+        /// On the "Minimize Noise" signal path the digitizer source gives the spectrum its RF path:
+        /// the chain goes on and the spectrum follows a new span with the tone at its level.
+        /// </summary>
+        [Fact]
+        public void TheSpectrumRunsOnTheMinimizeNoiseSignalPath()
+        {
+            string persist = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                using (RunningSystem running = new RunningSystem(persist))
+                {
+                    IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(running.System.Analyses.InstantiatedAnalyses[0]);
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
+                    Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, "Parameters.SignalPath")).SetValueString("MinimizeNoise"));
+                    parameters.MeasurementFrequency.Value = RunningSystem.Tone;
+                    parameters.MeasurementBandwidth.Value = 10e6;
+                    Wait("spectrum at 10 MHz", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone), () => Describe(specan, "Results.Trace1"));
+                    Assert.True(analysis.SystemParameters.Run.Value);
+                }
+            }
+            finally
+            {
+                File.Delete(persist);
+            }
+        }
     }
 }

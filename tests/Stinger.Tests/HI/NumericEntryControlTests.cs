@@ -11,7 +11,7 @@ namespace Stinger.Tests.HI
         /// <summary>
         /// The entry box with the keys a user (or the front panel, through SendKeys) presses.
         /// </summary>
-        class Entry : NumericEntryControl
+        internal class Entry : NumericEntryControl
         {
             public void Press(Keys keys)
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Windows.Forms;
+using Stinger.Tests.HI;
 using Xunit;
 using Zalrotor.RF.Lancer.Measurements;
 using Zalrotor.RF.Lancer.PluginsShared;
@@ -56,6 +58,21 @@ namespace Stinger.Tests.Measurements
                     spread += peak[i].yMaximum - negative[i].yMaximum;
                 }
                 Assert.True(spread / peak.Count > 3, spread / peak.Count + " dB");
+            }
+        }
+
+        /// <summary>An RBW typed with its units, as in the BW tab's entry, is taken in Hz.</summary>
+        [Fact]
+        public void TypedRBWWithUnitsIsTakenInHertz()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            using (NumericEntryControlTests.Entry entry = new NumericEntryControlTests.Entry())
+            {
+                ISpectrumAnalyzerMeasurement specan = (ISpectrumAnalyzerMeasurement)rig.Add<MeasurementBase>("specan");
+                entry.Parameter = specan.Parameters.ResolutionBandwidth;
+                entry.Text = "30 kHz";
+                entry.Press(Keys.Return);
+                Assert.Equal(30e3, specan.Parameters.ResolutionBandwidth.Value);
             }
         }
     }

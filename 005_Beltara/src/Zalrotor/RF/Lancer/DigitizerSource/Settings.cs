@@ -478,6 +478,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 case SignalPathType.Pulse:
                 case SignalPathType.Transient:
                 case SignalPathType.Audio:
+                case SignalPathType.MinimizeSweep:
+                case SignalPathType.LowestNoise:
                     path = new RFSignalPath(this.Parent);
                     break;
                 case SignalPathType.ACPR:
