@@ -7,8 +7,8 @@ using Zalrotor.RF.Lancer.DSPLWrapper;
 namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 {
     /// <summary>
-    /// One-row table of the sync word's symbols, in binary or hex as the symbol readout says;
-    /// a symbol is edited by editing its cell text.
+    /// One-column table of the sync word's symbols, in binary or hex as the symbol readout says;
+    /// a symbol is edited by editing its cell text, and one is added by editing the empty last row.
     /// </summary>
     public class SynchWordTable : ListView
     {
@@ -18,6 +18,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
         public SynchWordTable()
         {
             LabelEdit = true;
+            // The whole row takes the click, so the empty last row can be selected and edited.
+            FullRowSelect = true;
+            Columns.Add(string.Empty, 240, HorizontalAlignment.Left);
         }
 
         public IGPDigitalDemodParameters DemodParameters
@@ -61,7 +64,18 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                 short symbol = m_demodParameters.SymbolReadout.Value == GPSymbolReadout.Hex
                     ? SymbolFormatter.ConvertFromHex(e.Label)
                     : SymbolFormatter.ConvertFromBinary(e.Label);
-                m_demodParameters.SyncWord.SetValueElement(e.Item, symbol);
+                RSAArray<short> syncWord = m_demodParameters.SyncWord.GetValue();
+                if (e.Item < syncWord.Count)
+                {
+                    m_demodParameters.SyncWord.SetValueElement(e.Item, symbol);
+                    return;
+                }
+                // The empty last row appends the symbol and stays empty for the next one.
+                short[] symbols = new short[syncWord.Count + 1];
+                syncWord.CopyTo(symbols);
+                symbols[syncWord.Count] = symbol;
+                m_demodParameters.SyncWord.SetValue(symbols);
+                e.CancelEdit = true;
             }
             catch (FormatException)
             {
@@ -89,6 +103,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             {
                 Items.Add(hex ? SymbolFormatter.ConvertToHex(syncWord[i], (bits + 3) / 4, bits) : SymbolFormatter.ConvertToBinary(syncWord[i], bits));
             }
+            Items.Add(string.Empty);
             EndUpdate();
         }
     }

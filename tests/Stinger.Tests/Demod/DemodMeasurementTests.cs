@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer.DSPLWrapper;
 using Zalrotor.RF.Lancer.GPDigitalDemodAnalysis;
@@ -208,6 +210,26 @@ namespace Stinger.Tests.Demod
 
                 IStatusCondition[] conditions = rig.Chain.StatusManager.GetFilteredConditionsInterface().CurrentConditions;
                 Assert.Contains(conditions, c => c.Message.Contains("Synch Word not found"));
+            }
+        }
+
+        [Fact]
+        public void ASymbolTypedIntoTheFindTabsTableIsAddedToTheSyncWord()
+        {
+            using (DemodRig rig = new DemodRig())
+            using (FindControl find = new FindControl())
+            {
+                Settings(rig, GPModulationType.QPSK, 200, null);
+                // as on the program's GUI thread: the table hears of the word's changes
+                rig.Db.RegisterForNotifies();
+                find.SetParameters(rig.Demod);
+                ListView table = (ListView)find.Controls["synchWordTable"];
+                // "10" typed into the table's cell of an empty word, ended with Return
+                LabelEditEventArgs edit = new LabelEditEventArgs(table.Items.Count - 1, "10");
+                typeof(ListView).GetMethod("OnAfterLabelEdit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(table, new object[] { edit });
+
+                Assert.Equal(new short[] { 2 }, rig.Demod.SyncWord.GetValue().ToArray());
+                Assert.True(Server.CellTests.PumpUntil(() => table.Items[0].Text == "10"));
             }
         }
     }
