@@ -124,7 +124,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         }
 
         /// <summary>
-        /// Holds the spectrum settings (center, span, RBW, window, 801 trace points).
+        /// Holds the spectrum settings (center, span, RBW, window, trace points).
         /// </summary>
         public SteppedSpectrumMCpp DSPForSettings
         {
@@ -318,6 +318,19 @@ namespace Zalrotor.RF.Lancer.Measurements
                 errorMessage = e.Message;
                 return LinesStatus.AnalysisFailure;
             }
+            // A line holds SpectrogramLine.Length points; a spectrum of more trace points (each
+            // count is 800 k + 1) gives each line point the peak of the k points around it.
+            int step = (m_spectrum.Count - 1) / (SpectrogramLine.Length - 1);
+            for (int i = 0; step > 1 && i < SpectrogramLine.Length; i++)
+            {
+                float peak = m_spectrum[i * step];
+                for (int j = Math.Max(0, i * step - step / 2); j <= Math.Min(m_spectrum.Count - 1, i * step + step / 2); j++)
+                {
+                    peak = Math.Max(peak, m_spectrum[j]);
+                }
+                m_spectrum[i] = peak;
+            }
+            m_spectrum.Count = Math.Min(m_spectrum.Count, SpectrogramLine.Length);
 
             line = m_computedLine;
             line.SetTimestamp(record.Timestamp, (decimal)(analysisStart / samplingFrequency));

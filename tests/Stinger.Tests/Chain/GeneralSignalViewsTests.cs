@@ -318,5 +318,40 @@ namespace Stinger.Tests.Chain
                 File.Delete(persist);
             }
         }
+
+        /// <summary>
+        /// With 2401 spectrum trace points the spectrum has 2401 points and the spectrogram's
+        /// lines, of 801 points, still show the tone at its level.
+        /// </summary>
+        [Fact]
+        public void TheSpectrogramDrawsTheToneAt2401TracePoints()
+        {
+            string persist = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid() + ".xml");
+            try
+            {
+                using (RunningSystem running = new RunningSystem(persist))
+                {
+                    IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(running.System.Analyses.InstantiatedAnalyses[0]);
+                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
+                    IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
+                    Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
+                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, "Parameters.Traces.NumberTracePoints")).SetValueString("Points2401"));
+                    parameters.MeasurementFrequency.Value = RunningSystem.Tone;
+                    parameters.MeasurementBandwidth.Value = 10e6;
+                    Assert.Equal(SetVal.OK, running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spectrogram|0", false));
+                    Wait("spectrum of 2401 points", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone) && Trace(specan, "Results.Trace1").Count == 2401, () => Describe(specan, "Results.Trace1"));
+                    Wait("spectrogram's selected line", delegate
+                    {
+                        IMeasurement spectrogram = running.System.Analyses.GetMeasurement(analysis.ID, "spectrogram");
+                        WaveformPoint peak = Peak(Trace(spectrogram, "Results.SelectedLineResult"));
+                        return Math.Abs(peak.x - RunningSystem.Tone) < 20e3 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
+                    }, () => "no line");
+                }
+            }
+            finally
+            {
+                File.Delete(persist);
+            }
+        }
     }
 }
