@@ -297,26 +297,11 @@ namespace Stinger.Tests.Chain
         [Fact]
         public void TheSpectrumRunsOnTheMinimizeNoiseSignalPath()
         {
-            string persist = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid() + ".xml");
-            try
+            OnTheToneWith("Parameters.SignalPath", "MinimizeNoise", (running, analysis, specan) =>
             {
-                using (RunningSystem running = new RunningSystem(persist))
-                {
-                    IAnalysis analysis = running.System.Analyses.GetAnalysisInstance(running.System.Analyses.InstantiatedAnalyses[0]);
-                    ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
-                    IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
-                    Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
-                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, "Parameters.SignalPath")).SetValueString("MinimizeNoise"));
-                    parameters.MeasurementFrequency.Value = RunningSystem.Tone;
-                    parameters.MeasurementBandwidth.Value = 10e6;
-                    Wait("spectrum at 10 MHz", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone), () => Describe(specan, "Results.Trace1"));
-                    Assert.True(analysis.SystemParameters.Run.Value);
-                }
-            }
-            finally
-            {
-                File.Delete(persist);
-            }
+                Wait("spectrum at 10 MHz", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone), () => Describe(specan, "Results.Trace1"));
+                Assert.True(analysis.SystemParameters.Run.Value);
+            });
         }
 
         /// <summary>
@@ -325,6 +310,25 @@ namespace Stinger.Tests.Chain
         /// </summary>
         [Fact]
         public void TheSpectrogramDrawsTheToneAt2401TracePoints()
+        {
+            OnTheToneWith("Parameters.Traces.NumberTracePoints", "Points2401", (running, analysis, specan) =>
+            {
+                Assert.Equal(SetVal.OK, running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spectrogram|0", false));
+                Wait("spectrum of 2401 points", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone) && Trace(specan, "Results.Trace1").Count == 2401, () => Describe(specan, "Results.Trace1"));
+                Wait("spectrogram's selected line", delegate
+                {
+                    IMeasurement spectrogram = running.System.Analyses.GetMeasurement(analysis.ID, "spectrogram");
+                    WaveformPoint peak = Peak(Trace(spectrogram, "Results.SelectedLineResult"));
+                    return Math.Abs(peak.x - RunningSystem.Tone) < 20e3 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
+                }, () => "no line");
+            });
+        }
+
+        /// <summary>
+        /// A running system of its own persist file whose spectrum's enum setting is set to the
+        /// value, at the tone's frequency with a 10 MHz span.
+        /// </summary>
+        private static void OnTheToneWith(string setting, string value, Action<RunningSystem, IAnalysis, IMeasurement> then)
         {
             string persist = Path.Combine(Path.GetTempPath(), "chain-" + Guid.NewGuid() + ".xml");
             try
@@ -335,17 +339,10 @@ namespace Stinger.Tests.Chain
                     ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
                     IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
                     Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
-                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, "Parameters.Traces.NumberTracePoints")).SetValueString("Points2401"));
+                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, setting)).SetValueString(value));
                     parameters.MeasurementFrequency.Value = RunningSystem.Tone;
                     parameters.MeasurementBandwidth.Value = 10e6;
-                    Assert.Equal(SetVal.OK, running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spectrogram|0", false));
-                    Wait("spectrum of 2401 points", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone) && Trace(specan, "Results.Trace1").Count == 2401, () => Describe(specan, "Results.Trace1"));
-                    Wait("spectrogram's selected line", delegate
-                    {
-                        IMeasurement spectrogram = running.System.Analyses.GetMeasurement(analysis.ID, "spectrogram");
-                        WaveformPoint peak = Peak(Trace(spectrogram, "Results.SelectedLineResult"));
-                        return Math.Abs(peak.x - RunningSystem.Tone) < 20e3 && Math.Abs(peak.yMaximum - ToneLevel) <= 0.5;
-                    }, () => "no line");
+                    then(running, analysis, specan);
                 }
             }
             finally
