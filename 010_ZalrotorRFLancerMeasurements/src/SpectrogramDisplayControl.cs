@@ -20,11 +20,16 @@ namespace Zalrotor.RF.Lancer.Measurements
         }
 
         /// <summary>
-        /// The trace points selector follows the measurement's number of spectrum trace points.
+        /// The graph boxes follow the measurement's graph settings and the trace points selector its
+        /// number of spectrum trace points.
         /// </summary>
         public ISpectrogramParameters Parameters
         {
-            set { tracePointsControl.Parameter = value.NumberSpectrumTracePoints; }
+            set
+            {
+                GraphParameters = value.Graph;
+                tracePointsControl.Parameter = value.NumberSpectrumTracePoints;
+            }
         }
 
         /// <summary>

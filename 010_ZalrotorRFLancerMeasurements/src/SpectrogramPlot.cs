@@ -16,6 +16,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         private Container components = null;
         private SpectrogramRenderer m_spectrogramRenderer = new SpectrogramRenderer();
         private StatusRenderer m_statusRenderer = new StatusRenderer();
+        private OverlayGraticuleRenderer m_graticuleRenderer = new OverlayGraticuleRenderer();
         private IsdbNotifyHelper m_scaleNotifyHelper = new IsdbNotifyHelper();
         private ISpectrogramParameters m_parameters;
 
@@ -25,6 +26,7 @@ namespace Zalrotor.RF.Lancer.Measurements
             InitializeComponent();
 
             this.AddRenderer(m_spectrogramRenderer);
+            this.AddRenderer(m_graticuleRenderer);
             this.AddRenderer(m_statusRenderer);
         }
 
@@ -60,6 +62,8 @@ namespace Zalrotor.RF.Lancer.Measurements
                 if (value == null)
                     return;
                 m_spectrogramRenderer.Parameters = value;
+                m_graticuleRenderer.GraphParameters = value.Graph;
+                GraphParameters = value.Graph;
                 m_scaleNotifyHelper.Add(value.FrequencyOffset, HorizontalChanged, false);
                 m_scaleNotifyHelper.Add(value.FrequencyScale, HorizontalChanged, true);
                 m_scaleNotifyHelper.Initialize();
@@ -107,6 +111,17 @@ namespace Zalrotor.RF.Lancer.Measurements
 
             UpdateTransform();
             Invalidate();
+        }
+
+        /// <summary>
+        /// The graticule drawn over the spectrogram's lines, which cover the plot.
+        /// </summary>
+        private class OverlayGraticuleRenderer : GraticuleRenderer
+        {
+            public override RenderingPlaneType RenderingPlane
+            {
+                get { return RenderingPlaneType.Overlay; }
+            }
         }
 
         #region Component Designer generated code

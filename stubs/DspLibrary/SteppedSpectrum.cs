@@ -126,6 +126,7 @@ internal class SteppedSpectrumEngine
     private double[] m_bins;
     private double m_binWidth;
     private readonly Dictionary<long, Records> m_records = new Dictionary<long, Records>();
+    private readonly Dictionary<int, double[]> m_video = new Dictionary<int, double[]>();
 
     public double NoiseMarkerCorrection
     {
@@ -190,6 +191,7 @@ internal class SteppedSpectrumEngine
         if (changed)
         {
             m_records.Clear();
+            m_video.Clear();
             m_viewStep = -1;
         }
         return steps;
@@ -226,9 +228,15 @@ internal class SteppedSpectrumEngine
                 sum[k] += p[k] / records;
             }
         }
+        // the video filter smooths each bin over the step's successive views (weight VBW/RBW), so
+        // noise settles while a steady tone keeps its level and width
+        double[] video;
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            sum = VideoFilter(sum, (int)Math.Ceiling(m_rbw / m_vbw) * (nfft / n));
+            if (m_video.TryGetValue(step, out video) && video.Length == nfft)
+                for (int k = 0; k < nfft; k++)
+                    sum[k] = video[k] + (sum[k] - video[k]) * m_vbw / m_rbw;
+            m_video[step] = sum;
         }
         m_bins = sum;
         m_binWidth = m_fs / nfft;

@@ -1,10 +1,14 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using Stinger.Tests.Start;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 
 namespace Stinger.Tests.Chain
@@ -325,8 +329,92 @@ namespace Stinger.Tests.Chain
         }
 
         /// <summary>
-        /// A running system of its own persist file whose spectrum's enum setting is set to the
-        /// value, at the tone's frequency with a 10 MHz span.
+        /// A video bandwidth below the RBW smooths the spectrum and leaves the tone: at RBW 300 kHz
+        /// and VBW 3 kHz every spectrum shows it at its frequency and level with the same 3 dB width.
+        /// </summary>
+        [Fact]
+        public void AVideoBandwidthBelowTheRBWKeepsTheTone()
+        {
+            OnTheToneWith(null, null, (running, analysis, specan) =>
+            {
+                Func<double> width = delegate
+                {
+                    IWaveform w = Trace(specan, "Results.Trace1");
+                    int peak = Enumerable.Range(0, w.Count).OrderByDescending(k => w[k].yMaximum).First(), a = peak, b = peak;
+                    while (a > 0 && w[a - 1].yMaximum > w[peak].yMaximum - 3) a--;
+                    while (b < w.Count - 1 && w[b + 1].yMaximum > w[peak].yMaximum - 3) b++;
+                    return w[b].x - w[a].x;
+                };
+                ((IBooleanParameter)Read(specan, "Parameters.ResolutionBandwidthMode")).Value = false;
+                ((INumericParameter)Read(specan, "Parameters.ResolutionBandwidth")).Value = 300e3;
+                double without = 0;
+                Wait("spectrum at RBW 300 kHz", () => SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone) && (without = width()) > 250e3 && without < 400e3,
+                    () => Describe(specan, "Results.Trace1") + ", width " + without);
+                ((INumericParameter)Read(specan, "Parameters.VideoBandwidth")).Value = 3e3;
+                ((IBooleanParameter)Read(specan, "Parameters.VideoBandwidthEnable")).Value = true;
+                for (int i = 0; i < 40; i++, Thread.Sleep(100))
+                    Assert.True(SpectrumShowsTone(specan, RunningSystem.Tone, 10e6, RunningSystem.Tone) && Math.Abs(width() - without) <= 25e3,
+                        Describe(specan, "Results.Trace1") + ", width " + width() + " against " + without);
+            });
+        }
+
+        /// <summary>
+        /// In the spectrogram view's Settings, the Prefs boxes Show graticule and Show Marker readout
+        /// show and set the spectrogram's graph settings, and its plot draws the graticule while Show
+        /// graticule is checked and none while not.
+        /// </summary>
+        [Fact]
+        public void TheSpectrogramPrefsBoxesSetItsGraph()
+        {
+            OnTheToneWith(null, null, (running, analysis, specan) =>
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = HI.AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                Assert.Equal(SetVal.OK, running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spectrogram|0", false));
+                Form view = null;
+                Wait("spectrogram view", delegate
+                {
+                    window.Invoke((MethodInvoker)delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrogramView"); });
+                    return view != null;
+                }, () => "none");
+                window.Invoke((MethodInvoker)delegate { view.Activate(); });
+                ControlPanel panel = HI.AnalysisWindowTests.Open<ControlPanel>(window, "Settings");
+                object graph = Read(running.System.Analyses.GetMeasurement(analysis.ID, "spectrogram"), "Parameters.Graph");
+                Control plot = view.Controls.Find("plot", true)[0];
+                Color graticule = PlotPaletteManager.GetPalette(running.System.GlobalHIParameters.ColorScheme.Value).Graticule;
+                int pixels = 0;
+                Func<int> graticulePixels = delegate
+                {
+                    window.Invoke((MethodInvoker)delegate
+                    {
+                        using (Bitmap b = new Bitmap(plot.Width, plot.Height))
+                        {
+                            plot.DrawToBitmap(b, new Rectangle(0, 0, b.Width, b.Height));
+                            pixels = Enumerable.Range(0, b.Width * b.Height).Count(k => b.GetPixel(k % b.Width, k / b.Width).ToArgb() == graticule.ToArgb());
+                        }
+                    });
+                    return pixels;
+                };
+                foreach (string name in new[] { "ShowGraticule", "ShowMarkerReadout" })
+                {
+                    CheckBox box = (CheckBox)panel.Controls.Find("pcb" + name, true)[0];
+                    IBooleanParameter setting = (IBooleanParameter)Read(graph, name);
+                    Assert.True(box.Checked && setting.Value, name + ": box " + box.Checked + ", setting " + setting.Value);
+                    // at least the nine vertical division lines
+                    Assert.True(RunningSystem.WaitFor(() => graticulePixels() > 9 * plot.Height, 30), pixels + " graticule pixels");
+                    window.Invoke((MethodInvoker)delegate { box.Checked = false; });
+                    Assert.False(setting.Value, name + " unchecked");
+                    if (name == "ShowGraticule")
+                        Assert.True(RunningSystem.WaitFor(() => graticulePixels() == 0, 30), pixels + " graticule pixels unchecked");
+                    window.Invoke((MethodInvoker)delegate { box.Checked = true; });
+                    Assert.True(setting.Value, name + " checked again");
+                }
+            });
+        }
+
+        /// <summary>
+        /// A running system of its own persist file whose spectrum's enum setting, when one is named,
+        /// is set to the value, at the tone's frequency with a 10 MHz span.
         /// </summary>
         private static void OnTheToneWith(string setting, string value, Action<RunningSystem, IAnalysis, IMeasurement> then)
         {
@@ -339,7 +427,8 @@ namespace Stinger.Tests.Chain
                     ILancerAnalysisParameters parameters = (ILancerAnalysisParameters)analysis.SystemParameters;
                     IMeasurement specan = running.System.Analyses.GetMeasurement(analysis.ID, "specan");
                     Wait("analysis running", () => analysis.SystemParameters.Run.Value, () => "stopped");
-                    Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, setting)).SetValueString(value));
+                    if (setting != null)
+                        Assert.Equal(SetVal.OK, ((IEnumParameterBase)Read(specan, setting)).SetValueString(value));
                     parameters.MeasurementFrequency.Value = RunningSystem.Tone;
                     parameters.MeasurementBandwidth.Value = 10e6;
                     then(running, analysis, specan);
