@@ -550,21 +550,40 @@ internal unsafe class GPDemodEngine
         m_grid = 32 * Math.Max(1, setup.PointsPerSymbol);
         m_reference = setup.ReferenceFilter == 0 ? null : Impulse(setup.ReferenceFilter, setup.FilterParameter, m_grid);
 
-        // burst detection: the analysis starts where the sample power (dBm, 50 ohm) first rises
-        // above the threshold
+        Constellation c = Build(setup.Modulation, setup.Differential != 0);
+
+        // burst detection: the stretch where the sample power (dBm, 50 ohm) is above the threshold;
+        // the burst's own edges in it, past the shaping filter's rise and fall, are where the power
+        // comes to half the amplitude of its weakest point (the stretch's median power scaled from
+        // the constellation's mean point power to its weakest)
         int burstStart = 0;
         int burstEnd = length;
+        double weakest = double.MaxValue, mean = 0;
+        foreach (Complex point in c.Points)
+        {
+            weakest = Math.Min(weakest, point.Magnitude * point.Magnitude);
+            mean += point.Magnitude * point.Magnitude / c.Points.Length;
+        }
         if (setup.BurstMode == 0 && length > 0)
         {
-            burstStart = Array.FindIndex(x, v => DspMath.WattsTodBm(DspMath.PowerW(v.Real, v.Imaginary)) >= setup.BurstThreshold);
+            double[] p = Array.ConvertAll(x, v => DspMath.WattsTodBm(DspMath.PowerW(v.Real, v.Imaginary)));
+            burstStart = Array.FindIndex(p, v => v >= setup.BurstThreshold);
             if (burstStart < 0)
             {
                 return DspLibrary.GPDemodBurstNotDetected;
             }
-            burstEnd = Array.FindLastIndex(x, v => DspMath.WattsTodBm(DspMath.PowerW(v.Real, v.Imaginary)) >= setup.BurstThreshold) + 1;
+            burstEnd = Array.FindLastIndex(p, v => v >= setup.BurstThreshold) + 1;
+            double[] above = new double[burstEnd - burstStart];
+            Array.Copy(p, burstStart, above, 0, above.Length);
+            Array.Sort(above);
+            double level = Math.Max(setup.BurstThreshold, above[above.Length / 2] + 10 * Math.Log10(weakest / mean / 4));
+            burstStart = Array.FindIndex(p, burstStart, v => v >= level);
+            burstEnd = Array.FindLastIndex(p, burstEnd - 1, v => v >= level) + 1;
         }
 
-        int symbols = (int)Math.Floor((burstEnd - burstStart - 1) / sps);
+        // a burst takes one symbol more, so that its last is in at every offset (one past it is on its
+        // fall, and left out below)
+        int symbols = (int)Math.Floor((burstEnd - burstStart - 1) / sps) + (setup.BurstMode == 0 ? 1 : 0);
         if (setup.Symbols > 0)
         {
             symbols = Math.Min(symbols, setup.Symbols);
@@ -573,8 +592,6 @@ internal unsafe class GPDemodEngine
         {
             throw new DspLibrary.Error(DspLibrary.ErrorInputDataTooShort, "Input data too short");
         }
-
-        Constellation c = Build(setup.Modulation, setup.Differential != 0);
 
         // symbol timing: the fractional offset whose symbols fit the constellation best, searched
         // over the symbol and then again, finer, around the best offset
@@ -605,6 +622,23 @@ internal unsafe class GPDemodEngine
                 best = f;
                 bestTau = tau;
             }
+        }
+
+        // a symbol at either end of a burst that lies nearer the origin than half the weakest point
+        // is on its rise or fall, not its own: it is left out
+        Func<int, bool> ramp = k => setup.BurstMode == 0 && ((best.Derotated[k] - best.Origin) / best.Gain).Magnitude < Math.Sqrt(weakest) / 2;
+        int first = ramp(0) ? 1 : 0;
+        int kept = symbols - first - (ramp(symbols - 1) ? 1 : 0);
+        if (kept < symbols && kept >= 2)
+        {
+            bestTau += first * sps;
+            symbols = kept;
+            Complex[] s = new Complex[symbols];
+            for (int k = 0; k < symbols; k++)
+            {
+                s[k] = Sample(all, start + bestTau + k * sps);
+            }
+            best = FitSymbols(c, s, symbolTime);
         }
 
         // the sync word settles the phase ambiguity: the rotation and position where it is found

@@ -181,6 +181,44 @@ namespace Stinger.Tests.Demod
         }
 
         [Fact]
+        public void ABurstFoundBelowItsTopHoldsItsOwnSymbolsOnly()
+        {
+            // symbols 300..699 of 1000, root raised-cosine QPSK at 3.125 samples a symbol, -10 dBm
+            // (50 ohm) over noise of -70 dBm: a threshold at -30 dBm takes the burst's rise too
+            const double perSymbol = 3.125;
+            short[] symbols = Symbols(1000, 4, 12);
+            Random r = new Random(13);
+            IQ[] record = new IQ[(int)(symbols.Length * perSymbol)];
+            for (int n = 0; n < record.Length; n++)
+            {
+                double i = 1e-4 * Math.Sqrt(-Math.Log(1 - r.NextDouble())), a = 2 * Math.PI * r.NextDouble(), q = i * Math.Sin(a);
+                i *= Math.Cos(a);
+                for (int k = Math.Max(300, (int)(n / perSymbol) - 16); k < Math.Min(700, n / perSymbol + 16); k++)
+                {
+                    double h = 0.1 * Chain.RFViewsTests.RootRaisedCosine(n / perSymbol - k - 0.5);
+                    i += Qpsk(symbols[k])[0] * h;
+                    q += Qpsk(symbols[k])[1] * h;
+                }
+                record[n] = new IQ { I = (float)i, Q = (float)q };
+            }
+            using (DemodRig rig = new DemodRig())
+            {
+                ISignalQualityResults quality = ((ISignalQualityMeasurement)rig.Add("signalquality")).Results;
+                MeasurementFacade table = rig.Add("symboltable");
+                ISymbolTableResults results = (ISymbolTableResults)table.GetType().GetProperty("Results").GetValue(table, null);
+                Settings(rig, GPModulationType.QPSK, symbols.Length, null);
+                rig.Demod.MeasurementFilter.Value = GPFilterType.RootRaisedCosine;
+                rig.Demod.ReferenceFilter.Value = GPFilterType.RaisedCosine;
+                rig.Demod.FilterParameter.Value = 0.35;
+                rig.Demod.BurstThreshold.Value = -30;
+                rig.Process(new IQArray(record), SymbolRate * perSymbol);
+
+                Assert.Equal(400, results.Symbols.Count);
+                Assert.True(quality.RMSEVM.Value < 1, "EVM " + quality.RMSEVM.Value + " %");
+            }
+        }
+
+        [Fact]
         public void QuadratureErrorReadsZeroOnACleanSignalAndTheSkewOfTheQBranch()
         {
             short[] symbols = Symbols(300, 4, 5);
