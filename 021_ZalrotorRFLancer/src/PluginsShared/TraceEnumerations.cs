@@ -20,7 +20,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         MinHold = 3,
         // Hold will ignore the current data and simply return the prior value.
         Hold = 4,
-        // The DPX average trace's repetitive average; the processing leaves such a trace as it is.
+        // Repetitive average will average the number of traces, then start the average over.
         [ValueDescriptionAttribute("Repetitive Avg")]
         fcAverageRepetitive = 5
     }

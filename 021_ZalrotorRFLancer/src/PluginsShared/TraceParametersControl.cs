@@ -483,9 +483,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             if (this.traceProcessing != null)
             {
                 TraceProcessing processing = this.traceProcessing.Value;
-                // Only these three modes take a trace count, so the count entry shows for them
+                // Only these modes take a trace count, so the count entry shows for them
                 // alone.
                 showFunctionParameter = processing == TraceProcessing.Average
+                                             || processing == TraceProcessing.fcAverageRepetitive
                                              || processing == TraceProcessing.MaxHold
                                              || processing == TraceProcessing.MinHold;
             }

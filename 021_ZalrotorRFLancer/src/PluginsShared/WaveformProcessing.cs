@@ -798,6 +798,12 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 case TraceProcessing.MinHold:
                     t = new MinHoldTrace(parameters);
                     break;
+                case TraceProcessing.fcAverageRepetitive:
+                    t = new AverageTrace(parameters) { Repeat = true };
+                    break;
+                case TraceProcessing.Hold:
+                    t = new HoldTrace(this.waveform);
+                    break;
                 // An unknown mode gives a null algorithm, and AddTrace then ignores every trace.
                 default:
                     t = null;
@@ -934,6 +940,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             private int firstSegmentOffset = int.MinValue;
 
             /// <summary>
+            /// Set for a repetitive average, whose count starts over once it reaches its target
+            /// </summary>
+            public bool Repeat = false;
+
+            /// <summary>
             /// constructor of ProcessedTraceBase
             /// </summary>
             protected ProcessedTraceBase(IProcessedTraceParameters parameters)
@@ -992,6 +1003,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                     // The offset of the first segment after a reset defines where each cycle
                     // begins.
                     firstSegmentOffset = offset;    // Set offset of first segment
+                }
+                // A repeating count starts over on the cycle after the one that reached the target.
+                if (Repeat && countCurrent >= countTarget && offset == firstSegmentOffset)
+                {
+                    countCurrent = 0;
                 }
                 int ret = countCurrent;
                 // Without counting the count keeps growing until int.MaxValue. With counting it
@@ -1094,6 +1110,62 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             }
         };
 
+
+        /// <summary>
+        /// In Hold mode, the trace shown when hold was chosen is kept.  Only points
+        /// that hold nothing (none shown yet, or a new point count) take the current data
+        /// </summary>
+        private class HoldTrace : ITraceAlgorithm
+        {
+            private WaveformPoint[] held;
+
+            public HoldTrace(IWaveform waveform)
+            {
+                Take(waveform);
+            }
+
+            private void Take(IWaveform waveform)
+            {
+                held = new WaveformPoint[(waveform != null) ? waveform.Count : 0];
+                for (int i = 0; i < held.Length; i++)
+                {
+                    held[i] = waveform[i];
+                }
+            }
+
+            public void Reset()
+            {
+                // The held trace stays
+            }
+
+            public void AddTrace(FloatArray trace, IWaveform waveform, int offset, double start, double increment)
+            {
+                if (held.Length != waveform.Count)
+                {
+                    Take(waveform);
+                }
+                bool minmax = waveform.MinMax;
+                for (int i = 0; i < trace.Count; i++)
+                {
+                    int pt = (minmax) ? i / 2 : i;
+                    int index = pt + offset;
+                    if (!held[index].IsValid)
+                    {
+                        held[index] = new WaveformPoint(start + increment * pt, trace[i], minmax ? trace[i + 1] : trace[i]);
+                    }
+                    i += (minmax) ? 1 : 0;
+                    waveform.SetPoint(index, held[index]);
+                }
+            }
+
+            public bool FullResultsComplete
+            {
+                get
+                {
+                    return true;
+                }
+            }
+        };
 
         /// <summary>
         /// In MaxHold mode, Maximum trace is remembered, and only 

@@ -1105,7 +1105,10 @@ namespace Zalrotor.RF.Lancer.Sources
             source.GetSampleFreqAndSpanLimit(accomodatedSpan, cf, out interFs, out interSpan, out boardSpan);
             try
             {
-                digitalSource.SetSource(cf, interSpan, interFs);
+                // The source may acquire a wider band than the span asked for, up to what its
+                // sampling rate holds (a band near 0 Hz is moved up), so the proxies' filters are
+                // sized against that band.
+                digitalSource.SetSource(cf, digitalSource.GetMaxspan(interFs), interFs);
             }
             catch
             {
