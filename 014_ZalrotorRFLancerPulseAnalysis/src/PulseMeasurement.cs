@@ -882,8 +882,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                         m_results.SinglePulseResultsArray.InvalidateAll();
                         m_results.TrainResults.InvalidateAll();
                         // Setting the maximum equal to the minimum leaves a single selectable
-                        // pulse number when there are no results.
-                        m_pulseParameters.PulseNumber.MaximumDecimal = m_pulseParameters.PulseNumber.MinimumDecimal;
+                        // pulse number when there are no results. Results cleared because a
+                        // settings change aborted the analysis keep the range, and with it the
+                        // pulse chosen with that change (a table cell sets both).
+                        if (!Aborting)
+                            m_pulseParameters.PulseNumber.MaximumDecimal = m_pulseParameters.PulseNumber.MinimumDecimal;
                         if (m_parameters.FrequencyOffsetType.Value == PulseFrequencyOffsetType.Manual)
                         {
                            m_parameters.ManualFrequencyOffset.InternalSetValue(0.0);

@@ -168,11 +168,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         {
             set
             {
-                // All three vertical cell sets get the same pair, trend first and spectrum second,
-                // so each can scale from whichever result it needs.
+                // The trend's vertical cells scale from the trend; the FFT's cells get the pair,
+                // trend first and spectrum second, and scale from the spectrum.
                 var results = new IWaveformResult[] { value.Trace, value.TraceFft };
-                m_powerVerticalCells.Results = results;
-                m_nonPowerVerticalCells.Results = results;
+                m_powerVerticalCells.Results = new IWaveformResult[] { value.Trace };
+                m_nonPowerVerticalCells.Results = new IWaveformResult[] { value.Trace };
                 m_fftVerticalCells.Results = results;
             }
         }
@@ -220,10 +220,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             m_trendHorizontalCells.SetNumericDisplayAttributes(UnitsType.None, MetricPrefix.None, RoundMode.Decimal, 0);
             AddChild(m_trendHorizontalCells);
 
-            // The spectrum axis is in seconds, from 1 to 120e6, shown in nanoseconds with three
-            // decimals.
-            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120e6m, UnitsType.s, 3);
-            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.s, MetricPrefix.n, RoundMode.Significant, 3);
+            // The spectrum axis is in hertz, from 1 to 120e6, shown in kilohertz with three
+            // digits.
+            m_fftHorizontalCells = new PulseHorizontalCells(ISDB, "fftHorizParams", 1, 120e6m, UnitsType.Hz, 3);
+            m_fftHorizontalCells.SetNumericDisplayAttributes(UnitsType.Hz, MetricPrefix.k, RoundMode.Significant, 3);
             AddChild(m_fftHorizontalCells);
 
             m_powerVerticalCells = new PulsePowerVerticalCells(ISDB, "vertParams", Analysis.ID);

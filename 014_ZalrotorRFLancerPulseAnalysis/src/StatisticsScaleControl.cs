@@ -6,8 +6,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 {
     /// <summary>
     /// Scale tab of the statistics control panel. The vertical scale cells depend on the selected
-    /// result (power or not) and plot type (trend or FFT), so the vertical entries are bound again when
-    /// it changes.
+    /// result (power or not) and plot type (trend or FFT), the horizontal ones on the plot type, so
+    /// the entries are bound again when either changes.
     /// </summary>
     public class StatisticsScaleControl : ScaleControl
     {
@@ -23,9 +23,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             set
             {
                 m_parameters = value;
-                SetHorizParameters(value.HorizontalOffset, value.HorizontalScale, value.HorizontalAutoScale);
-                m_notifyHelper.Add(value.ResultType, VerticalParametersChanged, true);
-                m_notifyHelper.Add(value.PlotType, VerticalParametersChanged, true);
+                m_notifyHelper.Add(value.ResultType, ScaleParametersChanged, true);
+                m_notifyHelper.Add(value.PlotType, ScaleParametersChanged, true);
                 m_notifyHelper.Initialize();
             }
         }
@@ -39,8 +38,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             base.Dispose(disposing);
         }
 
-        private void VerticalParametersChanged(object sender, EventArgs e)
+        private void ScaleParametersChanged(object sender, EventArgs e)
         {
+            SetHorizParameters(m_parameters.HorizontalOffset, m_parameters.HorizontalScale, m_parameters.HorizontalAutoScale);
             SetVerticalParamters(m_parameters.VerticalOffset, m_parameters.VerticalScale, m_parameters.VerticalAutoScale);
         }
     }

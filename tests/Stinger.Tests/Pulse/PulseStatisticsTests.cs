@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Stinger.Tests.Chain;
@@ -64,6 +65,39 @@ namespace Stinger.Tests.Pulse
         }
 
         /// <summary>
+        /// Back on the trend after the FFT, vertical Autoscale puts the top of the graph at the
+        /// trend of the -10 dBm pulses, not at the spectrum (in watts) the statistics kept from the FFT.
+        /// </summary>
+        [Fact]
+        public void TrendAutoscaleFitsTheTrend()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                IStatisticsMeasurement statistics = (IStatisticsMeasurement)rig.Add<MeasurementFacade>("pulsestatistics");
+                rig.Chain.Timing.LengthRequested.Value = 16 * PulseTrainSignal.Period;
+                EnumCell<PulseStatisticsPlotType> plotType = (EnumCell<PulseStatisticsPlotType>)statistics.Parameters.PlotType;
+                using (rig.Db.BeginTransaction())
+                {
+                    plotType.Value = PulseStatisticsPlotType.FFT;
+                }
+                // 0.1 V pulses: -10 dBm
+                IQArray train = PulseTrainSignal.Make(16);
+                for (int i = 0; i < train.Count; i++)
+                    train[i] = new IQ { I = train[i].I / 10, Q = train[i].Q / 10 };
+                rig.Process(train, PulseTrainSignal.Fs);
+                Assert.True(statistics.Results.TraceFft.Count > 0);
+                using (rig.Db.BeginTransaction())
+                {
+                    plotType.Value = PulseStatisticsPlotType.Trend;
+                }
+                rig.Process(train, PulseTrainSignal.Fs);
+                Assert.Equal(-10.0, statistics.Results.Trace[0].yMaximum, 0);
+                statistics.Parameters.VerticalAutoScale.Value = true;
+                Assert.Equal(-10.0, statistics.Parameters.TopOfGraph.Value, 3);
+            }
+        }
+
+        /// <summary>
         /// In the running program the statistics view offers Trend and FFT; the user's pick is the
         /// statistics' plot type.
         /// </summary>
@@ -89,6 +123,57 @@ namespace Stinger.Tests.Pulse
                 });
                 IMeasurement statistics = running.System.Analyses.GetMeasurement(analysis, "pulsestatistics");
                 Assert.Equal("FFT", ((IEnumParameterBase)GeneralSignalViewsTests.Read(statistics, "Parameters.PlotType")).ValueString);
+            }
+        }
+
+        /// <summary>
+        /// The Scale tab's horizontal Scale sets the axis of the plot chosen in the view: with FFT
+        /// "5 kHz" typed and entered is 5 kHz of the spectrum, back on Trend "5" is five pulses.
+        /// </summary>
+        [Fact]
+        public void TheScaleTabSetsTheChosenPlotsHorizontalAxis()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                Identifier analysis = running.System.AnalysisChains.AnalysisIdentifiers[0];
+                running.System.AnalysisChains.GetAnalysisChain(analysis).RequestAddMeasurementView("pulsestatistics|0", false);
+                Form view = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    window.Invoke((MethodInvoker)delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "StatisticsView"); });
+                    return view != null;
+                }, 60), "no statistics view");
+                window.Invoke((MethodInvoker)delegate { view.Activate(); });
+                ControlPanel settings = AnalysisWindowTests.Open<ControlPanel>(window, "Settings");
+                Control scale = null;
+                window.Invoke((MethodInvoker)delegate
+                {
+                    scale = Array.Find(settings.Controls.Find("necHorizScale", true), c => c.Parent.Parent.GetType().Name == "StatisticsScaleControl");
+                });
+                IMeasurement statistics = running.System.Analyses.GetMeasurement(analysis, "pulsestatistics");
+                // FFT: a frequency; back on Trend: a pulse count
+                foreach (var pick in new[] { Tuple.Create("FFT", "5 kHz", 5000.0), Tuple.Create("Trend", "5", 5.0) })
+                {
+                    string text = null;
+                    window.Invoke((MethodInvoker)delegate
+                    {
+                        ComboBox plotType = (ComboBox)view.Controls.Find("plotTypeControl1", true)[0];
+                        plotType.SelectedIndex = plotType.FindStringExact(pick.Item1);
+                    });
+                    Assert.True(RunningSystem.WaitFor(delegate
+                    {
+                        window.Invoke((MethodInvoker)delegate { text = scale.Text; });
+                        return text.EndsWith("Hz") == (pick.Item1 == "FFT");
+                    }, 30), pick.Item1 + ": the horizontal Scale reads '" + text + "'");
+                    window.Invoke((MethodInvoker)delegate
+                    {
+                        scale.Text = pick.Item2;
+                        typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scale, new object[] { new KeyEventArgs(Keys.Return) });
+                    });
+                    Assert.Equal(pick.Item3, ((INumericParameter)GeneralSignalViewsTests.Read(statistics, "Parameters.HorizontalScale")).Value);
+                }
             }
         }
     }

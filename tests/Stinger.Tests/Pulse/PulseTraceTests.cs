@@ -48,6 +48,35 @@ namespace Stinger.Tests.Pulse
             }
         }
 
+        /// <summary>
+        /// A table cell in another column picks the pulse and the result type at once (as
+        /// ResultsGrid does); the result type's change aborts the running analysis, whose results
+        /// the analysis then clears. The next run traces the picked pulse.
+        /// </summary>
+        [Fact]
+        public void APulsePickedWithAnotherResultTypeOutlivesTheAbortedAnalysis()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                MeasurementFacade table = rig.Add<MeasurementFacade>("pulseresultstable");
+                IPulseTraceMeasurement trace = (IPulseTraceMeasurement)rig.Add<MeasurementFacade>("pulsetrace");
+                rig.Chain.Timing.LengthRequested.Value = 4 * PulseTrainSignal.Period;
+                IQArray train = PulseTrainSignal.Make(4);
+                rig.Process(train, PulseTrainSignal.Fs);
+                using (rig.Db.BeginTransaction())
+                {
+                    ((NumericCell)rig.Pulse.ZeroBasedPulseNumber).Value = 2;
+                    ((EnumCell<PulseResultType>)rig.Pulse.ResultType).Value = PulseResultType.Width;
+                }
+                table.Abort();
+                table.ClearResults();
+                rig.Process(train, PulseTrainSignal.Fs);
+
+                Assert.Equal(2, rig.Pulse.ZeroBasedPulseNumber.Value);
+                Assert.Equal(2, trace.Results.ZeroBasedTracePulseNumber.Value);
+            }
+        }
+
         [Fact]
         public void FrequencyAndPhaseResultsTraceInHertzAndDegrees()
         {
