@@ -438,6 +438,11 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 col != -1 && col < this.ColumnCount)
             {
                 m_resultTypePending = false;  
+                // The picked cell replaces the selection: under Mono, Selected adds it to the
+                // cells the grid selected when its rows came back.
+                m_ignoreSelectionChanges = true;
+                ClearSelection();
+                m_ignoreSelectionChanges = false;
                 this.Rows[requestedPulseNumber].Cells[col].Selected = true;
             }
             else if (requestedPulseNumber < this.RowCount)

@@ -338,16 +338,20 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         /// <summary>
         /// Log scale: the top of graph is the largest value rounded up to a whole division, so the
-        /// peak stays on screen (max -23.4 at 10 dB/div gives -20). defaultDbPerDiv first puts
-        /// dB/div back to its default; fitRange widens dB/div until the whole range (ten
-        /// divisions) fits below the top.
+        /// peak stays on screen (max -23.4 at 10 dB/div gives -20). fitDbPerDiv first sets dB/div
+        /// to the smallest whole dB (at least 1) that holds the range in the ten divisions below
+        /// that top (-10 ... -16 gives 1 dB/div, top -10), at most the cell's maximum; fitRange
+        /// widens dB/div until the whole range (ten divisions) fits below the top.
         /// </summary>
         public static void SetAutoScaleAndOffset(float min, float max, NumericCell dBperDiv, OffsetScaleCells cells,
-            bool defaultDbPerDiv, bool fitRange)
+            bool fitDbPerDiv, bool fitRange)
         {
-            if (defaultDbPerDiv)
+            if (fitDbPerDiv)
             {
-                dBperDiv.MakeDefaultCurrent();
+                double fit = Math.Max(1, Math.Ceiling((max - min) / 10.0));
+                while (fit < dBperDiv.Maximum && Math.Ceiling(max / fit) * fit - min > 10 * fit)
+                    fit++;
+                dBperDiv.Value = Math.Min(fit, dBperDiv.Maximum);
             }
 
             double division = dBperDiv.Value;

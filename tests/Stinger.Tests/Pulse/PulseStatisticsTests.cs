@@ -65,8 +65,8 @@ namespace Stinger.Tests.Pulse
         }
 
         /// <summary>
-        /// Back on the trend after the FFT, vertical Autoscale puts the top of the graph at the
-        /// trend of the -10 dBm pulses, not at the spectrum (in watts) the statistics kept from the FFT.
+        /// Back on the trend after the FFT, vertical Autoscale fits the graph to the trend of the
+        /// -10 and -16 dBm pulses, not to the spectrum (in watts) the statistics kept from the FFT.
         /// </summary>
         [Fact]
         public void TrendAutoscaleFitsTheTrend()
@@ -80,10 +80,13 @@ namespace Stinger.Tests.Pulse
                 {
                     plotType.Value = PulseStatisticsPlotType.FFT;
                 }
-                // 0.1 V pulses: -10 dBm
+                // 0.1 V pulses: -10 dBm, every other one 6 dB lower: -16 dBm
                 IQArray train = PulseTrainSignal.Make(16);
                 for (int i = 0; i < train.Count; i++)
-                    train[i] = new IQ { I = train[i].I / 10, Q = train[i].Q / 10 };
+                {
+                    float d = (int)(i / (PulseTrainSignal.Fs * PulseTrainSignal.Period)) % 2 == 0 ? 10 : 19.953f;
+                    train[i] = new IQ { I = train[i].I / d, Q = train[i].Q / d };
+                }
                 rig.Process(train, PulseTrainSignal.Fs);
                 Assert.True(statistics.Results.TraceFft.Count > 0);
                 using (rig.Db.BeginTransaction())
@@ -94,6 +97,7 @@ namespace Stinger.Tests.Pulse
                 Assert.Equal(-10.0, statistics.Results.Trace[0].yMaximum, 0);
                 statistics.Parameters.VerticalAutoScale.Value = true;
                 Assert.Equal(-10.0, statistics.Parameters.TopOfGraph.Value, 3);
+                Assert.InRange(statistics.Parameters.BottomOfGraph.Value, -20.0, -16.0);
             }
         }
 
