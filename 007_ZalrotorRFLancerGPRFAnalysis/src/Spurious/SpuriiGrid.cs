@@ -70,11 +70,15 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             ISpurii spurs = results.SpurCollection;
             filling = true;
-            base.Rows.Clear();
+            // The rows are rebuilt only when the number of spurs changes; else their values are
+            // refilled in place, so a row clicked stays selected over the acquisitions.
+            bool rebuild = base.Rows.Count != spurs.Count;
+            if (rebuild)
+                base.Rows.Clear();
             for (int i = 1; i <= spurs.Count; i++)
             {
                 ISpurious spur = spurs[i];
-                base.Rows.Add(
+                object[] values = new object[] {
                     i.ToString(),
                     spur.Range,
                     spur.Frequency.ToString(),
@@ -82,9 +86,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     spur.LimitAtPeakAbsolute.ToString(),
                     spur.PeakRelativeAmplitude.ToString(),
                     spur.LimitAtPeakRelative.ToString(),
-                    spur.ViolatesLimits ? "Fail" : "Pass");
+                    spur.ViolatesLimits ? "Fail" : "Pass" };
+                if (rebuild)
+                    base.Rows.Add(values);
+                else
+                    base.Rows[i - 1].SetValues(values);
             }
-            base.ClearSelection();
+            if (rebuild)
+                base.ClearSelection();
             filling = false;
         }
 

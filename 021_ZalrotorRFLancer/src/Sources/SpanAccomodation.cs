@@ -434,6 +434,9 @@ namespace Zalrotor.RF.Lancer.Sources
                 // Inherit "global" max realtime span, from UI control "Max Real-Time Span".
                 m_source.GetSampleFreqAndSpanLimit(activeSpan, activeCf,
                     out sampleFreq, out span250POS, out span160POS);
+                // A span reaching below 0 Hz around the active center frequency is not real time
+                // either, so a span left from an earlier, higher center is skipped.
+                span160POS = Math.Min(span160POS, 2 * activeCf);
 
                 // Only the 160 limit is used as the real-time cap. The other two outputs are not
                 // used here.

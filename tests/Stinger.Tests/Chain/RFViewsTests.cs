@@ -379,6 +379,30 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void SpuriousRangeNarrowedFromTheTopWhileRunningFindsItsSpurs()
+        {
+            // tones at 21 MHz (-10 dBm) and 24 MHz (-40 dBm), sampled at 1 GS/s
+            double[] tones = new double[200000];
+            for (int i = 0; i < tones.Length; i++)
+                tones[i] = 0.1 * Math.Cos(2 * Math.PI * 21e6 * i / 1e9) + 0.1 * Math.Pow(10, -1.5) * Math.Cos(2 * Math.PI * 24e6 * i / 1e9);
+            using (Chain chain = new Chain("tones.wfm", tones, 1e9))
+            {
+                chain.Add(Carrier, "spurious");
+                IMeasurement spurious = chain["spurious"];
+                object range = Call(Read(spurious, "Parameters.Ranges"), "GetRange", "A");
+                Func<string> state = () => Read(spurious, "Results.SpurCollection.Count") + " spurs, views " + string.Join(",", chain.Views.MeasurementViews) +
+                    ", acquisition span " + chain.Parameters.MeasurementBandwidth.Value;
+
+                // A 15-310 MHz, then its stop typed down to 25 MHz with the run going: the acquisition narrows to the range
+                Setting(range, "StartFrequency").Value = 15e6;
+                Wait("the spur of 15-310 MHz", () => (int)Read(spurious, "Results.SpurCollection.Count") >= 1, state);
+                Setting(range, "StopFrequency").Value = 25e6;
+                Wait("two spurs in 15-25 MHz", () => (int)Read(spurious, "Results.SpurCollection.Count") == 2, state);
+                Assert.True(chain.Analysis.SystemParameters.Run.Value);
+            }
+        }
+
+        [Fact]
         public void SpuriousTableListsTheSpursFoundAndARowPicksItsSpur()
         {
             // tones at 21 MHz (-10 dBm) and 24 MHz (-40 dBm), sampled at 100 MS/s
@@ -397,26 +421,29 @@ namespace Stinger.Tests.Chain
                 Setting(range, "AbsoluteLimitStop").Value = -50;
                 Wait("two spurs", () => (int)Read(spurious, "Results.SpurCollection.Count") == 2, () => Read(spurious, "Results.SpurCollection.Count") + " spurs");
 
-                // the view's table, as the view sets it up: a row a spur, from spur 1
-                using (System.Windows.Forms.DataGridView table = (System.Windows.Forms.DataGridView)Activator.CreateInstance(spurious.GetType().Assembly.GetType("Zalrotor.RF.Lancer.GPRFAnalysis.Spurious.SpuriiGrid")))
-                {
-                    Call(table, "Initialize");
-                    table.GetType().GetProperty("Parameters").SetValue(table, Read(spurious, "Parameters"), null);
-                    table.GetType().GetProperty("Results").SetValue(table, Read(spurious, "Results"), null);
-                    Assert.Equal(2, table.Rows.Count);
-                    string[] first = table.Rows[0].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray();
-                    string[] second = table.Rows[1].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray();
-                    Assert.Equal(new[] { "1", "A" }, first.Take(2));
-                    Assert.InRange(double.Parse(first[2].Split(' ')[0]), 21e6 - 25e3, 21e6 + 25e3);
-                    Assert.Equal(-10.0, double.Parse(first[3].Split(' ')[0]), 0);
-                    Assert.Equal("Fail", first[7]);
-                    Assert.InRange(double.Parse(second[2].Split(' ')[0]), 24e6 - 25e3, 24e6 + 25e3);
-                    Assert.Equal(-40.0, double.Parse(second[3].Split(' ')[0]), 0);
+                // the view's table, on the window's thread: a row a spur, from spur 1
+                System.Windows.Forms.Form window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = Stinger.Tests.HI.AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                Func<Func<object>, object> ui = f => { object r = null; window.Invoke((System.Windows.Forms.MethodInvoker)delegate { r = f(); }); return r; };
+                var table = (System.Windows.Forms.DataGridView)ui(() => window.MdiChildren.First(f => f.GetType().Name == "SpuriousView").Controls.Find("spuriiGrid1", true)[0]);
+                Wait("two rows", () => (int)ui(() => table.Rows.Count) == 2, () => ui(() => table.Rows.Count) + " rows");
+                string[] first = (string[])ui(() => table.Rows[0].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray());
+                string[] second = (string[])ui(() => table.Rows[1].Cells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => "" + c.Value).ToArray());
+                Assert.Equal(new[] { "1", "A" }, first.Take(2));
+                Assert.InRange(double.Parse(first[2].Split(' ')[0]), 21e6 - 25e3, 21e6 + 25e3);
+                Assert.Equal(-10.0, double.Parse(first[3].Split(' ')[0]), 0);
+                Assert.Equal("Fail", first[7]);
+                Assert.InRange(double.Parse(second[2].Split(' ')[0]), 24e6 - 25e3, 24e6 + 25e3);
+                Assert.Equal(-40.0, double.Parse(second[3].Split(' ')[0]), 0);
 
-                    // a row picked makes its spur the selected one
-                    table.Rows[1].Selected = true;
-                    Assert.Equal(2, Setting(spurious, "Parameters.SpurNumber").Value);
-                }
+                // a row clicked (made current) picks its spur, and stays selected while the next acquisitions refill the rows
+                object shown = ui(() => (table.CurrentCell = table.Rows[1].Cells[0]).OwningRow.Cells[3].Value);
+                Assert.Equal(2, Setting(spurious, "Parameters.SpurNumber").Value);
+                Wait("the rows refilled", () => !ReferenceEquals(ui(() => table.Rows[1].Cells[3].Value), shown), () => ui(() => table.Rows.Count) + " rows");
+                Assert.Equal("1", ui(() => string.Join(",", table.SelectedRows.Cast<System.Windows.Forms.DataGridViewRow>().Select(r => r.Index))));
+                Assert.Equal(2, Setting(spurious, "Parameters.SpurNumber").Value);
+                ui(() => table.CurrentCell = table.Rows[0].Cells[0]);
+                Assert.Equal(1, Setting(spurious, "Parameters.SpurNumber").Value);
             }
         }
 
