@@ -98,7 +98,7 @@ namespace Stinger.Tests.Chain
             return peak;
         }
 
-        static string Describe(object measurement, string path)
+        internal static string Describe(object measurement, string path)
         {
             IWaveformResult result = (IWaveformResult)Read(measurement, path);
             IWaveform w = result.GetValue();

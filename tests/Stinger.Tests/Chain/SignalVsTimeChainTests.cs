@@ -116,16 +116,6 @@ namespace Stinger.Tests.Chain
             });
         }
 
-        static string SpectrumPeak(IMeasurement specan)
-        {
-            IWaveform w = ((IWaveformResult)GeneralSignalViewsTests.Read(specan, "Results.Trace1")).GetValue();
-            int p = 0;
-            for (int i = 1; i < w.Count; i++)
-                if (w[i].yMaximum > w[p].yMaximum)
-                    p = i;
-            return "peak " + w[p].yMaximum + " dBm at " + w[p].x + " Hz";
-        }
-
         /// <summary>
         /// A wide span whose band the source first refuses (CF 51.75 MHz with the 110 MHz span reaches
         /// below 0 Hz), then serves once the span narrows: the spectrum is computed at the rate of
@@ -139,11 +129,11 @@ namespace Stinger.Tests.Chain
                 parameters.AnalysisTiming.LengthRequested.Value = 50e-6;
                 parameters.MeasurementFrequency.Value = 60e6;
                 parameters.MeasurementBandwidth.Value = 110e6;
-                Wait("spectrum at 60 MHz / 110 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, 60e6, 110e6, RunningSystem.Tone), () => SpectrumPeak(specan));
+                Wait("spectrum at 60 MHz / 110 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, 60e6, 110e6, RunningSystem.Tone), () => GeneralSignalViewsTests.Describe(specan, "Results.Trace1"));
                 parameters.MeasurementFrequency.Value = 51.75e6;
                 System.Threading.Thread.Sleep(3000);
                 parameters.MeasurementBandwidth.Value = 101.5e6;
-                Wait("spectrum at 51.75 MHz / 101.5 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, 51.75e6, 101.5e6, RunningSystem.Tone), () => SpectrumPeak(specan));
+                Wait("spectrum at 51.75 MHz / 101.5 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, 51.75e6, 101.5e6, RunningSystem.Tone), () => GeneralSignalViewsTests.Describe(specan, "Results.Trace1"));
             });
         }
     }

@@ -101,6 +101,23 @@ namespace Stinger.Tests.Pulse
             }
         }
 
+        /// <summary>The statistics view added to the running program's main window.</summary>
+        static Form OpenStatisticsView(RunningSystem running, out AnalysisWindow window, out Identifier analysis)
+        {
+            AnalysisWindow found = null;
+            Assert.True(RunningSystem.WaitFor(() => (found = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+            window = found;
+            analysis = running.System.AnalysisChains.AnalysisIdentifiers[0];
+            running.System.AnalysisChains.GetAnalysisChain(analysis).RequestAddMeasurementView("pulsestatistics|0", false);
+            Form view = null;
+            Assert.True(RunningSystem.WaitFor(delegate
+            {
+                found.Invoke((MethodInvoker)delegate { view = Array.Find(found.MdiChildren, f => f.GetType().Name == "StatisticsView"); });
+                return view != null;
+            }, 60), "no statistics view");
+            return view;
+        }
+
         /// <summary>
         /// In the running program the statistics view offers Trend and FFT; the user's pick is the
         /// statistics' plot type.
@@ -110,16 +127,9 @@ namespace Stinger.Tests.Pulse
         {
             using (RunningSystem running = new RunningSystem())
             {
-                AnalysisWindow window = null;
-                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
-                Identifier analysis = running.System.AnalysisChains.AnalysisIdentifiers[0];
-                running.System.AnalysisChains.GetAnalysisChain(analysis).RequestAddMeasurementView("pulsestatistics|0", false);
-                Form view = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    window.Invoke((MethodInvoker)delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "StatisticsView"); });
-                    return view != null;
-                }, 60), "no statistics view");
+                AnalysisWindow window;
+                Identifier analysis;
+                Form view = OpenStatisticsView(running, out window, out analysis);
                 window.Invoke((MethodInvoker)delegate
                 {
                     ComboBox plotType = (ComboBox)view.Controls.Find("plotTypeControl1", true)[0];
@@ -139,16 +149,9 @@ namespace Stinger.Tests.Pulse
         {
             using (RunningSystem running = new RunningSystem())
             {
-                AnalysisWindow window = null;
-                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
-                Identifier analysis = running.System.AnalysisChains.AnalysisIdentifiers[0];
-                running.System.AnalysisChains.GetAnalysisChain(analysis).RequestAddMeasurementView("pulsestatistics|0", false);
-                Form view = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    window.Invoke((MethodInvoker)delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "StatisticsView"); });
-                    return view != null;
-                }, 60), "no statistics view");
+                AnalysisWindow window;
+                Identifier analysis;
+                Form view = OpenStatisticsView(running, out window, out analysis);
                 window.Invoke((MethodInvoker)delegate { view.Activate(); });
                 ControlPanel settings = AnalysisWindowTests.Open<ControlPanel>(window, "Settings");
                 Control scale = null;
