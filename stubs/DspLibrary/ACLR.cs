@@ -129,7 +129,7 @@ internal class AclrEngine
     {
         public double Center;
         public int Samples, Points, Offset;
-        public double[] Average, Noise;
+        public double[] Average, Noise, Video;
         public int Averaged, NoiseBlocks;
     }
 
@@ -212,10 +212,6 @@ internal class AclrEngine
                 p[k] *= DspMath.Impedance / m_impedance;
             }
         }
-        if (m_vbw > 0 && m_vbw < m_rbw)
-        {
-            p = SteppedSpectrumEngine.VideoFilter(p, (int)Math.Ceiling(m_rbw / m_vbw));
-        }
         return p;
     }
 
@@ -239,6 +235,10 @@ internal class AclrEngine
     {
         Segment s = SegmentAt(segment);
         double[] p = Block(iq);
+        if (m_vbw > 0 && m_vbw < m_rbw)
+        {
+            s.Video = SteppedSpectrumEngine.VideoFilter(s.Video, p, m_vbw, m_rbw);
+        }
         // a running average over the last AverageCount blocks once it is full
         s.Averaged = Math.Min(s.Averaged + 1, AverageCount);
         if (s.Average == null)

@@ -116,7 +116,7 @@ internal class ObwEngine
     private double m_fs, m_measBW, m_acqSpan, m_rbw, m_vbw, m_percent, m_xdB;
     private bool m_vbwEnabled, m_averaging, m_maxHold;
     private int m_averages, m_samples;
-    private double[] m_window, m_record, m_history;
+    private double[] m_window, m_record, m_history, m_video;
     private int m_recordBlocks;
 
     public int Init(double center, double fs, double measBW, double acqSpan, double rbw, bool vbwEnabled, double vbw, float percent,
@@ -149,6 +149,7 @@ internal class ObwEngine
     public void ClearHistory()
     {
         m_history = null;
+        m_video = null;
         m_record = null;
         m_recordBlocks = 0;
         Averaged = 0;
@@ -188,7 +189,7 @@ internal class ObwEngine
         double[] p = m_record;
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            p = SteppedSpectrumEngine.VideoFilter(p, (int)Math.Ceiling(m_rbw / m_vbw));
+            m_video = SteppedSpectrumEngine.VideoFilter(m_video, p, m_vbw, m_rbw);
         }
         m_record = null;
         m_recordBlocks = 0;

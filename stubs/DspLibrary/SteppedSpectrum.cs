@@ -233,10 +233,8 @@ internal class SteppedSpectrumEngine
         double[] video;
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            if (m_video.TryGetValue(step, out video) && video.Length == nfft)
-                for (int k = 0; k < nfft; k++)
-                    sum[k] = video[k] + (sum[k] - video[k]) * m_vbw / m_rbw;
-            m_video[step] = sum;
+            m_video.TryGetValue(step, out video);
+            m_video[step] = VideoFilter(video, sum, m_vbw, m_rbw);
         }
         m_bins = sum;
         m_binWidth = m_fs / nfft;
@@ -246,22 +244,16 @@ internal class SteppedSpectrumEngine
         rbwProduced = DspMath.Bandwidth3dBBins(m_window) * m_fs / n;
     }
 
-    /// <summary>Moving average of the bins (in power) over the ratio of RBW to VBW.</summary>
-    internal static double[] VideoFilter(double[] p, int width)
+    /// <summary>
+    /// The video filter: smooths the bins p in place over the earlier spectra (video, null to start afresh) with
+    /// weight VBW/RBW, so noise settles while a steady tone keeps its level and width; returns the state to keep.
+    /// </summary>
+    internal static double[] VideoFilter(double[] video, double[] p, double vbw, double rbw)
     {
-        double[] r = new double[p.Length];
-        int h = width / 2;
-        for (int k = 0; k < p.Length; k++)
-        {
-            double s = 0;
-            int c = 0;
-            for (int j = Math.Max(0, k - h); j <= Math.Min(p.Length - 1, k + h); j++, c++)
-            {
-                s += p[j];
-            }
-            r[k] = s / c;
-        }
-        return r;
+        if (video != null && video.Length == p.Length)
+            for (int k = 0; k < p.Length; k++)
+                p[k] = video[k] + (p[k] - video[k]) * vbw / rbw;
+        return (double[])p.Clone();
     }
 
     public double[] DetectView(int step, int view, int trace, int dataSet, DspLibrary.DetectorType detector)

@@ -467,6 +467,28 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void ObwOfASteadyToneHoldsWithVbwBelowTheRbw()
+        {
+            double[] tone = new double[200000];
+            for (int i = 0; i < tone.Length; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
+            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            {
+                chain.Add(Carrier, "obw");
+                IMeasurement obw = chain["obw"];
+                Func<string> state = () => Value(obw, "Results.OBW.Bandwidth") + " Hz, trace peak " + Describe((IWaveformResult)Read(obw, "Results.Trace"));
+                // VBW 2 kHz at RBW 20 kHz: the tone keeps the OBW it has with VBW off, 90 % within 28.7 kHz and 99 % within 47.2 kHz
+                Setting(obw, "Parameters.RBW").Value = 20e3;
+                ((IBooleanParameter)Read(obw, "Parameters.VideoBandwidthEnable")).Value = true;
+                Setting(obw, "Parameters.VideoBandwidth").Value = 2e3;
+                Setting(obw, "Parameters.PercentPower").Value = 90;
+                Wait("90 %", () => Math.Abs(Value(obw, "Results.OBW.Bandwidth") - 28.7e3) < 0.29e3, state);
+                Setting(obw, "Parameters.PercentPower").Value = 99;
+                Wait("99 %", () => Math.Abs(Value(obw, "Results.OBW.Bandwidth") - 47.2e3) < 0.47e3, state);
+            }
+        }
+
+        [Fact]
         public void PulseViewsMeasureThePulsedCarrier()
         {
             // the 20 MHz carrier at 0.1 V (-10 dBm) on for 10 us every 50 us, 20 periods
