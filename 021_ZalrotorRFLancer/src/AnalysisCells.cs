@@ -793,7 +793,9 @@ namespace Zalrotor.RF.Lancer
                 if (m_rfSrcSettings != null)
                 {
                     // Any earlier link is removed before a new one is built. Each link keeps the
-                    // value and the allowed range of a local cell in step with the source setting.
+                    // allowed range of a local cell in step with the source setting, the reference
+                    // level its value too: a measurement retuning the source between acquisitions
+                    // leaves the analysis frequency and span as they are.
                     RemoveChild(m_refLevelLink);
                     m_refLevelLink = null;
                     m_refLevelLink = new LinkCell(base.ISDB, "TrackRefLevelRange",
@@ -803,13 +805,13 @@ namespace Zalrotor.RF.Lancer
                     RemoveChild(m_cfLink);
                     m_cfLink = null;
                     m_cfLink = new LinkCell(base.ISDB, "TrackCFRange",
-                        m_freqCells.CenterCell, m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.ValueAndRange);
+                        m_freqCells.CenterCell, m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Range);
                     AddChild(m_cfLink);
 
                     RemoveChild(m_spanLink);
                     m_spanLink = null;
                     m_spanLink = new LinkCell(base.ISDB, "TrackSpanRange",
-                        m_freqCells.RangeCell, m_rfSrcSettings.Span, LinkCell.TrackWhat.ValueAndRange);
+                        m_freqCells.RangeCell, m_rfSrcSettings.Span, LinkCell.TrackWhat.Range);
                     AddChild(m_spanLink);
                 }
             }

@@ -71,7 +71,8 @@ internal static unsafe class DspMath
                 case DspLibrary.WindowType.CISPR:
                 case DspLibrary.WindowType.MIL6DB:
                     {
-                        double t = (i - m / 2) / (0.4 * m / 2);
+                        // cut at 4 sigma, so the skirts fall as a Gaussian filter's (-88 dB beyond 2.6 RBW)
+                        double t = (i - m / 2) / (0.25 * m / 2);
                         v = Math.Exp(-0.5 * t * t);
                     }
                     break;

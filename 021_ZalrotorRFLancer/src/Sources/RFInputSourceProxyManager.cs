@@ -501,12 +501,16 @@ namespace Zalrotor.RF.Lancer.Sources
 
             // Span and multiple-acquisition changes re-evaluate the shared span for every proxy.
             // Other settings reach the hardware only from the active measurement's proxy, or from
-            // any proxy when none is active. Span itself has no case below, because it acts only
-            // through the accommodator.
+            // any proxy when none is active. Span acts through the accommodator; a measurement
+            // that needs several acquisitions commits it at once, as it changes between them.
             if (p == FindProxyForMeasurement(active) || active == null)
             {
                 switch (what)
                 {
+                    case RequestedChange.Span:
+                        if (p.Measurement.NumberAcquisitionsNeeded > 1)
+                            SpanAccomodator.Commit();
+                        break;
                     case RequestedChange.CenterFrequency:
                         RequestCenterFrequency(p);
                         break;

@@ -448,6 +448,35 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void SpuriousTwoRangesInMultiListEachRangesSpursAndNoFilterSkirt()
+        {
+            // tones at 21 MHz (-10 dBm), 24 MHz (-40 dBm), 147 MHz (-25 dBm) and 150 MHz (-5 dBm), sampled at 1 GS/s
+            double[] tones = new double[200000];
+            for (int i = 0; i < tones.Length; i++)
+                foreach (double[] t in new[] { new[] { 21e6, -10 }, new[] { 24e6, -40 }, new[] { 147e6, -25 }, new[] { 150e6, -5 } })
+                    tones[i] += 0.1 * Math.Pow(10, (t[1] + 10) / 20) * Math.Cos(2 * Math.PI * t[0] * i / 1e9);
+            using (Chain chain = new Chain("tones.wfm", tones, 1e9))
+            {
+                chain.Add(Carrier, "spurious");
+                IMeasurement spurious = chain["spurious"];
+                object a = Call(Read(spurious, "Parameters.Ranges"), "GetRange", "A"), b = Call(Read(spurious, "Parameters.Ranges"), "GetRange", "B");
+                Setting(a, "StartFrequency").Value = 15e6;
+                Setting(a, "StopFrequency").Value = 30e6;
+                Setting(b, "StopFrequency").Value = 160e6;
+                Setting(b, "StartFrequency").Value = 140e6;
+                ((IBooleanParameter)Read(b, "Enabled")).Value = true;
+
+                // A and B in Multi: each range's two spurs with its letter, no skirt of the 150 MHz tone, over the next acquisitions too
+                object spurs = Read(spurious, "Results.SpurCollection");
+                Func<string> found = () => string.Join(",", Enumerable.Range(1, (int)Read(spurs, "Count")).Select(i => spurs.GetType().GetProperty("Item").GetValue(spurs, new object[] { i }))
+                    .Select(s => Read(s, "Range") + "" + Math.Round(Value(s, "Frequency") / 1e6)).OrderBy(s => s));
+                Wait("each range's spurs", () => found() == "A21,A24,B147,B150", found);
+                for (int k = 0; k < 20; k++, System.Threading.Thread.Sleep(100))
+                    Assert.Equal("A21,A24,B147,B150", found());
+            }
+        }
+
+        [Fact]
         public void AcprChipRateTypedInMegahertzIsTaken()
         {
             double[] tone = new double[200000];
