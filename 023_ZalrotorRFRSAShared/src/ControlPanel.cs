@@ -25,25 +25,27 @@ namespace Zalrotor.RF.RSA.Shared
 			buttonClose = new Button();
 			SuspendLayout();
 
-			labelControlPanelName.Dock = DockStyle.Top;
-			labelControlPanelName.Size = new Size(100, 24);
-			labelControlPanelName.TextAlign = ContentAlignment.MiddleLeft;
+			labelControlPanelName.Location = new Point(9, 9);
+			labelControlPanelName.Size = new Size(96, 40);
 			labelControlPanelName.Font = new Font(Font, FontStyle.Bold);
 			labelControlPanelName.TabIndex = 0;
 
-			panelControlArea.Dock = DockStyle.Fill;
+			panelControlArea.Location = new Point(112, 4);
+			panelControlArea.Size = new Size(616, 168);
+			panelControlArea.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			panelControlArea.AutoScroll = true;
 			panelControlArea.TabIndex = 1;
 
-			buttonRestoreDefaults.Dock = DockStyle.Bottom;
-			buttonRestoreDefaults.Size = new Size(100, 24);
+			buttonRestoreDefaults.Location = new Point(9, 132);
+			buttonRestoreDefaults.Size = new Size(87, 40);
 			buttonRestoreDefaults.Text = "Restore Defaults";
 			buttonRestoreDefaults.TabIndex = 2;
 			buttonRestoreDefaults.Visible = false;
 			buttonRestoreDefaults.Click += new EventHandler(OnRestoreDefaultsClick);
 
-			buttonClose.Dock = DockStyle.Bottom;
-			buttonClose.Size = new Size(100, 24);
+			buttonClose.Location = new Point(736, 9);
+			buttonClose.Size = new Size(42, 39);
+			buttonClose.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			buttonClose.Text = "Close";
 			buttonClose.TabIndex = 3;
 			buttonClose.Click += new EventHandler(OnCloseClick);
@@ -52,7 +54,7 @@ namespace Zalrotor.RF.RSA.Shared
 			Controls.Add(labelControlPanelName);
 			Controls.Add(buttonRestoreDefaults);
 			Controls.Add(buttonClose);
-			Size = new Size(200, 400);
+			Size = new Size(784, 176);
 			ResumeLayout(false);
 		}
 

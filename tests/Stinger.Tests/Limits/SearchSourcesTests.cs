@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
@@ -68,7 +69,7 @@ namespace Stinger.Tests.Limits
 
         /// <summary>
         /// "Search for: is outside mask" on the spectrum's trace 1 with a mask relative to the
-        /// measurement frequency: a limit line under the tone finds it (fail), one above it finds
+        /// measurement frequency, the search switched on by "Enable Search" in Setup > Search: a limit line under the tone finds it (fail), one above it finds
         /// nothing (pass). In "Edit limits...", a level typed as "abc" is refused in its cell and the
         /// limit stays, as it does after Open on a file that is not a limit table; levels typed as
         /// 0 dBm apply.
@@ -82,16 +83,26 @@ namespace Stinger.Tests.Limits
                 ISearchNode node = search.CurrentSearch.Nodes[0];
                 node.SearchOperation = Array.Find(search.GetOperations(node.Source), o => ((IMaskSearchOperation)o).LimitComparison == ArrayLimitComparison.OutsideMask);
                 ILimitMask mask = (ILimitMask)node.SearchOperation.LimitObject.LimitValue;
-                search.SearchEnabled.Value = true;
+
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
+                ControlPanel panel = AnalysisWindowTests.Open<ControlPanel>(window, "Search");
+                Control box = panel.Controls.Find("pcbSearchEnabled", true)[0], hit = null;
+                window.Invoke((MethodInvoker)delegate
+                {
+                    // Ticked where a user clicks it: at its middle, over whatever the panel lays out.
+                    hit = panel.GetChildAtPoint(new Point(box.Left + box.Width / 2, box.Top + box.Height / 2));
+                    if (hit == box)
+                        ((CheckBox)box).Checked = true;
+                });
+                Assert.Same(box, hit);
+                Assert.True(search.SearchEnabled.Value);
 
                 SetLimitLine(mask, -20);
                 Assert.True(RunningSystem.WaitFor(() => search.CurrentSearch.LatestSearchResults.Length == 1, 30), "the tone above the mask is not found");
                 ISearchContext match = search.CurrentSearch.LatestSearchResults[0].Matches[0];
                 Assert.InRange(Tone, match.Begin - 200e3, match.End + 200e3);
 
-                AnalysisWindow window = null;
-                Assert.True(RunningSystem.WaitFor(() => (window = AnalysisWindowTests.FindWindow()) != null, 60), "no main window");
-                ControlPanel panel = AnalysisWindowTests.Open<ControlPanel>(window, "Search");
                 window.BeginInvoke((MethodInvoker)delegate { ((Button)panel.Controls.Find("buttonEditLimits", true)[0]).PerformClick(); });
                 Form editor = null;
                 Assert.True(RunningSystem.WaitFor(delegate
