@@ -268,6 +268,11 @@ namespace Zalrotor.RF.RSA.HI
 		{
 			if (panel == controlPanel)
 			{
+				// The panel that its Close button hid shows again with the area.
+				if (panel != null)
+				{
+					panel.Visible = true;
+				}
 				panelControlPanels.Visible = (panel != null);
 				return;
 			}

@@ -115,6 +115,37 @@ namespace Stinger.Tests.HI
             }
         }
 
+        /// <summary>
+        /// The spectrum's settings closed with their Close button show again, whole, when
+        /// Setup > Settings asks for them again.
+        /// </summary>
+        [Fact]
+        public void SettingsClosedWithCloseShowAgainWhenAskedFor()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Form view = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrumView"); });
+                    return view != null;
+                }, 30), "no spectrum view");
+                OnWindowThread(window, delegate { view.Activate(); });
+                ControlPanel settings = Open<ControlPanel>(window, "Settings");
+                OnWindowThread(window, delegate
+                {
+                    foreach (Control child in settings.Controls)
+                        if (child is Button && child.Text == "Close")
+                            ((Button)child).PerformClick();
+                });
+                Assert.False(window.Controls.Find("panelControlPanels", false)[0].Visible);
+                Assert.Same(settings, Open<ControlPanel>(window, "Settings"));
+                Assert.True(settings.Visible);
+            }
+        }
+
         /// <summary>The text of the entry box beside the label in the window's spectrum view.</summary>
         static string EntryText(Control control, string label)
         {
