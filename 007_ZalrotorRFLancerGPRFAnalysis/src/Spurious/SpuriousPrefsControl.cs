@@ -29,14 +29,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
             // labelShowLimits
             // 
             this.labelShowLimits.AutoSize = true;
-            this.labelShowLimits.Location = new System.Drawing.Point(380, 64);
+            this.labelShowLimits.Location = new System.Drawing.Point(207, 23);
             this.labelShowLimits.Name = "labelShowLimits";
             this.labelShowLimits.Text = "Show limits:";
             // 
             // enumControlShowLimits
             // 
             this.enumControlShowLimits.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.enumControlShowLimits.Location = new System.Drawing.Point(470, 61);
+            this.enumControlShowLimits.Location = new System.Drawing.Point(316, 19);
             this.enumControlShowLimits.Name = "enumControlShowLimits";
             this.enumControlShowLimits.Size = new System.Drawing.Size(100, 22);
             this.enumControlShowLimits.TabIndex = 10;

@@ -157,6 +157,43 @@ namespace Stinger.Tests.HI
         }
 
         /// <summary>
+        /// The spurious view's Prefs tab: a click at the middle of "Show limits", its list and
+        /// "Log frequency scale" lands on each, clear of the base's marker readout box.
+        /// </summary>
+        [Fact]
+        public void SpuriousPrefsShowLimitsTakesTheMouse()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spurious|0", false);
+                Form view = null;
+                Assert.True(RunningSystem.WaitFor(delegate
+                {
+                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpuriousView"); });
+                    return view != null;
+                }, 60), "no spurious view");
+                OnWindowThread(window, delegate { view.Activate(); });
+                ControlPanel settings = Open<ControlPanel>(window, "Settings");
+                string hits = "";
+                OnWindowThread(window, delegate
+                {
+                    ((TabControl)Find(settings, "tabControl1")).SelectedTab = (TabPage)Find(settings, "tabPagePreferences");
+                    foreach (string name in new[] { "labelShowLimits", "enumControlShowLimits", "pcbLogFrequency" })
+                    {
+                        Control control = Find(settings, name), hit = window;
+                        Point middle = control.Parent.PointToScreen(new Point(control.Left + control.Width / 2, control.Top + control.Height / 2));
+                        for (Control child; (child = hit.GetChildAtPoint(hit.PointToClient(middle), GetChildAtPointSkip.Invisible)) != null; )
+                            hit = child;
+                        hits += name + " hits " + (hit == control || control.Contains(hit) ? name : hit.Name) + "; ";
+                    }
+                });
+                Assert.Equal("labelShowLimits hits labelShowLimits; enumControlShowLimits hits enumControlShowLimits; pcbLogFrequency hits pcbLogFrequency; ", hits);
+            }
+        }
+
+        /// <summary>
         /// The spectrum plot draws its graticule in the palette's graticule colour while the
         /// spectrum's Prefs box "Show graticule" is checked, and none while it is unchecked.
         /// </summary>
