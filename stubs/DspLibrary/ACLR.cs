@@ -130,7 +130,7 @@ internal class AclrEngine
         public double Center;
         public int Samples, Points, Offset;
         public double[] Average, Noise, Video;
-        public int Averaged, NoiseBlocks;
+        public int Averaged, NoiseBlocks, Videos;
     }
 
     public int AverageCount = 1;
@@ -237,7 +237,7 @@ internal class AclrEngine
         double[] p = Block(iq);
         if (m_vbw > 0 && m_vbw < m_rbw)
         {
-            s.Video = SteppedSpectrumEngine.VideoFilter(s.Video, p, m_vbw, m_rbw);
+            s.Video = SteppedSpectrumEngine.VideoFilter(s.Video, p, m_vbw, m_rbw, ref s.Videos);
         }
         // a running average over the last AverageCount blocks once it is full
         s.Averaged = Math.Min(s.Averaged + 1, AverageCount);

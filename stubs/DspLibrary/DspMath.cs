@@ -120,16 +120,33 @@ internal static unsafe class DspMath
     }
 
     private static readonly Dictionary<DspLibrary.WindowType, double> s_bw3dB = new Dictionary<DspLibrary.WindowType, double>();
+    private static readonly Dictionary<DspLibrary.WindowType, double> s_bw6dB = new Dictionary<DspLibrary.WindowType, double>();
 
-    /// <summary>
-    /// 3 dB bandwidth of the window in FFT bins, measured on the window's own zero-padded spectrum.
-    /// </summary>
+    /// <summary>3 dB bandwidth of the window in FFT bins.</summary>
     public static double Bandwidth3dBBins(DspLibrary.WindowType type)
     {
-        lock (s_bw3dB)
+        return BandwidthBins(type, 0.5, s_bw3dB);
+    }
+
+    /// <summary>
+    /// The window's RBW in FFT bins: its 6 dB bandwidth for the -6 dB (MIL) and CISPR filters, whose bandwidths
+    /// are given at -6 dB, its 3 dB bandwidth for the others.
+    /// </summary>
+    public static double RbwBins(DspLibrary.WindowType type)
+    {
+        return type == DspLibrary.WindowType.MIL6DB || type == DspLibrary.WindowType.CISPR ? BandwidthBins(type, 0.25, s_bw6dB) : Bandwidth3dBBins(type);
+    }
+
+    /// <summary>
+    /// Bandwidth of the window in FFT bins where its response falls to the given fraction of its peak power, measured
+    /// on the window's own zero-padded spectrum.
+    /// </summary>
+    private static double BandwidthBins(DspLibrary.WindowType type, double level, Dictionary<DspLibrary.WindowType, double> known)
+    {
+        lock (known)
         {
             double bins;
-            if (s_bw3dB.TryGetValue(type, out bins))
+            if (known.TryGetValue(type, out bins))
             {
                 return bins;
             }
@@ -143,17 +160,17 @@ internal static unsafe class DspMath
                 sum += w[i];
             }
             Fourier.Forward(x, FourierOptions.Matlab);
-            double half = sum * sum / 2.0;
+            double edge = sum * sum * level;
             int k = 0;
-            while (k < x.Length / 2 && x[k].Magnitude * x[k].Magnitude >= half)
+            while (k < x.Length / 2 && x[k].Magnitude * x[k].Magnitude >= edge)
             {
                 k++;
             }
-            // linear interpolation between the last bin above and the first below -3 dB
+            // linear interpolation between the last bin above and the first below the level
             double p0 = x[k - 1].Magnitude * x[k - 1].Magnitude, p1 = x[k].Magnitude * x[k].Magnitude;
-            double frac = (p0 - half) / (p0 - p1);
+            double frac = (p0 - edge) / (p0 - p1);
             bins = 2.0 * (k - 1 + frac) / pad;
-            s_bw3dB[type] = bins;
+            known[type] = bins;
             return bins;
         }
     }

@@ -117,7 +117,7 @@ internal class ObwEngine
     private bool m_vbwEnabled, m_averaging, m_maxHold;
     private int m_averages, m_samples;
     private double[] m_window, m_record, m_history, m_video;
-    private int m_recordBlocks;
+    private int m_recordBlocks, m_videos;
 
     public int Init(double center, double fs, double measBW, double acqSpan, double rbw, bool vbwEnabled, double vbw, float percent,
         float xdB, bool averaging, int averages, bool maxHold, out double actualRBW)
@@ -189,7 +189,7 @@ internal class ObwEngine
         double[] p = m_record;
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            m_video = SteppedSpectrumEngine.VideoFilter(m_video, p, m_vbw, m_rbw);
+            m_video = SteppedSpectrumEngine.VideoFilter(m_video, p, m_vbw, m_rbw, ref m_videos);
         }
         m_record = null;
         m_recordBlocks = 0;

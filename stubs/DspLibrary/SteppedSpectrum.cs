@@ -126,7 +126,7 @@ internal class SteppedSpectrumEngine
     private double[] m_bins;
     private double m_binWidth;
     private readonly Dictionary<long, Records> m_records = new Dictionary<long, Records>();
-    private readonly Dictionary<int, double[]> m_video = new Dictionary<int, double[]>();
+    private readonly Dictionary<int, Records> m_video = new Dictionary<int, Records>();
 
     public double NoiseMarkerCorrection
     {
@@ -162,7 +162,7 @@ internal class SteppedSpectrumEngine
         m_samplesPerTune = samplesPerTune;
         Detector = detector;
 
-        double bw = DspMath.Bandwidth3dBBins(window);
+        double bw = DspMath.RbwBins(window);
         m_samplesRequired = Math.Max(16, (int)Math.Ceiling(bw * fs / rbw));
         int samples = samplesPerTune > 0 ? Math.Min(samplesPerTune, m_samplesRequired) : m_samplesRequired;
         actualRBW = bw * fs / samples;
@@ -228,31 +228,34 @@ internal class SteppedSpectrumEngine
                 sum[k] += p[k] / records;
             }
         }
-        // the video filter smooths each bin over the step's successive views (weight VBW/RBW), so
-        // noise settles while a steady tone keeps its level and width
-        double[] video;
+        // the video filter smooths each bin over the step's successive views, so noise settles while
+        // a steady tone keeps its level and width
+        Records video;
         if (m_vbwEnabled && m_vbw > 0 && m_vbw < m_rbw)
         {
-            m_video.TryGetValue(step, out video);
-            m_video[step] = VideoFilter(video, sum, m_vbw, m_rbw);
+            if (!m_video.TryGetValue(step, out video))
+                m_video[step] = video = new Records();
+            video.Values = VideoFilter(video.Values, sum, m_vbw, m_rbw, ref video.Count);
         }
         m_bins = sum;
         m_binWidth = m_fs / nfft;
         m_viewStep = step;
         m_view = view;
         m_noiseBandwidth = DspMath.NoiseBandwidthBins(w) * m_fs / n;
-        rbwProduced = DspMath.Bandwidth3dBBins(m_window) * m_fs / n;
+        rbwProduced = DspMath.RbwBins(m_window) * m_fs / n;
     }
 
     /// <summary>
-    /// The video filter: smooths the bins p in place over the earlier spectra (video, null to start afresh) with
-    /// weight VBW/RBW, so noise settles while a steady tone keeps its level and width; returns the state to keep.
+    /// The video filter: smooths the bins p in place over the earlier spectra (video, null to start afresh; count,
+    /// how many it holds) with weight VBW/RBW, or 1/count while that is larger, so it starts as the average of the
+    /// spectra since its start; noise settles while a steady tone keeps its level and width. Returns the state to keep.
     /// </summary>
-    internal static double[] VideoFilter(double[] video, double[] p, double vbw, double rbw)
+    internal static double[] VideoFilter(double[] video, double[] p, double vbw, double rbw, ref int count)
     {
-        if (video != null && video.Length == p.Length)
+        count = video != null && video.Length == p.Length ? count + 1 : 1;
+        if (count > 1)
             for (int k = 0; k < p.Length; k++)
-                p[k] = video[k] + (p[k] - video[k]) * vbw / rbw;
+                p[k] = video[k] + (p[k] - video[k]) * Math.Max(vbw / rbw, 1.0 / count);
         return (double[])p.Clone();
     }
 

@@ -518,6 +518,26 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void AcprOfTheQpskCarrierSettlesWithItsDefaultVbw()
+        {
+            double[] envelope;
+            using (Chain chain = new Chain("qpsk.wfm", Qpsk(1500, out envelope), SampleRate))
+            {
+                chain.Add(Carrier, "acpr");
+                IMeasurement acpr = chain["acpr"];
+                Func<string, double> power = channel => ((IScalarResult)Call(Read(acpr, "Results"), "GetChannelPower", channel)).Value;
+                // 1 MHz channels 1 MHz apart, VBW on at its default (RBW/10000): the video filter starts as the
+                // average of the spectra since its start, so each channel beside the carrier settles near the
+                // averaged spectrum's -19.2 dB (the 30 kHz RBW spreads the carrier's edges, -19.8 dB in the file)
+                Setting(acpr, "Parameters.ChannelBandwidth").Value = 1e6;
+                Setting(acpr, "Parameters.ChannelSpacing").Value = 1e6;
+                ((IBooleanParameter)Read(acpr, "Parameters.VideoBandwidthEnable")).Value = true;
+                Wait("ACPR at VBW " + Value(acpr, "Parameters.VideoBandwidth") + " Hz", () => Math.Abs(power("LA1") + 19.2) < 0.5 && Math.Abs(power("UA1") + 19.2) < 0.5,
+                    () => power("LA1") + " / " + power("UA1") + " dB");
+            }
+        }
+
+        [Fact]
         public void PulseViewsMeasureThePulsedCarrier()
         {
             // the 20 MHz carrier at 0.1 V (-10 dBm) on for 10 us every 50 us, 20 periods
