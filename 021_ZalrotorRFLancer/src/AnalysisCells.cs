@@ -779,6 +779,24 @@ namespace Zalrotor.RF.Lancer
         }
 
         /// <summary>
+        /// The CF and span links take the source's values only while track is set; set again, they
+        /// give the local cells the source's current values.
+        /// </summary>
+        internal void TrackSourceValues(bool track)
+        {
+            foreach (LinkCell link in new LinkCell[] { m_cfLink, m_spanLink })
+            {
+                if (link != null && track != ((link.Tracking & LinkCell.TrackWhat.Value) != 0))
+                {
+                    if (track)
+                        link.AddTracking(LinkCell.TrackWhat.Value);
+                    else
+                        link.RemoveTracking(LinkCell.TrackWhat.Value);
+                }
+            }
+        }
+
+        /// <summary>
         /// Only the first non-null source is accepted. Later calls do nothing while a source is
         /// held. If the source has no RF input settings, no links are made, and the maximum
         /// real-time span request has no effect.
@@ -793,9 +811,7 @@ namespace Zalrotor.RF.Lancer
                 if (m_rfSrcSettings != null)
                 {
                     // Any earlier link is removed before a new one is built. Each link keeps the
-                    // allowed range of a local cell in step with the source setting, the reference
-                    // level its value too: a measurement retuning the source between acquisitions
-                    // leaves the analysis frequency and span as they are.
+                    // value and the allowed range of a local cell in step with the source setting.
                     RemoveChild(m_refLevelLink);
                     m_refLevelLink = null;
                     m_refLevelLink = new LinkCell(base.ISDB, "TrackRefLevelRange",
@@ -805,13 +821,13 @@ namespace Zalrotor.RF.Lancer
                     RemoveChild(m_cfLink);
                     m_cfLink = null;
                     m_cfLink = new LinkCell(base.ISDB, "TrackCFRange",
-                        m_freqCells.CenterCell, m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.Range);
+                        m_freqCells.CenterCell, m_rfSrcSettings.CenterFrequency, LinkCell.TrackWhat.ValueAndRange);
                     AddChild(m_cfLink);
 
                     RemoveChild(m_spanLink);
                     m_spanLink = null;
                     m_spanLink = new LinkCell(base.ISDB, "TrackSpanRange",
-                        m_freqCells.RangeCell, m_rfSrcSettings.Span, LinkCell.TrackWhat.Range);
+                        m_freqCells.RangeCell, m_rfSrcSettings.Span, LinkCell.TrackWhat.ValueAndRange);
                     AddChild(m_spanLink);
                 }
             }

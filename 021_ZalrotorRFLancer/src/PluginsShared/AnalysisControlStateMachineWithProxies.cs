@@ -95,6 +95,13 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 // Skipped when no accommodator is registered for this analysis.
                 accomodator.Commit();
             }
+
+            // A primary measurement that needs several acquisitions retunes the source between them:
+            // its tunes are its own, and do not become the analysis frequency and span.
+            AnalysisCells analysisCells = m_systemParameters as AnalysisCells;
+            IMeasurementInternal primary = PrimaryMeasurement as IMeasurementInternal;
+            if (analysisCells != null)
+                analysisCells.TrackSourceValues(primary == null || primary.NumberAcquisitionsNeeded <= 1);
         }
 
         protected override bool MultiAcqReanalysisDisable(MeasurementInfo measInfo)

@@ -117,6 +117,25 @@ namespace Stinger.Tests.Chain
         }
 
         /// <summary>
+        /// A center whose real-time span (2 x CF) is below the span asked for cuts the span: the
+        /// analysis takes the cut span, and the spectrum and Frequency vs Time show the tone in it.
+        /// </summary>
+        [Fact]
+        public void ACenterThatCutsTheSpanGivesTheViewsTheCutSpan()
+        {
+            OnTheTone((parameters, frequency, specan) =>
+            {
+                parameters.MeasurementFrequency.Value = RunningSystem.Tone;
+                parameters.MeasurementBandwidth.Value = 200e6;
+                Wait("spectrum at 101 MHz / 200 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, RunningSystem.Tone, 200e6, RunningSystem.Tone), () => GeneralSignalViewsTests.Describe(specan, "Results.Trace1"));
+                parameters.MeasurementFrequency.Value = 52e6;
+                Wait("the span cut to 104 MHz", () => parameters.MeasurementBandwidth.Value == 104e6, () => "span " + parameters.MeasurementBandwidth.Value);
+                Wait("spectrum at 52 MHz / 104 MHz", () => GeneralSignalViewsTests.SpectrumShowsTone(specan, 52e6, 104e6, RunningSystem.Tone), () => GeneralSignalViewsTests.Describe(specan, "Results.Trace1"));
+                Wait("frequency vs time at 52 MHz", () => FrequencyAt(frequency, RunningSystem.Tone - 52e6), () => "max " + Scalar(frequency, "Results.Max"));
+            });
+        }
+
+        /// <summary>
         /// A wide span whose band the source first refuses (CF 51.75 MHz with the 110 MHz span reaches
         /// below 0 Hz), then serves once the span narrows: the spectrum is computed at the rate of
         /// the records it gets and shows the tone at its own frequency.
