@@ -48,6 +48,19 @@ namespace Stinger.Tests.HI
             window.Invoke(action);
         }
 
+        /// <summary>Waits for the window's view of the given type and activates it.</summary>
+        static Form ActivateView(AnalysisWindow window, string type)
+        {
+            Form view = null;
+            Assert.True(RunningSystem.WaitFor(delegate
+            {
+                OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == type); });
+                return view != null;
+            }, 60), "no " + type);
+            OnWindowThread(window, delegate { view.Activate(); });
+            return view;
+        }
+
         static Control Find(Control panel, string name)
         {
             return panel.Controls.Find(name, true)[0];
@@ -94,18 +107,7 @@ namespace Stinger.Tests.HI
                 // A measurement view's Settings: the CCDF view's panel holds its traces' control,
                 // whose trace list makes the picked trace the active one.
                 system.AnalysisChains.GetAnalysisChain(analysis.ID).RequestAddMeasurementView("ccdf|0", false);
-                RSAView ccdf = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    OnWindowThread(window, delegate
-                    {
-                        foreach (Form child in window.MdiChildren)
-                            if (child.GetType().Name == "CCDFView")
-                                ccdf = (RSAView)child;
-                    });
-                    return ccdf != null;
-                }, 60), "no CCDF view");
-                OnWindowThread(window, delegate { ccdf.Activate(); });
+                RSAView ccdf = (RSAView)ActivateView(window, "CCDFView");
                 ControlPanel settings = Open<ControlPanel>(window, "Settings");
                 Assert.Equal("CCDF", ccdf.Text);
                 Assert.Equal("CCDF", settings.PanelName);
@@ -126,13 +128,7 @@ namespace Stinger.Tests.HI
             {
                 AnalysisWindow window = null;
                 Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
-                Form view = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrumView"); });
-                    return view != null;
-                }, 30), "no spectrum view");
-                OnWindowThread(window, delegate { view.Activate(); });
+                ActivateView(window, "SpectrumView");
                 ControlPanel settings = Open<ControlPanel>(window, "Settings");
                 OnWindowThread(window, delegate
                 {
@@ -199,13 +195,7 @@ namespace Stinger.Tests.HI
                 AnalysisWindow window = null;
                 Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
                 running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]).RequestAddMeasurementView("spurious|0", false);
-                Form view = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpuriousView"); });
-                    return view != null;
-                }, 60), "no spurious view");
-                OnWindowThread(window, delegate { view.Activate(); });
+                ActivateView(window, "SpuriousView");
                 ControlPanel settings = Open<ControlPanel>(window, "Settings");
                 string hits = "";
                 OnWindowThread(window, delegate
@@ -235,13 +225,7 @@ namespace Stinger.Tests.HI
             {
                 AnalysisWindow window = null;
                 Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
-                Form view = null;
-                Assert.True(RunningSystem.WaitFor(delegate
-                {
-                    OnWindowThread(window, delegate { view = Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrumView"); });
-                    return view != null;
-                }, 30), "no spectrum view");
-                OnWindowThread(window, delegate { view.Activate(); });
+                Form view = ActivateView(window, "SpectrumView");
                 CheckBox showGraticule = (CheckBox)Find(Open<ControlPanel>(window, "Settings"), "pcbShowGraticule");
                 Color graticule = PlotPaletteManager.GetPalette(running.System.GlobalHIParameters.ColorScheme.Value).Graticule;
                 Plot plot = (Plot)Find(view, "spectrumPlot");
