@@ -215,18 +215,65 @@ namespace Stinger.Tests.Digitizer
             Assert.InRange(frequency, ToneFrequency - CenterFrequency - 10e3, ToneFrequency - CenterFrequency + 10e3);
         }
 
-        string WriteTone()
+        static T Tone<T>(T tone) where T : NormalizedVector
         {
-            double[] samples = new double[200000];
-            for (int i = 0; i < samples.Length; i++)
-                samples[i] = 0.1 * Math.Cos(2 * Math.PI * ToneFrequency * i / SampleRate);
-            NormalizedVector tone = new NormalizedVector(samples);
+            for (int i = 0; i < tone.Count; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * ToneFrequency * i / SampleRate);
             tone.Horizontal.Spacing = 1 / SampleRate;
             tone.Horizontal.Units = "s";
             tone.Vertical.Units = "V";
+            return tone;
+        }
+
+        string WriteTone()
+        {
             string path = Path.Combine(dir, "tone.wfm");
-            Writer.Write(tone, path);
+            Writer.Write(Tone(new NormalizedVector(new double[200000])), path);
             return path;
+        }
+
+        /// <summary>
+        /// A waveform that, the first time the source reads a sample of it to convert, has the
+        /// source queried as the analysis does while setting up its next range.
+        /// </summary>
+        class QueryingTone : NormalizedVector, INormalizedVector
+        {
+            public Action Query;
+            public QueryingTone() : base(new double[200000]) { }
+            double INormalizedVector.this[long index]
+            {
+                get
+                {
+                    Action query = Query;
+                    Query = null;
+                    if (query != null)
+                        query();
+                    return this[index];
+                }
+                set { this[index] = value; }
+            }
+        }
+
+        /// <summary>
+        /// A query for another band between the set-up of a record's conversion and the
+        /// conversion leaves the record as without the query.
+        /// </summary>
+        [Fact]
+        public void AQueryForAnotherBandLeavesTheConversionOfTheRecordInHand()
+        {
+            using (Rig rig = new Rig(WriteTone(), false))
+            {
+                QueryingTone tone = Tone(new QueryingTone());
+                tone.Query = delegate
+                {
+                    double fs, span, board;
+                    rig.Source.Settings.GetSampleFreqAndSpanLimit(2e6, 30e6, out fs, out span, out board);
+                };
+                ((DataSource)rig.Data).Restore(tone, null);
+                Assert.Null(tone.Query);
+                Assert.True(SpinWait.SpinUntil(() => rig.Count > 0, 20000), "no recalled record");
+                AssertTone(rig.Frequency(rig.Ready[0].RecordSetId));
+            }
         }
 
         [Fact]

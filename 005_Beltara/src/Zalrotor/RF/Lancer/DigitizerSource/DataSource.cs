@@ -46,6 +46,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 		private RecordSets m_recordSets;
 		private DataCache m_dataCache;
 		private DigitalIQDownconverterDSP m_dif;
+		private DigitalIQDownconverterDSP m_queryDif;
 		private IStatusConditions m_statusConditions;
 		private IFilteredStatusConditions m_sourceConditions;
 		private List<IStatusCondition> m_statusConditionList;
@@ -104,6 +105,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 				new StateTbl(State.WaitForDigitizerStop, OnEnterWaitForDigitizerStopState,       OnWhileWaitForDigitizerStopState,       OnExitWaitForDigitizerStopState,        NextWaitForDigitizerStopState),
 			};
 			m_dif = new DigitalIQDownconverterDSP();
+			m_queryDif = new DigitalIQDownconverterDSP();
 			m_iqBuffer = new IQArray();
 			m_realArray = new FloatArray();
 			m_dataCacheLock = new Object();
@@ -1075,6 +1077,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			if (m_dif != null)
 			{
 				m_dif.Dispose();
+				m_queryDif.Dispose();
 			}
 		}
 		#endregion	
@@ -1838,8 +1841,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 		}
 
 		/// <summary>
-		/// Queries only, with no effect on m_difParametersValid. If the converter throws, the
-		/// result is span * NyquistPlus with zero input samples.
+		/// Queries only, on a converter of their own, with no effect on m_dif, which a record may be
+		/// converting with, nor on m_difParametersValid. If the converter throws, the result is
+		/// span * NyquistPlus with zero input samples.
 		/// </summary>
 		private void QueryIQParameters(double cf, double srcSampleRate, double span, int outputSamples, out double iqSampleRate, out int inputSamples)
 		{
@@ -1849,7 +1853,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			try
 			{
 				double srcPreChargeSamples;
-				m_dif.SetParameters(cf, srcSampleRate, span, outputSamples, true, out iqSampleRate, out inputSamples, out srcPreChargeSamples);
+				m_queryDif.SetParameters(cf, srcSampleRate, span, outputSamples, true, out iqSampleRate, out inputSamples, out srcPreChargeSamples);
 			}
 			catch { }
 		}
