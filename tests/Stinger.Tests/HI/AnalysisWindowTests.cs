@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -6,6 +7,7 @@ using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.HI;
 using Zalrotor.RF.RSA.Shared;
 using Stinger.Tests.Start;
+using static Stinger.Tests.Chain.GeneralSignalViewsTests;
 
 namespace Stinger.Tests.HI
 {
@@ -253,6 +255,70 @@ namespace Stinger.Tests.HI
                 Assert.True(RunningSystem.WaitFor(() => graticulePixels() == 0, 30), pixels + " graticule pixels unchecked");
                 OnWindowThread(window, delegate { showGraticule.Checked = true; });
                 Assert.True(RunningSystem.WaitFor(() => graticulePixels() > 9 * plot.Height, 30), pixels + " graticule pixels checked again");
+            }
+        }
+
+        /// <summary>
+        /// The spurious plot draws range A's limit in the palette's absolute-limit colour from its
+        /// start limit at the range's start to its stop limit at its stop while the Prefs list
+        /// "Show limits" reads Line only, and none once it is set to Off.
+        /// </summary>
+        [Fact]
+        public void SpuriousPlotDrawsARangesLimitOverTheRange()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                Identifier id = running.System.AnalysisChains.AnalysisIdentifiers[0];
+                running.System.AnalysisChains.GetAnalysisChain(id).RequestAddMeasurementView("spurious|0", false);
+                Plot plot = (Plot)Find(ActivateView(window, "SpuriousView"), "spuriousPlot1");
+                object parameters = Read(running.System.Analyses.GetMeasurement(id, "spurious"), "Parameters");
+                object a = Call(Read(parameters, "Ranges"), "GetRange", "A");
+                double start = ((INumericParameter)Read(a, "StartFrequency")).Value, stop = ((INumericParameter)Read(a, "StopFrequency")).Value;
+                ((INumericParameter)Read(a, "AbsoluteLimitStart")).Value = -30;
+                ((INumericParameter)Read(a, "AbsoluteLimitStop")).Value = -40;
+                // the plot's frequency axis twice as wide as the range
+                ((INumericParameter)Read(parameters, "Scale.FrequencyStop")).Value = stop + (stop - start) / 2;
+                ((INumericParameter)Read(parameters, "Scale.FrequencyStart")).Value = start - (stop - start) / 2;
+                Color limit = PlotPaletteManager.GetPalette(running.System.GlobalHIParameters.ColorScheme.Value).SpuriousRangeAbs;
+                ComboBox show = (ComboBox)Find(Open<ControlPanel>(window, "Settings"), "enumControlShowLimits");
+                OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Line only"); });
+
+                // each run of columns holding the limit colour, as its first and last pixel
+                List<Point> drawn = new List<Point>();
+                Func<List<Point>> lines = delegate
+                {
+                    OnWindowThread(window, delegate
+                    {
+                        drawn.Clear();
+                        using (Bitmap bitmap = new Bitmap(plot.Width, plot.Height))
+                        {
+                            plot.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                            for (int x = 0; x < bitmap.Width; x++)
+                                for (int y = 0; y < bitmap.Height; y++)
+                                    if (bitmap.GetPixel(x, y).ToArgb() == limit.ToArgb())
+                                    {
+                                        if (drawn.Count == 0 || drawn[drawn.Count - 1].X < x - 1)
+                                            drawn.Add(new Point(x, y));
+                                        else
+                                            drawn.RemoveAt(drawn.Count - 1);
+                                        drawn.Add(new Point(x, y));
+                                        break;
+                                    }
+                        }
+                    });
+                    return drawn;
+                };
+                // where the plot puts a frequency and level, within a pixel
+                Func<double, double, Point, bool> at = (f, level, p) =>
+                    Math.Abs(Math.Round(plot.Width * (f - plot.XMin) / (plot.XMax - plot.XMin)) - p.X) <= 1 &&
+                    Math.Abs(Math.Round(plot.Height * (plot.YMax - level) / (plot.YMax - plot.YMin)) - p.Y) <= 1;
+
+                Assert.True(RunningSystem.WaitFor(() => lines().Count == 2 && at(start, -30, drawn[0]) && at(stop, -40, drawn[1]), 30),
+                    "limit lines " + string.Join(" ", drawn) + " on " + plot.XMin + ".." + plot.XMax + " Hz");
+                OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Off"); });
+                Assert.True(RunningSystem.WaitFor(() => lines().Count == 0, 30), "limit lines with Off " + string.Join(" ", drawn));
             }
         }
     }
