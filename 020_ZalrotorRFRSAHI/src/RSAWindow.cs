@@ -479,6 +479,7 @@ namespace Zalrotor.RF.RSA.HI
 				// view_Closed keeps mdiList in step with the open children. Without it, closed
 				// forms would still be tiled.
 				mdiChild.Closed += new EventHandler(view_Closed);
+				mdiChild.GotFocus += new EventHandler(view_GotFocus);
 				ViewAdded(mdiChild);
 			}
 		}
@@ -667,6 +668,22 @@ namespace Zalrotor.RF.RSA.HI
 				mdiList.Remove(view);
 			}
 			this.ViewClosed(view);
+		}
+
+		// Under Mono's MDI a child that the user activates gets the focus, but the parent raises no
+		// MdiChildActivate (nor the child Activated again without a Deactivate, which does not always
+		// come). Checked after the event has run where it is raised, the view is tracked once.
+		private void view_GotFocus(object sender, EventArgs e)
+		{
+			BeginInvoke(new MethodInvoker(TrackActiveView));
+		}
+
+		private void TrackActiveView()
+		{
+			if (this.ActiveMdiChild != activeView)
+			{
+				OnMdiChildActivate(EventArgs.Empty);
+			}
 		}
 
 		protected void TileWindows(bool normalize, bool arrange)

@@ -211,6 +211,22 @@ namespace Zalrotor.RF.RSA.Shared
         }
 
         /// <summary>
+        /// A close box that closes the form without the message above (Mono's MDI) is consumed in
+        /// the same way while the chain still holds the view
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (e.CloseReason == CloseReason.UserClosing &&
+                Array.IndexOf(system.AnalysisChains.GetAnalysisChain(measurement.Analysis.ID).MeasurementViews, this.MeasurementView) >= 0)
+            {
+                e.Cancel = true;
+                RequestClose();
+                return;
+            }
+            base.OnFormClosing(e);
+        }
+
+        /// <summary>
         /// Shows the measurement control panel of the parent analysis window
         /// </summary>
         protected void ShowMeasurementControlPanel()

@@ -1,5 +1,7 @@
 using System;
 using System.Drawing;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using Zalrotor.RF.Lancer;
@@ -139,6 +141,52 @@ namespace Stinger.Tests.HI
                 Assert.False(window.Controls.Find("panelControlPanels", false)[0].Visible);
                 Assert.Same(settings, Open<ControlPanel>(window, "Settings"));
                 Assert.True(settings.Visible);
+            }
+        }
+
+        /// <summary>
+        /// The spectrum activated as a mouse click does under Mono (the MDI client activates the
+        /// child; the parent raises no MdiChildActivate) becomes the primary view whose settings show.
+        /// </summary>
+        [Fact]
+        public void ViewActivatedByMouseBecomesTheActiveView()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                RSAView spectrum = (RSAView)ActivateView(window, "SpectrumView");
+                chain.RequestAddMeasurementView("ccdf|0", false);
+                ActivateView(window, "CCDFView");
+                Assert.True(RunningSystem.WaitFor(() => chain.PrimaryMeasurementView == "ccdf|0", 30), chain.PrimaryMeasurementView);
+                OnWindowThread(window, delegate
+                {
+                    typeof(MdiClient).GetMethod("ActivateChild", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(window.Controls.OfType<MdiClient>().First(), new object[] { spectrum });
+                });
+                Assert.True(RunningSystem.WaitFor(() => chain.PrimaryMeasurementView == spectrum.MeasurementView, 30), chain.PrimaryMeasurementView);
+                Assert.Same(spectrum.MeasurementControlPanel, Open<ControlPanel>(window, "Settings"));
+            }
+        }
+
+        /// <summary>
+        /// A view's close box, which under Mono closes the form directly, removes the view's
+        /// measurement from the chain.
+        /// </summary>
+        [Fact]
+        public void ViewsCloseBoxRemovesItsMeasurementFromTheChain()
+        {
+            using (RunningSystem running = new RunningSystem())
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                chain.RequestAddMeasurementView("spurious|0", false);
+                Form spurious = ActivateView(window, "SpuriousView");
+                OnWindowThread(window, delegate { spurious.Close(); });
+                Assert.True(RunningSystem.WaitFor(() => Array.IndexOf(chain.MeasurementViews, "spurious|0") < 0, 30), string.Join(",", chain.MeasurementViews));
+                Assert.True(RunningSystem.WaitFor(() => spurious.IsDisposed, 30), "the view stays open");
             }
         }
 
