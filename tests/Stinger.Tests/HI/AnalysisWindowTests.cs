@@ -158,12 +158,13 @@ namespace Stinger.Tests.HI
                 AnalysisWindow window = null;
                 Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
                 IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
-                RSAView spectrum = (RSAView)ActivateView(window, "SpectrumView");
                 chain.RequestAddMeasurementView("ccdf|0", false);
                 ActivateView(window, "CCDFView");
                 Assert.True(RunningSystem.WaitFor(() => chain.PrimaryMeasurementView == "ccdf|0", 30), chain.PrimaryMeasurementView);
+                RSAView spectrum = null;
                 OnWindowThread(window, delegate
                 {
+                    spectrum = (RSAView)Array.Find(window.MdiChildren, f => f.GetType().Name == "SpectrumView");
                     typeof(MdiClient).GetMethod("ActivateChild", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(window.Controls.OfType<MdiClient>().First(), new object[] { spectrum });
                 });
