@@ -479,7 +479,8 @@ namespace Zalrotor.RF.RSA.HI
 				// view_Closed keeps mdiList in step with the open children. Without it, closed
 				// forms would still be tiled.
 				mdiChild.Closed += new EventHandler(view_Closed);
-				mdiChild.GotFocus += new EventHandler(view_GotFocus);
+				mdiChild.Activated += new EventHandler(view_Activated);
+				mdiChild.GotFocus += new EventHandler(view_Activated);
 				ViewAdded(mdiChild);
 			}
 		}
@@ -670,10 +671,10 @@ namespace Zalrotor.RF.RSA.HI
 			this.ViewClosed(view);
 		}
 
-		// Under Mono's MDI a child that the user activates gets the focus, but the parent raises no
-		// MdiChildActivate (nor the child Activated again without a Deactivate, which does not always
-		// come). Checked after the event has run where it is raised, the view is tracked once.
-		private void view_GotFocus(object sender, EventArgs e)
+		// Under Mono's MDI a child that the user activates is activated or gets the focus, but the
+		// parent raises no MdiChildActivate (nor the child Activated again without a Deactivate, which
+		// does not always come). Checked after the event has run where it is raised, the view is tracked once.
+		private void view_Activated(object sender, EventArgs e)
 		{
 			BeginInvoke(new MethodInvoker(TrackActiveView));
 		}
