@@ -81,7 +81,12 @@ namespace Zalrotor.RF.RSA.HI
 
 		public void MyClose()
 		{
-			Close();
+			// A form that the notice's ShowDialog has disabled is not closed under Mono, so an open
+			// notice is closed here and CloseRSAWindow closes the window once ShowDialog returns.
+			if (closingRSAWindowForm.Modal)
+				closingRSAWindowForm.Close();
+			else
+				Close();
 		}
 
 		#region Component Designer generated code
@@ -183,8 +188,8 @@ namespace Zalrotor.RF.RSA.HI
 				UnsubscribeFromAnalysisEvents(chain);
 			}
 
-            // The closing notice is closed here, which also ends a ShowDialog that was still open
-            // from CloseRSAWindow.
+            // The closing notice is closed here too. A ShowDialog still open from CloseRSAWindow
+            // has already been ended by MyClose, before CloseRSAWindow closed the window.
             closingRSAWindowForm.Close();
 
 			base.OnClosing(e);
@@ -600,6 +605,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				closer(idChain);
                 ShowClosingNotification();
+                this.Close();
 			}
 			else
 			{

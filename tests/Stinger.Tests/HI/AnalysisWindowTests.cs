@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -191,6 +192,25 @@ namespace Stinger.Tests.HI
                 Assert.True(RunningSystem.WaitFor(() => Array.IndexOf(chain.MeasurementViews, "spurious|0") < 0, 30), string.Join(",", chain.MeasurementViews));
                 Assert.True(RunningSystem.WaitFor(() => spurious.IsDisposed, 30), "the view stays open");
             }
+        }
+
+        /// <summary>
+        /// File > Exit (CloseRSAWindow): the program's closer removes the chain and HIManager closes
+        /// the window from another thread while the modal "Closing" notice is up; both go.
+        /// </summary>
+        [Fact]
+        public void CloseRSAWindowClosesTheWindowAndItsNotice()
+        {
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            using (RunningSystem running = new RunningSystem(persistFile))
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                window.BeginInvoke((MethodInvoker)window.CloseRSAWindow);
+                Assert.True(RunningSystem.WaitFor(() => window.IsDisposed && !Application.OpenForms.OfType<ClosingRSAWindowForm>().Any(), 20),
+                    "window disposed " + window.IsDisposed + ", enabled " + window.Enabled + ", forms " + string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.Text)));
+            }
+            File.Delete(persistFile);
         }
 
         /// <summary>The text of the entry box beside the label in the window's spectrum view.</summary>
