@@ -668,12 +668,14 @@ namespace Zalrotor.RF.RSA.HI
 				view.Closed -= new EventHandler(view_Closed);
 				mdiList.Remove(view);
 			}
+			BeginInvoke(new MethodInvoker(TrackActiveView));
 			this.ViewClosed(view);
 		}
 
 		// Under Mono's MDI a child that the user activates is activated or gets the focus, but the
 		// parent raises no MdiChildActivate (nor the child Activated again without a Deactivate, which
-		// does not always come). Checked after the event has run where it is raised, the view is tracked once.
+		// does not always come), nor does it as the last child closes. Checked after the event has run
+		// where it is raised, the view is tracked once.
 		private void view_Activated(object sender, EventArgs e)
 		{
 			BeginInvoke(new MethodInvoker(TrackActiveView));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -191,6 +192,30 @@ namespace Stinger.Tests.HI
                 Assert.True(RunningSystem.WaitFor(() => Array.IndexOf(chain.MeasurementViews, "spurious|0") < 0, 30), string.Join(",", chain.MeasurementViews));
                 Assert.True(RunningSystem.WaitFor(() => spurious.IsDisposed, 30), "the view stays open");
             }
+        }
+
+        /// <summary>
+        /// With the last view closed by its close box, Setup > Settings shows no panel; a view
+        /// added again shows its own.
+        /// </summary>
+        [Fact]
+        public void SettingsAfterTheLastViewsCloseBoxShowNoPanel()
+        {
+            // a persist file of its own: the chain starts with the spectrum alone
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            using (RunningSystem running = new RunningSystem(persistFile))
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                RSAView spectrum = (RSAView)ActivateView(window, "SpectrumView");
+                OnWindowThread(window, delegate { spectrum.Close(); });
+                Assert.True(RunningSystem.WaitFor(() => chain.MeasurementViews.Length == 0 && spectrum.IsDisposed, 30), string.Join(",", chain.MeasurementViews));
+                Assert.Null(Open<ControlPanel>(window, "Settings"));
+                chain.RequestAddMeasurementView(spectrum.MeasurementView, false);
+                Assert.Same(((RSAView)ActivateView(window, "SpectrumView")).MeasurementControlPanel, Open<ControlPanel>(window, "Settings"));
+            }
+            File.Delete(persistFile);
         }
 
         /// <summary>The text of the entry box beside the label in the window's spectrum view.</summary>
