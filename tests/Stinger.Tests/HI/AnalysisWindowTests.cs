@@ -213,6 +213,30 @@ namespace Stinger.Tests.HI
             File.Delete(persistFile);
         }
 
+        /// <summary>
+        /// With the last view closed by its close box, Setup > Settings shows no panel; a view
+        /// added again shows its own.
+        /// </summary>
+        [Fact]
+        public void SettingsAfterTheLastViewsCloseBoxShowNoPanel()
+        {
+            // a persist file of its own: the chain starts with the spectrum alone
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            using (RunningSystem running = new RunningSystem(persistFile))
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                RSAView spectrum = (RSAView)ActivateView(window, "SpectrumView");
+                OnWindowThread(window, delegate { spectrum.Close(); });
+                Assert.True(RunningSystem.WaitFor(() => chain.MeasurementViews.Length == 0 && spectrum.IsDisposed, 30), string.Join(",", chain.MeasurementViews));
+                Assert.Null(Open<ControlPanel>(window, "Settings"));
+                chain.RequestAddMeasurementView(spectrum.MeasurementView, false);
+                Assert.Same(((RSAView)ActivateView(window, "SpectrumView")).MeasurementControlPanel, Open<ControlPanel>(window, "Settings"));
+            }
+            File.Delete(persistFile);
+        }
+
         /// <summary>The text of the entry box beside the label in the window's spectrum view.</summary>
         static string EntryText(Control control, string label)
         {
