@@ -130,7 +130,11 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     parameters = value;
                     NotifyHelper.Add(parameters.ShowLimits, "ValueChanged", OnChanged, false);
                     NotifyHelper.Add(parameters.Ranges, "LimitsChanged", OnChanged, false);
-                    NotifyHelper.Add(parameters.Ranges, "FrequencyRangeChanged", OnChanged, false);
+                    for (int i = 0; i < parameters.Ranges.Count; i++)
+                    {
+                        NotifyHelper.Add(parameters.Ranges[i].StartFrequency, "ValueChanged", OnChanged, false);
+                        NotifyHelper.Add(parameters.Ranges[i].StopFrequency, "ValueChanged", OnChanged, false);
+                    }
                 }
             }
 
@@ -153,22 +157,26 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     if (!range.Enabled.Value)
                         continue;
                     LimitType type = range.LimitTypeSelection.Value;
-                    if (LimitTypeHelper.IncludesAbsolute(type))
-                        DrawLimit(g, ct, r, range, range.AbsoluteLimitStart.Value, range.AbsoluteLimitStop.Value, penAbs, brushAbs);
+                    double a0 = range.AbsoluteLimitStart.Value, a1 = range.AbsoluteLimitStop.Value;
                     // Relative limits are drawn only while there is a reference power to add them to.
-                    if (LimitTypeHelper.IncludesRelative(type) && referencePower != null && referencePower.Status != ResultStatus.Invalid)
-                    {
-                        double reference = referencePower.GetValue(UnitsType.dBm);
-                        DrawLimit(g, ct, r, range, reference + range.RelativeLimitStart.Value, reference + range.RelativeLimitStop.Value, penRel, brushRel);
-                    }
+                    bool relative = LimitTypeHelper.IncludesRelative(type) && referencePower != null && referencePower.Status != ResultStatus.Invalid;
+                    double reference = relative ? referencePower.GetValue(UnitsType.dBm) : 0;
+                    double r0 = reference + range.RelativeLimitStart.Value, r1 = reference + range.RelativeLimitStop.Value;
+                    // Abs & Rel fails a spur only above both limits, so each shades only above the other too.
+                    bool both = type == LimitType.AbsAndRel && relative;
+                    if (LimitTypeHelper.IncludesAbsolute(type))
+                        DrawLimit(g, ct, r, range, a0, a1, both ? r0 : a0, both ? r1 : a1, penAbs, brushAbs);
+                    if (relative)
+                        DrawLimit(g, ct, r, range, r0, r1, both ? a0 : r0, both ? a1 : r1, penRel, brushRel);
                 }
             }
 
             /// <summary>
             /// One point a pixel column of the range, at the limit the spur table interpolates for
-            /// that column's frequency, so the line is right on a log frequency axis too.
+            /// that column's frequency, so the line is right on a log frequency axis too. Shaded fills
+            /// above the line and above the limit m0..m1 the spur must also exceed.
             /// </summary>
-            private void DrawLimit(Graphics g, CoordinateTransform ct, Rectangle r, ISpuriousMeasurementRange range, double l0, double l1, Pen pen, Brush brush)
+            private void DrawLimit(Graphics g, CoordinateTransform ct, Rectangle r, ISpuriousMeasurementRange range, double l0, double l1, double m0, double m1, Pen pen, Brush brush)
             {
                 double f0 = range.StartFrequency.Value;
                 double f1 = range.StopFrequency.Value;
@@ -177,12 +185,15 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                 if (right <= left)
                     return;
                 Point[] line = new Point[right - left + 1];
+                Point[] area = new Point[line.Length + 2];
                 for (int x = left; x <= right; x++)
-                    line[x - left] = new Point(x, ct.MapWorldYToClientY(l0 + (l1 - l0) * (ct.MapClientXToWorldX(x) - f0) / (f1 - f0)));
+                {
+                    double t = (ct.MapClientXToWorldX(x) - f0) / (f1 - f0);
+                    line[x - left] = new Point(x, ct.MapWorldYToClientY(l0 + (l1 - l0) * t));
+                    area[x - left] = new Point(x, ct.MapWorldYToClientY(Math.Max(l0 + (l1 - l0) * t, m0 + (m1 - m0) * t)));
+                }
                 if (parameters.ShowLimits.Value == LimitsAppearance.Shaded)
                 {
-                    Point[] area = new Point[line.Length + 2];
-                    line.CopyTo(area, 0);
                     area[line.Length] = new Point(right, r.Top);
                     area[line.Length + 1] = new Point(left, r.Top);
                     g.FillPolygon(brush, area);

@@ -310,7 +310,9 @@ namespace Stinger.Tests.HI
         /// <summary>
         /// The spurious plot draws range A's limit in the palette's absolute-limit colour from its
         /// start limit at the range's start to its stop limit at its stop while the Prefs list
-        /// "Show limits" reads Line only, and none once it is set to Off.
+        /// "Show limits" reads Line only, and none once it is set to Off. With Run off, A's Stop
+        /// moved inside the ranges' span moves the line's end on the screen; "Abs & Rel" Shaded
+        /// shades above both lines only, where the spur table fails a spur.
         /// </summary>
         [Fact]
         public void SpuriousPlotDrawsARangesLimitOverTheRange()
@@ -327,6 +329,14 @@ namespace Stinger.Tests.HI
                 double start = ((INumericParameter)Read(a, "StartFrequency")).Value, stop = ((INumericParameter)Read(a, "StopFrequency")).Value;
                 ((INumericParameter)Read(a, "AbsoluteLimitStart")).Value = -30;
                 ((INumericParameter)Read(a, "AbsoluteLimitStop")).Value = -40;
+                ((INumericParameter)Read(a, "RelativeLimitStart")).Value = ((INumericParameter)Read(a, "RelativeLimitStop")).Value = -45;
+                ((IEnumParameterBase)Read(parameters, "PowerReference")).ValueString = "Manual";
+                ((INumericParameter)Read(parameters, "ReferencePowerLevel")).Value = 0;
+                // range B off the plot, so that A's Stop is not the ranges' overall stop
+                object b = Call(Read(parameters, "Ranges"), "GetRange", "B");
+                ((INumericParameter)Read(b, "StopFrequency")).Value = stop + 2 * (stop - start);
+                ((INumericParameter)Read(b, "StartFrequency")).Value = stop + (stop - start);
+                ((IBooleanParameter)Read(b, "Enabled")).Value = true;
                 // the plot's frequency axis twice as wide as the range
                 ((INumericParameter)Read(parameters, "Scale.FrequencyStop")).Value = stop + (stop - start) / 2;
                 ((INumericParameter)Read(parameters, "Scale.FrequencyStart")).Value = start - (stop - start) / 2;
@@ -334,16 +344,17 @@ namespace Stinger.Tests.HI
                 ComboBox show = (ComboBox)Find(Open<ControlPanel>(window, "Settings"), "enumControlShowLimits");
                 OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Line only"); });
 
-                // each run of columns holding the limit colour, as its first and last pixel
+                // each run of columns holding the limit colour on the screen, as its first and last pixel
                 List<Point> drawn = new List<Point>();
+                Bitmap bitmap = new Bitmap(plot.Width, plot.Height);
                 Func<List<Point>> lines = delegate
                 {
                     OnWindowThread(window, delegate
                     {
                         drawn.Clear();
-                        using (Bitmap bitmap = new Bitmap(plot.Width, plot.Height))
+                        using (Graphics screen = Graphics.FromImage(bitmap))
                         {
-                            plot.DrawToBitmap(bitmap, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+                            screen.CopyFromScreen(plot.PointToScreen(Point.Empty), Point.Empty, bitmap.Size);
                             for (int x = 0; x < bitmap.Width; x++)
                                 for (int y = 0; y < bitmap.Height; y++)
                                     if (bitmap.GetPixel(x, y).ToArgb() == limit.ToArgb())
@@ -366,6 +377,21 @@ namespace Stinger.Tests.HI
 
                 Assert.True(RunningSystem.WaitFor(() => lines().Count == 2 && at(start, -30, drawn[0]) && at(stop, -40, drawn[1]), 30),
                     "limit lines " + string.Join(" ", drawn) + " on " + plot.XMin + ".." + plot.XMax + " Hz");
+
+                // Run off and the last result in, so that no new result redraws the plot
+                running.System.Analyses.GetAnalysisInstance(id).SystemParameters.Run.Value = false;
+                System.Threading.Thread.Sleep(3000);
+                double moved = stop - (stop - start) / 4, middle = (start + moved) / 2;
+                ((INumericParameter)Read(a, "StopFrequency")).Value = moved;
+                Assert.True(RunningSystem.WaitFor(() => lines().Count == 2 && at(start, -30, drawn[0]) && at(moved, -40, drawn[1]), 10),
+                    "limit lines with Stop moved " + string.Join(" ", drawn));
+                // at the middle the absolute limit is -35 dBm and the relative one -45 dB to the manual 0 dBm
+                ((IEnumParameterBase)Read(a, "LimitTypeSelection")).ValueString = "AbsAndRel";
+                OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Shaded"); });
+                Func<double, Color> pixel = level => bitmap.GetPixel((int)Math.Round(plot.Width * (middle - plot.XMin) / (plot.XMax - plot.XMin)),
+                    (int)Math.Round(plot.Height * (plot.YMax - level) / (plot.YMax - plot.YMin)));
+                Assert.True(RunningSystem.WaitFor(() => lines() != null && pixel(-30) != pixel(-50) && pixel(-40) == pixel(-50), 10),
+                    "-30, -40, -50 dBm shown as " + pixel(-30) + " " + pixel(-40) + " " + pixel(-50));
                 OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Off"); });
                 Assert.True(RunningSystem.WaitFor(() => lines().Count == 0, 30), "limit lines with Off " + string.Join(" ", drawn));
             }
