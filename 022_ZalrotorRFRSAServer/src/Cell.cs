@@ -127,8 +127,6 @@ namespace Zalrotor.RF.RSA.Server
         CISPRCheckUpdated = ValueChanged,
         AutoScale = ValueChanged,
         ValidationChanged = ValueChanged,
-        PreProcess = ValueChanged,
-        ResultsConsumed = ValueChanged,
         EnumerationChange = ValueChanged,
         Default = DefaultChanged,
         // Reasons of NumericCell (minimum, maximum, increment, range, units, auto).

@@ -375,7 +375,6 @@ namespace Zalrotor.RF.RSA.Server
             ValueSet = Value,
             RangeSet = Range,
             StateGettable = Auto,
-            ValueAndState = Value | Auto,
             // The default value; no link follows it.
             DefaultValue = 0x80,
         };

@@ -454,7 +454,7 @@ namespace Zalrotor.RF.RSA.Shared
             return res;
         }
 
-        public static bool IsPower(UnitsType units)
+        public static bool IsPower(this UnitsType units)
         {
             switch (units)
             {

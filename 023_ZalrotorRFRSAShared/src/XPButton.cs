@@ -100,14 +100,7 @@ namespace Zalrotor.RF.RSA.Shared
       {
         DLLVERSIONINFO dv = new DLLVERSIONINFO();
         dv.cbSize = Marshal.SizeOf(typeof(DLLVERSIONINFO));
-        try
-        {
-          DllGetVersion(ref dv);
-        }
-        catch (Exception)
-        {
-          // no common controls library: standard drawing
-        }
+        DllGetVersion(ref dv);
         return dv.dwMajorVersion;
       }
     }

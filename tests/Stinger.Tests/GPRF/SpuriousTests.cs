@@ -9,8 +9,7 @@ namespace Stinger.Tests.GPRF
 {
     /// <summary>
     /// The spurious search's DSP path as SpuriousMeasurement drives it (GetRanges, then per tuning
-    /// Init, SetData, GetTrace, and GetCarrierPower for the reference range); the measurement and
-    /// its spur search and limit test are not built yet.
+    /// Init, SetData, GetTrace, and GetCarrierPower for the reference range).
     /// </summary>
     public class SpuriousTests
     {
