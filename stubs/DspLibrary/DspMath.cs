@@ -236,6 +236,27 @@ internal static unsafe class DspMath
         return h;
     }
 
+    /// <summary>The samples through odd, symmetric taps, centred so that the output is not delayed.</summary>
+    public static Complex[] FilterCentred(Complex[] x, double[] h)
+    {
+        int half = h.Length / 2;
+        Complex[] y = new Complex[x.Length];
+        for (int n = 0; n < x.Length; n++)
+        {
+            Complex s = Complex.Zero;
+            for (int k = 0; k < h.Length; k++)
+            {
+                int m = n + k - half;
+                if (m >= 0 && m < x.Length)
+                {
+                    s += h[k] * x[m];
+                }
+            }
+            y[n] = s;
+        }
+        return y;
+    }
+
     /// <summary>Gaussian low-pass taps with the given 3 dB bandwidth, unity gain at DC; length is odd.</summary>
     public static double[] GaussianFilter(double bw3dB, double fs)
     {

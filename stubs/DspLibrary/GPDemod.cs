@@ -856,23 +856,7 @@ internal unsafe class GPDemodEngine
     private static Complex[] LowPass(Complex[] x, double bandwidth, double samplingInterval)
     {
         double fs = 1.0 / samplingInterval;
-        double[] h = DspMath.LowPass(bandwidth / 2, bandwidth * 0.1, fs);
-        int delay = (h.Length - 1) / 2;
-        Complex[] y = new Complex[x.Length];
-        for (int i = 0; i < x.Length; i++)
-        {
-            Complex sum = Complex.Zero;
-            for (int j = 0; j < h.Length; j++)
-            {
-                int n = i + delay - j;
-                if (n >= 0 && n < x.Length)
-                {
-                    sum += x[n] * h[j];
-                }
-            }
-            y[i] = sum;
-        }
-        return y;
+        return DspMath.FilterCentred(x, DspMath.LowPass(bandwidth / 2, bandwidth * 0.1, fs));
     }
 
     public void Dump()

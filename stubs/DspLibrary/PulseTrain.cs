@@ -324,23 +324,7 @@ public unsafe partial class DspLibrary
             {
                 return x;
             }
-            double[] h = DspMath.GaussianFilter(FilterBW, Fs);
-            int half = h.Length / 2;
-            Complex[] y = new Complex[x.Length];
-            for (int n = 0; n < x.Length; n++)
-            {
-                Complex s = Complex.Zero;
-                for (int k = 0; k < h.Length; k++)
-                {
-                    int m = n + k - half;
-                    if (m >= 0 && m < x.Length)
-                    {
-                        s += h[k] * x[m];
-                    }
-                }
-                y[n] = s;
-            }
-            return y;
+            return DspMath.FilterCentred(x, DspMath.GaussianFilter(FilterBW, Fs));
         }
 
         public int Analyze(Complex[] raw, long start, int winStart, int winLength)
