@@ -367,6 +367,8 @@ namespace Stinger.Tests.HI
                 Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
                 Identifier id = running.System.AnalysisChains.AnalysisIdentifiers[0];
                 running.System.AnalysisChains.GetAnalysisChain(id).RequestAddMeasurementView("spurious|0", false);
+                // the plot is read from the screen: the window at its top left, not where Mono cascades it
+                OnWindowThread(window, delegate { window.Location = Point.Empty; });
                 Plot plot = (Plot)Find(ActivateView(window, "SpuriousView"), "spuriousPlot1");
                 object parameters = Read(running.System.Analyses.GetMeasurement(id, "spurious"), "Parameters");
                 object a = Call(Read(parameters, "Ranges"), "GetRange", "A");
