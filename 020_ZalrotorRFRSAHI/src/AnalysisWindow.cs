@@ -280,6 +280,12 @@ namespace Zalrotor.RF.RSA.HI
 			if (controlPanel != null)
 			{
 				controlPanel.VisibleChanged -= new EventHandler(controlPanel_VisibleChanged);
+				// A panel removed while it holds the focus hands it to the next control in tab order,
+				// under Mono the first view, which would become the active one; the active view keeps it.
+				if (controlPanel.ContainsFocus)
+				{
+					this.ActiveControl = activeView;
+				}
 				panelControlPanels.Controls.Remove(controlPanel);
 				if (ownsControlPanel)
 				{

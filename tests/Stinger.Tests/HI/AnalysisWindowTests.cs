@@ -175,6 +175,36 @@ namespace Stinger.Tests.HI
         }
 
         /// <summary>
+        /// Setup > Acquire while the focus is in the spurious view's settings leaves the spurious
+        /// view, the second, the active and primary one.
+        /// </summary>
+        [Fact]
+        public void SettingsSwappedOutWithTheFocusLeaveTheActiveView()
+        {
+            // a persist file of its own: the chain starts with the spectrum alone
+            string persistFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+            using (RunningSystem running = new RunningSystem(persistFile))
+            {
+                AnalysisWindow window = null;
+                Assert.True(RunningSystem.WaitFor(() => (window = FindWindow()) != null, 60), "no main window");
+                IAnalysisChainParameter chain = running.System.AnalysisChains.GetAnalysisChain(running.System.AnalysisChains.AnalysisIdentifiers[0]);
+                ActivateView(window, "SpectrumView");
+                chain.RequestAddMeasurementView("spurious|0", false);
+                RSAView spurious = (RSAView)ActivateView(window, "SpuriousView");
+                Assert.True(RunningSystem.WaitFor(() => chain.PrimaryMeasurementView == "spurious|0", 30), chain.PrimaryMeasurementView);
+                ControlPanel settings = Open<ControlPanel>(window, "Settings");
+                OnWindowThread(window, delegate { Find(settings, "signalPathControl1").Focus(); });
+                Assert.True(settings.ContainsFocus, "the focus is not in the spurious settings");
+                Assert.NotNull(Open<AcquisitionControlPanel>(window, "Acquire"));
+                object active = null;
+                OnWindowThread(window, delegate { active = typeof(RSAWindow).GetField("activeView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window); });
+                Assert.Same(spurious, active);
+                Assert.Equal("spurious|0", chain.PrimaryMeasurementView);
+            }
+            File.Delete(persistFile);
+        }
+
+        /// <summary>
         /// A view's close box, which under Mono closes the form directly, removes the view's
         /// measurement from the chain.
         /// </summary>
