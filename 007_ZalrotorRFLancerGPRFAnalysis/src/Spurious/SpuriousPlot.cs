@@ -162,21 +162,24 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     bool relative = LimitTypeHelper.IncludesRelative(type) && referencePower != null && referencePower.Status != ResultStatus.Invalid;
                     double reference = relative ? referencePower.GetValue(UnitsType.dBm) : 0;
                     double r0 = reference + range.RelativeLimitStart.Value, r1 = reference + range.RelativeLimitStop.Value;
-                    // Abs & Rel fails a spur only above both limits, so each shades only above the other too.
+                    // Abs & Rel fails a spur only above both limits, so each shades only above the other too,
+                    // and without a reference, where no spur fails, nothing shades.
                     bool both = type == LimitType.AbsAndRel && relative;
+                    bool shade = type != LimitType.AbsAndRel || relative;
                     if (LimitTypeHelper.IncludesAbsolute(type))
-                        DrawLimit(g, ct, r, range, a0, a1, both ? r0 : a0, both ? r1 : a1, penAbs, brushAbs);
+                        DrawLimit(g, ct, r, range, a0, a1, both ? r0 : a0, both ? r1 : a1, shade, penAbs, brushAbs);
                     if (relative)
-                        DrawLimit(g, ct, r, range, r0, r1, both ? a0 : r0, both ? a1 : r1, penRel, brushRel);
+                        DrawLimit(g, ct, r, range, r0, r1, both ? a0 : r0, both ? a1 : r1, shade, penRel, brushRel);
                 }
             }
 
             /// <summary>
             /// One point a pixel column of the range, at the limit the spur table interpolates for
-            /// that column's frequency, so the line is right on a log frequency axis too. Shaded fills
-            /// above the line and above the limit m0..m1 the spur must also exceed.
+            /// that column's frequency, so the line is right on a log frequency axis too. Shaded fills,
+            /// where shade says a spur can fail, above the line and above the limit m0..m1 the spur must
+            /// also exceed.
             /// </summary>
-            private void DrawLimit(Graphics g, CoordinateTransform ct, Rectangle r, ISpuriousMeasurementRange range, double l0, double l1, double m0, double m1, Pen pen, Brush brush)
+            private void DrawLimit(Graphics g, CoordinateTransform ct, Rectangle r, ISpuriousMeasurementRange range, double l0, double l1, double m0, double m1, bool shade, Pen pen, Brush brush)
             {
                 double f0 = range.StartFrequency.Value;
                 double f1 = range.StopFrequency.Value;
@@ -192,7 +195,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                     line[x - left] = new Point(x, ct.MapWorldYToClientY(l0 + (l1 - l0) * t));
                     area[x - left] = new Point(x, ct.MapWorldYToClientY(Math.Max(l0 + (l1 - l0) * t, m0 + (m1 - m0) * t)));
                 }
-                if (parameters.ShowLimits.Value == LimitsAppearance.Shaded)
+                if (shade && parameters.ShowLimits.Value == LimitsAppearance.Shaded)
                 {
                     area[line.Length] = new Point(right, r.Top);
                     area[line.Length + 1] = new Point(left, r.Top);

@@ -356,7 +356,8 @@ namespace Stinger.Tests.HI
         /// start limit at the range's start to its stop limit at its stop while the Prefs list
         /// "Show limits" reads Line only, and none once it is set to Off. With Run off, A's Stop
         /// moved inside the ranges' span moves the line's end on the screen; "Abs & Rel" Shaded
-        /// shades above both lines only, where the spur table fails a spur.
+        /// shades above both lines only, where the spur table fails a spur, and with no reference
+        /// draws the absolute line unshaded, as the table then fails no spur.
         /// </summary>
         [Fact]
         public void SpuriousPlotDrawsARangesLimitOverTheRange()
@@ -438,6 +439,11 @@ namespace Stinger.Tests.HI
                     (int)Math.Round(plot.Height * (plot.YMax - level) / (plot.YMax - plot.YMin)));
                 Assert.True(RunningSystem.WaitFor(() => lines() != null && pixel(-30) != pixel(-50) && pixel(-40) == pixel(-50), 10),
                     "-30, -40, -50 dBm shown as " + pixel(-30) + " " + pixel(-40) + " " + pixel(-50));
+                // Power reference "No reference", a run made: Abs & Rel fails no spur, so the absolute line alone, unshaded
+                ((IEnumParameterBase)Read(parameters, "PowerReference")).ValueString = "None";
+                running.System.Analyses.GetAnalysisInstance(id).SystemParameters.Run.Value = true;
+                Assert.True(RunningSystem.WaitFor(() => lines().Count == 2 && at(start, -30, drawn[0]) && at(moved, -40, drawn[1]) && pixel(-30) == pixel(-50), 30),
+                    "no reference: limit lines " + string.Join(" ", drawn) + ", -30, -50 dBm shown as " + pixel(-30) + " " + pixel(-50));
                 OnWindowThread(window, delegate { show.SelectedIndex = show.FindStringExact("Off"); });
                 Assert.True(RunningSystem.WaitFor(() => lines().Count == 0, 30), "limit lines with Off " + string.Join(" ", drawn));
             }
