@@ -281,8 +281,9 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				controlPanel.VisibleChanged -= new EventHandler(controlPanel_VisibleChanged);
 				// A panel removed while it holds the focus hands it to the next control in tab order,
-				// under Mono the first view, which would become the active one; the active view keeps it.
-				if (controlPanel.ContainsFocus)
+				// under Mono the first view, which would become the active one; the active view keeps it
+				// while it is still in the window (a closed view cannot be made the active control).
+				if (controlPanel.ContainsFocus && this.Contains(activeView))
 				{
 					this.ActiveControl = activeView;
 				}
