@@ -155,6 +155,11 @@ namespace Zalrotor.Data
 					// close headerstream
 					if (m_headerStream != null)
 						m_headerStream.Close();
+					m_headerStream = null;
+					m_samplesWriter = null;
+					m_headerWritten = false;
+					m_headerRead = false;
+					m_somethingToWrite = false;
 					// Set mode
 					m_mode = OpenMode.Closed;
 				}						
@@ -219,8 +224,7 @@ namespace Zalrotor.Data
 			try
 			{
 				// Read header and make stream
-				ReadHeaderToStream();
-				XmlTextReader reader = CreateReader(m_headerStream);
+				XmlTextReader reader = CreateReader(ReadHeaderToStream());
 				// The first thing should be the root element
 				ReadRootElement(reader);							
 
@@ -325,6 +329,7 @@ namespace Zalrotor.Data
 			}
 
 			//sanity...go to the start of file
+			long savedPosition = m_fileStream.Position;
 			m_fileStream.Seek(0, SeekOrigin.Begin);
 
 			//find where the offset attribute
@@ -345,7 +350,9 @@ namespace Zalrotor.Data
 			sr.Read(buf, 0, sizeOfOffset);
 
 			//return it  
-			return System.Xml.XmlConvert.ToInt32(new string(buf));
+			int offset = System.Xml.XmlConvert.ToInt32(new string(buf));
+			m_fileStream.Seek(savedPosition, SeekOrigin.Begin);
+			return offset;
 		}	// int GetOffsetToBinaryData()
 		#endregion	// Methods
 
@@ -849,7 +856,7 @@ namespace Zalrotor.Data
 				//make a memorystream out of that
 				m_headerStream = new MemoryStream(b);
 			}
-			return m_headerStream;
+			return new MemoryStream(m_headerStream.ToArray());
 		}	// MemoryStream ReadHeaderToStream()
 
 		/// <summary>
