@@ -683,7 +683,7 @@ namespace Zalrotor.Data
 		/// </summary>
 		private XmlReader CreateReader(System.IO.Stream strm, string[] schemaUrn)
 		{
-			if (schemaUrn != null)
+			if (schemaUrn != null && schemaUrn.Length > 0)
 			{
 				XmlSchemaCollection xsc = LoadSchemas(strm, schemaUrn);
 				XmlValidatingReader reader = CreateValidatingReader(strm, xsc);
@@ -693,6 +693,7 @@ namespace Zalrotor.Data
 			else
 			{
 				XmlTextReader reader = new XmlTextReader(strm);
+				reader.WhitespaceHandling = WhitespaceHandling.None;
 				reader.XmlResolver = null;
 				return reader;
 			}
