@@ -406,8 +406,23 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 	{
 		public QAM128Graticule()
 		{
-			// 12*12 - 4*Factorial(2) = 144 - 12 = 132 grid points.
-			landingPoints = ComputeLandingPoints(12, 1);
+			// 12*12 grid with a 2 by 2 square dropped at each corner: 144 - 16 = 128 points.
+			float step = (-2 * sqrRootOneHalf) / 11;
+			landingPoints = new PointF[128];
+			int index = 0;
+			for (int i = 0; i < 12; i++)
+			{
+				for (int j = 0; j < 12; j++)
+				{
+					bool edgeI = i < 2 || i > 9;
+					bool edgeJ = j < 2 || j > 9;
+					if (!(edgeI && edgeJ))
+					{
+						landingPoints[index++] = new PointF(sqrRootOneHalf + step * i,
+															sqrRootOneHalf + step * j);
+					}
+				}
+			}
 		}
 	}
 
