@@ -307,8 +307,8 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     ConstellationMeasurementMarkerExtension.SymbolNumberExtendedResult.name;
                 xtenResult_1 = parameterXtension.GetExtendedResult(extXtenName);
                 unitStr = xtenResult_1.ToString(unitsAttr);
-                // The symbol number is shown without redaction, unlike the other values.
-                this.labelMkrSymbolNum.Text = unitStr[0];
+                // The symbol number is redacted like the other values.
+                this.labelMkrSymbolNum.Text = redactor.RedactString(unitStr[0]);
 
                 //== Symbol
 
