@@ -130,7 +130,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 
 		protected override ProcessDataResult ProcessResults(ProcessDataResult result)
 		{
-			// These defaults are written if there is no demod measurement.
+			// These defaults are replaced by values from the demod measurement when it exists.
 			int pointsPerSymbol = 0;
 
 			double peakEVM = Zalrotor.RF.RSA.Shared.ScalarResult.InvalidValue;
@@ -196,7 +196,9 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
 				}
 
 				// All result cells are set in one transaction, so they change together for the
-				// same record.
+				// same record. The time span comes from the demod measurement, so nothing is
+				// written without it.
+				if (m_demodMeasurement != null)
 				using (ITransaction t = Sys.ISDB.BeginTransaction())
 				{
 					// The span length is symbols × points per symbol × seconds per point. For
