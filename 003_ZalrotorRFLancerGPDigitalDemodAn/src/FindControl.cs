@@ -227,6 +227,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis {
 
       synchWordTable.Visible = checkBoxSynchWord.Checked;
       buttonClear.Visible = checkBoxSynchWord.Checked;
+      ValidateSyncWord(sender, e);
     }
 		
     /// <summary>
