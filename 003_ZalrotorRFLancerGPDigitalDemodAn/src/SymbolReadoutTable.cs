@@ -515,10 +515,10 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
             if (marker != null && markerInfo != null)
             {
                 ListViewItem.ListViewSubItem subItem = GetSubItem(markerInfo.CurrentArrayIndex);
-                // Enabling shows the active colour regardless of whether this marker is active;
-                // disabling clears the cell, then restores the plain colour if another marker
-                // shares it.
-                SetSubitemHighlight(subItem, m_active_marker_color, marker.Enabled);
+                // Enabling shows the active colour only when this marker is active, otherwise the
+                // plain colour; disabling clears the cell, then restores the plain colour if another
+                // marker shares it.
+                SetSubitemHighlight(subItem, markerInfo.CurrentlyActive ? m_active_marker_color : m_marker_color, marker.Enabled);
                 if (!marker.Enabled)
                 {
                     string label = OtherMarkerSameLocation(marker.MarkerLabel, markerInfo.CurrentArrayIndex);
