@@ -179,13 +179,13 @@ namespace Beltara.Scope.WaveformIO
             }
 
             /// <summary>
-            /// The offset is added to the data start as a byte count, not a sample count. It
+            /// The offset is a sample count, converted to bytes at two bytes per sample. It
             /// returns the requested length without checking for end of file.
             /// </summary>
             public long Read(long offset, long length, double[] buf)
             {
                 // second set of data sequentially follows first
-                posFP.Seek(dataOffset + offset, SeekOrigin.Begin);
+                posFP.Seek(dataOffset + offset * 2, SeekOrigin.Begin);
                 for (int i=0;i<length; i++)
                 {
                     // At end of file ReadBytes returns fewer than two bytes, and the combined
