@@ -81,9 +81,9 @@ namespace Beltara.Scope.WaveformIO
             TextWriter tw = new StreamWriter(filename);
             foreach (double d in v)
             {
-                // No culture is given, so the decimal separator follows the current culture and
-                // can clash with the comma delimiter.
-                tw.WriteLine((double)d);
+                // Invariant culture keeps "." as the decimal separator so it cannot clash with
+                // the comma delimiter.
+                tw.WriteLine(((double)d).ToString(System.Globalization.CultureInfo.InvariantCulture));
             }
             tw.Close();
             tw.Dispose();
@@ -111,33 +111,32 @@ namespace Beltara.Scope.WaveformIO
                 switch (row)
                 {
                     case 0:
-                        // These Write calls use the current culture for numbers, unlike the
-                        // invariant formatting of the vector writers.
+                        // Fractional numbers use invariant formatting, like the vector writers.
                         tw.Write("Total Rows,{0},", rowCount);
                         break;
                     case 1:
-                        tw.Write("Top Row,{0},", wfmdb.Vertical.IndexToValue(0));
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Top Row,{0},", wfmdb.Vertical.IndexToValue(0)));
                         break;
                     case 2:
-                        tw.Write("Row Increment,{0},", wfmdb.Vertical.Spacing);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Row Increment,{0},", wfmdb.Vertical.Spacing));
                         break;
                     case 3:
                         tw.Write("Total Columns,{0},", wfmdb.Horizontal.Count);
                         break;
                     case 4:
-                        tw.Write("Left Column,{0},", wfmdb.Horizontal.IndexToValue(0));
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Left Column,{0},", wfmdb.Horizontal.IndexToValue(0)));
                         break;
                     case 5:
-                        tw.Write("Column Increment,{0},", wfmdb.Horizontal.Spacing);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Column Increment,{0},", wfmdb.Horizontal.Spacing));
                         break;
                     case 6:
-                        tw.Write("Horizontal Offset,{0},", wfmdb.Horizontal.Offset);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Horizontal Offset,{0},", wfmdb.Horizontal.Offset));
                         break;
                     case 7:
                         tw.Write("Trigger Time,0,");
                         break;
                     case 8:
-                        tw.Write("Sample Interval,{0},", wfmdb.Horizontal.Spacing);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "Sample Interval,{0},", wfmdb.Horizontal.Spacing));
                         break;
                     case 9:
                         tw.Write("Row Units,{0},", wfmdb.Vertical.Units);
@@ -156,11 +155,11 @@ namespace Beltara.Scope.WaveformIO
                     // Separator after every cell but the last, so no row ends in a trailing comma.
                     if (col < colCount - 1)
                     {
-                        tw.Write("{0},", wfmdb[row, col]);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0},", wfmdb[row, col]));
                     }
                     else
                     {
-                        tw.Write("{0}", wfmdb[row, col]);
+                        tw.Write(String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}", wfmdb[row, col]));
                     }
                 }
                 tw.WriteLine(); // carriage return        
