@@ -182,9 +182,11 @@ namespace beltara.api.gpib
 					
 					lock_Renamed();
 					
-					// The NoLock variants are used because the bus lock is already held. Calling
-					// send() here would release it before the reply is read.
-					sendNoLock(aQueryString);
+					try
+					{
+						// The NoLock variants are used because the bus lock is already held. Calling
+						// send() here would release it before the reply is read.
+						sendNoLock(aQueryString);
 					
 					try
 					{
@@ -193,13 +195,16 @@ namespace beltara.api.gpib
 					catch (GpibTimeoutException gte)
 					{
 						System.Console.Out.WriteLine("GpibDevice.getReplyForQuery(\"" + aQueryString + "\"): GpibTimeoutException");
-						// The bus lock is released before the timeout is rethrown, so a failed
-						// query does not leave the address locked.
-						unlock();
 						throw gte;
 					}
 					
-					unlock();
+					}
+					finally
+					{
+						// The bus lock is released whether or not the query fails, so a failed
+						// query does not leave the address locked.
+						unlock();
+					}
 				}
 				
 				return reply;
@@ -259,9 +264,15 @@ namespace beltara.api.gpib
 				// Lock with timeout
 				lock_Renamed();
 				
-				string ret = receiveNoLock();
-				
-				unlock();
+				string ret;
+				try
+				{
+					ret = receiveNoLock();
+				}
+				finally
+				{
+					unlock();
+				}
 				return ret;
 			}
 		}
@@ -294,8 +305,14 @@ namespace beltara.api.gpib
 			lock (this)
 			{
 				lock_Renamed();
-				receiveSetupNoLock();
-				unlock();
+				try
+				{
+					receiveSetupNoLock();
+				}
+				finally
+				{
+					unlock();
+				}
 			}
 		}
 		
@@ -317,9 +334,15 @@ namespace beltara.api.gpib
 			{
 				lock_Renamed();
 				
-				var x = sendNoLock(str);
-				
-				unlock();
+				int x;
+				try
+				{
+					x = sendNoLock(str);
+				}
+				finally
+				{
+					unlock();
+				}
 				return x;
 			}
 		}
