@@ -449,6 +449,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
         private void RunInternal()
         {
+            m_stop = false;
             m_acqControl.Run = true;
             m_dataSource.Run = true;
             m_running = true;
@@ -611,8 +612,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         private void OnAcqControlRunningChanged(object sender, EventArgs e)
         {
             // Stops on its own only when the hardware stopped without a requested stop and outside
-            // a settings change. m_stop is set by StopInternal and is never cleared in the shown
-            // code, so once any stop has been requested this path no longer fires.
+            // a settings change. m_stop is set by StopInternal and cleared when the next run
+            // starts.
             if (!m_acqControl.Running && !m_stop && !m_pendingSettingsChange)
             {
                 StopInternal(true);
