@@ -331,6 +331,10 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                 (ISDB.CellChangeReasonIncludes(m_memoryCapacitySamples, ChangeReason.Touch)) ||
                 (ISDB.ParameterChangeReasonIncludes(m_settings.CenterFrequency, ChangeReason.Touch)))
             {
+                // Reset the range first so limits left over from an earlier mode do not clamp the
+                // value assigned below.
+                m_acqSamples.InternalResetRange();
+
                 // Samples follow the same mode split as length. In BWSamples the count is
                 // user-entered and bounded by capacity, and in the other modes it is derived.
                 switch (m_acqControl.Value)
@@ -347,7 +351,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
                         break;
                     case AcqControl.BWSamples:
                         // Only BWSamples sets a range here; the other modes assign a value instead
-                        // and leave the previous range in place.
+                        // and keep the range reset above.
                         m_acqSamples.Minimum = 0.0;
                         m_acqSamples.Maximum = m_memoryCapacitySamples.Value;
                         break;
