@@ -112,7 +112,8 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 		{
 			// The window is not checked against Count or MaximumDataWindow here. The caller must
 			// keep offset plus length within the view.
-			return m_dataValid ? new DataRecord(m_currentData, offset, length) : null;
+			IDataWrapper data = m_currentData;
+			return (m_dataValid && data != null) ? new DataRecord(data, offset, length) : null;
 		}
 
 		public void FinishedWithData(long dataID)
@@ -135,8 +136,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			get
 			{
 				long count = 0;
-				if (m_dataValid)
-					count = ((INormalizedVector)m_currentData).Count;
+				INormalizedVector data = m_currentData as INormalizedVector;
+				if (m_dataValid && data != null)
+					count = data.Count;
 				return count;
 			}
 		}
