@@ -1221,12 +1221,13 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 
 					m_terminationReq.Value = EnumSignalPathMgrTerminationReq.Term50; 
 
-					// This waits without a limit until the reported termination leaves its old
-					// value. If the hardware never applies the 50-ohm request, the thread blocks
-					// here for good.
-					while (oldTerm == m_termination.Value)
+					// This waits, polling up to 100 times, until the reported termination leaves
+					// its old value. If the hardware never applies the 50-ohm request, it moves on.
+					int retryCount = 0;
+					while ((oldTerm == m_termination.Value) && (retryCount < 100))
 					{
 						Thread.Sleep(100);
+						retryCount++;
 					} 
 				}
 			} 
