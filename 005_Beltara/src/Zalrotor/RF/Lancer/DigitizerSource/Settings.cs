@@ -658,10 +658,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             // only when the device selection is updated
             if (this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.Value))
             {
-                // The rounded index is used unchecked against the digitizer's current input list;
-                // an entry that is null leaves the previous value in place.
-                ISourceOfData dev = this.Parent.AcqControl.InputsAvailable[
-                    RSAMath.RoundInt(this.selectedInput.Value)];
+                // The rounded index is checked against the digitizer's current input list;
+                // an index outside it or an entry that is null leaves the previous value in place.
+                ISourceOfData dev = this.GetSelectedInputSource();
 
                 if (dev != null)
                 {
@@ -670,13 +669,19 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
             }
         }
 
+        private ISourceOfData GetSelectedInputSource()
+        {
+            ISourceOfData[] devs = this.Parent.AcqControl.InputsAvailable;
+            int index = RSAMath.RoundInt(this.selectedInput.Value);
+            return (index >= 0 && index < devs.Length) ? devs[index] : null;
+        }
+
         private void UpdateSelectedInputID(Cell _this)
         {
             // only when the device selection is updated
             if (this.ISDB.CellChangeReasonIncludes(this.selectedInput, ChangeReason.Value))
             {
-                ISourceOfData dev = this.Parent.AcqControl.InputsAvailable[
-                    RSAMath.RoundInt(this.selectedInput.Value)];
+                ISourceOfData dev = this.GetSelectedInputSource();
 
                 if (dev != null)
                 {
