@@ -332,6 +332,9 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
           components.Dispose();
         }
 
+        m_runStatusTimer.Stop();
+        m_runStatusTimer.Dispose();
+
         // Drops every parameter subscription so no handler touches the panels after disposal.
         m_isdbNotifyHelperSource.Dispose();
       }
