@@ -407,7 +407,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe an* NumPutLong(an* p0, int p1);
 
-    [DllImport("", EntryPoint = "?_Fiopen@_Iosb@std@@SAPAU_iobuf@@PBDHH@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("", EntryPoint = "?width@ios_base@std@@QBEHXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe int IosWidth(ios_base* p0);
@@ -816,12 +816,12 @@ internal partial class Module1
     public static extern unsafe CCDF* AllocateCcdf(CCDF* p0);
 
     /// <summary>
-    /// The U1 marshal attribute keeps the bool at one byte to match the native parameter.
+    /// The U4 marshal attribute passes the bool as a 32-bit value to match the native parameter.
     /// </summary>
-    [DllImport("", EntryPoint = "?generateSym8PSKIdealConst@AudioDemodSupport@DSPL@@SAXPATVecCplx32@2@PADJ@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("", EntryPoint = "?generateSym8PSKIdealConst@AudioDemodSupport@DSPL@@SAXPATVecCplx32@2@PADJ@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void GenerateSym8PskIdealConst(VecCplx32* p0, sbyte* p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+    public static extern unsafe void GenerateSym8PskIdealConst(VecCplx32* p0, sbyte* p1, [MarshalAs(UnmanagedType.U4)] bool p2);
 
     /// <summary>
     /// The one-byte bool return reports the result of frame validation. False must be checked
@@ -1063,10 +1063,10 @@ internal partial class Module1
     public static extern unsafe DpsaSupportErrorTag ConfigureDpsa(LancerDpsaSupport* p0, float p1, float p2, float p3, int p4, WindowType p5);
 
     /// <summary>
-    /// This is a static Cdecl call. Both float pointers must address buffers as large as the native
+    /// This is a static StdCall call. Both float pointers must address buffers as large as the native
     /// code expects from the int arguments.
     /// </summary>
-    [DllImport("", EntryPoint = "?lancerBwDispersionEstimation@DSPL@@YGXPAM0MHHHW4WindowType@1@@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?lancerBwDispersionEstimation@DSPL@@YGXPAM0MHHHW4WindowType@1@@Z", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe DpsaSupportErrorTag EstimateBwDispersion(float* p0, float* p1, float p2, int p3, int p4, int p5, WindowType p6);
@@ -1855,7 +1855,7 @@ internal partial class Module1
     /// <summary>
     /// Nineteen positional arguments, including a one-byte bool. Keep the native order exactly.
     /// </summary>
-    [DllImport("", EntryPoint = "?setupIt@DSPL@@YAXPAV?$VecReal64@N@1@0PAV?$VecInt32@H@1@11PANMN22NNHPATRBWFilter@1@3W4WindowType@1@H@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
+    [DllImport("", EntryPoint = "?setupIt@DSPL@@YAXPAV?$VecReal64@N@1@0PAV?$VecInt32@H@1@11PANMN22NNHPATRBWFilter@1@3W4WindowType@1@H@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe void SetupSteppedSpectrum(SteppedSpectrum* p0, VecReal64* p1, VecReal64* p2, VecInt32* p3, VecInt32* p4, double* p5, double* p6, double p7, double p8, double p9, WindowType p10, int p11, double p12, double p13, int p14, DetectorType p15, [MarshalAs(UnmanagedType.U1)] bool p16, double p17, int p18);
@@ -1941,37 +1941,37 @@ internal partial class Module1
     /// <summary>
     /// The Const variants are separate managed entries that take and return doubles.
     /// </summary>
-    [DllImport("", EntryPoint = "?right_sided_normal@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?right_sided_normal@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double RightSidedNormalConst(double p0);
 
-    [DllImport("", EntryPoint = "?right_sided_normal_log@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?right_sided_normal_log@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double RightSidedNormalLogConst(double p0);
 
-    [DllImport("", EntryPoint = "?normal_inverse_icdf@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?normal_inverse_icdf@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double NormalInverseIcdfConst(double p0);
 
-    [DllImport("", EntryPoint = "?normal_cdf_inv@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?normal_cdf_inv@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double NormalCdfInvConst(double p0);
 
-    [DllImport("", EntryPoint = "?normal_pdf@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?normal_pdf@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double NormalPdfConst(double p0);
 
-    [DllImport("", EntryPoint = "?normal_cdf@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?normal_cdf@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double NormalCdfConst(double p0);
 
-    [DllImport("", EntryPoint = "?normal_cdf_double@DSPL@@YA?BMM@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?normal_cdf_double@DSPL@@YAND@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double NormalCdfDoubleConst(double p0);
