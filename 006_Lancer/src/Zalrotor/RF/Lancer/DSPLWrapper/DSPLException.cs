@@ -48,9 +48,9 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
         ErrorNormNBIF					= 8020,
         ErrorNormHighBandCalAmpExceedLimit = 8021,
         /// <summary>
-        /// This value sits below its neighbours; it does not follow the 8016 to 8024 sequence.
+        /// This value follows the 8016 to 8024 sequence.
         /// </summary>
-        ErrorNormWBPingPongLargeMismatch = 8013,
+        ErrorNormWBPingPongLargeMismatch = 8022,
         ErrorExternalCorrectionOverallAmpExceedLimit= 8023,
         ErrorExternalCorrectionChannelAmpExceedLimit= 8024,
         ErrorCCDFNotSufficientAcqBW     = 8034,
