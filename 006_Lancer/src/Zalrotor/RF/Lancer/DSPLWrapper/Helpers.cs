@@ -138,8 +138,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
 
         /// <summary>
         /// Reads vector elements from start into dataArray from index 0. The count is clamped to
-        /// the vector's total size, not to the size minus start, so start above zero with a full
-        /// length reads past the end.
+        /// the vector's size minus start, so reads stop at the vector's end.
         /// </summary>
         static public unsafe void CopyFloat(DSPL.VecReal32* vecCplx32Pointer, FloatArray dataArray, int start, int length)
         {
@@ -149,7 +148,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                 throw new System.ArgumentNullException();
 			}
 
-            int newLength = Math.Min(length, DSPL.VecReal32_Count(vecCplx32Pointer));
+            int newLength = Math.Min(length, DSPL.VecReal32_Count(vecCplx32Pointer) - start);
             // Setting Count resizes the managed array to exactly what will be copied, so stale
             // trailing values do not survive.
             dataArray.Count = newLength;
@@ -218,7 +217,7 @@ namespace Zalrotor.RF.Lancer.DSPLWrapper
                 throw new System.ArgumentNullException();
 			}
 
-            int newLength = Math.Min(length, DSPL.VecReal64_Count(vecCplx64Pointer));
+            int newLength = Math.Min(length, DSPL.VecReal64_Count(vecCplx64Pointer) - start);
             dataArray.Count = newLength;
 
             for (int i = 0, iEnd = newLength, j = start; i < iEnd; i++, j++)
