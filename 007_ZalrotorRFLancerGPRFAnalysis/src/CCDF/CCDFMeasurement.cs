@@ -322,11 +322,14 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
           int totalNumberOfSamples = analysisStartSamples + (int)GetIQLengthForDSPLToAnalyze(1 / m_samplingFrequency, analysisLengthSamples);
           iqData.GetData(acqStartSamples, totalNumberOfSamples, m_iq);
 
-          // A short read is skipped without any error. Accumulation still advances in
-          // StopCCDFAccumulation.
+          // A short read is skipped without any error and the totals do not advance.
           if(m_iq.Count == totalNumberOfSamples)
           {
              m_dsplCCDF.Apply(m_iq);
+          }
+          else
+          {
+             return retVal;
           }
 
         }
@@ -339,8 +342,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         MeasurementStatusCondition(CCDFStatusInfo.DspCcdfAnalysis, setupError, analysisFailureMessage);
         if (!setupError)
         {
-          // This also adds this record's size to the running totals, whether or not the data was
-          // actually applied.
+          // This also adds this record's size to the running totals.
           bool fullResults = StopCCDFAccumulation(m_samplingFrequency);
 
           // Only really valid if this is the last record in the set
@@ -578,8 +580,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
         // Determine if the current span and frequency is sufficient.
         m_setupFailure = false;
         string analysisFailureMessage = null;
-        // The smaller of the requested and achievable spans is passed to the DSP. The out
-        // filterChargeTime value is not stored, so the field stays at its current value.
+        // The smaller of the requested and achievable spans is passed to the DSP, which stores
+        // its filter charge time, in samples, in m_filterChargeTime.
         DSPLCcdfSetupReturn result = SufficiencyOfCurrentSpanByDSPL(centerFreq, requestedSampleFreq, Math.Min(m_span, m_actualAcqSpan),
           m_span, m_filterChargeTime, analysisFailureMessage);
         if (result == DSPLCcdfSetupReturn.OutOfRange)
@@ -831,8 +833,9 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
       DSPLCcdfSetupReturn result = DSPLCcdfSetupReturn.Unknown;
       try
       {
-        // filterChargeTime is passed by ref, but only the local copy changes.
+        // filterChargeTime is passed by ref and the DSP's value is stored in the field.
         result = m_dsplCCDF.Init(centerFreq, sampleFreq, actualAcqSpan, userReqBW, ref filterChargeTime);
+        m_filterChargeTime = filterChargeTime;
       }
       catch (Exception e)
       {
