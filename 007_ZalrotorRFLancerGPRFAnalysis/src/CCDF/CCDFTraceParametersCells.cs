@@ -82,7 +82,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.CCDF
                         s = timeParts[0] + " " + timeParts[1] + m_measurementTime.BaseUnitsString;
                     }
 
-                    if (m_hideSensitiveInfo.Value)
+                    if (m_hideSensitiveInfo != null && m_hideSensitiveInfo.Value)
                     {
                         // The text is masked with one '*' per character, so its length stays the
                         // same while the value is hidden.
