@@ -108,6 +108,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis
             this.checkedNumericEntryControl1.Size = new System.Drawing.Size(155, 22);
             this.checkedNumericEntryControl1.TabIndex = 9;
             this.checkedNumericEntryControl1.TextBoxWidth = 96;
+            this.checkedNumericEntryControl1.Visible = false;
             // 
             // FreqRBWControl
             // 
