@@ -97,8 +97,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
             m_intStop.InitIncrementPolicy(IncrementPolicySet.Fine, IncrPolicy.ProportionalCycling);
             m_intStop.InitIncrementProportion(IncrementPolicySet.Fine, 0.01m);
             m_intStop.InitIncrementPolicy(IncrementPolicySet.Coarse, IncrPolicy.StatefulA125);
-            // Sets the range of m_measStop, not m_intStop.
-            m_measStop.SetRangeDecimal(100m, 1000000000m);
+            // Sets the range of m_intStop.
+            m_intStop.SetRangeDecimal(100m, 1000000000m);
             m_intStop.UpdateFunction = UpdateIntegrationStop;
             AddChild(m_intStop);
 
