@@ -344,7 +344,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         public override void SetupForNextMultiAcquisition()
         {
             // Increment indexes
-            if (m_acqGroups == null)
+            if (!m_validSetup || m_acqGroups.Count == 0)
             {
                 return;
             }
