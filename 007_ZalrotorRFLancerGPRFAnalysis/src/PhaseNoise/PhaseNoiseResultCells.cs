@@ -57,12 +57,12 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         {
             base.CreateChildren();
 
-            // Both traces pass result index 0 to the limit information, so they share one
-            // limit-result index.
+            // Each trace passes its own result index to the limit information, so their
+            // limit results stay distinct.
             m_trace1 = CreateTraceCell("trace1", m_parameters.Traces.Trace1, 0);
             this.AddChild(m_trace1);
 
-            m_trace2 = CreateTraceCell("trace2", m_parameters.Traces.Trace2, 0);
+            m_trace2 = CreateTraceCell("trace2", m_parameters.Traces.Trace2, 1);
             this.AddChild(m_trace2);
 
             // Carrier power is built from the analysis power units so that it follows the user's
