@@ -54,11 +54,23 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
         #endregion
 
         /// <summary>
-        /// Moving average in place over yMaximum and yMinimum. Points already written are reused by
-        /// later windows, so a point near the end averages values that were already smoothed.
+        /// Moving average in place over yMaximum and yMinimum. Each window reads the values as they
+        /// were before smoothing.
         /// </summary>
         private void Smooth(IWaveform w, int n)
         {
+            int count = w.Count;
+            float[] srcMax = new float[count];
+            float[] srcMin = new float[count];
+            bool[] srcValid = new bool[count];
+            for (int k = 0; k < count; k++)
+            {
+                WaveformPoint q = w[k];
+                srcMax[k] = q.yMaximum;
+                srcMin[k] = q.yMinimum;
+                srcValid[k] = q.IsValid;
+            }
+
             for (int i = 0; i < w.Count; i++)
             {
                 WaveformPoint p = w[i];
@@ -83,15 +95,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.PhaseNoise
                         continue;
                     }
 
-                    WaveformPoint p2 = w[j];
-
-                    if (!p2.IsValid)
+                    if (!srcValid[j])
                     {
                         continue;
                     }
 
-                    raveMax += p2.yMaximum;
-                    raveMin += p2.yMinimum;
+                    raveMax += srcMax[j];
+                    raveMin += srcMin[j];
                     innerLoopCount++;
                 }
 
