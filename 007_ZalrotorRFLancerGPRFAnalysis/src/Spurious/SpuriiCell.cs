@@ -807,12 +807,13 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
 
 			// No available inactive spurs - expand m_spurii and 
 			// add a new spur
-			SetTotalCount(TotalCount + 1);
+			int oldCount = TotalCount;
+			SetTotalCount(oldCount + 1);
 			// TotalCount is re-read after SetTotalCount, so with 1-based GetSpur this fetches the
 			// last slot. If SetTotalCount was capped at m_maxCount, the count does not grow and
 			// this returns the last existing spur instead of a new one.
 			Spurious dummySpur = GetSpur(TotalCount) as Spurious;
-			if (dummySpur != null)
+			if (dummySpur != null && TotalCount > oldCount)
 			{
 				dummySpur.Range = range;
 				UpdateExistingSpur(dummySpur,
