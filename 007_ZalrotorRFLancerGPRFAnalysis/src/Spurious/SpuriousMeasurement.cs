@@ -672,7 +672,10 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
                                             // measured. Ranges searched earlier in the sweep see
                                             // NoReference.
                                             if (m_whichReference == PowerReferenceSelection.Carrier)
-                                                m_refPowerStatus = ReferencePowerStatus.NoReference;
+                                            {
+                                                if (m_carrierRangeIndex < 0 || result_rpIndex <= m_carrierRangeIndex)
+                                                    m_refPowerStatus = ReferencePowerStatus.NoReference;
+                                            }
                                             else
                                                 CollectReferencePower(result_rpIndex, result_tIndex);
                                         }
