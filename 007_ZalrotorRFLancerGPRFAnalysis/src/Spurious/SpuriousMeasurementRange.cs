@@ -471,7 +471,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.Spurious
         {
             bool cisprMode = m_cisprMode.Value;
 
-            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.ValueChanged))
+            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnable_NonCISPR, ChangeReason.ValueChanged))
             {
                 SetVideoBandwidthEnableExternal(cisprMode);
             }
