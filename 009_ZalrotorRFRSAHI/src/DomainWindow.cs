@@ -191,7 +191,7 @@ namespace Zalrotor.RF.RSA.HI
 
       try
       {
-        LocalStartCell.Value = LocalStartCell.Value + LocalStopCell.Value * percent;
+        LocalStartCell.Value = LocalStartCell.Value + localStartStopWidth * percent;
         // Start is set first, and stop is derived from the new start plus the width saved at the
         // last paint, so the span is unchanged.
         LocalStopCell.Value = LocalStartCell.Value + localStartStopWidth;
