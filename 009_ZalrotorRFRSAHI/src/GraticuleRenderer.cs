@@ -47,6 +47,12 @@ namespace Zalrotor.RF.RSA.HI
         // Draws the logarithmic x graticules
         private void DrawLogXGraticule(Graphics g, CoordinateTransform ct, Rectangle r)
         {
+            // Nothing can fall in range unless 0 < xStart < xStop
+            if (!(xStart > 0) || !(xStop > xStart))
+            {
+                return;
+            }
+
             // Find the range nearest power of 10 and values
             double dStart = Math.Pow(10, Math.Floor(Math.Log10(xStart)));
             // Rounds xStart down and xStop up to powers of ten; for example, 0.3 and 45 give 0.1
@@ -184,7 +190,7 @@ namespace Zalrotor.RF.RSA.HI
 
         private void xLogDisplayParameter_ValueChanged(object sender, EventArgs e)
         {
-            IBooleanParameter param = sender as IBooleanParameter;
+            IReadOnlyBooleanParameter param = sender as IReadOnlyBooleanParameter;
 
             if (param != null)
             {
