@@ -28,9 +28,9 @@ namespace Zalrotor.RF.RSA.HI
         {
             int left, right;
             MapPoints(ct, out left, out right);
-            // MapPoints leaves -1 for an unset result, so both results must be set before anything
-            // is drawn.
-            if (left >= 0 && right >= 0)
+            // Both results must be set before anything is drawn; a mapped X may lie left of the
+            // visible area and be negative.
+            if (leftResult != null && rightResult != null)
             {
                 // Counts up from the bottom edge. With a height of 200 and a fraction of 0.25, the
                 // line sits 50 pixels above r.Bottom.
