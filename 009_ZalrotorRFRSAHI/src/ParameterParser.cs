@@ -79,7 +79,8 @@ namespace Zalrotor.RF.RSA.HI
 
 			if( multiplier == 0 )
 			{
-				multiplier = FindMultiplier( LastValidMultiplier );
+				// With no suffix remembered yet, the number is in the bare unit (the first item).
+				multiplier = LastValidMultiplier == null ? unitsItems[0].multiplier : FindMultiplier( LastValidMultiplier );
 			}
 
 			if( remove != null )
