@@ -67,10 +67,9 @@ namespace Zalrotor.RF.RSA.HI
             // do nothing if the results have already been consumed.
             if (this.IsHandleCreated)
             {
-                // Invoke blocks until the UI thread runs the report, which keeps the consumed
-                // report in step with the screen; it runs directly only when there is no window
-                // handle to post to.
-                this.Invoke(new MethodInvoker(ReportResultsConsumed));
+                // BeginInvoke posts the report to the UI thread without blocking the producer;
+                // it runs directly only when there is no window handle to post to.
+                this.BeginInvoke(new MethodInvoker(ReportResultsConsumed));
             }
             else
             {
