@@ -304,10 +304,12 @@ namespace Zalrotor.RF.RSA.HI
 				else
 				{
 					nec.BackColor = SystemColors.Control;
-					// Removing the border is posted to run later instead of now; BeginInvoke needs
-					// the window handle to exist, so this branch must not run before the handle is
-					// created.
-					BeginInvoke( new RemoveBorderDelegate( RemoveBorder ) );
+					// Removing the border is posted to run later once the window handle exists;
+					// BeginInvoke needs the handle, so before it is created the border is removed now.
+					if( IsHandleCreated )
+						BeginInvoke( new RemoveBorderDelegate( RemoveBorder ) );
+					else
+						RemoveBorder();
 				}
 				UpdateHeight();
 			}
