@@ -343,6 +343,10 @@ namespace Zalrotor.RF.RSA.HI
 						// between min and max.
 						points.Insert(0, new Point(client.X, clientY));
 					}
+					if (wfm.LastOfContiguous)
+					{
+						break;
+					}
 					// Leaving here keeps index at count, so the outer loop ends with no extra
 					// read.
 					if (index == count)
@@ -358,7 +362,7 @@ namespace Zalrotor.RF.RSA.HI
 						break;
 					}
 				}
-				while (this.ValidPoint(wfm, ct) && !wfm.LastOfContiguous);
+				while (this.ValidPoint(wfm, ct));
 
 				// Draw the points.
 				if (hasValidPoints)
@@ -482,9 +486,9 @@ namespace Zalrotor.RF.RSA.HI
 					int yMin = ct.MapWorldYToClientY(thisBin.MinValue);
 					// Note that in client coords, the max Y is actually the min value of Y in client Y.
 					if (yMin > yMax)
-						g.DrawLine(pen, i, yMin, i, yMax);
+						g.DrawLine(pen, r.Left + i, yMin, r.Left + i, yMax);
 					else
-						g.FillRectangle(brush, i, yMax, 1, 1);
+						g.FillRectangle(brush, r.Left + i, yMax, 1, 1);
 
 					// Connect to the previous bin to the left:
 					if (previousBin != null && !previousBin.LastOfContiguous)
@@ -492,16 +496,16 @@ namespace Zalrotor.RF.RSA.HI
 						if (previousBin.MaxValue < thisBin.MinValue)
 						{
 							int prevY = ct.MapWorldYToClientY(previousBin.MaxValue);
-							g.DrawLine(pen, previousBinX, prevY, i, yMin);
+							g.DrawLine(pen, previousBinX, prevY, r.Left + i, yMin);
 						}
 						else if (previousBin.MinValue > thisBin.MaxValue)
 						{
 							int prevY = ct.MapWorldYToClientY(previousBin.MinValue);
-							g.DrawLine(pen, previousBinX, prevY, i, yMax);
+							g.DrawLine(pen, previousBinX, prevY, r.Left + i, yMax);
 						}
 					}
 					previousBin = thisBin;
-					previousBinX = i;
+					previousBinX = r.Left + i;
 				}
 			}
 		}
