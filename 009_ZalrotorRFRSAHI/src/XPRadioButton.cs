@@ -177,9 +177,12 @@ namespace Zalrotor.RF.RSA.HI
 
         //set image size (H and W) to the full size of the image
         //and add it to the image list
-        ImageList.ImageSize = new Size(image.Width, image.Height);
-        // The list is sized to the image itself, so the image is added without scaling.
-        ImageList.Images.Add(image);
+        if(image != null)
+        {
+          ImageList.ImageSize = new Size(image.Width, image.Height);
+          // The list is sized to the image itself, so the image is added without scaling.
+          ImageList.Images.Add(image);
+        }
 
         //set the HIML property of the BUTTONIMAGELIST struct to the
         //handle of the ImageList
