@@ -556,7 +556,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                 }
                 else
                 {
-                    if ((zoomMultipleDefault != 0) && (length != 0))
+                    if ((zoomMultipleDefault != 0) && ((frameLength / zoomMultipleDefault) != 0))
                     {
                         // Without overlap, the analysis length is cut into back-to-back pieces.
                         // For example, FrameLength 100 with a multiple of 1 gives 24400 / 100 =
