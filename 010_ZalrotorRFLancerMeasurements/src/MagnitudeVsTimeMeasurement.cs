@@ -205,8 +205,9 @@ namespace Zalrotor.RF.Lancer.Measurements
 
 			MeasurementStatusCondition(StatusMessage.DSPLSetupError, m_setupFailure); // DSPL setup error
 
-			// Uses the sample frequency and offset returned by SetupDSPL. After a setup failure
-			// both are 0, but records are then rejected by the m_setupFailure check.
+			// Uses the input sample frequency from GetRequestedSpan and the offset (in input samples)
+			// returned by SetupDSPL. After a setup failure the offset is 0, but records are then
+			// rejected by the m_setupFailure check.
 			SetupAnalysisLength(m_bwMethod, m_sampleFreq, minOffsetSamples);
 		}
 
@@ -464,7 +465,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 			m_processedWaveform2.ResetProcessing();
 			m_processedWaveform3.ResetProcessing();
 			// The math trace is sized from its left operand trace.
-			m_mathTrace.Reset(GetWaveformSelection(m_mathLeftOperand).Count);
+			m_mathTrace.Reset(GetWaveformSelection(m_mathLeftOperand)?.Count ?? 0);
 		}
 
 		#endregion
