@@ -60,7 +60,8 @@ namespace Zalrotor.RF.Lancer.Measurements {
             m_graphCells = new GraphCells(ISDB);
             AddChild(m_graphCells);
             // Ranges are centred on the offset, so half the scale is subtracted. For example
-            // offset 0..100 and scale 10..200 give a lower bound of 0 - 100 = -100.
+            // offset 0..100 and scale 10..200 give a lower bound of 0 - 100 = -100. The top can
+            // reach the highest offset plus half the largest scale, 100 + 100 = 200.
             m_verticalCells = new VerticalCells(ISDB,
                                                 m_measurement.MinVerticalOffset
                                                 - m_measurement.MaxVerticalScale / 2,
@@ -71,7 +72,7 @@ namespace Zalrotor.RF.Lancer.Measurements {
                                                 m_measurement.MinVerticalOffset
                                                 - m_measurement.MaxVerticalScale / 2,
                                                 m_measurement.MaxVerticalOffset
-                                                - m_measurement.MinVerticalOffset / 2,
+                                                + m_measurement.MaxVerticalScale / 2,
                                                 m_measurement.MinVerticalOffset,
                                                 m_measurement.MaxVerticalOffset,
                                                 m_measurement.VerticalUnits,
