@@ -600,7 +600,11 @@ namespace Zalrotor.RF.Lancer.Measurements {
             }
 
             for ( int i = 0; i < m_spectrum.Length; i++ ) {
-                m_spectrum[i] = ConvertIn( BitConverter.ToSingle( s_tempByteArray, i * s_sizeOfFloat ) );
+                float val = BitConverter.ToSingle( s_tempByteArray, i * s_sizeOfFloat );
+                if ( Units != UnitsType.dBm ) {
+                    val = (float)AmplitudeConverter.convert( RSAMath.SafeConvert( val ), Units, UnitsType.dBm );
+                }
+                m_spectrum[i] = ConvertIn( val );
             }
         }
 
