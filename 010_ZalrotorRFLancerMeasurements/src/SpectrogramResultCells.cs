@@ -248,9 +248,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         /// we calculate the exact same range.</param>
         private void SetRangeOfLinesFromRangeOffset(bool force)
         {
-            int start = (int)this.m_paramCells.VerticalOffset.Value;
-            // A negative offset is clamped to zero when working out the end but stays as the
-            // start; for example offset -5 with range 10 gives lines -5 to 9, and offset 3 with
+            int start = Math.Max(0, (int)this.m_paramCells.VerticalOffset.Value);
+            // A negative offset is clamped to zero for both the start and the end; for example
+            // offset -5 with range 10 gives lines 0 to 9, and offset 3 with
             // range 10 gives 3 to 12.
             int end = Math.Max(0, start) + (int)this.m_paramCells.VerticalRange.Value - 1;
             this.m_trace.SetRangeOfLines(new LineRange(start, end), force);
