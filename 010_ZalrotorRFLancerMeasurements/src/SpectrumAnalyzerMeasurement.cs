@@ -478,7 +478,7 @@ namespace Zalrotor.RF.Lancer.Measurements
                             // If no segments were produced, the length is zero, or the RBW was not
                             // achieved, the pass fails. The RBW status messages above have already
                             // been posted.
-                            if (segments == null || analysisLength == 0 || rbwNotAchieved)
+                            if (segments == null || segments.Length == 0 || analysisLength == 0 || rbwNotAchieved)
                             {
                                 bSomethingWrong = true;
                                 break;
