@@ -813,7 +813,7 @@ namespace Zalrotor.RF.Lancer.Measurements
         {
             // Copy outgoing external values
             bool cisprMode = m_cisprMode.Value;
-            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnableExternal, ChangeReason.ChangeEvent))
+            if (!cisprMode && ISDB.CellChangeReasonIncludes(m_vbwEnable_NonCISPR, ChangeReason.ChangeEvent))
             {
                 SetVideoBandwidthEnableExternal(cisprMode);
             }
