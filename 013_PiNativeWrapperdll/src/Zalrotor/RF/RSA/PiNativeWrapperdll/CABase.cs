@@ -930,7 +930,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
         /// <summary>Outputs the Y value of a marker</summary>
         public unsafe void QueryMarkerYValue(string measurementId, int whichMarker, WaveformPointProperty whichY, DTOListSrun* outputlist, ParseStatusSrun* status)
         {
-            QueryMarker(WaveformPointProperty.YMaximum, measurementId, null, whichMarker, outputlist, status, false);
+            QueryMarker(whichY, measurementId, null, whichMarker, outputlist, status, false);
         }
 
         /// <summary>Gets the X value of a measurement marker in the given domain</summary>
@@ -1634,6 +1634,7 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
             {
                 return;
             }
+            STADelegator delegator = m_delegator;
             if (added)
             {
                 //transfer this notification to the client's main thread
@@ -1641,9 +1642,13 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
                 {
                     m_addedStatusConditions.Add(new StatusConditionAdded(mgr.AnalysisID, condition));
                 }
-                // m_delegator is set in SubscribeToEvents. Posting only needs one drain per batch,
-                // because the handler empties the whole list.
-                m_delegator.BlindInvoke(m_addErrorsDelegate, null);
+                // m_delegator is set in SubscribeToEvents; while it is unset the condition stays
+                // queued. Posting only needs one drain per batch, because the handler empties the
+                // whole list.
+                if (delegator != null)
+                {
+                    delegator.BlindInvoke(m_addErrorsDelegate, null);
+                }
             }
             else
             {
@@ -1654,7 +1659,10 @@ namespace Zalrotor.RF.RSA.PiNativeWrapperdll
                     // drained independently.
                     m_removedStatusConditions.Add(new StatusConditionAdded(mgr.AnalysisID, condition));
                 }
-                m_delegator.BlindInvoke(m_removeErrorsDelegate, null);
+                if (delegator != null)
+                {
+                    delegator.BlindInvoke(m_removeErrorsDelegate, null);
+                }
             }
         }
 
