@@ -1029,9 +1029,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                 if (m_parameters.FrequencyOffsetType.Value == PulseFrequencyOffsetType.Manual)
                 {
                     double freqErr = 0;
-                    // The train frequency error is copied only when its status is not Normal.
+                    // The train frequency error is copied only when its status is Normal.
                     // Otherwise the value stays 0.
-                    if (m_results.TrainResults.FrequencyError.Status != ResultStatus.Normal)
+                    if (m_results.TrainResults.FrequencyError.Status == ResultStatus.Normal)
                     {
                         freqErr = m_results.TrainResults.FrequencyError.Value;
                     }
