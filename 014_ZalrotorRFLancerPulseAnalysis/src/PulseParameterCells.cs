@@ -563,6 +563,7 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
 
         ManualFrequencyOffset.MakeDependentOn(FrequencyOffsetAuto);
         FrequencyError.MakeDependentOn(FrequencyOffsetAuto);
+        FrequencyError.MakeDependentOn(ManualFrequencyOffset);
         FrequencyOffsetAuto.MakeDependentOn(FrequencyOffsetType);
         // Signal type "Other" needs to allow the reference parameter to stick.
         FrequencyOffsetAuto.MakeDependentOn(SignalType);
@@ -576,9 +577,9 @@ public class PulseParameterCells : ParameterCellsBase, IPulseParameters, IDefaul
         {
             m_measBw = sysParms.MeasurementBandwidth;
             ChirpBandwidth.MakeDependentOn(m_measBw);
-            // This is called once directly so the chirp range matches the measurement bandwidth.
+            // The range is set once directly so the chirp range matches the measurement bandwidth.
             // Otherwise the range would only be set on the next limit change.
-            UpdateChirpBandwidth(ChirpBandwidth);
+            ChirpBandwidth.SetRangeDecimal(-m_measBw.MaximumDecimal, m_measBw.MaximumDecimal);
         }
 
         // Add parameters whose changes should trigger a spectrum trace update.
