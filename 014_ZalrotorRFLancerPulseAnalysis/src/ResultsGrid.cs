@@ -509,9 +509,9 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                     // A column with no enable parameter connected yet stays hidden.
                     bool vis = ((ci.EnabledParameter != null) ? ci.EnabledParameter.Value : false);
                     this.Columns[i].Visible = vis;
-                    // Assumes Analysis is set whenever parameters change; it re-selects the
-                    // current cell after the column becomes visible again.
-                    if (vis && ci.ResultType == analysisParams.ResultType.Value
+                    // Once Analysis is set, this re-selects the current cell after the column
+                    // becomes visible again.
+                    if (vis && analysisParams != null && ci.ResultType == analysisParams.ResultType.Value
                         && pulseNumber < RowCount)
                     {
                         Rows[pulseNumber].Cells[i].Selected = true;
