@@ -397,7 +397,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
                                         IScalarResult scalar = resultArray.GetResult( m_pulseMeasurement.ResultType, index );
                                         // Invalid scalar results are plotted as InvalidValue so
                                         // the chart leaves a gap.
-                                        float value = scalar.Status == ResultStatus.Invalid ? WaveformPoint.InvalidValue : (float) scalar.Value;
+                                        float value = ( scalar == null || scalar.Status == ResultStatus.Invalid ) ? WaveformPoint.InvalidValue : (float) scalar.Value;
                                         wp.yMaximum = wp.yMinimum = value;
                                         m_waveform.SetPoint( i, wp );
                                     }
