@@ -93,6 +93,13 @@ namespace Zalrotor.RF.Lancer.PI
 		{
 			CloseStatusThread();
 			// shutdown the client thread (yes, it is a BlindInvoke to send a non-pointer type)
+			if ( m_PIClientDelegator == null )
+			{
+				// not connected yet, so there is no message loop to post to
+				m_clientExiting = true;
+				m_clientExitEvent.Set();
+				return;
+			}
 			BlindInvoke( new EventHandler( OnClientExit ), new object[] { null, EventArgs.Empty } );
 		}
 
