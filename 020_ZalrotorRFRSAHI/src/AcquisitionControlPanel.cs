@@ -276,6 +276,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				this.panelControlArea.Controls.Remove( controlSourceSettings );
 				controlSourceSettings.Dispose();
+				controlSourceSettings = null;
 			}
 
 			// Our id for this instance is chain.AnalysisIdentifier
