@@ -272,10 +272,11 @@ namespace Zalrotor.RF.RSA.HI
 		/// <summary>
 		/// Rebuilds the amplitude control from the chain's current sources; it exits early with no
 		/// control when there are no sources or no analysis parameters, and in those cases
-		/// ValidChanged is not raised.
+		/// ValidChanged is raised only when a previous control was removed.
 		/// </summary>
 		private void UpdateSourceSettingsUI()
 		{
+			bool hadControl = controlSourceSettings != null;
 			//Remove any existing source setting control.
 			if (controlSourceSettings != null)
 			{
@@ -290,7 +291,11 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				sources = chain.Sources;
 			}
-			if (sources == null || sources.Length == 0) return;
+			if (sources == null || sources.Length == 0)
+			{
+				if (hadControl && valid != null) valid(this, EventArgs.Empty);
+				return;
+			}
 
 			//Get the reference level.
 			ILancerAnalysisParameters lancerSystemParams = null;
@@ -299,7 +304,11 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				lancerSystemParams = analysis.SystemParameters as ILancerAnalysisParameters;
 			}
-			if (lancerSystemParams == null) return;
+			if (lancerSystemParams == null)
+			{
+				if (hadControl && valid != null) valid(this, EventArgs.Empty);
+				return;
+			}
 
 			//Search the sources for something that can provide us an amplitude setup panel.
 			foreach(AcquisitionSourceInformation info in sources)
