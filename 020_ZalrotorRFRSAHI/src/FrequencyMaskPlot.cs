@@ -293,9 +293,11 @@ namespace Zalrotor.RF.RSA.HI
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
-            // Runs on every mouse up, including when no drag began; mask must be non-null by this
-            // point.
-            mask.EndPointEdit();
+            // Ends the point edit only when a drag began in OnMouseDown.
+            if (dragging)
+            {
+                mask.EndPointEdit();
+            }
             dragging = false;
         }
 
@@ -306,7 +308,7 @@ namespace Zalrotor.RF.RSA.HI
         /// <param name="p"></param>
         protected override void SimulateRightMouseClick(Point p)
         {
-            if (!dragging)
+            if (!dragging && mask != null)
             {
                 double worldX = transform.MapClientXToWorldX(p.X);
                 double worldY = transform.MapClientYToWorldY(p.Y);
