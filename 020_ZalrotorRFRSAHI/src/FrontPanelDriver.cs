@@ -875,7 +875,7 @@ namespace Zalrotor.RF.RSA.HI
                                         IntPtr.Zero);                    
                 }
 
-                while (WaitingForAcknowledgement())
+                while (monitor && WaitingForAcknowledgement())
                 {
                     Thread.Sleep(10);                // Avoid hard polling
                     uint totalRead;
@@ -994,17 +994,19 @@ namespace Zalrotor.RF.RSA.HI
         }
 
         /// <summary>
-        /// Reads hex digits from offset until a token byte or the end of the data, and leaves
+        /// Reads hex digits from offset until a token byte or the end of the data (an 'A' among
+        /// the first two digits is read as a digit, not a token), and leaves
         /// offset on the stopping byte. Example: "K3D" yields 0x3D = 61, the UP press code. If
         /// offset is already at length, the result is 0.
         /// </summary>
         private int ParseHex(byte[] rspBytes, uint length, ref uint offset)
         {
             int result = 0;
+            int digits = 0;
             while (offset < length)
             {
                 byte c = rspBytes[offset];
-                if (IsToken(c))
+                if (IsToken(c) && !(c == (byte)'A' && digits < 2))
                 {
                     break;
                 }
@@ -1013,6 +1015,7 @@ namespace Zalrotor.RF.RSA.HI
                         ? (cc - '0')
                         : (Char.ToUpper(cc) - 'A' + 10);
                 result = (result << 4) + digit;
+                ++digits;
                 ++offset;
             }
             return result;
