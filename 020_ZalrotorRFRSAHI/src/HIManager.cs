@@ -206,10 +206,10 @@ namespace Zalrotor.RF.RSA.HI
 
                 lock (this)
                 {
-                    foreach (RSAWindowInfo wrapper in windows)
+                    foreach (RSAWindowInfo wrapper in windows.ToArray())
                     {
-                        // The lock is held while waiting up to five seconds, so Add, SetWindow and
-                        // Remove on other threads block for that time.
+                        // The lock is released while waiting up to five seconds, so SetWindow on
+                        // the window thread can publish the window meanwhile.
                         if (wrapper != null && wrapper.IdChain == oldId)
                         {
                             //Wait up to 5 seconds for a window to appear.
@@ -225,7 +225,7 @@ namespace Zalrotor.RF.RSA.HI
                                 }
                                 else
                                 {
-                                    System.Threading.Thread.Sleep(waitLoopMilliseconds);
+                                    Monitor.Wait(this, waitLoopMilliseconds);
                                 }
                             }
                         }
@@ -339,7 +339,7 @@ namespace Zalrotor.RF.RSA.HI
                 // when the window has closed.
                 Application.ThreadException -= Application_ThreadException;
 
-                windows.Remove(id);
+                windows.Remove(window.AnalysisChainID);
                 window.Shown -= OnAnalysisWindowShown;
 
                 //Cleanup the ISDB
