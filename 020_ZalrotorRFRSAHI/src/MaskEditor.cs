@@ -1007,7 +1007,7 @@ namespace Zalrotor.RF.RSA.HI {
                 references = new List<ReferenceItem>();
 
                 // These are read before DataSource is replaced, which resets the selection.
-                string oldSelectedItem = comboBoxReference.SelectedText;
+                string oldSelectedItem = comboBoxReference.Text;
                 int oldSelectedIndex = comboBoxReference.SelectedIndex;
 				int newSelectedIndex = 0;
 
@@ -1044,7 +1044,7 @@ namespace Zalrotor.RF.RSA.HI {
 
 				// Setting the index only when it changes avoids firing SelectedValueChanged again
 				// for the same trace.
-				if (newSelectedIndex != oldSelectedIndex) {
+				if (newSelectedIndex != comboBoxReference.SelectedIndex) {
 					comboBoxReference.SelectedIndex = newSelectedIndex;
 				}
 			}
