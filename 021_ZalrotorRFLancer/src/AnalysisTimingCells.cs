@@ -1036,10 +1036,9 @@ namespace Zalrotor.RF.Lancer
                 {
                     newOffsetValue = m_preCharge.Value;
                 }
-                else
+                else if (m_sourceSettings != null)
                 {
-                    // Reads the source settings without a null check, so it assumes a source is
-                    // connected whenever the start reference is not Start.
+                    // Reads the trigger position from the source settings of the connected source.
                     double trigPosnPct = m_sourceSettings.TriggerPosition;
 
                     if (trigPosnPct == 100)
