@@ -48,6 +48,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             // Base teardown runs first, then our hooks, mirroring the connect order in reverse.
             base.DisconnectingFromSource(srcInfo);
             DisconnectSourceEvents(srcInfo);
+            RemoveProxyManager(srcInfo);
         }
             
         protected override void ConnectAcqSourceToMeasurement(
@@ -164,7 +165,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         private void RemoveProxyManager(SourceInfo srcInfo)
         {
             ISourceSettings settings = srcInfo.Settings;
-            if (settings is IRFInputSourceSettings && m_rfSSProxyManager != null)
+            if (settings is IRFInputSourceSettings && m_rfSSProxyManager != null && m_rfSSProxyManager.SourceId == srcInfo.AcqSource.ID)
             {
                 if (m_refLevelLink != null)
                 {
