@@ -383,7 +383,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 					// The number of whole T2 steps that still leave a full T1 window, plus the
 					// first window. For example, 1000 samples, T1 = 200, T2 = 100 and offset 0
 					// gives (800/100) + 1 = 9.
-					retval = (int)(((long)(uint)dataSettings.AcquisitionSamples - startSpec - acqStart) / t2Length) + 1;
+					if (t2Length > 0)
+					{
+						retval = (int)(((long)(uint)dataSettings.AcquisitionSamples - startSpec - acqStart) / t2Length) + 1;
+					}
 				}
 			}
 
