@@ -11,6 +11,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
     /// </summary>
     public class FrequencyControlCells : AxisControlCells
     {
+        private decimal m_defaultSpan;
+
         #region Constructors
 
         /// <summary>
@@ -20,6 +22,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             bool spanMaxTrackCFRange, string cellPrefix)
             : base(db, "freqParams")
         {
+            m_defaultSpan = defaultSpan;
             Initialize(spanMaxTrackCFRange, cellPrefix, false);
         }
 
@@ -30,6 +33,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
             bool spanMaxTrackCFRange, string cellPrefix, bool centerSavable)
             : base(db, "freqParams")
         {
+            m_defaultSpan = defaultSpan;
             Initialize(spanMaxTrackCFRange, cellPrefix, centerSavable);
         }
 
@@ -43,7 +47,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
             // Fallback defaults used when no system object exists or it supplies no value.
             double defaultCF = 1.5e9;
-            double minCF = 40.0e6;
+            double minCF = (double)m_defaultSpan;
 
             // RSASystem.System may be null, so both defaults come from the system only when it
             // exists and the value is set.
