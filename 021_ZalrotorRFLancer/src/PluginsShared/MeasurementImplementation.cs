@@ -60,7 +60,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		{
 			// Recorded so GetSource can route to the facade that made the current request.
 			m_callingFacade = facade;
-			bool foundPrimary = false;
+			bool foundPrimary = primary;
 
 			// if this facade thinks it's a primary - look no further
 			// if multiple facades exist, set this implementation to primary
@@ -73,8 +73,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 					break;
 				}
 			}
-			// The primary argument is ignored; the flag becomes true only when some registered
-			// facade already reports Primary, and false on an empty list.
+			// The flag becomes true when this facade asks for primary or some registered
+			// facade already reports Primary, and false otherwise.
 			Primary = foundPrimary;
 		}
 
