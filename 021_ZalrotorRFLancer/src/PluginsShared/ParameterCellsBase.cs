@@ -387,7 +387,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
 		public virtual void SetPrimaryMeasurement(bool primary)
 		{
-			if (primary)
+			if (primary && m_systemParameters != null)
 			{
 				//always enable measurement frequency step band if measurement is primary
 				m_systemParameters.EnableMeasurementFrequenciesStepsize = true;
