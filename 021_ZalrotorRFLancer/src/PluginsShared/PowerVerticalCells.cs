@@ -606,7 +606,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 decimal min,max;
                 // The out parameters are named the other way round, but they are passed straight
                 // back in the same order, so the scale range equals the reference level range.
-                m_refLevel.GetRangeDecimal(out max,out min, m_refLevel.BaseUnits);
+                m_refLevel.GetRangeDecimal(out max,out min, m_cells.ScaleCell.BaseUnits);
                 m_cells.ScaleCell.SetRangeDecimal(max,min);
             }
         }
