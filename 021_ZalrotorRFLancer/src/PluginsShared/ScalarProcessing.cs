@@ -100,15 +100,15 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
                 // Once the target is reached, n stays at the target, so the average becomes a
                 // moving weighted average. For example, with target 4, each new input then weighs
-                // 1/4.
-                if (countEnabled && (countCurrent < countTarget))
+                // 1/4. Without counting n keeps growing, as for traces.
+                if (countCurrent < (countEnabled ? countTarget : int.MaxValue))
                 {
                     j = ++countCurrent;
                 }
 
                 if (parameters != null)
                 {
-                    parameters.CurrentProcessedTraceNumber.Value = j;
+                    parameters.CurrentProcessedTraceNumber.Value = countEnabled ? j : 0;
                 }
 
                 return j;
@@ -473,6 +473,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private void OnNumberAveragesProcessedTracesChanged(object sender, EventArgs e)
         {
+            if (numberAveragesParameter != null)
+            {
+                numberAverages = (int)Math.Round(numberAveragesParameter.Value);
+            }
+
             algorithm = CreateAlgorithm(processing, processedParameters);
         }
 
