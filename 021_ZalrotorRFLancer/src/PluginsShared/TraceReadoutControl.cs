@@ -166,17 +166,18 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 			{ 
 				
 				traceCollection = value; 
-				// A null collection only shows OFF. It returns before the widgets or subscriptions
-				// are touched.
-				if ( traceCollection == null )
-				{
-					labelTraceReadout.Text = "OFF";
-					return;
-				}
-
 				// Drops the Active subscriptions of the previous collection so its traces no
 				// longer drive the selection.
 				collectionHelper.RemoveAll();
+
+				// A null collection only shows OFF. It returns after unhooking the selected trace
+				// and before the widgets are touched.
+				if ( traceCollection == null )
+				{
+					traceHelper.RemoveAll();
+					labelTraceReadout.Text = "OFF";
+					return;
+				}
 
 				// Only enable the selection widgets 
 				// if we have more than one trace.
@@ -352,6 +353,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 		private void checkBoxShow_CheckedChanged( object sender, EventArgs e )
 		{
 			// Writing Enable raises EnableChanged, which sets the check box to the same value.
+			if ( selectedTraceParameters == null )
+			{
+				return;
+			}
 			selectedTraceParameters.Enable.Value = checkBoxShow.Checked;
 		}
 	}
