@@ -490,9 +490,8 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         public void AddTrace(FloatArray trace, int offset, AcquisitionTimeSpan timeSpan, double start, double stop, bool resetXScaling, UnitsType units)
         {
-            // resetXScaling and units are accepted here but not forwarded. This overload never
-            // rescales X.
-            AddTrace(trace, offset, timeSpan, start, stop, false, UnitsType.None, true, true, false);
+            // resetXScaling and units are forwarded, so this overload rescales X when asked.
+            AddTrace(trace, offset, timeSpan, start, stop, resetXScaling, units, true, true, false);
         }
 
         public void AddTrace(FloatArray trace, int offset, AcquisitionTimeSpan timeSpan, double start, double stop, bool resetXScaling, UnitsType units, bool setValue)
@@ -524,7 +523,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 if (notContiguous)
                 {
                     // Mark a last point of block
-                    int index = offset + trace.Count - 1;
+                    int index = offset + tracePoints - 1;
                     WaveformPoint newPoint = waveform[index];
                     newPoint.LastOfContiguous = true;
                     waveform.SetPoint(index, newPoint);
@@ -557,6 +556,10 @@ namespace Zalrotor.RF.Lancer.PluginsShared
 
         private void OnNumberAveragesProcessedTracesChanged(object sender, EventArgs e)
         {
+            if (this.numberAveragesParameter != null)
+            {
+                this.numberAverages = (int)Math.Round(this.numberAveragesParameter.Value);
+            }
             // Any change to count or counted mode rebuilds the algorithm, which restarts the count
             // from zero.
             algorithm = CreateAlgorithm(traceProcessing, processedTraceParameters);
