@@ -95,12 +95,11 @@ namespace Zalrotor.RF.Lancer.Sources
     {
           lock (this)
           {
-              // On a duplicate id, the count is raised on the reg that was passed in, not on the
-              // one already stored. The stored entry is only counted up when the caller passes
-              // that same object.
+              // On a duplicate id, the count is raised on the registration already stored, whichever
+              // object the caller passes in.
               if (clientList.Contains(id))
               {
-                reg.ReferenceCount++;
+                ((Registration)clientList[id]).ReferenceCount++;
               }
               else
               {
