@@ -89,10 +89,12 @@ namespace Zalrotor.RF.Lancer.Sources
                 m_fr.Close();
             }
 
-            // The slot index becomes free again for the next Initialize. On an instance that was
-            // never initialized, m_cacheID is still 0, so this frees slot 0 even if another
-            // instance holds it.
-            availableCacheID[m_cacheID] = true;
+            // The slot index becomes free again for the next Initialize. Only an initialized
+            // instance that has not been disposed yet holds a slot to give back.
+            if (this.isInitialized && !this.isDisposed)
+            {
+                availableCacheID[m_cacheID] = true;
+            }
 
             m_recordSetCollectionInfo = null;
             m_transferBuffer = null;
@@ -503,6 +505,11 @@ namespace Zalrotor.RF.Lancer.Sources
                         if (offset + readSize > this.m_transferBufferSize)
                         {
                             readSize = (uint)(this.m_transferBufferSize - offset);
+                        }
+
+                        if (offset + readSize > recordInfo.m_occupiedSize)
+                        {
+                            readSize = (uint)Math.Max(0, recordInfo.m_occupiedSize - offset);
                         }
 
                         // The offset is made relative to the last WriteData offset. When the
