@@ -19,6 +19,7 @@ namespace Zalrotor.RF.Lancer.Sources
     internal class FileReaderUnsafeInt32Array
     {
         const uint GENERIC_READ = 0x80000000;
+        const uint FILE_SHARE_READ = 0x00000001;
         const uint FILE_SHARE_WRITE = 0x00000002;
         const uint OPEN_EXISTING = 3;
         const long FILE_BEGIN = 0;
@@ -81,7 +82,7 @@ namespace Zalrotor.RF.Lancer.Sources
             // open to permit the other's access; this lets the read handle coexist with the
             // writer's write handle. OPEN_EXISTING fails rather than creating the file, so the
             // writer side must have created it first.
-            reader = parent.DiskCache.CreateFileRead(GENERIC_READ, FILE_SHARE_WRITE, 0, OPEN_EXISTING, 0, 0);
+            reader = parent.DiskCache.CreateFileRead(GENERIC_READ, FILE_SHARE_READ | FILE_SHARE_WRITE, 0, OPEN_EXISTING, 0, 0);
             // Failure is reported as false, not thrown.
             if (reader != null)
             {
