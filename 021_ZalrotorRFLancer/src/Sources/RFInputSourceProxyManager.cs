@@ -298,6 +298,7 @@ namespace Zalrotor.RF.Lancer.Sources
                         manager.Dispose();
                         manager = new RFInputSourceProxyManager(sys, settings, analysis);
                         s_instances[analysis.ID] = manager;
+                        manager.SpanAccomodator = SpanAccomodation.GetAccomodator(analysis.ID);
                     }
                 }
             }
