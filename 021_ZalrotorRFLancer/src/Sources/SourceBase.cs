@@ -69,11 +69,11 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                // Exchange with the field's own value is used as an atomic read of the flag. Any
-                // value other than 1 counts as false.
-                if (System.Threading.Interlocked.Exchange(
+                // CompareExchange with equal comparand and value is used as an atomic read of the
+                // flag. Any value other than 1 counts as false.
+                if (System.Threading.Interlocked.CompareExchange(
                     ref multipleAcquisitionsFirstRecord,
-                    multipleAcquisitionsFirstRecord) != 1)
+                    0, 0) != 1)
                 {
                     return false;
                 }
@@ -420,8 +420,8 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                // An atomic read done the same way, by exchanging the field with its own value.
-                return Interlocked.Exchange(ref reanalysisCount, reanalysisCount);
+                // An atomic read done the same way, by a compare-exchange that never writes.
+                return Interlocked.CompareExchange(ref reanalysisCount, 0, 0);
             }
 
             set
@@ -434,7 +434,7 @@ namespace Zalrotor.RF.Lancer.Sources
         {
             get
             {
-                return Interlocked.Exchange(ref dataSourceRegistrations, dataSourceRegistrations);
+                return Interlocked.CompareExchange(ref dataSourceRegistrations, 0, 0);
             }
 
             set
