@@ -138,7 +138,10 @@ namespace Zalrotor.RF.Lancer.Sources
         /// </summary>
         public void Reevaluate()
         {  
-            ComputeAccomodatedSpan();
+            if (!m_disableComputeAccomodatedSpan)
+            {
+                ComputeAccomodatedSpan();
+            }
         }
 
         #region STATIC METHODS
@@ -247,9 +250,8 @@ namespace Zalrotor.RF.Lancer.Sources
             {
                 sa.Dispose();
 
-                // This locks the dictionary itself, while the other registry methods lock
-                // SyncRoot.
-                lock (s_instances)
+                // This locks SyncRoot, like the other registry methods.
+                lock (s_instances.SyncRoot)
                 {
                     s_instances.Remove(analysisId);
                 }
