@@ -336,10 +336,15 @@ namespace Zalrotor.RF.RSA.Server
 				// Get the active analysis chain.
 				IAnalysisChainParameter ac = m_system.AnalysisChains.GetAnalysisChain(
 					m_system.AnalysisChains.ActiveAnalysis);
+				if ( null == ac || ac.Sources.Length == 0 )
+				{
+					// No active analysis or no source, return null.
+					return null;
+				}
 				
 				// Use the active analysis source.
 				sources = new SourceRecordsetRange[1];
-				// Unlike SaveData, this assumes an active chain with at least one source.
+				// The active chain has at least one source here.
 				sources[0] = new SourceRecordsetRange(ac.Sources[0].Identifier);
 			}
 
