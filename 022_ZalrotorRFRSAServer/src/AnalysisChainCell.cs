@@ -547,7 +547,7 @@ namespace Zalrotor.RF.RSA.Server
                 {
                     if (succesful)
                     {
-                        m_sources.Add(sourceIdentifier, sourceInfo);
+                        m_sources[sourceIdentifier] = sourceInfo;
                         // This rebuilds m_sources in insertion order with every RFInputSource
                         // entry first. The relative order within each group is kept. For example,
                         // sources X, R1, Y, R2 become R1, R2, X, Y. SaveSources writes entries in
