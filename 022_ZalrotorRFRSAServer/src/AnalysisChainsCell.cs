@@ -868,7 +868,10 @@ namespace Zalrotor.RF.RSA.Server
                 chain = InternalRequestReplaceAnalysisChain(oldChain, newChain, m_defaultChainState.AnalysisType, m_defaultChainState.InitParam, null, true);
             }
 
-            FinishDefaultChain(chain);
+            if (chain != null)
+            {
+                FinishDefaultChain(chain);
+            }
             return chain;
         }
 
@@ -903,7 +906,10 @@ namespace Zalrotor.RF.RSA.Server
                 SaveType save = CreateSaveInstructions(analysisId, restoring);
                 cell.MarkToBeRemoved(save);
                 Changed(ChangeReason.Change15);
-                m_waitingForRemovalToComplete.Add(analysisId);
+                if (!m_waitingForRemovalToComplete.Contains(analysisId))
+                {
+                    m_waitingForRemovalToComplete.Add(analysisId);
+                }
             }
         }
 
