@@ -125,7 +125,7 @@ namespace Zalrotor.RF.RSA.Server
 
                 // Every stream that lists the measurement contributes all the index blocks of all
                 // its sources. The result is empty, not null, when nothing matches.
-                foreach (IMeasurementViewInformation info in iDataStrm.MeasurementViews)
+                foreach (IMeasurementViewInformation info in iDataStrm.MeasurementViews ?? new IMeasurementViewInformation[0])
                 {
                     if (info.MeasurementIdentifier == measurementId)
                     {
@@ -236,6 +236,8 @@ namespace Zalrotor.RF.RSA.Server
             m_dataStreams = null;
             m_infos = null;
             m_defaultAnalysis = false;
+            m_dataStreamIndex = 0;
+            m_dataSourceTypeForTiming = null;
 
         }
 
