@@ -530,7 +530,7 @@ namespace Zalrotor.RF.RSA.Server
                     if (message == string.Empty)
                     {
                         // The source list is made only after the measurement state exists. The
-                        // failure path below removes the plugin but not this entry.
+                        // failure path below removes the plugin and this entry.
                         lock (m_connectedSources.SyncRoot)
                         {
                             m_connectedSources.Add(identifier, new ArrayList());
@@ -559,7 +559,29 @@ namespace Zalrotor.RF.RSA.Server
                             }
                         }
 
+                        bool stateCreated = false;
+                        lock (m_connectedSources.SyncRoot)
+                        {
+                            if (m_connectedSources.Contains(identifier))
+                            {
+                                m_connectedSources.Remove(identifier);
+                                stateCreated = true;
+                            }
+                        }
+
                         analysis.Dispose();
+
+                        if (stateCreated && m_measurements != null)
+                        {
+                            try
+                            {
+                                m_measurements.DisposeState(identifier);
+                            }
+                            catch (Exception e)
+                            {
+                                m_system.Error.LogError(new RSAError(e));
+                            }
+                        }
 
                         throw new InvalidOperationException(message, innerException);
                     }
