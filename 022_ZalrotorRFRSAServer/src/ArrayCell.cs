@@ -30,8 +30,12 @@ namespace Zalrotor.RF.RSA.Server {
 		} 
 		set {
 			using(ISDB.BeginImplicitTransaction()) {
-				// Changing the count directly raises no change notification.
+				// Changing the count raises a change notification when the length differs.
+				int oldCount = m_value.Count;
 				m_value.Count = value;
+				if (oldCount != m_value.Count) {
+					finishSetValue(oldCount);
+				}
 			} 
 		}
 	}
