@@ -120,8 +120,8 @@ namespace Zalrotor.RF.RSA.Server
         public void StartSaveCells(XmlWriter writer, Zalrotor.RF.RSA.Shared.SaveSubset saveWhat)
         {
             // Saving is split into start, per-cell and end calls. m_saving and the writer are
-            // cleared in the finally here, so SaveCells and EndSaveCells afterwards only write
-            // when another path set them again.
+            // cleared here only if starting fails, so SaveCells and EndSaveCells afterwards write
+            // to the same writer.
             try
             {
                 m_saving = true;
@@ -129,16 +129,16 @@ namespace Zalrotor.RF.RSA.Server
                 SetWriter(writer);
                 WriteStartCells();
             }
-            finally
+            catch
             {
                 m_saving = false;
                 SetWriter(null);
+                throw;
             }
         }
 
         /// <summary>
-        /// Any call clears m_saving and the writer, so at most one cell is saved per started
-        /// sequence.
+        /// A failing call clears m_saving and the writer, ending the started sequence.
         /// </summary>
         public void SaveCells(Cell cell)
         {
@@ -147,10 +147,11 @@ namespace Zalrotor.RF.RSA.Server
                 if (m_saving)
                     cell.Save(this, m_saveSubset);
             }
-            finally
+            catch
             {
                 m_saving = false;
                 SetWriter(null);
+                throw;
             }
         }
 
