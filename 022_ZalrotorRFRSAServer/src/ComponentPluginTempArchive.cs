@@ -109,8 +109,9 @@ namespace Zalrotor.RF.RSA.Server
             {
                 m_stream.Seek(0, SeekOrigin.Begin);
 
-                // The copy is not truncated, so bytes from an earlier longer copy stay past the
-                // new end.
+                // The copy is truncated first, so no bytes from an earlier longer copy stay past
+                // the new end.
+                m_tempStream.SetLength(0);
                 m_tempStream.Seek(0, SeekOrigin.Begin);
                 m_stream.WriteTo(m_tempStream);
 
