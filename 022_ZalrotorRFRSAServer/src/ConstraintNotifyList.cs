@@ -293,7 +293,14 @@ namespace Zalrotor.RF.RSA.Server
                 ISDB.SetConstraintChangedList(oldNotifyChanges);
                 // Removing the entry clears the NotifyInfo and returns it to the free pool for
                 // reuse.
-                m_notifyList.Remove(0);
+                for (int i = 0; i < m_notifyList.Count; i++)
+                {
+                    if (m_notifyList[i] == info)
+                    {
+                        m_notifyList.Remove(i);
+                        break;
+                    }
+                }
             }
         }
 
