@@ -1111,32 +1111,37 @@ namespace Zalrotor.RF.RSA.Server
         {
             // The flush happens only as the outermost level closes: deferred constraints first,
             // then client notifications, then EndNotify.
-            if (1 == m_transactionLevel)
+            try
             {
-                // need to save this off in case the context has changed
-                m_transactionClientContext = GetClientContext();
+                if (1 == m_transactionLevel)
+                {
+                    // need to save this off in case the context has changed
+                    m_transactionClientContext = GetClientContext();
 
-                SuspendConstraintResolution = false;
+                    SuspendConstraintResolution = false;
 
-                // confirm that notifications have finished.
-                NotifyListForConstraints.NotifyDeferredCells();
+                    // confirm that notifications have finished.
+                    NotifyListForConstraints.NotifyDeferredCells();
 
-                // notify all subscribers about changed cells (events)
-                NotifyListForClients.Notify();
+                    // notify all subscribers about changed cells (events)
+                    NotifyListForClients.Notify();
 
-                FireEndNotifies();
+                    FireEndNotifies();
 
-                // reset last set cell
-                m_lastSet = null;
-                m_restoreInProgress = SaveSubset.None;
-                m_defaulting = false;
+                    // reset last set cell
+                    m_lastSet = null;
+                    m_restoreInProgress = SaveSubset.None;
+                    m_defaulting = false;
+                }
             }
-
-            // The level never goes below 0, so an extra End does nothing instead of corrupting the
-            // count.
-            if (m_transactionLevel > 0)
+            finally
             {
-                m_transactionLevel--;
+                // The level never goes below 0, so an extra End does nothing instead of corrupting the
+                // count.
+                if (m_transactionLevel > 0)
+                {
+                    m_transactionLevel--;
+                }
             }
         }
 
@@ -1163,9 +1168,15 @@ namespace Zalrotor.RF.RSA.Server
 
         void EndImplicitTransaction()
         {
-            _EndTransaction();
-            // Releases the lock taken in BeginImplicitTransaction.
-            _Unlock();
+            try
+            {
+                _EndTransaction();
+            }
+            finally
+            {
+                // Releases the lock taken in BeginImplicitTransaction.
+                _Unlock();
+            }
         }
         #endregion
         #region implicit transaction object
