@@ -1120,7 +1120,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                 maskObsolete = true;
             }
-            else if ( m_wfmResultNewValueCount == result.NewValueCount)
+            else if ( m_wfmResultNewValueCount == result.NewValueCount &&
+                m_wfmResultCount == result.Count &&
+                m_wfmResultXUnits == result.XUnits &&
+                m_wfmResultXMin == xMin &&
+                m_wfmResultXMax == xMax)
             {
                 maskObsolete = false;
             }
