@@ -557,6 +557,11 @@ namespace Zalrotor.RF.RSA.Server
                 incrementAmount *= 10;
             }
 
+            if (this.m_trace == null)
+            {
+                return SetVal.MarkerNotSupported;
+            }
+
             // update marker
             IMarkerXValue[] values = this.m_trace.IncrementXValue(this.MarkerNumber, incrementAmount, domain, this.m_traceXValues);
 
@@ -578,6 +583,11 @@ namespace Zalrotor.RF.RSA.Server
             {
                 // This mirrors the increment path: with Decimal, an amount of 3 becomes 30.
                 decrementAmount *= 10;
+            }
+
+            if (this.m_trace == null)
+            {
+                return SetVal.MarkerNotSupported;
             }
 
             // update marker
@@ -926,6 +936,9 @@ namespace Zalrotor.RF.RSA.Server
                 if (this.m_disposed == false)
                 {
                     this.m_disposed = true;
+
+                    // detach from the connected trace
+                    this.UnsubscribeTraceEvents();
 
                     // dispose of the extension
                     if (this.m_extension != null)
