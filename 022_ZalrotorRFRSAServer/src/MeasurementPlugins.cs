@@ -385,10 +385,10 @@ namespace Zalrotor.RF.RSA.Server
                 m_justTheFactories.Add(factory);
                 foreach (IMeasurementViewInformation info in views)
                 {
-                    if(info.MeasurementIdentifier != null)
+                    if(info.MeasurementIdentifier != null && !m_factories.Contains(info.MeasurementIdentifier))
                     {
-                        // ListDictionary.Add throws on a duplicate key, so two factories claiming
-                        // the same identifier stop discovery with an ArgumentException.
+                        // The first factory registered for an identifier keeps it; later claims
+                        // for the same identifier are not added.
                         m_factories.Add(info.MeasurementIdentifier, factory);
                     }
                     // Views with a null identifier are still listed as available but cannot be
