@@ -109,9 +109,11 @@ namespace Zalrotor.RF.RSA.Server {
             
                 newCell.SearchSystem = m_search;
                 newCell.Comparison = Comparison;
-                // Copies the limit value as well as the comparison. This assumes both this cell
-                // and the new one have a limit object, which exists only once a comparison is set.
-                newCell.LimitValue.Value = LimitValue.Value;
+                // Copies the limit value as well as the comparison, when both this cell and the
+                // new one have a limit object, which exists only once a comparison is set.
+                if((LimitValue != null) && (newCell.LimitValue != null)) {
+                    newCell.LimitValue.Value = LimitValue.Value;
+                }
         
                 return newCell;
             }
