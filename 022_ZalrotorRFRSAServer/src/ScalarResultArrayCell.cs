@@ -368,6 +368,7 @@ namespace Zalrotor.RF.RSA.Server
                         m_values[i] = ScalarResult.InvalidValue;
                     }
 
+                    SetStatus(ResultStatus.None);
                     Changed(ChangeReason.ValueChanged);
                 }
             }
