@@ -159,7 +159,7 @@ namespace Zalrotor.RF.RSA.Server
                 foreach (ISearchResult result in matches)
                 {
                     // Only trace-type results with matches are saved, one file per measurement.
-                    if (result.Source.TypeOfResult == ResultType.Trace && result.Matches.Length != 0)
+                    if (result.Source.TypeOfResult == ResultType.Trace && result.Matches != null && result.Matches.Length != 0)
                     {
                         String saveName = FileNames.GenerateSaveFilename(m_analysisId, result.Source.MeasurementId);
                         // Save reads the result limit from this shared property, so it must be set
