@@ -111,6 +111,7 @@ namespace Zalrotor.RF.RSA.Server
 
       // Restore search operations
       DisposeCachedOperations();
+      m_operation = null;
       // Looks up the linked result before the operations are rebuilt, so the first restored
       // operation can be bound to it.
       Result = m_search.GetResult(m_measurementId, m_resultId);
