@@ -403,12 +403,13 @@ namespace Zalrotor.RF.RSA.Server
 				{
 					SystemManagerException sme;
 
-					// The first subsystem that fails aborts the loop with an exception, so later
-					// ones in the reversed order are not shut down.
+					// A subsystem that fails is logged and the loop goes on, so later
+					// ones in the reversed order are still shut down.
 					if(!s.Shutdown(m_system))
 					{
 						sme = new SystemManagerException("Cant shutdown subsystem: " + s.Name, null);
-						throw sme;
+						m_system.Error.LogError(sme.Message);
+						rVal = false;
 					}
 				}
 			}
@@ -499,7 +500,7 @@ namespace Zalrotor.RF.RSA.Server
 		/// <returns></returns>
 		private bool StartupDiscoveredSubsystems(bool preRestore)
 		{
-			bool rVal = false;
+			bool rVal = !preRestore;
 			foreach(IRSASubsystem s in this.m_subSystems)
 			{
 				if (s != null)
@@ -511,8 +512,9 @@ namespace Zalrotor.RF.RSA.Server
 						continue;
 				}
 
-				// A null slot is still added and registered with the helper; s.StartupCompleted
-				// below is then read through a null reference.
+				// A null slot is skipped, so it is never added or registered with the helper.
+				if (s == null)
+					continue;
 				m_waitingForStartup.Add(s);
 				// Registering before Startup means a completion event raised during Startup is not
 				// missed.
@@ -526,8 +528,8 @@ namespace Zalrotor.RF.RSA.Server
 					throw sme;
 				}
 
-				// rVal ends false only when no subsystem was processed, for example when every
-				// subsystem belongs to the other pass.
+				// In the pre-restore pass rVal ends false only when no subsystem was processed;
+				// the post-restore pass may process none.
 				rVal = true;
 				// A subsystem that finishes synchronously is dropped from the waiting list and its
 				// notification is released at once.
