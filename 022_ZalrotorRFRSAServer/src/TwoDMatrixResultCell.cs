@@ -117,6 +117,8 @@ namespace Zalrotor.RF.RSA.Server
       if (SetDimensionsInternal(rows, columns) != SetVal.SameValue)
         cReason = ChangeReason.Change19;
 
+      archive.Reader.MoveToContent();
+      bool rowsEmpty = archive.Reader.IsEmptyElement;
       archive.Reader.ReadStartElement(s_rowsElementName);
 
       int numPoints = points;
@@ -146,7 +148,8 @@ namespace Zalrotor.RF.RSA.Server
         xmlWriter.ReadElementContentAsBinHex(oneRow, 0, bytes * sizeOfShort);
       }
 
-      archive.Reader.ReadEndElement();
+      if (!rowsEmpty)
+        archive.Reader.ReadEndElement();
 
       // Every restore raises Recalled and ValueChanged, plus DimensionsChanged if the size
       // changed.
