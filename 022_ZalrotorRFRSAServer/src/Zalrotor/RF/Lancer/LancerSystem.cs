@@ -908,9 +908,9 @@ namespace Zalrotor.RF.Lancer
                 this.SuspendAnalyses(false);
 
                 IAnalysis analysis = this.Analyses.GetAnalysisInstance(this.AnalysisChains.ActiveAnalysis);
-                // GetAnalysisInstance can return null when no chain is active. In that case this
-                // line throws, and the catch reports it as a restore error.
-                FinishRestoreData(analysis.ID, reAnalysis, srRestored);
+                // GetAnalysisInstance can return null when no chain is active. In that case the
+                // given analysisId is used instead.
+                FinishRestoreData(analysis != null ? analysis.ID : analysisId, reAnalysis, srRestored);
             }
             catch (Exception e)
             {
@@ -1253,10 +1253,14 @@ namespace Zalrotor.RF.Lancer
                 if (abort && fileName != this.GetPersistFilename())
                 {
                     // This can throw from inside the finally block. In that case it replaces any
-                    // exception already in flight, and the suspend release below is skipped.
+                    // exception already in flight, and the suspend release is done before throwing.
                     IAnalysis analysis = this.Analyses.GetAnalysisInstance(this.AnalysisChains.ActiveAnalysis);
                     if (analysis == null)
+                    {
+                        if (restoreComplete)
+                            this.SuspendAnalyses(false);
                         throw new ApplicationException("Unspecified restore error");
+                    }
 
                     analysis.SystemParameters.Run.Value = prerestoreAbortSucceeded;
                 }
