@@ -25,8 +25,12 @@ namespace Zalrotor.RF.RSA.Shared
             }
             Type t = enumValue.GetType();
             // GetName returns null for a value with no named member, such as a combined flag.
-            // GetField(null) then throws.
+            // Such a value falls back to its default string form.
             retVal = Enum.GetName(t, enumValue);
+            if (null == retVal)
+            {
+                return enumValue.ToString();
+            }
             System.Reflection.FieldInfo fieldInfo = t.GetField(retVal);
             // Returns the ValueDescription text if present, otherwise the member name.
             return GetValueDescription(fieldInfo);
@@ -48,6 +52,10 @@ namespace Zalrotor.RF.RSA.Shared
             }
             Type t = enumValue.GetType();
             retVal = Enum.GetName(t, enumValue);
+            if (null == retVal)
+            {
+                return enumValue.ToString();
+            }
             System.Reflection.FieldInfo fieldInfo = t.GetField(retVal);
             return GetAbbreviationDescription(fieldInfo);
         }
