@@ -62,7 +62,7 @@ namespace Zalrotor.RF.RSA.Shared
             FormatWfmHdr("[SpectrogramTrace]", waveformName, xunits, yunits, xstart, xstop, count, tstart, tlength );
             // The timestamp row follows the standard header, so readers see it after the X range
             // rows.
-            m_waveformStream.Append( "Timestamp," + timestamp.ToString() + ",s\n" );
+            m_waveformStream.Append( "Timestamp," + timestamp.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",s\n" );
         }
         
         public override void FormatTwoDMatrixHeader(string waveformName, string xstart, string xstop, int count, int numRows, string tstart, string tlength)
