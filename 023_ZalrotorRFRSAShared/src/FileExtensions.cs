@@ -310,11 +310,10 @@ namespace Zalrotor.RF.RSA.Shared
         /// <returns>False means "filename" didn't resolve to any of the the known formats</returns>
         public static bool DetermineImageFormat(string filename, out ImageFileFormat format)
         {
-            // Unlike ConvertExtensionToAction, this has no guard: a name with no extension makes
-            // Substring(1) throw on an empty string.
+            // A name with no extension leaves ext empty, so it matches no known format.
             FileInfo info = new FileInfo(filename);
             string ext = info.Extension.ToUpper();
-            ext = ext.Substring(1);
+            ext = ext.Length > 0 ? ext.Substring(1) : ext;
             // Bmp is assigned before any match only because an out parameter must be set; a false
             // return means it carries no meaning.
             format = ImageFileFormat.Bmp;
