@@ -315,9 +315,9 @@ namespace Zalrotor.RF.RSA.Shared
                     // -Infinity.
                     if (Math.Abs(val) > double.Epsilon)
                     {
-                        // Truncation gives the count of integer digits for values of at least 1,
+                        // Flooring gives the count of integer digits for values of at least 1,
                         // e.g. 45.6 gives 2 and 2 - 2 = 0 decimals for 3 digits.
-                        int expOfTen = (int)(Math.Log10(Math.Abs(val)) + 1.0);
+                        int expOfTen = (int)Math.Floor(Math.Log10(Math.Abs(val)) + 1.0);
                         decimalDigits = numDigits - expOfTen;
                         if (decimalDigits < 0)
                             decimalDigits = 0;
