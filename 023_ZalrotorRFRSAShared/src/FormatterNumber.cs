@@ -343,49 +343,49 @@ namespace Zalrotor.RF.RSA.Shared
         }
 
         /// <summary>
-        /// Each add or remove wraps the handler in a new delegate. Removal still works because
-        /// delegate equality compares the target and the method.
+        /// Each add wraps the handler in a new delegate. Removal looks up the stored wrapper whose
+        /// target equals the handler and removes that wrapper.
         /// </summary>
         public event EventHandler ValueChanged
         {
             add { OnChangeRequest_ValueChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_ValueChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_ValueChanged = removeWrapped(OnChangeRequest_ValueChanged, value); }
         }
 
         public event EventHandler MinimumChanged
         {
             add { OnChangeRequest_MinimumChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_MinimumChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_MinimumChanged = removeWrapped(OnChangeRequest_MinimumChanged, value); }
         }
 
         public event EventHandler MaximumChanged
         {
             add { OnChangeRequest_MaximumChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_MaximumChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_MaximumChanged = removeWrapped(OnChangeRequest_MaximumChanged, value); }
         }
 
         public event EventHandler IncrementSizeChanged
         {
             add { OnChangeRequest_IncrementSizeChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_IncrementSizeChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_IncrementSizeChanged = removeWrapped(OnChangeRequest_IncrementSizeChanged, value); }
         }
 
         public event EventHandler RangeChanged
         {
             add { OnChangeRequest_RangeChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_RangeChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_RangeChanged = removeWrapped(OnChangeRequest_RangeChanged, value); }
         }
 
         public event EventHandler BaseUnitsChanged
         {
             add { OnChangeRequest_BaseUnitsChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_BaseUnitsChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_BaseUnitsChanged = removeWrapped(OnChangeRequest_BaseUnitsChanged, value); }
         }
 
         public event EventHandler AutoChanged
         {
             add { OnChangeRequest_AutoChanged += new changeRequest_INumericParameter(value); }
-            remove { OnChangeRequest_AutoChanged -= new changeRequest_INumericParameter(value); }
+            remove { OnChangeRequest_AutoChanged = removeWrapped(OnChangeRequest_AutoChanged, value); }
         }
         #endregion
         #region INumericSetting Members
@@ -799,6 +799,18 @@ namespace Zalrotor.RF.RSA.Shared
             m_doubleFormatter.UnitsPrefix = prefix;
 			m_doubleFormatter.RoundingMode = mode;
 			m_doubleFormatter.NumberDigits = numDigits;
+		}
+		private static changeRequest_INumericParameter removeWrapped(changeRequest_INumericParameter list, EventHandler handler)
+		{
+			if (list == null || handler == null)
+				return list;
+			Delegate[] items = list.GetInvocationList();
+			for (int i = items.Length - 1; i >= 0; i--)
+			{
+				if (handler.Equals(items[i].Target))
+					return (changeRequest_INumericParameter)Delegate.Remove(list, items[i]);
+			}
+			return list;
 		}
 		private void restoreDoubleFormatter()
 		{
