@@ -270,7 +270,16 @@ namespace Zalrotor.RF.RSA.Shared
 
                             // Now, see if the assembly type matches the criteria type,
                             // and if so, add it to the resulting array to be returned.
-                            Type[] exportedTypes = assembly.GetTypes();
+                            Type[] exportedTypes;
+                            try
+                            {
+                                exportedTypes = assembly.GetTypes();
+                            }
+                            catch (ReflectionTypeLoadException)
+                            {
+                                // Some types could not be loaded; skip the assembly.
+                                continue;
+                            }
                             for (int k = 0; k < criteriaTypes.Length; k++)
                             {
                                 foreach (Type foundType in exportedTypes)
