@@ -599,9 +599,9 @@ namespace Zalrotor.RF.RSA.Shared
             {
                 throw new ArgumentOutOfRangeException("arrayIndex", arrayIndex, "Argument cannot be negative.");
             }
-            // This also throws for an empty target even when Count is zero, so CopyTo always needs
-            // a target of length at least one.
-            if (arrayIndex >= array.Length)
+            // An index equal to the target length is accepted here; the size check below rejects
+            // it whenever there is anything to copy.
+            if (arrayIndex > array.Length)
             {
                 throw new ArgumentException("Argument must be less than array length.", "arrayIndex");
             }
