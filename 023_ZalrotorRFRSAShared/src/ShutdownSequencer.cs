@@ -48,6 +48,8 @@ namespace Zalrotor.RF.RSA.Shared
                     {
                         // If the name already exists, this process does not own it, and control
                         // goes to the general catch, which ends without a mutex.
+                        ((IDisposable)mutexInstance).Dispose();
+                        mutexInstance = null;
                         throw new InvalidOperationException("Failed to create mutex");
                     }
 
