@@ -37,10 +37,10 @@ namespace Zalrotor.RF.RSA.Shared
             // throws when no mutex is held, so it never spins with a null instance.
             while (!initialized)
             {
+                bool bWaitForInit = false;
                 try
                 {
                     // Create new named mutex
-                    bool bWaitForInit;
                     // Passing true asks for initial ownership; the name is prefixed with this
                     // type's full name so it cannot collide with ShutdownSequencer names.
                     mutexInstance = new Mutex(true, typeof(StartupSynchronizer).FullName + "," + name, out bWaitForInit);
@@ -77,7 +77,8 @@ namespace Zalrotor.RF.RSA.Shared
                     // our ability
                     if (mutexInstance != null)
                     {
-                        mutexInstance.ReleaseMutex();
+                        if (bWaitForInit)
+                            mutexInstance.ReleaseMutex();
                         ((IDisposable)mutexInstance).Dispose();
                         mutexInstance = null;
                     }
