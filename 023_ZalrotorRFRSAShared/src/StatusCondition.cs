@@ -363,6 +363,7 @@ namespace Zalrotor.RF.RSA.Shared
 			// Without a collection set by SetPIErrorCollection, PI numbers are not resolved,
 			// Priority stays as given (-1 from the PI-number constructor) and Message may stay
 			// null.
+			m_piInfo = null;
 			if (info.PIErrorNumber != 0 && s_piErrors != null)
 			{
 				PIErrorAttribute err = s_piErrors.GetError(info.PIErrorNumber);
