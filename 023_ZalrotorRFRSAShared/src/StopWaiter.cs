@@ -119,8 +119,7 @@ namespace Zalrotor.RF.RSA.Shared
         public bool WaitForStop(IAnalysisParameters analysisParameters, int timeoutMs, bool runState)
         {
             bool returnVal = false;
-            // The start time is fixed once. After the first slice expires, later passes time out
-            // after a single 30 ms check instead of getting their own slice.
+            // The start time is reset after each pass, so every pass gets its own slice.
             DateTime then = DateTime.Now;
             // Slight delay to let acquisition stop (added)
             if (runState)
@@ -143,6 +142,7 @@ namespace Zalrotor.RF.RSA.Shared
                 // Stopped is read again, so a slice that times out on its last check can still
                 // report success.
                 returnVal = AnalysisStopped(analysisParameters);
+                then = DateTime.Now;
             }
             return returnVal;
         }
