@@ -43,9 +43,9 @@ namespace Zalrotor.RF.RSA.Shared
 		{
             try
             {
-                // OpenOrCreate does not truncate, so writing a shorter table over a longer file
-                // leaves the old tail bytes after the new content.
-                System.IO.FileStream f = System.IO.File.Open(filename, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+                // Create truncates an existing file, so no old tail bytes remain after the
+                // new content.
+                System.IO.FileStream f = System.IO.File.Open(filename, System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 if (f != null)
                 {
                     // Any exception, including the validation errors thrown by the stream
@@ -367,11 +367,11 @@ namespace Zalrotor.RF.RSA.Shared
 				string point = string.Empty;
 				Triplet pt = points[i];
 				if (metaData.NumberColumns >= 1)
-					point += pt.Val1 + commaStr;
+					point += pt.Val1.ToString(System.Globalization.CultureInfo.InvariantCulture) + commaStr;
 				if (metaData.NumberColumns >= 2)
-					point += pt.Val2 + commaStr;
+					point += pt.Val2.ToString(System.Globalization.CultureInfo.InvariantCulture) + commaStr;
 				if (metaData.NumberColumns >= 3)
-					point += pt.Val3 + commaStr;
+					point += pt.Val3.ToString(System.Globalization.CultureInfo.InvariantCulture) + commaStr;
 				
 				writer.WriteLine(point);
 			}
@@ -619,7 +619,7 @@ namespace Zalrotor.RF.RSA.Shared
 			double tmp = 0.0;
 			try
 			{
-				tmp = Convert.ToDouble(val);
+				tmp = Convert.ToDouble(val, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch
 			{
@@ -748,17 +748,9 @@ namespace Zalrotor.RF.RSA.Shared
 			// Check duplicates in each segment
 			for (int s = 0; s < table.Segments.Length; s++)
 			{
-				// The copying overload already checks every column. The checks that follow repeat
-				// it on the live array, which sorts the segment's own points in place.
-				// Segment.Points returns the stored array, not a copy.
+				// The copying overload checks every column on a copy, so the segment's own points
+				// keep their order.
 				CheckDuplicates(metaData, table.Segments[s].Points);
-                Triplet[] points = table.Segments[s].Points;
-                if (metaData.Val1Information != null && !metaData.Val1Information.DuplicatesAllowed)
-					CheckDuplicates(1, metaData.Val1Information.DisplayName, points);
-                if (metaData.Val2Information != null && !metaData.Val2Information.DuplicatesAllowed)
-					CheckDuplicates(2, metaData.Val2Information.DisplayName, points);
-                if (metaData.Val3Information != null && !metaData.Val3Information.DuplicatesAllowed)
-					CheckDuplicates(3, metaData.Val3Information.DisplayName, points);
 			}
 		}
 
