@@ -224,7 +224,7 @@ namespace Zalrotor.RF.RSA.Shared {
 		}
 		
 		public override int GetHashCode() {
-			return base.GetHashCode();
+			return Seconds.GetHashCode();
 		}
 		#endregion
 	}
