@@ -255,9 +255,7 @@ namespace Zalrotor.RF.RSA.Shared
             else
             {
                 index = -1;
-                // Only x is set to the sentinel; the y fields stay 0, so IsValid is true on this
-                // result.
-                return new WaveformPoint() { x = WaveformPoint.InvalidValue };
+                return WaveformPoint.Invalid;
             }
         }
 
@@ -327,9 +325,10 @@ namespace Zalrotor.RF.RSA.Shared
                 this.m_minMax = minMax;
                 if (minMax)
                 {
-                    // SetCount with the same count allocates the minimum array; its new entries
-                    // start at 0, not copied from the maximums.
+                    // SetCount with the same count allocates the minimum array; its entries are
+                    // then copied from the maximums.
                     SetCount(this.Count);
+                    System.Array.Copy(m_yMaximum, m_yMinimum, this.m_count);
                 }
             }
         }
