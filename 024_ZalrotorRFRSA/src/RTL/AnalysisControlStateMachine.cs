@@ -475,9 +475,10 @@ namespace Zalrotor.RF.RSA.RTL {
 
                 // Polls every 20 ms until ActivateAddedMeasurements marks the measurement complete
                 // during MeasSetup. Activation runs only when MeasSetup is reached, so a caller
-                // blocks for as long as the state machine stays out of setup. With a null result,
-                // MeasurementActivated is always false and this loop never exits.
-                WaitMeasurementActivation(measurement);
+                // blocks for as long as the state machine stays out of setup. A null result is
+                // never activated, so it is not waited on.
+                if (measurement != null)
+                    WaitMeasurementActivation(measurement);
             }
             catch (Exception x)
             {
@@ -503,6 +504,9 @@ namespace Zalrotor.RF.RSA.RTL {
                 // for another removal can wake this thread while its own request is still queued.
                 while (!IsMeasurementRemoved(request))
                     m_measurementsRemoved.WaitOne();
+
+                // Pass the wake-up on to the next blocked caller, if any.
+                m_measurementsRemoved.Set();
             }
             catch (Exception x)
             {
