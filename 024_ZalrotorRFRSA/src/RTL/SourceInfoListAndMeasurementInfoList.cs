@@ -58,7 +58,7 @@ namespace Zalrotor.RF.RSA.RTL
             get
             {
                 // Any nonzero value reads as true; the setter only ever stores 0 or 1.
-                if (0 == Interlocked.Exchange(ref measActivationComplete, measActivationComplete))
+                if (0 == Interlocked.CompareExchange(ref measActivationComplete, 0, 0))
                 {
                     return false;
                 }
