@@ -56,11 +56,18 @@ namespace SignalVuRegistration
             base.Uninstall(savedState);
 
             // Remove SignalVu
-            Process.Start(loadSRMApp, "-remove SignalVu");
+            Process remover = Process.Start(loadSRMApp, "-remove SignalVu");
+            if (remover != null)
+            {
+                remover.WaitForExit();
+            }
 
             // Remove files
             Directory.Delete(signalVuDir, true);
-            Directory.Delete(cacheDir, true);
+            if (Directory.Exists(cacheDir))
+            {
+                Directory.Delete(cacheDir, true);
+            }
         }
 
         private bool IsSignalVuSupported(string srm)
