@@ -276,7 +276,7 @@ namespace Zalrotor.RF.Lancer.GPDigitalDemodAnalysis
                     // labels keep their previous text.
                     mmer = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolNumberExtendedResult.name);
                     formats = mmer.ToString(ExtendedMarkerResultAttribute.Current);           
-                    labelMkrSymbolNum.Text = formats[0];
+                    labelMkrSymbolNum.Text = redactor.RedactString(formats[0]);
 
                     mmer = extension.GetExtendedResult(SymbolTableMeasurementMarkerExtension.SymbolExtendedResult.name);
                     formats = mmer.ToString(ExtendedMarkerResultAttribute.Current);
