@@ -1143,7 +1143,7 @@ namespace Beltara.Scope.WaveformIO
                 m_bSwapFlag = swap;
             }
             /// <summary>
-            /// offset is added in bytes to the start of the curve data, not in samples, and buf
+            /// offset is a sample count, converted to bytes at the file's point size, and buf
             /// must hold at least length values. Returns length, or 0 for a format it cannot
             /// decode. A read past the end yields offset-only values, because the helpers return 0
             /// on failure.
@@ -1151,7 +1151,7 @@ namespace Beltara.Scope.WaveformIO
             public long Read(long offset, long length, double[] buf)
             {
                 long nCurveStart = m_fileInfo.byteOffset + m_wfmInfo.curveInfo.dataStartOffset;
-                m_binFile.BaseStream.Seek(nCurveStart + offset, SeekOrigin.Begin);
+                m_binFile.BaseStream.Seek(nCurveStart + offset * m_fileInfo.bytesPerPoint, SeekOrigin.Begin);
                 switch (m_wfmInfo.explicitDim1.format)
                 {
                     // Int8 samples are one byte each, so byte order does not apply to them.
