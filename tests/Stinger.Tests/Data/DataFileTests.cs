@@ -118,5 +118,74 @@ namespace Stinger.Tests.Data
                 File.Delete(path);
             }
         }
+
+        static void WriteIQFile(string path, int[] samples)
+        {
+            using (RSA6100DataFile file = new RSA6100DataFile())
+            {
+                Assert.True(file.OpenWrite(path, DataFile.SaveFormat.Internal));
+                DataSetsHeader header = file.GetDataSetsHeader(0);
+                header.Version = "1.0";
+                header.SamplingFrequency = 25e6;
+                header.NumberSamples = samples.Length / 2;
+                header.SampleType = DataSamplesType.IQ;
+                header.NumberFormat = DataNumberFormat.Int32;
+                foreach (string name in RequiredElements)
+                    header.AddProductSpecificElement(name, "0", Units.None);
+                Assert.Equal(samples.Length, file.WriteSamples(samples, 0, samples.Length));
+            }
+        }
+
+        [Fact]
+        public void AskingForTheDataOffsetWhileReadingLeavesTheSamplesInPlace()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + RSA6100DataFile.FileExtension);
+            int[] samples = { 1, -2, 3, -4, 5, -6 };
+            try
+            {
+                WriteIQFile(path, samples);
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    Assert.True(file.OpenRead(path));
+                    int[] read = new int[samples.Length];
+                    Assert.Equal(2, file.ReadSamples(read, 0, 2));
+                    Assert.True(file.GetOffsetToBinaryData() > 0);
+                    Assert.Equal(4, file.ReadSamples(read, 2, 4));
+                    Assert.Equal(samples, read);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void ASecondFileIsReadWithTheSameObjectAfterClose()
+        {
+            string first = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + RSA6100DataFile.FileExtension);
+            string second = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + "." + RSA6100DataFile.FileExtension);
+            int[] samples = { 7, -8, 9, -10 };
+            try
+            {
+                WriteIQFile(first, new int[] { 1, -2, 3, -4, 5, -6 });
+                WriteIQFile(second, samples);
+                using (RSA6100DataFile file = new RSA6100DataFile())
+                {
+                    Assert.True(file.OpenRead(first));
+                    Assert.Equal(6, file.ReadSamples(new int[6], 0, 6));
+                    file.Close();
+                    Assert.True(file.OpenRead(second));
+                    int[] read = new int[samples.Length];
+                    Assert.Equal(samples.Length, file.ReadSamples(read, 0, read.Length));
+                    Assert.Equal(samples, read);
+                }
+            }
+            finally
+            {
+                File.Delete(first);
+                File.Delete(second);
+            }
+        }
     }
 }
