@@ -87,5 +87,27 @@ namespace Stinger.Tests.GPRF
                 Assert.Equal(rad / (2 * Math.PI * Carrier), pn.Results.TotalJitter.Value, rad / (2 * Math.PI * Carrier) * 0.05);
             }
         }
+
+        [Fact]
+        public void IntegrationBandBeyondTheMeasurementBandKeepsTheDefaultTuningOverTheNextAcquisitions()
+        {
+            using (GPRFRig rig = new GPRFRig())
+            {
+                PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
+                pn.Default(SaveSubset.All);
+                pn.Primary = true;
+                rig.Chain.Timing.PrimaryMeasurementChanged(pn);
+                IPhaseNoiseParameters p = pn.Parameters;
+                p.MeasurementFrequency.Value = Carrier;
+                p.MeasurementFrequencyStop.Value = 100e3;
+                p.MeasurementFrequencyStart.Value = 1e3;
+                // integrated up to 200 kHz, beyond the measured 100 kHz: no plan, the default tuning at the carrier
+                p.IntegrationFrequencyStop.Value = 200e3;
+                p.IntegrationFrequencyStart.Value = 1e3;
+
+                rig.Run(pn, (center, fs, n) => NoisyCarrier(center, fs, n, -100), 2);
+                Assert.Equal(Carrier, rig.Source.Settings.CenterFrequency.Value);
+            }
+        }
     }
 }
