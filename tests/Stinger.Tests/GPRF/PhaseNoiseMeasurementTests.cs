@@ -109,5 +109,39 @@ namespace Stinger.Tests.GPRF
                 Assert.Equal(Carrier, rig.Source.Settings.CenterFrequency.Value);
             }
         }
+
+        [Fact]
+        public void SmoothedTraceIsTheMovingAverageOfTheTrace()
+        {
+            using (GPRFRig rig = new GPRFRig())
+            {
+                PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
+                pn.Default(SaveSubset.All);
+                pn.Primary = true;
+                rig.Chain.Timing.PrimaryMeasurementChanged(pn);
+                IPhaseNoiseParameters p = pn.Parameters;
+                p.MeasurementFrequency.Value = Carrier;
+                p.MeasurementFrequencyStop.Value = 100e3;
+                p.MeasurementFrequencyStart.Value = 1e3;
+                p.IntegrationFrequencyStop.Value = 100e3;
+                p.IntegrationFrequencyStart.Value = 1e3;
+                rig.Run(pn, (center, fs, n) => NoisyCarrier(center, fs, n, -100));
+                IWaveform trace = pn.Results.Trace1.GetValue();
+
+                // a smoothing count of 3: each point the mean of the seven trace points around it
+                p.Traces.Trace1.SmoothingEnable.Value = true;
+                p.Traces.Trace1.SmoothingCount.Value = 3;
+                IWaveform smoothed = pn.Results.Trace1.GetValue();
+                for (int i = 3; i < trace.Count - 3; i += 50)
+                {
+                    double sum = 0;
+                    for (int j = i - 3; j <= i + 3; j++)
+                    {
+                        sum += trace[j].yMaximum;
+                    }
+                    Assert.Equal(sum / 7, smoothed[i].yMaximum, 3);
+                }
+            }
+        }
     }
 }
