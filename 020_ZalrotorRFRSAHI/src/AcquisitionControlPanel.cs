@@ -292,6 +292,7 @@ namespace Zalrotor.RF.RSA.HI
 	
 			if (sources == null || sources.Length == 0)
 			{
+				if (ValidChanged != null) ValidChanged( this, EventArgs.Empty );
 				return;
 			}
 
