@@ -72,5 +72,14 @@ namespace Stinger.Tests.HI
                 Assert.NotEqual("7 GHz", entry.Text);
             }
         }
+
+        [Fact]
+        public void PlainNumberTypedBeforeAnyUnitsIsInTheBareUnit()
+        {
+            // as the spurious table's frequency cells parse it, with a new parser for each entry
+            ParameterParser parser = new ParameterParser();
+            parser.SetUnits(UnitsType.Hz);
+            Assert.Equal(100e6, parser.ParseValue("100000000"));
+        }
     }
 }
