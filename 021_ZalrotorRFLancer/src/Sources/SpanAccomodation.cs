@@ -372,7 +372,7 @@ namespace Zalrotor.RF.Lancer.Sources
         private IMeasurementInternal GetActive()
         {
             // intentionally create and destroy a read modify write to cause an smp_mb
-            return Interlocked.Exchange(ref m_active, m_active) as IMeasurementInternal;
+            return Interlocked.CompareExchange(ref m_active, null, null) as IMeasurementInternal;
         }
 
         private void SetActive(IMeasurementInternal newActive)
