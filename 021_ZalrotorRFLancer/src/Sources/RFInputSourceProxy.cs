@@ -382,8 +382,8 @@ namespace Zalrotor.RF.Lancer.Sources
          System.EventArgs e
          )
       {
-         // Exchange with its own value is an atomic read of the enabled flag.
-         if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
+         // A compare-exchange that never writes is an atomic read of the enabled flag.
+         if (Interlocked.CompareExchange(ref m_notifiesEnabled, 0, 0) == Enabled)
             setNumericRange(sender, this.cellCenterFrequency, UnitsType.Hz);
       }
       private void cellNextCenterFrequencyHint_RangeChanged
@@ -392,7 +392,7 @@ namespace Zalrotor.RF.Lancer.Sources
          System.EventArgs e
          )
       {
-         if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
+         if (Interlocked.CompareExchange(ref m_notifiesEnabled, 0, 0) == Enabled)
             setNumericRange(sender, this.cellNextCenterFrequencyHint, UnitsType.Hz);
       }
       private void cellSpan_RangeChanged
@@ -401,7 +401,7 @@ namespace Zalrotor.RF.Lancer.Sources
          System.EventArgs e
          )
       {
-         if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
+         if (Interlocked.CompareExchange(ref m_notifiesEnabled, 0, 0) == Enabled)
             setNumericRange(sender, this.cellSpan, UnitsType.Hz);
       }
       private void fastFrameRequestedFramesRangeChanged
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.Sources
          System.EventArgs e
          )
       {
-         if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
+         if (Interlocked.CompareExchange(ref m_notifiesEnabled, 0, 0) == Enabled)
          {
             this.setNumericRange(sender, fastFrameRequestedFrames, UnitsType.None);
          }
@@ -422,7 +422,7 @@ namespace Zalrotor.RF.Lancer.Sources
          System.EventArgs e
          )
       {
-         if (Interlocked.Exchange(ref m_notifiesEnabled, m_notifiesEnabled) == Enabled)
+         if (Interlocked.CompareExchange(ref m_notifiesEnabled, 0, 0) == Enabled)
          {
             this.setNumericRange(sender, fastFrameInterval, UnitsType.s);
          }
