@@ -1798,14 +1798,14 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         }
 
         /// <summary>
-        /// Interlocked.Exchange with the field's own value is used as a full-fence read. This lets
+        /// Interlocked.CompareExchange that never writes is used as a full-fence read. This lets
         /// the processing thread see an Abort set from another thread without a lock.
         /// </summary>
         protected bool Aborting
         {
             get
             {
-                bool result = Interlocked.Exchange(ref m_aborting, m_aborting) == 1;
+                bool result = Interlocked.CompareExchange(ref m_aborting, 0, 0) == 1;
                 return result;
             }
         }
@@ -1951,7 +1951,7 @@ namespace Zalrotor.RF.Lancer.PluginsShared
         /// </summary>
         private bool GetOptimizedInternal()
         {
-            int optFlag = Interlocked.Exchange(ref m_optimized, m_optimized);
+            int optFlag = Interlocked.CompareExchange(ref m_optimized, 0, 0);
             return (optFlag != 0);
         }
 
