@@ -41,5 +41,21 @@ namespace Stinger.Tests.Lancer
             Assert.Equal(new float[] { -10, 0 }, Process(TraceProcessing.MaxHold));
             Assert.Equal(new float[] { -20, -30 }, Process(TraceProcessing.MinHold));
         }
+
+        [Fact]
+        public void AverageOfScalarsWithoutCountingIsTheMeanPower()
+        {
+            InstrumentStateDatabase db = new InstrumentStateDatabase("scalarProcessing");
+            ScalarResultCell cell = new ScalarResultCell(db, "power");
+            using (ScalarProcessing scalar = new ScalarProcessing())
+            {
+                scalar.Result = cell;
+                scalar.Processing = TraceProcessing.Average;
+                scalar.Add(-10, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.dBm);
+                scalar.Add(-20, AcquisitionTimeSpan.InvalidTimeSpan, UnitsType.dBm);
+                // (0.1 + 0.01) mW / 2.
+                Assert.Equal(-12.6, cell.GetValue(UnitsType.dBm), 1);
+            }
+        }
     }
 }
