@@ -165,5 +165,20 @@ namespace Stinger.Tests.Server
             Assert.Equal(5, kept.Value);
             Assert.Equal(7, other.Value);
         }
+
+        [Fact]
+        public void AnInvalidatedResultArrayNoLongerReportsAValidStatus()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            ScalarResultArrayCell power = new ScalarResultArrayCell(db, "power", UnitsType.W);
+            power.AddElement(0);
+            power.GetElement(0).SetValue(2.0, AcquisitionTimeSpan.InvalidTimeSpan);
+            Assert.Equal(ResultStatus.Valid, power.Status);
+
+            power.Invalidate();
+
+            Assert.Equal(ResultStatus.Invalid, power.Status);
+            Assert.Equal(ScalarResult.InvalidValue, power.GetElement(0).Value);
+        }
     }
 }
