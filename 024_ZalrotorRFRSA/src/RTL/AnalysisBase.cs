@@ -609,8 +609,8 @@ namespace Zalrotor.RF.RSA.RTL
         
         private bool GetPrimaryAnalysis()
         {
-            // Exchanging the field with its own value acts as a full-fence read of the flag.
-            return Interlocked.Exchange(ref m_primaryAnalysis, m_primaryAnalysis) != 0;
+            // A compare-exchange that never matches reads the flag with a full fence.
+            return Interlocked.CompareExchange(ref m_primaryAnalysis, 0, 0) != 0;
         }
         
         private AnalysisControlStateMachine InternalCreateStateMachine()
