@@ -1070,8 +1070,8 @@ namespace Zalrotor.RF.RSA.RTL {
 
         private int NumberOfConnectedAcqSources
         {
-            // Exchange with the field's own value gives an atomic read.
-            get { return Interlocked.Exchange(ref m_numConnectedSources, m_numConnectedSources); }
+            // A compare-exchange that writes nothing new gives an atomic read.
+            get { return Interlocked.CompareExchange(ref m_numConnectedSources, 0, 0); }
         }
 
         private void IncrementNumberOfConnectedAcqSources()
