@@ -571,8 +571,8 @@ namespace Zalrotor.RF.RSA.RTL
         }
         public int NotifyMessageId
         {
-            // Exchanging the field with its own value acts as an atomic read.
-            get { return Interlocked.Exchange(ref m_notifyMsgId, m_notifyMsgId); }
+            // A compare-exchange that writes nothing new acts as an atomic read.
+            get { return Interlocked.CompareExchange(ref m_notifyMsgId, 0, 0); }
             set { Interlocked.Exchange(ref m_notifyMsgId, value); }
         }
         public bool ParamChangedFlag
