@@ -501,9 +501,8 @@ namespace Zalrotor.RF.RSA.RTL
 		{
 			get
 			{
-				// Exchange with the current value is used as an atomic read; it writes back the
-				// same value.
-				return Interlocked.Exchange(ref m_notifyMsgId, m_notifyMsgId);
+				// A compare-exchange that writes nothing new is used as an atomic read.
+				return Interlocked.CompareExchange(ref m_notifyMsgId, 0, 0);
 			}
 			set
 			{
@@ -602,7 +601,7 @@ namespace Zalrotor.RF.RSA.RTL
         {
             get
             {
-                return (StopWhen)Interlocked.Exchange(ref m_stopWhen, m_stopWhen);
+                return (StopWhen)Interlocked.CompareExchange(ref m_stopWhen, 0, 0);
             }
             set
             {
