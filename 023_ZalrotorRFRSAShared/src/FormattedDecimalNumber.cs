@@ -275,9 +275,9 @@ namespace Zalrotor.RF.RSA.Shared
 				case RoundMode.Significant:
 					if (val != 0)
 					{
-						// Truncation gives the count of integer digits for values of at least 1,
+						// Flooring gives the count of integer digits for values of at least 1,
 						// e.g. 123.4 gives 3; for values below 1 it gives 0 or a negative count.
-						int expOfTen = (int)(Math.Log10((double)Math.Abs(val)) + 1.0);
+						int expOfTen = (int)Math.Floor(Math.Log10((double)Math.Abs(val)) + 1.0);
 						decimalDigits = numDigits - expOfTen;
                         if (decimalDigits < 0)
                             decimalDigits = 0;
