@@ -35,5 +35,26 @@ namespace Stinger.Tests.Shared
             Assert.Equal(WhichLimit.Lower, table.Segments[1].LimitType);
             Assert.Equal(-60, table.Segments[1].Points[0].Val2);
         }
+
+        [Fact]
+        public void AShorterTableStoredOverALongerFileLeavesNoOldBytes()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "#abs/rel,NumPerPoint,NumSegs\nrel,2,2,Hz,dBm,\n# upper\nupper,2\n-1e6,-20\n1e6,-10\nlower,1\n0,-60\n");
+                Table table;
+                TableLoader.Load(new MemoryStream(Encoding.ASCII.GetBytes("#abs/rel,NumPerPoint,NumSegs\nrel,2,1,Hz,dBm,\nupper,1\n0,-60\n")), LimitTable(), TableLoader.Format.CSV, out table);
+                TableLoader.Store(file, LimitTable(), table, TableLoader.Format.CSV);
+
+                MemoryStream alone = new MemoryStream();
+                TableLoader.Store(alone, LimitTable(), table, TableLoader.Format.CSV);
+                Assert.Equal(alone.ToArray(), File.ReadAllBytes(file));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
     }
 }
