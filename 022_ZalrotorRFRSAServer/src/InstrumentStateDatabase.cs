@@ -167,9 +167,9 @@ namespace Zalrotor.RF.RSA.Server
         {
             get
             {
-                // Interlocked.Exchange writes the current value back and returns it, which acts as
-                // a fenced read of the level.
-                return Interlocked.Exchange(ref m_transactionLevel, m_transactionLevel) > 0;
+                // Interlocked.CompareExchange with equal operands returns the level and writes
+                // nothing back, a fenced read that cannot undo a concurrent change.
+                return Interlocked.CompareExchange(ref m_transactionLevel, 0, 0) > 0;
             }
         }
 
