@@ -100,5 +100,30 @@ namespace Stinger.Tests.Pulse
                 }
             }
         }
+
+        /// <summary>
+        /// With a manual frequency reference the analysis publishes the train's frequency error
+        /// (from the manual offset), not 0.
+        /// </summary>
+        [Fact]
+        public void AManualFrequencyReferenceGivesTheTrainsFrequencyError()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                rig.Add<MeasurementFacade>("pulsetrace");
+                rig.Chain.Timing.LengthRequested.Value = 4 * PulseTrainSignal.Period;
+                using (rig.Db.BeginTransaction())
+                {
+                    ((EnumCell<PulseFrequencyOffsetType>)rig.Pulse.FrequencyOffsetType).Value = PulseFrequencyOffsetType.Manual;
+                }
+                using (rig.Db.BeginTransaction())
+                {
+                    ((NumericCell)rig.Pulse.ManualFrequencyOffset).Value = 2000;
+                }
+                rig.Process(PulseTrainSignal.Make(4), PulseTrainSignal.Fs);
+
+                Assert.Equal(2000.0, rig.Pulse.FrequencyError.Value, 1);
+            }
+        }
     }
 }
