@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Windows.Forms;
+using System.Xml;
 using Stinger.Tests.HI;
 using Xunit;
 using Zalrotor.RF.Lancer.Measurements;
@@ -74,6 +76,32 @@ namespace Stinger.Tests.Measurements
                 entry.Press(Keys.Return);
                 Assert.Equal(30e3, specan.Parameters.ResolutionBandwidth.Value);
             }
+        }
+
+        /// <summary>A spectrogram line kept in dBmV, as a saved spectrogram stores it, restores its levels.</summary>
+        [Fact]
+        public void ASpectrogramLineInDbmVRestoresTheLevelsItSaved()
+        {
+            SpectrogramLine line = new SpectrogramLine();
+            line.Units = UnitsType.dBmV;
+            for (int i = 0; i < SpectrogramLine.Length; i++)
+                line.SetPoint(i, -30);
+            StringWriter text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text))
+            {
+                writer.WriteStartElement("Line");
+                line.Save(writer);
+                writer.WriteEndElement();
+            }
+            XmlTextReader reader = new XmlTextReader(new StringReader(text.ToString()));
+            reader.ReadStartElement("Line");
+            SpectrogramLine restored = new SpectrogramLine();
+            restored.Restore(reader);
+
+            FloatArray points = new FloatArray(SpectrogramLine.Length);
+            points.Count = SpectrogramLine.Length;
+            restored.GetSpectrum(points, UnitsType.dBm);
+            Assert.Equal(-30.0, points[400], 1);
         }
     }
 }
