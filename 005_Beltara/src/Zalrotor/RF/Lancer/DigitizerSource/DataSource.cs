@@ -140,7 +140,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
 			m_abort = abort;
 			if (abort)
 			{
-				m_dif.Abort(); //call DSPL abort to fix issue #1024
+				m_dif.Abort(); //call DSPL abort
 			}
 			ScheduleRerunStateMachine();
 		}

@@ -283,7 +283,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         IAnalysis RegisteredAnalysis { get; }
 
         #region IRFSourceInternal
-        //New in PCS2017.1 CR234
+        //New in PCS2017.1
         /// <summary>
         /// Sets up the IQ-to-Digital-IF bridge for digital output data bypassing IQ processing in FRS.
         /// In DigitalIF mode, the acquisition system (DPX, IQ Spectrum, Spectrogram, traces, etc.) will be bypassed, and the R3610A bridge will be setup for digital output. 
@@ -293,7 +293,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// See Digital IF Output in the RSA OpenIQ Tutorial for more details.
         /// </summary>
         void SetupDigitalIF();
-        //New in PCS2017.1 CR234
+        //New in PCS2017.1
         bool Restoring { get; set; }
 
         #endregion

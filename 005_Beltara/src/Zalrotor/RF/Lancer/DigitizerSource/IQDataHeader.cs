@@ -34,7 +34,7 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         public decimal TriggerPosition;  // 0-1
         //////////////////////////////////////////
         // FastFrame stuff
-        // PCS2017.2 CR235
+        // PCS2017.2
         public int FastFrameID = 1;       // not a scalar type, identifies fast-frame group
         /// <summary>
         /// Defaults of 1, 1 and 0 describe an ordinary single record as a one-frame group.
@@ -44,6 +44,6 @@ namespace Zalrotor.RF.Lancer.DigitizerSource
         /// <summary>
         /// True by default for a live capture.
         /// </summary>
-        public bool RealTime = true;  // PCS2017.2 CR235 
+        public bool RealTime = true;  // PCS2017.2 
     }
 }
