@@ -141,9 +141,9 @@ namespace Zalrotor.RF.Lancer.Measurements
         private int m_resetAcqSettingsForReanalysis = 0;
         public bool ResetAcqSettings
         {
-            // Interlocked.Exchange with the field's own value is used as an atomic read; the flag
-            // is stored as 0 or 1 because Interlocked does not work on bool fields.
-            get { return 0 != System.Threading.Interlocked.Exchange(ref m_resetAcqSettingsForReanalysis, m_resetAcqSettingsForReanalysis); }
+            // Interlocked.CompareExchange with equal operands is used as an atomic read that writes
+            // nothing back; the flag is stored as 0 or 1 because Interlocked does not work on bool fields.
+            get { return 0 != System.Threading.Interlocked.CompareExchange(ref m_resetAcqSettingsForReanalysis, 0, 0); }
             // Any true value is stored as 1 and false as 0, so the getter only has to compare
             // against zero.
             set { System.Threading.Interlocked.Exchange(ref m_resetAcqSettingsForReanalysis, value ? 1 : 0); }
