@@ -5,11 +5,6 @@
 internal partial class Module1
 {
     /// <summary>
-    /// A float result that no measurement has filled yet.
-    /// </summary>
-    public static readonly float qx = float.NaN;
-
-    /// <summary>
     /// A float that holds no number.
     /// </summary>
     public static readonly float NotANumber = float.NaN;

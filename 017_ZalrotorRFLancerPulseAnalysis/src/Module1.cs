@@ -7,7 +7,7 @@ internal partial class Module1
     /// The length of the transform a spectrum came from; its bins are spaced by the input rate
     /// over this length.
     /// </summary>
-    internal static unsafe double uj(DSPL.SpectrumData* spectrum)
+    internal static unsafe double TransformLength(DSPL.SpectrumData* spectrum)
     {
         return spectrum->TransformLength;
     }

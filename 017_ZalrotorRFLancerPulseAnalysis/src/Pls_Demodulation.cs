@@ -59,7 +59,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             // vector. A non-positive rate passes -1 instead.
             if (avgRepRate > 0f)
             {
-                train.SetArrayResultXScaling(resultType, avgRepRate / (float)global::Module1.uj((DSPL.SpectrumData*)fftVector));
+                train.SetArrayResultXScaling(resultType, avgRepRate / (float)global::Module1.TransformLength((DSPL.SpectrumData*)fftVector));
             }
             else
             {
@@ -75,7 +75,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             CopyFFTArrayResult(fftVector, train.GetArrayResultRipple(powerUnits), count);
             if (avgRepRate > 0f)
             {
-                train.SetArrayResultXScalingRipple(powerUnits, avgRepRate / (float)global::Module1.uj((DSPL.SpectrumData*)fftVector));
+                train.SetArrayResultXScalingRipple(powerUnits, avgRepRate / (float)global::Module1.TransformLength((DSPL.SpectrumData*)fftVector));
             }
             else
             {

@@ -68,32 +68,32 @@ public class GPDemodScalarResults
     public GPDemodScalarResults()
         : base()
     {
-        // Every float result starts at Module1.qx and every int at 99, so a field left unfilled by
+        // Every float result starts at Module1.NotANumber and every int at 99, so a field left unfilled by
         // a measurement can be told apart by comparing it against these starting values.
-        FrequencyError = Module1.qx;
-        PhaseOffset = Module1.qx;
-        SymbolAmplitude = Module1.qx;
-        SymbolFrequency = Module1.qx;
+        FrequencyError = Module1.NotANumber;
+        PhaseOffset = Module1.NotANumber;
+        SymbolAmplitude = Module1.NotANumber;
+        SymbolFrequency = Module1.NotANumber;
         DataLength = 99;
-        OriginOffsetI = Module1.qx;
-        OriginOffsetQ = Module1.qx;
-        OriginOffsetIndB = Module1.qx;
-        IQGainImbalance = Module1.qx;
-        IQQuadratureError = Module1.qx;
-        RmsEVM = Module1.qx;
-        PeakEVM = Module1.qx;
+        OriginOffsetI = Module1.NotANumber;
+        OriginOffsetQ = Module1.NotANumber;
+        OriginOffsetIndB = Module1.NotANumber;
+        IQGainImbalance = Module1.NotANumber;
+        IQQuadratureError = Module1.NotANumber;
+        RmsEVM = Module1.NotANumber;
+        PeakEVM = Module1.NotANumber;
         PeakEVMIndex = 99;
-        RmsMag = Module1.qx;
-        PeakMag = Module1.qx;
+        RmsMag = Module1.NotANumber;
+        PeakMag = Module1.NotANumber;
         PeakMagIndex = 99;
-        RmsPhase = Module1.qx;
-        PeakPhase = Module1.qx;
+        RmsPhase = Module1.NotANumber;
+        PeakPhase = Module1.NotANumber;
         PeakPhaseIndex = 99;
-        Rho = Module1.qx;
-        RmsMER = Module1.qx;
+        Rho = Module1.NotANumber;
+        RmsMER = Module1.NotANumber;
         SyncPosition = 99;
         SyncLength = 99;
-        SyncAngle = Module1.qx;
+        SyncAngle = Module1.NotANumber;
         PointsPerSymbol = 99;
     }
     #endregion
