@@ -276,6 +276,7 @@ namespace Zalrotor.RF.RSA.HI
 			{
 				this.panelControlArea.Controls.Remove( controlSourceSettings );
 				controlSourceSettings.Dispose();
+				controlSourceSettings = null;
 			}
 
 			// Our id for this instance is chain.AnalysisIdentifier
@@ -291,6 +292,7 @@ namespace Zalrotor.RF.RSA.HI
 	
 			if (sources == null || sources.Length == 0)
 			{
+				if (ValidChanged != null) ValidChanged( this, EventArgs.Empty );
 				return;
 			}
 
