@@ -188,16 +188,15 @@ namespace beltara.api.gpib
 						// send() here would release it before the reply is read.
 						sendNoLock(aQueryString);
 					
-					try
-					{
-						reply = receiveNoLock();
-					}
-					catch (GpibTimeoutException gte)
-					{
-						System.Console.Out.WriteLine("GpibDevice.getReplyForQuery(\"" + aQueryString + "\"): GpibTimeoutException");
-						throw gte;
-					}
-					
+						try
+						{
+							reply = receiveNoLock();
+						}
+						catch (GpibTimeoutException gte)
+						{
+							System.Console.Out.WriteLine("GpibDevice.getReplyForQuery(\"" + aQueryString + "\"): GpibTimeoutException");
+							throw gte;
+						}
 					}
 					finally
 					{
