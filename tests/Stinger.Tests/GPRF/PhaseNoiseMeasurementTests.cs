@@ -49,24 +49,34 @@ namespace Stinger.Tests.GPRF
             return 10 * Math.Log10(sum / (last - first + 1));
         }
 
+        /// <summary>
+        /// The phase noise measurement made primary, and the analysis timing told so, as the analysis
+        /// control does, measuring offsets of 1 kHz to 100 kHz at the carrier, integrated from 1 kHz
+        /// up to integrationStop.
+        /// </summary>
+        static PhaseNoiseMeasurement PrimaryPhaseNoise(GPRFRig rig, double integrationStop)
+        {
+            PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
+            pn.Default(SaveSubset.All);
+            pn.Primary = true;
+            rig.Chain.Timing.PrimaryMeasurementChanged(pn);
+            IPhaseNoiseParameters p = pn.Parameters;
+            p.MeasurementFrequency.Value = Carrier;
+            p.MeasurementFrequencyStop.Value = 100e3;
+            p.MeasurementFrequencyStart.Value = 1e3;
+            p.IntegrationFrequencyStop.Value = integrationStop;
+            p.IntegrationFrequencyStart.Value = 1e3;
+            return pn;
+        }
+
         [Fact]
         public void CarrierWithWhitePhaseNoiseReadsItsDensityAtEachOffsetAndItsIntegratedPhaseNoise()
         {
             const double L = -100;
             using (GPRFRig rig = new GPRFRig())
             {
-                PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
-                pn.Default(SaveSubset.All);
-                // made primary, and the analysis timing told so, as the analysis control does
-                pn.Primary = true;
-                rig.Chain.Timing.PrimaryMeasurementChanged(pn);
-                IPhaseNoiseParameters p = pn.Parameters;
-                p.MeasurementFrequency.Value = Carrier;
                 // offsets of 1 kHz to 100 kHz, measured and integrated
-                p.MeasurementFrequencyStop.Value = 100e3;
-                p.MeasurementFrequencyStart.Value = 1e3;
-                p.IntegrationFrequencyStop.Value = 100e3;
-                p.IntegrationFrequencyStart.Value = 1e3;
+                PhaseNoiseMeasurement pn = PrimaryPhaseNoise(rig, 100e3);
 
                 // a carrier search, then the one band the signal path asks for
                 ProcessDataResult result = rig.Run(pn, (center, fs, n) => NoisyCarrier(center, fs, n, L));
@@ -93,17 +103,8 @@ namespace Stinger.Tests.GPRF
         {
             using (GPRFRig rig = new GPRFRig())
             {
-                PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
-                pn.Default(SaveSubset.All);
-                pn.Primary = true;
-                rig.Chain.Timing.PrimaryMeasurementChanged(pn);
-                IPhaseNoiseParameters p = pn.Parameters;
-                p.MeasurementFrequency.Value = Carrier;
-                p.MeasurementFrequencyStop.Value = 100e3;
-                p.MeasurementFrequencyStart.Value = 1e3;
                 // integrated up to 200 kHz, beyond the measured 100 kHz: no plan, the default tuning at the carrier
-                p.IntegrationFrequencyStop.Value = 200e3;
-                p.IntegrationFrequencyStart.Value = 1e3;
+                PhaseNoiseMeasurement pn = PrimaryPhaseNoise(rig, 200e3);
 
                 rig.Run(pn, (center, fs, n) => NoisyCarrier(center, fs, n, -100), 2);
                 Assert.Equal(Carrier, rig.Source.Settings.CenterFrequency.Value);
@@ -115,16 +116,8 @@ namespace Stinger.Tests.GPRF
         {
             using (GPRFRig rig = new GPRFRig())
             {
-                PhaseNoiseMeasurement pn = rig.Ready(new PhaseNoiseMeasurement(RSASystem.System));
-                pn.Default(SaveSubset.All);
-                pn.Primary = true;
-                rig.Chain.Timing.PrimaryMeasurementChanged(pn);
+                PhaseNoiseMeasurement pn = PrimaryPhaseNoise(rig, 100e3);
                 IPhaseNoiseParameters p = pn.Parameters;
-                p.MeasurementFrequency.Value = Carrier;
-                p.MeasurementFrequencyStop.Value = 100e3;
-                p.MeasurementFrequencyStart.Value = 1e3;
-                p.IntegrationFrequencyStop.Value = 100e3;
-                p.IntegrationFrequencyStart.Value = 1e3;
                 rig.Run(pn, (center, fs, n) => NoisyCarrier(center, fs, n, -100));
                 IWaveform trace = pn.Results.Trace1.GetValue();
 
