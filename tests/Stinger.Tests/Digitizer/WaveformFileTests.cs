@@ -59,6 +59,25 @@ namespace Stinger.Tests.Digitizer
         }
 
         [Fact]
+        public void WfmFirstReadBeyondTheFirstWindowGivesThatSample()
+        {
+            string path = Path.Combine(dir, "tone.wfm");
+            NormalizedVector written = Tone(1000, 1e-9, 100);
+            Writer.Write(written, path);
+
+            INormalizedVector read = new NormalizedVector { WindowSize = 100 };
+            Reader.Read(ref read, path);
+            try
+            {
+                Assert.Equal((float)written[700], read[700]);
+            }
+            finally
+            {
+                read.Dispose();
+            }
+        }
+
+        [Fact]
         public void CsvWrittenIsReadBackAsAVector()
         {
             string path = Path.Combine(dir, "tone.csv");

@@ -863,11 +863,11 @@ namespace Beltara.Scope.WaveformIO
 
         private int Reposition(int absIndex, RepositionHint hint)
         {
-            // Outside the window, the window is reloaded. On the first load it always starts at 0,
-            // whatever the index.
+            // Outside the window, the window is reloaded. The first load starts at 0 when the index
+            // lies in the first window.
             if (m_position < 0 || absIndex < m_position || absIndex > (m_position + m_chunk - 1))
             {
-                if (m_position < 0)
+                if (m_position < 0 && absIndex < m_chunk)
                     m_position = 0;
                 else
                 {
