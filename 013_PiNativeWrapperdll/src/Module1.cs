@@ -405,12 +405,12 @@ internal unsafe partial class Module1
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern std.locale.facet* DestroyFacet(std.locale.facet* p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__CppXcptFilter", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "_lock", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void LockRuntime(int p0);
 
-    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "__FF_MSGBANNER", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
+    [System.Runtime.InteropServices.DllImportAttribute(NativeImage, EntryPoint = "_unlock", SetLastError = true, CallingConvention = System.Runtime.InteropServices.CallingConvention.Cdecl)]
     [System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.Unmanaged)]
     [System.Security.SuppressUnmanagedCodeSecurityAttribute]
     public static extern void UnlockRuntime(int p0);
