@@ -1840,7 +1840,7 @@ internal partial class Module1
     [DllImport("", EntryPoint = "?results_sweep_peakWithDetectorState@SteppedSpectrum@DSPL@@QAEXXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void ResultsSweepPeak(SteppedSpectrum* p0, VecReal32* p1, VecReal32* p2, int p3, DetectorType p4);
+    public static extern unsafe void ResultsSweepPeak(SteppedSpectrum* p0);
 
     [DllImport("", EntryPoint = "?results_sweep_peakWithDetectorState@SteppedSpectrum@DSPL@@QAEXPATVecReal32@2@00HHW4DetectorType@2@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
