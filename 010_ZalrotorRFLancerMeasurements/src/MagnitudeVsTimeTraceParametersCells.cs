@@ -54,8 +54,8 @@ namespace Zalrotor.RF.Lancer.Measurements
             m_multiTraceProcessing.SetDisplayAttributes("Function");
             AddChild(m_multiTraceProcessing);
 
-            // Trace2 pairs min detection with its max-hold default; the other slots use positive
-            // detection.
+            // Trace1 and the Trace2 max hold use positive detection, the other slots' min hold
+            // negative detection.
             TraceDetection detectionDefault;
             if (Trace == TraceSelection.Trace1)
             {
@@ -63,11 +63,11 @@ namespace Zalrotor.RF.Lancer.Measurements
             }
             else if (Trace == TraceSelection.Trace2)
             {
-                detectionDefault = TraceDetection.NegativePeak;
+                detectionDefault = TraceDetection.PositivePeak;
             }
             else
             {
-                detectionDefault = TraceDetection.PositivePeak;
+                detectionDefault = TraceDetection.NegativePeak;
             }
 
             m_detection = new EnumCell<TraceDetection>(ISDB, "detection", detectionDefault, detectionDefault);

@@ -80,6 +80,20 @@ namespace Stinger.Tests.Measurements
         }
 
         [Fact]
+        public void MaxHoldTraceDetectsPeaksAndMinHoldTraceMinimums()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                IMagnitudeVsTimeMeasurement mag = (IMagnitudeVsTimeMeasurement)rig.Add<MeasurementBase>("magVsTime");
+
+                Assert.Equal(TraceProcessing.MaxHold, mag.Parameters.Traces.Trace2.MultiTraceProcessing.Value);
+                Assert.Equal(TraceDetection.PositivePeak, mag.Parameters.Traces.Trace2.Detection.Value);
+                Assert.Equal(TraceProcessing.MinHold, mag.Parameters.Traces.Trace3.MultiTraceProcessing.Value);
+                Assert.Equal(TraceDetection.NegativePeak, mag.Parameters.Traces.Trace3.Detection.Value);
+            }
+        }
+
+        [Fact]
         public void FrequencyOverviewTunesAndSetsItsTimeRanges()
         {
             using (MeasurementsRig rig = new MeasurementsRig())
