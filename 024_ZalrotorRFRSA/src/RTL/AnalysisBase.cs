@@ -140,8 +140,11 @@ namespace Zalrotor.RF.RSA.RTL
 	        {
 	            if (m_init)
 	            {
-	                DisposeStateMachine(m_stateMachine);
-	                m_stateMachine.Dispose();
+	                // A machine that failed to initialize was dropped, so there is none to dispose.
+	                if (m_stateMachine != null)
+	                {
+	                    DisposeStateMachine(m_stateMachine);
+	                }
 	                m_notifyHelper.Dispose();
                     m_measurements.Clear();
 	                m_init = false;

@@ -1,7 +1,10 @@
 using System;
 using System.Threading;
 using Xunit;
+using Zalrotor.RF.Lancer;
 using Zalrotor.RF.RSA.RTL;
+using Zalrotor.RF.RSA.Server;
+using Zalrotor.RF.RSA.Shared;
 
 namespace Stinger.Tests.Start
 {
@@ -43,6 +46,23 @@ namespace Stinger.Tests.Start
                 InitializationIsComplete();
                 return Initialize();
             }
+        }
+
+        // An analysis module whose control machine fails to start.
+        class Module : AnalysisBase
+        {
+            class FailingMachine : AnalysisControlStateMachine
+            {
+                public override bool Initialize(IAnalysisInternal parent, int index, IAnalysisConfiguration analysisConfig)
+                {
+                    return false;
+                }
+            }
+
+            public Module(IRSASystem system) : base(system, "module", "module") { }
+            protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection) { }
+            public override IAnalysisInformation Info { get; } = new AnalysisInformation("module", "module", null);
+            protected override AnalysisControlStateMachine CreateStateMachine(IRSASystem system) { return new FailingMachine(); }
         }
 
         static bool WaitFor(Func<bool> condition)
@@ -143,6 +163,28 @@ namespace Stinger.Tests.Start
             finally
             {
                 control.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AModuleWhoseMachineFailedToStartIsDisposed()
+        {
+            IRSASystem previousSystem = RSASystem.System;
+            try
+            {
+                ClientContext.Initialize();
+                LancerSystem system = new LancerSystem();
+                InstrumentStateDatabase db = new InstrumentStateDatabase("RSA");
+                db.Initialize(system);
+                system.SetISDB(db);
+                system.SetAnalyses(new AnalysisPlugins(system));
+                Module module = new Module(system);
+                module.Initialize();
+                module.Dispose();
+            }
+            finally
+            {
+                RSASystem.System = previousSystem;
             }
         }
     }
