@@ -851,12 +851,13 @@ namespace Zalrotor.RF.Lancer.Sources
             //Set settings as necessary
             if (SM_SettingsChanged)
             {
-                SettingsToChange();
-
                 // While not acquiring, the flag stays set, so SettingsToChange runs on every Setup
                 // pass and OnEnterWaitForDataReady can later clear it.
+                // It is cleared before the call, so a change made during the call is kept.
                 if (SM_Acquiring)
                     SM_SettingsChanged = false;
+
+                SettingsToChange();
             }
 
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using Xunit;
 using Zalrotor.RF.Lancer;
+using Zalrotor.RF.Lancer.Sources;
 using Zalrotor.RF.RSA.RTL;
 using Zalrotor.RF.RSA.Server;
 using Zalrotor.RF.RSA.Shared;
@@ -10,7 +11,8 @@ namespace Stinger.Tests.Start
 {
     /// <summary>
     /// The RTL's control machine and one data machine, each on its own thread, as an analysis
-    /// chain joins them; requests reach them the way the analysis' notifications do.
+    /// chain joins them; requests reach them the way the analysis' notifications do. An acquiring
+    /// source's state machine runs on a thread of its own too.
     /// </summary>
     public class RtlStateMachineTests
     {
@@ -63,6 +65,43 @@ namespace Stinger.Tests.Start
             protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection) { }
             public override IAnalysisInformation Info { get; } = new AnalysisInformation("module", "module", null);
             protected override AnalysisControlStateMachine CreateStateMachine(IRSASystem system) { return new FailingMachine(); }
+        }
+
+        // An acquiring source's machine; the action, if any, runs while a change is applied.
+        class Source : SourceStateMachine
+        {
+            public int Applied;
+            public Action WhileApplying;
+
+            public void Start()
+            {
+                SM_Acquiring = true;
+                new Thread(RunStateMachine) { IsBackground = true }.Start();
+            }
+
+            public void ChangeSettings()
+            {
+                SM_SettingsChanged = true;
+                sourceSettingsChanged.Set();
+            }
+
+            public void Shutdown()
+            {
+                sourceShutdown.Set();
+            }
+
+            protected override SourceState Setup() { return SM_WaitForEvents(waitEventsForSetup); }
+            protected override SourceState WaitForDataReady() { return SM_WaitForEvents(waitEventsForDataReady); }
+
+            protected override bool SettingsToChange()
+            {
+                Action action = WhileApplying;
+                WhileApplying = null;
+                if (action != null)
+                    action();
+                Applied++;
+                return true;
+            }
         }
 
         static bool WaitFor(Func<bool> condition)
@@ -185,6 +224,24 @@ namespace Stinger.Tests.Start
             finally
             {
                 RSASystem.System = previousSystem;
+            }
+        }
+
+        [Fact]
+        public void ASettingsChangeWhileAnotherIsAppliedIsAppliedToo()
+        {
+            Source source = new Source();
+            source.Start();
+            try
+            {
+                Assert.True(WaitFor(() => source.SM_State == SourceState.WaitForDataReady));
+                source.WhileApplying = source.ChangeSettings;
+                source.ChangeSettings();
+                Assert.True(WaitFor(() => source.Applied == 2), source.Applied + " applied");
+            }
+            finally
+            {
+                source.Shutdown();
             }
         }
     }
