@@ -113,8 +113,7 @@ namespace Zalrotor.RF.RSA.Server {
     }
 
     public override void Restore(CellArchive archive, SaveSubset restoreWhat) {
-      // An unparsable string never throws here, because GetEnumFromString falls back to
-      // default(T), so the catch below is not reached by a bad name.
+      // A name that GetEnumFromString cannot parse throws, and the catch below keeps the value.
       string s = archive.Reader.ReadElementString(ValueElementName);
       T v;
        try
@@ -269,11 +268,10 @@ namespace Zalrotor.RF.RSA.Server {
 
     T GetEnumFromString(String val) {       
       try {
-        // Any parse failure, including null or unknown names, yields default(T) rather than an
-        // exception.
+        // A null or unknown name throws: Restore and RestoreValue then keep the value they had.
         return (T)Enum.Parse(typeof(T), val);
       } catch(Exception) {
-        return default(T);
+        throw;
       }
     }
 

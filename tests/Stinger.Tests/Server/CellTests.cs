@@ -167,6 +167,26 @@ namespace Stinger.Tests.Server
         }
 
         [Fact]
+        public void ASavedEnumValueThatNamesNoMemberLeavesTheValueAsItWas()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            EnumCell<MarkerMode> mode = new EnumCell<MarkerMode>(db, "mode", MarkerMode.Delta);
+            db.RootCollection.AddChild(mode);
+            StringWriter text = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(text))
+            {
+                new CellArchive().SaveCells(writer, db.RootCollection, SaveSubset.SavedSetup);
+            }
+
+            using (db.BeginTransaction())
+            {
+                XmlTextReader reader = new XmlTextReader(new StringReader(text.ToString().Replace(">Delta<", ">Sideways<")));
+                new CellArchive().RestoreCell(reader, db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup);
+            }
+            Assert.Equal(MarkerMode.Delta, mode.Value);
+        }
+
+        [Fact]
         public void AnInvalidatedResultArrayNoLongerReportsAValidStatus()
         {
             InstrumentStateDatabase db = NewDatabase();
