@@ -153,7 +153,8 @@ namespace Zalrotor.RF.RSA.Shared
             m_waveformStream.Append(traceType + s_nl);
             m_waveformStream.Append(waveformName + s_comma);
             OutputUnits(m_waveformStream, yunits);
-            // The header row reads name,yunits,tstart,tlength.
+            // The header row reads name,,yunits,tstart,tlength: the value column is empty, as in a
+            // results row, so the units and times stand in the same columns.
             m_waveformStream.Append("," + tstart + "," + tlength + s_nl);
             m_waveformStream.Append("NumberPoints," + count.ToString() + s_nl);
                
