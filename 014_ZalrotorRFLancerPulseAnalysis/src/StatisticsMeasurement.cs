@@ -39,7 +39,7 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         ImplicitXWaveform m_fftWaveform;
         /// <summary>
         /// The result of the most recent ProcessResults call, kept as Invalid until the first
-        /// record arrives.
+        /// record arrives; OK once a stop has completed the analysis.
         /// </summary>
         ProcessDataResult m_lastResult = ProcessDataResult.Invalid;
         /// <summary>
@@ -265,9 +265,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             base.EnteringStoppedState();
 
             // Stopping before analysis completes can leave a partial record, so the trace is
-            // rebuilt from what is available.
+            // rebuilt from what is available: the stop completed the analysis.
             if( m_pulseMeasurement != null && m_pulseMeasurement.StopBeforeAnalysisComplete )
             {
+                m_lastResult = ProcessDataResult.OK;
                 ReprocessResults();
             }
         }
@@ -530,9 +531,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
         /// </summary>
         private void ReprocessResults()
         {
-            // Processes the results as OK and bypasses SkipThisRecord, whatever the original
-            // result was.
-            this.InternalProcessResults( ProcessDataResult.OK, true );
+            // Processes the results as the last record left them and bypasses SkipThisRecord.
+            this.InternalProcessResults( m_lastResult, true );
             Results.ResultsReprocessed.Value = true;
         }
 

@@ -101,6 +101,37 @@ namespace Stinger.Tests.Pulse
             }
         }
 
+        /// <summary>
+        /// After a record too short to analyse, a change of result type leaves the trend invalid;
+        /// the setup that follows does not trace the train analysed before.
+        /// </summary>
+        [Fact]
+        public void AResultTypeChangedAfterAFailedRecordTracesNothing()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                MeasurementFacade facade = rig.Add<MeasurementFacade>("pulsestatistics");
+                IStatisticsMeasurement statistics = (IStatisticsMeasurement)facade;
+                rig.Chain.Timing.LengthRequested.Value = 16 * PulseTrainSignal.Period;
+                rig.Process(PulseTrainSignal.Make(16), PulseTrainSignal.Fs);
+                Assert.Equal(ResultStatus.Valid, statistics.Results.Trace.Status);
+                rig.Process(new IQArray(new IQ[10]), PulseTrainSignal.Fs);
+                Assert.Equal(ResultStatus.Invalid, statistics.Results.Trace.Status);
+                // as on the program's GUI thread: the statistics hear of the change
+                rig.Db.RegisterForNotifies();
+                EnumCell<PulseResultType> resultType = (EnumCell<PulseResultType>)rig.Pulse.ResultType;
+                bool heard = false;
+                resultType.ValueChanged += delegate { heard = true; };
+                using (rig.Db.BeginTransaction())
+                {
+                    resultType.Value = PulseResultType.Width;
+                }
+                Assert.True(Server.CellTests.PumpUntil(() => heard));
+                facade.Setup();
+                Assert.Equal(ResultStatus.Invalid, statistics.Results.Trace.Status);
+            }
+        }
+
         /// <summary>The statistics view added to the running program's main window.</summary>
         static Form OpenStatisticsView(RunningSystem running, out AnalysisWindow window, out Identifier analysis)
         {
