@@ -250,8 +250,8 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
             m_nonPowerVerticalCells.MakeDependentOn(m_measurement.Parameters.ResultType);
             // The vertical ranges are applied once here for the current result type; later changes
-            // arrive through the update function wired in CreateChildren, which only reapplies
-            // them when the result type changed for an automatic reason.
+            // arrive through the update function wired in CreateChildren, which reapplies them
+            // when the result type changes.
             ChangeVerticalScaling(m_measurement.Parameters.ResultType.Value);
             m_traceCells.PlotTypeCell = m_plotType;
 
@@ -287,10 +287,10 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
 
         private void UpdateNonPowerVerticalCells(Cell _cell)
         {
-            // Reapplying only on an automatic change of the result type keeps scale edits the user
+            // Reapplying only when the result type itself changed keeps scale edits the user
             // made by hand from being overwritten by other updates of this cell.
             if (ISDB.ParameterChangeReasonIncludes(
-                    m_measurement.Parameters.ResultType, ChangeReason.Auto))
+                    m_measurement.Parameters.ResultType, ChangeReason.ValueChanged))
                 ChangeVerticalScaling(m_measurement.Parameters.ResultType.Value);
         }
         #endregion Protected Methods

@@ -132,6 +132,26 @@ namespace Stinger.Tests.Pulse
             }
         }
 
+        /// <summary>A result type picked by hand brings its own vertical units and range: Width in seconds, Duty % in percent.</summary>
+        [Fact]
+        public void TheVerticalScaleFollowsTheResultTypePicked()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                IStatisticsMeasurement statistics = (IStatisticsMeasurement)rig.Add<MeasurementFacade>("pulsestatistics");
+                foreach (var pick in new[] { Tuple.Create(PulseResultType.Width, UnitsType.s, 5000000.0), Tuple.Create(PulseResultType.DutyPct, UnitsType.Percent, 100.0) })
+                {
+                    using (rig.Db.BeginTransaction())
+                    {
+                        ((EnumCell<PulseResultType>)rig.Pulse.ResultType).Value = pick.Item1;
+                    }
+                    NumericCell scale = (NumericCell)statistics.Parameters.VerticalScale;
+                    Assert.Equal(pick.Item2, scale.BaseUnits);
+                    Assert.Equal(pick.Item3, scale.Maximum);
+                }
+            }
+        }
+
         /// <summary>The statistics view added to the running program's main window.</summary>
         static Form OpenStatisticsView(RunningSystem running, out AnalysisWindow window, out Identifier analysis)
         {
