@@ -376,14 +376,14 @@ namespace Zalrotor.RF.Lancer.PulseAnalysis
             AddChild(cell);
             m_results.Add(PulseResultType.Fall, cell);
 
-            m_rippleV = new RipplePulseTrainResult(ISDB, "rippleV", PulseResultType.Ripple, UnitsType.Percent, UnitsType.W);
+            m_rippleV = new RipplePulseTrainResult(ISDB, "rippleV", PulseResultType.Ripple, UnitsType.Percent, UnitsType.V);
 
             m_rippleV.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple),
                 UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));
 
             AddChild(m_rippleV);
 
-            m_rippleW = new RipplePulseTrainResult(ISDB, "rippleW", PulseResultType.Ripple, UnitsType.Percent, UnitsType.V);
+            m_rippleW = new RipplePulseTrainResult(ISDB, "rippleW", PulseResultType.Ripple, UnitsType.Percent, UnitsType.W);
 
             m_rippleW.SetDisplayAttributes(new DisplayAttributes(AttributedEnum.ToString(PulseResultType.Ripple),
                 UnitsType.Percent, MetricPrefix.None, RoundMode.Significant, 4));

@@ -152,6 +152,19 @@ namespace Stinger.Tests.Pulse
             }
         }
 
+        /// <summary>In power units the train's ripple reads in % of watts.</summary>
+        [Fact]
+        public void RippleInPowerUnitsReadsInWatts()
+        {
+            using (PulseRig rig = new PulseRig())
+            {
+                IStatisticsMeasurement statistics = (IStatisticsMeasurement)rig.Add<MeasurementFacade>("pulsestatistics");
+                rig.Chain.Timing.LengthRequested.Value = 16 * PulseTrainSignal.Period;
+                rig.Process(PulseTrainSignal.Make(16), PulseTrainSignal.Fs);
+                Assert.Equal("%W", statistics.Results.TrainResults.GetResult(PulseResultType.Ripple, StatisticsType.Avg).ToStrings()[1]);
+            }
+        }
+
         /// <summary>The statistics view added to the running program's main window.</summary>
         static Form OpenStatisticsView(RunningSystem running, out AnalysisWindow window, out Identifier analysis)
         {
