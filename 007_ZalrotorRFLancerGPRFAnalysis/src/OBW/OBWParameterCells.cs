@@ -379,8 +379,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 		void UpdateSpan(Cell _cell)
 		{
 			// if meas BW or RBW change then update the span
-			if(ISDB.CellChangeReasonIncludes(m_measBW, ChangeReason.Autoset)
-				|| ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.Autoset))
+			if(ISDB.CellChangeReasonIncludes(m_measBW, ChangeReason.ValueChanged)
+				|| ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.ValueChanged | ChangeReason.Autoset))
 			{
 				// Span is the wider of measurement bandwidth plus 5 RBW and 10 RBW, widened by
 				// s_spanBwRatio and rounded. Example: measBW 10 MHz, RBW 33.3 kHz gives 10.17 MHz,
@@ -410,7 +410,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 				}
 			}
 
-			if(ISDB.CellChangeReasonIncludes(m_measBW, ChangeReason.Autoset))
+			if(ISDB.CellChangeReasonIncludes(m_measBW, ChangeReason.ValueChanged))
 				SetAutoRBW();
 
 			// Turning auto back on recalculates RBW at once from the current measurement
@@ -428,7 +428,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
 
 		void UpdateVideoBandwidth(Cell _cell)
 		{
-			if(ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.Autoset))
+			if(ISDB.CellChangeReasonIncludes(m_rbw, ChangeReason.ValueChanged | ChangeReason.Autoset))
 			{
 				decimal rbw = m_rbw.ValueDecimal;
 				// VBW may range from RBW/10000, but never below 1 Hz, up to RBW. Example: 30 kHz

@@ -518,6 +518,25 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void ObwOfASteadyToneFollowsAWiderMeasurementBandwidth()
+        {
+            double[] tone = new double[200000];
+            for (int i = 0; i < tone.Length; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
+            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            {
+                chain.Add(Carrier, "obw");
+                IMeasurement obw = chain["obw"];
+                // 20 MHz: the span widens to 22 MHz and the auto RBW goes to 50 kHz (20 MHz / 300 in 1-2-5
+                // steps), the VBW's range with it; 99 % of the tone lies within 118 kHz
+                Setting(obw, "Parameters.MeasurementBandwidth").Value = 20e6;
+                Wait("OBW at 20 MHz", () => Value(obw, "Parameters.Span") == 22e6 && Math.Abs(Value(obw, "Results.OBW.Bandwidth") - 118e3) < 1.2e3,
+                    () => "span " + Value(obw, "Parameters.Span") + " Hz, RBW " + Value(obw, "Parameters.RBW") + " Hz, OBW " + Value(obw, "Results.OBW.Bandwidth") + " Hz");
+                Assert.Equal(50e3, Setting(obw, "Parameters.VideoBandwidth").Maximum);
+            }
+        }
+
+        [Fact]
         public void AcprOfTheQpskCarrierSettlesWithItsDefaultVbw()
         {
             double[] envelope;
