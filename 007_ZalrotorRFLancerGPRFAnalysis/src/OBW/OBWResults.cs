@@ -61,8 +61,8 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             m_trace = CreateTraceCell("OBWTrace", m_paramCells.Traces.Traces[0], 0);
             AddChild(m_trace);
 
-            // Each BWResults takes ids from its base up to base+5. With bases 1 and 10, OBW uses 1
-            // to 6 and x dB BW uses 10 to 15. These stay clear of the trace (0) and the frequency
+            // Each BWResults takes ids from its base up to base+7. With bases 1 and 10, OBW uses 1
+            // to 8 and x dB BW uses 10 to 17. These stay clear of the trace (0) and the frequency
             // error (20). Keep these gaps if you add results.
             m_OBWResults = new BWResults(ISDB, "OBW", 1, Analysis);
             AddChild(m_OBWResults);
@@ -304,7 +304,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             dAttr = new ResultLimitInformation(
                 OBWMeasurement.Info.MeasurementIdentifier,
                 OBWMeasurement.Info.DisplayName,
-                m_resultIdBase + 4,
+                m_resultIdBase + 6,
                 new DisplayAttributes(m_displayName + " Level left",
                 UnitsType.dBm,
                 MetricPrefix.None,
@@ -321,7 +321,7 @@ namespace Zalrotor.RF.Lancer.GPRFAnalysis.OBW
             dAttr = new ResultLimitInformation(
                 OBWMeasurement.Info.MeasurementIdentifier,
                 OBWMeasurement.Info.DisplayName,
-                m_resultIdBase + 4,
+                m_resultIdBase + 7,
                 new DisplayAttributes(m_displayName + " Level right",
                 UnitsType.dBm,
                 MetricPrefix.None,

@@ -537,6 +537,21 @@ namespace Stinger.Tests.Chain
         }
 
         [Fact]
+        public void ObwResultsEachHaveTheirOwnResultId()
+        {
+            double[] tone = new double[200000];
+            for (int i = 0; i < tone.Length; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
+            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            {
+                chain.Add(Carrier, "obw");
+                string[] results = { "Bandwidth", "ReferencePower", "LeftFrequency", "RightFrequency", "LeftLevelRelative", "RightLevelRelative", "LeftLevelAbsolute", "RightLevelAbsolute" };
+                int[] ids = new[] { "OBW", "xDBBW" }.SelectMany(g => results.Select(r => ((IResult)Read(chain["obw"], "Results." + g + "." + r)).ResultInformation.Id)).ToArray();
+                Assert.Equal(ids.Length, ids.Distinct().Count());
+            }
+        }
+
+        [Fact]
         public void AcprOfTheQpskCarrierSettlesWithItsDefaultVbw()
         {
             double[] envelope;
