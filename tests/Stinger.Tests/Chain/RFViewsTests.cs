@@ -173,6 +173,15 @@ namespace Stinger.Tests.Chain
             return 10 * Math.Log10(ratio);
         }
 
+        // 0.1 V at the carrier, 200,000 samples
+        static double[] CarrierTone()
+        {
+            double[] tone = new double[200000];
+            for (int i = 0; i < tone.Length; i++)
+                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
+            return tone;
+        }
+
         /// <summary>
         /// A QPSK carrier at 20 MHz, 1 Msym/s, raised-cosine shaped (roll-off 0.35), sampled at
         /// 100 MS/s, -10 dBm: its symbols repeat, so the scope's playback wraps without a seam.
@@ -498,10 +507,7 @@ namespace Stinger.Tests.Chain
         [Fact]
         public void ObwOfASteadyToneHoldsWithVbwBelowTheRbw()
         {
-            double[] tone = new double[200000];
-            for (int i = 0; i < tone.Length; i++)
-                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
-            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            using (Chain chain = new Chain("tone.wfm", CarrierTone(), SampleRate))
             {
                 chain.Add(Carrier, "obw");
                 IMeasurement obw = chain["obw"];
@@ -520,10 +526,7 @@ namespace Stinger.Tests.Chain
         [Fact]
         public void ObwOfASteadyToneFollowsAWiderMeasurementBandwidth()
         {
-            double[] tone = new double[200000];
-            for (int i = 0; i < tone.Length; i++)
-                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
-            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            using (Chain chain = new Chain("tone.wfm", CarrierTone(), SampleRate))
             {
                 chain.Add(Carrier, "obw");
                 IMeasurement obw = chain["obw"];
@@ -539,10 +542,7 @@ namespace Stinger.Tests.Chain
         [Fact]
         public void ObwResultsEachHaveTheirOwnResultId()
         {
-            double[] tone = new double[200000];
-            for (int i = 0; i < tone.Length; i++)
-                tone[i] = 0.1 * Math.Cos(2 * Math.PI * Carrier * i / SampleRate);
-            using (Chain chain = new Chain("tone.wfm", tone, SampleRate))
+            using (Chain chain = new Chain("tone.wfm", CarrierTone(), SampleRate))
             {
                 chain.Add(Carrier, "obw");
                 string[] results = { "Bandwidth", "ReferencePower", "LeftFrequency", "RightFrequency", "LeftLevelRelative", "RightLevelRelative", "LeftLevelAbsolute", "RightLevelAbsolute" };
