@@ -570,13 +570,10 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public static extern unsafe exception* ExceptionAssign(exception* p0, exception* p1);
 
-    /// <summary>
-    /// The bool argument is marshalled as a single byte to match the native parameter size.
-    /// </summary>
     [DllImport("", EntryPoint = "?_Winit@std@@QAEXXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe void WinitInit(am* p0, int p1, [MarshalAs(UnmanagedType.U1)] bool p2);
+    public static extern unsafe void WinitInit(am* p0);
 
     [DllImport("", EntryPoint = "??4?$num_put@DV?$ostreambuf_iterator@DU?$char_traits@D@std@@@std@@V?$allocator@D@2@@std@@QAEAAV012@ABV012@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -694,13 +691,12 @@ internal partial class Module1
     public static extern double RoundNearestEven(double p0);
 
     /// <summary>
-    /// Unlike ConfigureZeroSpan, this is declared Cdecl with no instance pointer. All six arguments
-    /// are caller data.
+    /// Like ConfigureZeroSpan, a thiscall on the instance at p0; the other five arguments are caller data.
     /// </summary>
-    [DllImport("", EntryPoint = "?Configure@SWZeroSpan@DSPL@@IAE?AW4DSPLErrorCodeTag@2@PAJPANMJN@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+    [DllImport("", EntryPoint = "?Configure@SWZeroSpan@DSPL@@IAE?AW4DSPLErrorCodeTag@2@PAJPANMJN@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe DSPLErrorCodeTag ConfigureZeroSpanStatic(long* p0, double* p1, double* p2, double p3, double p4, double p5);
+    public static extern unsafe DSPLErrorCodeTag ConfigureZeroSpanStatic(SWZeroSpan* p0, long* p1, double* p2, float p3, int p4, double p5);
 
     [DllImport("", EntryPoint = "?get_ProcessedIQ@ACLR@DSPL@@QAEPATVecCplx32@2@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -1307,7 +1303,7 @@ internal partial class Module1
     [DllImport("", EntryPoint = "?getSlopeFactorFromFreq@IFNormalization@DSPL@@QAENN@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe double GetSlopeFactorFromFreq(IFNormalization* p0, double p1, FreqBandNo p2);
+    public static extern unsafe double GetSlopeFactorFromFreq(IFNormalization* p0, double p1);
 
     [DllImport("", EntryPoint = "?allocate@IFNormalization@DSPL@@QAEXXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -1714,7 +1710,7 @@ internal partial class Module1
     [DllImport("", EntryPoint = "?customRBWAssignOperator_DSPL@RBWFilter@DSPL@@QAEPAV12@ABV12@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe RBWFilter* AssignRbwFilter(RBWFilter* p0, float p1, float p2);
+    public static extern unsafe RBWFilter* AssignRbwFilter(RBWFilter* p0, RBWFilter* p1);
 
     [DllImport("", EntryPoint = "?Free@Spline@DSPL@@QAEXXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -1863,7 +1859,7 @@ internal partial class Module1
     [DllImport("", EntryPoint = "?HI_res_span_for_results@SteppedSpectrum@DSPL@@QAEHXZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe double HiResSpanForResults(SteppedSpectrum* p0);
+    public static extern unsafe int HiResSpanForResults(SteppedSpectrum* p0);
 
     [DllImport("", EntryPoint = "?convert_results_log@SteppedSpectrum@DSPL@@QAEXW4PowerUnit@2@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
@@ -1897,7 +1893,8 @@ internal partial class Module1
     [DllImport("", EntryPoint = "?gilfillan@CISPRDetector@DSPL@@QAE_NN@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern unsafe CISPRDetector* Gilfillan(CISPRDetector* p0, double p1);
+    [return: MarshalAs(UnmanagedType.U1)]
+    public static extern unsafe bool Gilfillan(CISPRDetector* p0, double p1);
 
     /// <summary>
     /// The double and float overloads below have the same managed names. C# picks one from the
