@@ -77,12 +77,15 @@ namespace Stinger.Tests.Digitizer
             }
         }
 
-        [Fact]
-        public void CsvWrittenIsReadBackAsAVector()
+        [Theory]
+        [InlineData(Writer.TextFileType.PSPLCSV)]
+        [InlineData(Writer.TextFileType.VSPLCSV)]
+        public void CsvWrittenIsReadBackAsAVector(Writer.TextFileType layout)
         {
             string path = Path.Combine(dir, "tone.csv");
             NormalizedVector written = Tone(64, 2e-6, 10);
-            Writer.Write(written, path);
+            using (FileStream fs = File.Create(path))
+                Writer.Write(written, fs, layout);
 
             Assert.Equal(FileType.Vector, Reader.Identify(path));
             INormalizedVector read = (INormalizedVector)Reader.Read(path);

@@ -328,7 +328,7 @@ namespace Beltara.Scope.WaveformIO
                                     v.Horizontal.Spacing = temp - holdtime;
                                     // With times -1e-3 and -0.999e-3, the spacing is 1e-6 and
                                     // ZeroIndex = 1e-3 / 1e-6 = 1000.
-                                    v.Horizontal.ZeroIndex = -temp / v.Horizontal.Spacing;
+                                    v.Horizontal.ZeroIndex = -holdtime / v.Horizontal.Spacing;
 
                                     v[line - 1L] = double.Parse(lineparts[1], CultureInfo.InvariantCulture);
                                 }
