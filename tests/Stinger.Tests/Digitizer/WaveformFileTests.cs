@@ -97,6 +97,22 @@ namespace Stinger.Tests.Digitizer
         }
 
         [Fact]
+        public void CsvDatabaseWrittenIsReadBackWithEveryRow()
+        {
+            string path = Path.Combine(dir, "db.csv");
+            WaveformDB written = new WaveformDB(3, 4);
+            for (int j = 0; j < 3; j++)
+                for (int i = 0; i < 4; i++)
+                    written[j, i] = (ulong)(10 * j + i + 1);
+            Writer.Write(written, path);
+
+            Assert.Equal(FileType.WfmDb, Reader.Identify(path));
+            IWaveformDB read = (IWaveformDB)Reader.Read(path);
+            Assert.Equal(3, read.Vertical.Count);
+            Assert.Equal(4, read.Horizontal.Count);
+        }
+
+        [Fact]
         public void IsfIsReadWithItsScaling()
         {
             string path = Path.Combine(dir, "ch1.isf");

@@ -62,6 +62,10 @@ namespace Beltara.Scope.WaveformIO
                         {
                             return BeltaraCSVType.PSPLDPO;
                         }
+                        else if (String.Compare(lineparts[0], "total rows", true, CultureInfo.InvariantCulture) == 0)
+                        {
+                            return BeltaraCSVType.PSPLDPO;
+                        }
                         else if (String.Compare(lineparts[0], "\"record length\"", true, CultureInfo.InvariantCulture) == 0)
                         {
                             // Documentation on the different flavors:
