@@ -110,6 +110,9 @@ namespace Stinger.Tests.Digitizer
             IWaveformDB read = (IWaveformDB)Reader.Read(path);
             Assert.Equal(3, read.Vertical.Count);
             Assert.Equal(4, read.Horizontal.Count);
+            for (int j = 0; j < 3; j++)
+                for (int i = 0; i < 4; i++)
+                    Assert.Equal(written[j, i], read[j, i]);
         }
 
         [Fact]

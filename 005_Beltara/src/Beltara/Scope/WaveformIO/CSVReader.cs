@@ -212,9 +212,9 @@ namespace Beltara.Scope.WaveformIO
 
                         }
 
-                        // Rows are stored only while cnt1 < numVect, so the last row named by the
-                        // header is never stored. Cells beyond numSamp are skipped.
-                        if(cnt1 < numVect)
+                        // Rows are stored only while cnt1 <= numVect, so lines past the rows named
+                        // by the header are skipped. Cells beyond numSamp are skipped.
+                        if(cnt1 <= numVect)
                         {
                             for (int ii=2; ii< lineparts.Length; ii++)
                             {
