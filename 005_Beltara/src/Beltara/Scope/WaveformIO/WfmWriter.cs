@@ -150,11 +150,11 @@ namespace Beltara.Scope.WaveformIO
             if (MinMax(v, ref min, ref max))
             {
                 // Five vertical units span the data range, centred on its midpoint; for min -1 and
-                // max 3 this gives off 1, vertUnit 0.8 and offV -1.25. A flat trace gives vertUnit
-                // 0, and offV is then NaN or infinite.
+                // max 3 this gives off 1, vertUnit 0.8 and offV -1.25. A flat trace has no range,
+                // so it takes the empty vector's vertical unit of 0.1, still centred on its value.
                 double y_diff = max - min;
                 off = (max + min) / 2.0;
-                vertUnit = y_diff / 5.0;
+                vertUnit = y_diff > 0 ? y_diff / 5.0 : 0.1;
                 offV = -off / vertUnit;
 
                 outfile.Write(vertUnit);
