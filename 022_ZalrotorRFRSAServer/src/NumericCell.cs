@@ -315,6 +315,7 @@ namespace Zalrotor.RF.RSA.Server
             setValue(RoundInDecimal(val));
             if (quantizeIncrement)
             {
+                getProportionIncrementAmount(GetIndex(quantizePolicy));
                 m_value = QuantizeIncrement(m_value, GetIndex(quantizePolicy));
             }
         }
@@ -324,6 +325,7 @@ namespace Zalrotor.RF.RSA.Server
             setValue(RoundInDouble(val));
             if (quantizeIncrement)
             {
+                getProportionIncrementAmount(GetIndex(quantizePolicy));
                 m_value = QuantizeIncrement(m_value, GetIndex(quantizePolicy));
             }
         }

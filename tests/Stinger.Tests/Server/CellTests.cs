@@ -138,6 +138,20 @@ namespace Stinger.Tests.Server
         }
 
         [Fact]
+        public void AQuantizedInternalSetUnderAProportionalPolicySnapsToTheStepOfTheNewValue()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            NumericCell rbw = new NumericCell(db, "rbw", 10000m, 10000m);
+            rbw.InitRange(1m, 5000000m);
+            rbw.InitProportionalIncrementPolicy(IncrementPolicySet.CurrentIncrementPolicy, 0.1m);
+
+            // 23456 has the step 0.1 x 10^4 x 2 = 2000.
+            rbw.InternalSetValue(23456.0, true, IncrementPolicySet.CurrentIncrementPolicy);
+
+            Assert.Equal(22000m, rbw.ValueDecimal);
+        }
+
+        [Fact]
         public void ACellOutsideTheSubsetIsNeitherSavedNorRestored()
         {
             InstrumentStateDatabase db = NewDatabase();
