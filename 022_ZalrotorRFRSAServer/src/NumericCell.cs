@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Xml;
@@ -1301,8 +1302,10 @@ namespace Zalrotor.RF.RSA.Server
         /// <param name="restoreWhat"></param>
         public override void Restore(CellArchive archive, SaveSubset restoreWhat)
         {
-            // from the archive, get a value.
-            decimal val = RoundInDecimal(XmlConvert.ToDecimal(archive.Reader.ReadElementString(ValueElementName)));
+            // from the archive, get a value. A UserState save writes a double, which can be in
+            // exponent notation (1E-09), so the exponent is allowed.
+            decimal val = RoundInDecimal(decimal.Parse(archive.Reader.ReadElementString(ValueElementName),
+                NumberStyles.Float, CultureInfo.InvariantCulture));
             bool auto = XmlConvert.ToBoolean(archive.Reader.ReadElementString(s_autoElementName));
             UnitsType units = RestoreUnitsHelper(archive.Reader, UnitsElementName);
             if (val != m_value)

@@ -138,6 +138,28 @@ namespace Stinger.Tests.Server
         }
 
         [Fact]
+        public void AUserStateSaveOfAShortTimeIsRestored()
+        {
+            InstrumentStateDatabase db = NewDatabase();
+            NumericCell length = new NumericCell(db, "length", 0.000001m, 0.000001m, UnitsType.s);
+            db.RootCollection.AddChild(length);
+            length.Value = 1e-9;
+            StringWriter text = new StringWriter();
+            using (XmlTextWriter writer = new XmlTextWriter(text))
+            {
+                new CellArchive().SaveCells(writer, db.RootCollection, SaveSubset.SavedSetup | SaveSubset.UserState);
+            }
+
+            length.Value = 1;
+            using (db.BeginTransaction())
+            {
+                XmlTextReader reader = new XmlTextReader(new StringReader(text.ToString()));
+                new CellArchive().RestoreCell(reader, db.RootCollection, new FindSpec("/", "root"), SaveSubset.SavedSetup | SaveSubset.UserState);
+            }
+            Assert.Equal(0.000000001m, length.ValueDecimal);
+        }
+
+        [Fact]
         public void AQuantizedInternalSetUnderAProportionalPolicySnapsToTheStepOfTheNewValue()
         {
             InstrumentStateDatabase db = NewDatabase();
