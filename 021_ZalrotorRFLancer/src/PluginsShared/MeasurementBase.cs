@@ -969,11 +969,11 @@ namespace Zalrotor.RF.Lancer.PluginsShared
                 InformStatusManagerDataSourceRemoved(dsInstance);
             }
 
-            // Do I need to tell the system that the sources used are changing?
-            FireDataSourcesUsedChanged();
-
             // Now try to fake the removal process
             m_dataSourcesUsed = new DataSourceInstance[0];
+
+            // Do I need to tell the system that the sources used are changing?
+            FireDataSourcesUsedChanged();
         }
 
         protected IRFInputSourceSettings GetRFSettings()

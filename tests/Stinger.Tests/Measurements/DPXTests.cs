@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Xunit;
 using Zalrotor.RF.Lancer;
 using Zalrotor.RF.Lancer.Measurements;
@@ -172,6 +173,21 @@ namespace Stinger.Tests.Measurements
             {
                 Assert.Null(rig.Factory.CreateMeasurement(rig.Chain, "dpsa"));
                 Assert.NotNull(rig.Factory.CreateMeasurement(rig.Chain, "specan"));
+            }
+        }
+
+        [Fact]
+        public void ListenersSeeTheInheritedSourcesGoneBeforeTheDpxSourceComes()
+        {
+            using (MeasurementsRig rig = new MeasurementsRig())
+            {
+                Type type = typeof(MeasurementsFactory).Assembly.GetType("Zalrotor.RF.Lancer.Measurements.DPSAMeasurement");
+                MeasurementBase dpx = (MeasurementBase)Activator.CreateInstance(type, RSASystem.System);
+                List<int> seen = new List<int>();
+                dpx.DataSourcesUsedChanged += delegate { seen.Add(dpx.DataSourcesUsed.Length); };
+                rig.Ready(dpx, new CTSource(rig.Db));
+                // the RF source it inherits, none once dropped, then the DPX source alone
+                Assert.Equal(new[] { 1, 0, 1 }, seen);
             }
         }
 
