@@ -640,9 +640,10 @@ namespace Zalrotor.RF.RSA.RTL
                 Index, 
                 plugins.GetConfiguration(Info.AnalysisType)))
             {
-                // A failed Initialize leaves machine null. With any source already recorded, the
-                // loop below then throws a NullReferenceException.
-                machine = null;
+                // A machine that failed to initialize is disposed and dropped; the sources stay
+                // recorded only.
+                DisposeStateMachine(machine);
+                return null;
             }
             
             // Sources connected before Initialize are replayed here, so the new state machine sees

@@ -64,7 +64,8 @@ namespace Stinger.Tests.Start
             public Module(IRSASystem system) : base(system, "module", "module") { }
             protected override void CreateCells(InstrumentStateDatabase db, CompositeCell collection) { }
             public override IAnalysisInformation Info { get; } = new AnalysisInformation("module", "module", null);
-            protected override AnalysisControlStateMachine CreateStateMachine(IRSASystem system) { return new FailingMachine(); }
+            public AnalysisControlStateMachine Machine;
+            protected override AnalysisControlStateMachine CreateStateMachine(IRSASystem system) { return Machine = new FailingMachine(); }
         }
 
         // An acquiring source's machine; the action, if any, runs while a change is applied.
@@ -218,7 +219,10 @@ namespace Stinger.Tests.Start
                 system.SetISDB(db);
                 system.SetAnalyses(new AnalysisPlugins(system));
                 Module module = new Module(system);
+                // a source it is given before it starts
+                module.ConnectAcquisitionSource(new Measurements.MeasurementsRig.RFSource(db));
                 module.Initialize();
+                Assert.True(module.Machine.Disposed);
                 module.Dispose();
             }
             finally
