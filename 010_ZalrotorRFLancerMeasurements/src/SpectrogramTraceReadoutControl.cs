@@ -19,10 +19,10 @@ namespace Zalrotor.RF.Lancer.Measurements {
         public ISpectrogramParameters Parameters {
             set {
                 this.parameters = value;
+                // Clearing first keeps a second assignment, or null, from leaving handlers
+                // attached to the previous parameter set.
+                this.helper.RemoveAll();
                 if (this.parameters != null) {
-                    // Clearing first keeps a second assignment from leaving handlers attached to
-                    // the previous parameter set.
-                    this.helper.RemoveAll();
                     this.TraceCollection = this.parameters.GenericTraces;
                     helper.Add(this.parameters.OverlapAmount, "ValueChanged", this.OverlapAmount_ValueChanged, true);
                     helper.Add(this.parameters.OverlapEnable, "ValueChanged", this.OverlapEnable_ValueChanged, true);
