@@ -48,7 +48,7 @@ namespace Zalrotor.RF.Lancer.Measurements
 
         protected override void ProcessResult(double sampleRate, FloatArray resultArray, Zalrotor.RF.RSA.Shared.IQArray data, int start, int length, AcquisitionTimeSpan timeSpan)
         {
-            // Any YAxisBehaviour value other than Wrapped takes the unwrapped path.
+            // Any YAxisBehaviour value other than ModuloPi takes the unwrapped path.
             if (m_phaseWrap == PhaseWrap.ModuloPi)
             {
                 m_dsplMeas.Phase(resultArray, data, start, length, timeSpan.Start, timeSpan.Length, m_phaseRef);
