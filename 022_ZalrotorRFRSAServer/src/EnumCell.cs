@@ -267,12 +267,8 @@ namespace Zalrotor.RF.RSA.Server {
     }
 
     T GetEnumFromString(String val) {       
-      try {
-        // A null or unknown name throws: Restore and RestoreValue then keep the value they had.
-        return (T)Enum.Parse(typeof(T), val);
-      } catch(Exception) {
-        throw;
-      }
+      // A null or unknown name throws: Restore and RestoreValue then keep the value they had.
+      return (T)Enum.Parse(typeof(T), val);
     }
 
     string GetValueString(Object enumValue) {
